@@ -1,0 +1,9 @@
+namespace Codex
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class GuardianResultsInfo
+    {
+    }
+}

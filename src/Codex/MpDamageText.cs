@@ -1,0 +1,34 @@
+using UnityEngine;
+using DG.Tweening;
+using System.Collections;
+using UniRx;
+using Unity.Linq;
+using TMPro;
+
+namespace Codex
+{   
+    public class MpDamageText : Object2D
+    {
+        [SerializeField] private TextMeshProUGUI damageText;
+
+        public void SetMpDamage(int damage)
+        {
+            damageText.text = $"-{damage}";
+            // After 0.5 s the text rises to y = 100 over 1 s, accelerating, and the object is
+            // destroyed when it gets there.
+            rect.DOAnchorPosY(100, 1).SetDelay(0.5f).SetEase(Ease.InQuad)
+                .onCompleteAsObservable()
+                .Subscribe(_ => 
+                {
+                    gameObject.Destroy();
+                }).AddTo(gameObject);
+        }
+
+        protected override IEnumerator Start()
+        {
+            // Shows a fixed value of 5 when the object starts.
+            SetMpDamage(5);
+            yield break;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Datapool.Staticdata
+{
+	/// <summary>
+	/// One reward entry for catalog 03.
+	/// </summary>
+	public class Ranking_reward_catalog_03_reward
+	{
+		public Int32 id { get; set; }
+		public Int32 num { get; set; }
+		public Int32 type { get; set; }
+	}
+}
