@@ -1,0 +1,46 @@
+using UnityEngine;
+
+namespace Codex
+{
+	/// <summary>The project's own helpers on engine objects.</summary>
+	public static class GameObjectExtensions
+	{
+		/// <summary>The component of type T on the object, added first if it has none.</summary>
+		public static T SafeAddComponent<T>(this GameObject self) where T : Component
+		{
+			var component = self.GetComponent<T>();
+			return component != null ? component : self.AddComponent<T>();
+		}
+
+		public static T SafeAddComponent<T>(this Component self) where T : Component
+		{
+			return self.gameObject.SafeAddComponent<T>();
+		}
+
+		public static bool GetActive(this GameObject self)
+		{
+			return self != null && self.activeSelf;
+		}
+
+		public static bool GetActive(this Component self)
+		{
+			return self != null && self.gameObject.activeSelf;
+		}
+
+		public static Transform SetScaleX(this Transform self, float x)
+		{
+			var scale = self.localScale;
+			scale.x = x;
+			self.localScale = scale;
+			return self;
+		}
+
+		public static Transform SetScaleY(this Transform self, float y)
+		{
+			var scale = self.localScale;
+			scale.y = y;
+			self.localScale = scale;
+			return self;
+		}
+	}
+}

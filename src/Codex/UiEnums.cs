@@ -1,0 +1,126 @@
+namespace Codex
+{
+	public enum BADGE_TYPE
+	{
+		PRESENT,
+		FRIEND,
+		TROPHY,
+		GACHA,
+		EVENT,
+		EVENT_QUEST,
+		SHOP,
+	}
+
+	/// <summary>What a friend cell's dialog asks the list to do with the cell.</summary>
+	public enum FRIEND_CELL_ACTION
+	{
+		None,
+		Selection,
+		Destroy,
+	}
+
+	public enum FRIEND_STATUS
+	{
+		NOT_SELECION,
+		SELECION,
+	}
+
+	/// <summary>Vertical resolution setting (PlayerPrefs ScreenHeightType).</summary>
+	public enum ScreenHeightType
+	{
+		Invalid = -1,
+		Default = 0,
+		SD_480 = 480,
+		HD_720 = 720,
+		FullHD_1080 = 1080,
+	}
+
+	/// <summary>Dialogcommon.dialog_size: the window DialogCommon lays out.</summary>
+	public enum DialogWindowSize
+	{
+		DIALOG_SMALL = 1,
+		DIALOG_MIDDLE = 2,
+		DIALOG_H548 = 3,
+		DIALOG_MAINTE = 4,
+		DIALOG_SMALL_NEW = 5,
+	}
+
+	/// <summary>Dialogcommon ids (CONSTPARAM.Dialogcommon.DEF_ID) of the friend search dialogs.</summary>
+	public enum DIALOG_COMMON_ENUM_ID
+	{
+		FRIEND = 23,
+		FRIEND_MOJISU_LACK = 47,
+		FRIEND_NONAME = 48,
+	}
+
+	/// <summary>The menu tutorials (PlayerPrefs tutorial_menu holds one bit per scene).</summary>
+	public enum TutorialMenu
+	{
+		menu_scene4 = 4,
+		menu_scene5 = 5,
+		menu_scene6 = 6,
+		menu_scene7 = 7,
+		menu_scene8 = 8,
+		menu_scene9 = 9,
+		menu_scene10 = 10,
+		menu_scene11 = 11,
+		menu_scene12 = 12,
+		menu_scene13 = 13,
+		menu_scene14 = 14,
+		menu_scene15 = 15,
+		menu_scene16 = 16,
+		menu_scene17 = 17,
+		menu_scene18 = 18,
+		menu_scene19 = 19,
+		menu_scene20 = 20,
+		menu_scene21 = 21,
+		menu_scene22 = 22,
+		menu_scene23 = 23,
+		menu_scene24 = 24,
+	}
+
+	/// <summary>Tutorial steps (userdata.tutorial_step); 100 is the end.</summary>
+	public enum TutorialState
+	{
+		Battle = 1,
+		Battle_end = 2,
+		Input = 3,
+		AdvHome1 = 4,
+		AdvHome2 = 5,
+		AdvGacha1 = 6,
+		Gacha = 7,
+		AdvGacha2 = 8,
+		AdvGacha3 = 9,
+		Map2 = 10,
+		Map3 = 11,
+		Complete = 100,
+	}
+
+	public enum GuideMaskType
+	{
+		Touch,
+		Flick,
+		Large,
+		Point,
+	}
+
+	public enum ArrowDispPos
+	{
+		top,
+		bottom,
+		left,
+		right,
+	}
+
+	public enum FlickDirection
+	{
+		FLICK_LEFT,
+		FLICK_RIGHT,
+	}
+
+	public enum SCREEN_TYPE
+	{
+		GEAR_SETTING,
+		GEAR_SALE,
+	}
+}
