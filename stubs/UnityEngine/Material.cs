@@ -1,0 +1,68 @@
+// Stand-in for the engine's UnityEngine.Material and Shader: named placeholders keeping the property
+// values set on them.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+
+        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            renderQueue = source.renderQueue;
+            _properties = new Dictionary<string, object>(source._properties);
+        }
+
+        public Shader shader { get; set; }
+        public int renderQueue { get; set; } = 2000;
+        public string[] shaderKeywords { get; set; } = new string[0];
+
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public Vector2 mainTextureOffset { get => GetValue("_MainTex_ST_Offset", Vector2.zero); set => _properties["_MainTex_ST_Offset"] = value; }
+        public Vector2 mainTextureScale { get => GetValue("_MainTex_ST_Scale", Vector2.one); set => _properties["_MainTex_ST_Scale"] = value; }
+
+        T GetValue<T>(string key, T fallback) => _properties.TryGetValue(key, out var v) && v is T t ? t : fallback;
+
+        public bool HasProperty(string propertyName) => _properties.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex";
+
+        public Color GetColor(string propertyName) => GetValue(propertyName, propertyName == "_Color" ? Color.white : Color.clear);
+        public void SetColor(string propertyName, Color value) => _properties[propertyName] = value;
+        public float GetFloat(string propertyName) => GetValue(propertyName, 0f);
+        public void SetFloat(string propertyName, float value) => _properties[propertyName] = value;
+        public int GetInt(string propertyName) => (int)GetFloat(propertyName);
+        public void SetInt(string propertyName, int value) => SetFloat(propertyName, value);
+        public Vector4 GetVector(string propertyName) => GetValue(propertyName, Vector4.zero);
+        public void SetVector(string propertyName, Vector4 value) => _properties[propertyName] = value;
+        public Texture GetTexture(string propertyName) => GetValue<Texture>(propertyName, null);
+        public void SetTexture(string propertyName, Texture value) => _properties[propertyName] = value;
+
+        public void EnableKeyword(string keyword) => _properties["#" + keyword] = true;
+        public void DisableKeyword(string keyword) => _properties.Remove("#" + keyword);
+        public bool IsKeywordEnabled(string keyword) => _properties.ContainsKey("#" + keyword);
+        public void CopyPropertiesFromMaterial(Material source)
+        {
+            foreach (var p in source._properties) _properties[p.Key] = p.Value;
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
+
+        public static Shader Find(string name) => new Shader { name = name };
+
+        public static int PropertyToID(string name)
+        {
+            if (!_ids.TryGetValue(name, out int id)) _ids[name] = id = _ids.Count + 1;
+            return id;
+        }
+
+        public bool isSupported => true;
+    }
+}
