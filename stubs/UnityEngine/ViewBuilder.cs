@@ -1,0 +1,163 @@
+// Stand-in engine internals, public for the other stand-ins and the host: builds a prefab asset as a
+// "view". The view is a GameObject named after the asset carrying the MonoBehaviour of that name; each
+// serialized field (public or [SerializeField], inherited ones too) of an engine object type
+// (GameObject, Transform, a component type, arrays and lists of them) is filled with a child object
+// named after the field carrying that component, recursively. views.json in the Resources folder
+// overrides the rule per view or component type name:
+//   { "ViewOrTypeName": { "components": ["ExtraType", ...],
+//                         "fields": { "fieldName": null,                      // leave the field empty
+//                                     "other": { "components": ["T", ...],    // what the child carries
+//                                                "length": 3,                 // array/list length (default 1)
+//                                                "active": false,             // child starts inactive
+//                                                "fields": { ... } } } } }    // overrides one level down
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+    public static class ViewBuilder
+    {
+        const int MaxDepth = 8;
+        const BindingFlags FieldFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+        static int _assemblyCount;
+        static JObject _views;
+        static string _viewsPath;
+
+        // Builds the view for an asset path (its last part names the view) as an asset: not in the scene,
+        // no Awake until it is instantiated.
+        public static GameObject Build(string assetPath)
+        {
+            string name = assetPath.Replace('\\', '/').Split('/').Last();
+            var root = new GameObject(name, true, true);
+            var entry = Entry(name);
+            var mainType = FindComponentType(name);
+            var path = new HashSet<Type>();
+            if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
+            AddComponents(root, entry?["components"], null, path, 0);
+            return root;
+        }
+
+        // Fills the serialized engine-object fields of an existing component by the same rule.
+        public static void Fill(Component target) => FillFields(target, Entry(target.GetType().Name), new HashSet<Type>(), 0);
+
+        // The component type of that name (short or full) among the loaded assemblies, game types first.
+        public static Type FindComponentType(string name)
+        {
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (assemblies.Length != _assemblyCount)
+            {
+                _types.Clear();
+                _assemblyCount = assemblies.Length;
+            }
+            if (_types.TryGetValue(name, out var found)) return found;
+            foreach (var asm in assemblies.OrderBy(a => a == typeof(Object).Assembly ? 1 : 0))
+            {
+                if (asm.IsDynamic) continue;
+                Type[] types;
+                try { types = asm.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                found = types.FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
+                if (found != null) break;
+            }
+            _types[name] = found;
+            return found;
+        }
+
+        static JObject Entry(string name)
+        {
+            var file = Resources.Folder == null ? null : Path.Combine(Resources.Folder, "views.json");
+            if (file != _viewsPath)
+            {
+                _viewsPath = file;
+                _views = file != null && File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+            }
+            return _views[name] as JObject;
+        }
+
+        static Component AddAndFill(GameObject go, Type type, JObject entry, HashSet<Type> path, int depth)
+        {
+            var c = go.GetComponent(type) ?? go.AddComponent(type);
+            if (c != null) FillFields(c, entry ?? Entry(type.Name), path, depth);
+            return c;
+        }
+
+        static void AddComponents(GameObject go, JToken names, Type already, HashSet<Type> path, int depth)
+        {
+            if (!(names is JArray list)) return;
+            foreach (var n in list.Select(x => (string)x))
+            {
+                var t = FindComponentType(n);
+                if (t == null) { Debug.LogWarning($"views.json: no component type '{n}'"); continue; }
+                if (t != already && !t.IsAbstract) AddAndFill(go, t, null, path, depth);
+            }
+        }
+
+        static void FillFields(Component target, JObject entry, HashSet<Type> path, int depth)
+        {
+            var type = target.GetType();
+            if (type.Assembly == typeof(Object).Assembly || depth >= MaxDepth || !path.Add(type)) return;
+            var overrides = entry?["fields"] as JObject;
+            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(FieldFlags))
+                {
+                    if (f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    JToken spec = null;
+                    if (overrides != null && overrides.TryGetValue(f.Name, out spec) && spec.Type == JTokenType.Null) continue;
+                    var value = BuildFieldValue(target.transform, f.FieldType, f.Name, spec as JObject, path, depth);
+                    if (value != null) f.SetValue(target, value);
+                }
+            }
+            path.Remove(type);
+        }
+
+        static object BuildFieldValue(Transform parent, Type fieldType, string name, JObject spec, HashSet<Type> path, int depth)
+        {
+            if (IsEngineObjectType(fieldType)) return BuildChild(parent, fieldType, name, spec, path, depth);
+            Type element = fieldType.IsArray ? fieldType.GetElementType()
+                : fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) ? fieldType.GetGenericArguments()[0] : null;
+            if (element == null || !IsEngineObjectType(element)) return null;
+            int length = (int?)spec?["length"] ?? 1;
+            var items = new List<object>();
+            for (int i = 0; i < length; i++) items.Add(BuildChild(parent, element, $"{name}[{i}]", spec, path, depth));
+            if (fieldType.IsArray)
+            {
+                var array = Array.CreateInstance(element, length);
+                for (int i = 0; i < length; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            var list = (IList)Activator.CreateInstance(fieldType);
+            foreach (var item in items) list.Add(item);
+            return list;
+        }
+
+        static bool IsEngineObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+
+        static object BuildChild(Transform parent, Type type, string name, JObject spec, HashSet<Type> path, int depth)
+        {
+            var child = new GameObject(name, true, true);
+            child.transform.SetParent(parent, false);
+            child.isAsset = false;
+            if ((bool?)spec?["active"] == false) child.SetActiveSilently(false);
+            var extra = spec?["components"] as JArray;
+            Component main = null;
+            if (typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type))
+            {
+                var listed = extra?.Select(x => FindComponentType((string)x)).FirstOrDefault(t => t != null && type.IsAssignableFrom(t));
+                var concrete = listed ?? (type.IsAbstract ? null : type);
+                if (concrete != null) main = AddAndFill(child, concrete, spec?["fields"] != null ? spec : null, path, depth + 1);
+            }
+            AddComponents(child, extra, main?.GetType(), path, depth + 1);
+            if (type == typeof(GameObject)) return child;
+            if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
+            return main;
+        }
+    }
+}
