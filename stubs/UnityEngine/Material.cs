@@ -24,8 +24,8 @@ namespace UnityEngine
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetValue("_MainTex_ST_Offset", Vector2.zero); set => _properties["_MainTex_ST_Offset"] = value; }
-        public Vector2 mainTextureScale { get => GetValue("_MainTex_ST_Scale", Vector2.one); set => _properties["_MainTex_ST_Scale"] = value; }
+        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
         T GetValue<T>(string key, T fallback) => _properties.TryGetValue(key, out var v) && v is T t ? t : fallback;
 
@@ -41,6 +41,11 @@ namespace UnityEngine
         public void SetVector(string propertyName, Vector4 value) => _properties[propertyName] = value;
         public Texture GetTexture(string propertyName) => GetValue<Texture>(propertyName, null);
         public void SetTexture(string propertyName, Texture value) => _properties[propertyName] = value;
+
+        public Vector2 GetTextureOffset(string propertyName) => GetValue(propertyName + "_ST_Offset", Vector2.zero);
+        public void SetTextureOffset(string propertyName, Vector2 offset) => _properties[propertyName + "_ST_Offset"] = offset;
+        public Vector2 GetTextureScale(string propertyName) => GetValue(propertyName + "_ST_Scale", Vector2.one);
+        public void SetTextureScale(string propertyName, Vector2 scale) => _properties[propertyName + "_ST_Scale"] = scale;
 
         public void EnableKeyword(string keyword) => _properties["#" + keyword] = true;
         public void DisableKeyword(string keyword) => _properties.Remove("#" + keyword);

@@ -39,6 +39,11 @@ namespace UnityEngine
                     root.rotation = source.transform.rotation;
                 }
             }
+            else if (position == null)
+            {
+                root.position = source.transform.position;
+                root.rotation = source.transform.rotation;
+            }
             if (position != null) root.position = position.Value;
             if (rotation != null) root.rotation = rotation.Value;
             copy.isAsset = false;

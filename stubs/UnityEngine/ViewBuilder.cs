@@ -2,7 +2,9 @@
 // "view". The view is a GameObject named after the asset carrying the MonoBehaviour of that name; each
 // serialized field (public or [SerializeField], inherited ones too) of an engine object type
 // (GameObject, Transform, a component type, arrays and lists of them) is filled with a child object
-// named after the field carrying that component, recursively. views.json in the Resources folder
+// named after the field carrying that component, recursively (at most MaxDepth levels and MaxObjects
+// objects a view). Art fields (Sprite, Texture, Material, AudioClip, Font) get blank placeholders named
+// after the field. views.json in the Resources folder
 // overrides the rule per view or component type name:
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
 //                         "fields": { "fieldName": null,                      // leave the field empty
@@ -23,6 +25,9 @@ namespace UnityEngine
     public static class ViewBuilder
     {
         const int MaxDepth = 8;
+        const int MaxObjects = 3000;
+        static readonly Type[] ArtTypes = { typeof(Sprite), typeof(Texture), typeof(Texture2D), typeof(Material), typeof(AudioClip), typeof(Font) };
+        static int _built;
         const BindingFlags FieldFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
         static int _assemblyCount;
@@ -34,6 +39,7 @@ namespace UnityEngine
         public static GameObject Build(string assetPath)
         {
             string name = assetPath.Replace('\\', '/').Split('/').Last();
+            _built = 0;
             var root = new GameObject(name, true, true);
             var entry = Entry(name);
             var mainType = FindComponentType(name);
@@ -44,7 +50,11 @@ namespace UnityEngine
         }
 
         // Fills the serialized engine-object fields of an existing component by the same rule.
-        public static void Fill(Component target) => FillFields(target, Entry(target.GetType().Name), new HashSet<Type>(), 0);
+        public static void Fill(Component target)
+        {
+            _built = 0;
+            FillFields(target, Entry(target.GetType().Name), new HashSet<Type>(), 0);
+        }
 
         // The component type of that name (short or full) among the loaded assemblies, game types first.
         public static Type FindComponentType(string name)
@@ -101,7 +111,7 @@ namespace UnityEngine
         static void FillFields(Component target, JObject entry, HashSet<Type> path, int depth)
         {
             var type = target.GetType();
-            if (type.Assembly == typeof(Object).Assembly || depth >= MaxDepth || !path.Add(type)) return;
+            if (type.Assembly == typeof(Object).Assembly || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
             var overrides = entry?["fields"] as JObject;
             for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
@@ -121,12 +131,15 @@ namespace UnityEngine
         static object BuildFieldValue(Transform parent, Type fieldType, string name, JObject spec, HashSet<Type> path, int depth)
         {
             if (IsEngineObjectType(fieldType)) return BuildChild(parent, fieldType, name, spec, path, depth);
+            if (ArtTypes.Contains(fieldType)) return Resources.Placeholder(fieldType, name);
             Type element = fieldType.IsArray ? fieldType.GetElementType()
                 : fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) ? fieldType.GetGenericArguments()[0] : null;
-            if (element == null || !IsEngineObjectType(element)) return null;
+            if (element == null || !IsEngineObjectType(element) && !ArtTypes.Contains(element)) return null;
             int length = (int?)spec?["length"] ?? 1;
             var items = new List<object>();
-            for (int i = 0; i < length; i++) items.Add(BuildChild(parent, element, $"{name}[{i}]", spec, path, depth));
+            for (int i = 0; i < length; i++)
+                items.Add(IsEngineObjectType(element) ? BuildChild(parent, element, $"{name}[{i}]", spec, path, depth)
+                    : Resources.Placeholder(element, $"{name}[{i}]"));
             if (fieldType.IsArray)
             {
                 var array = Array.CreateInstance(element, length);
@@ -142,6 +155,7 @@ namespace UnityEngine
 
         static object BuildChild(Transform parent, Type type, string name, JObject spec, HashSet<Type> path, int depth)
         {
+            _built++;
             var child = new GameObject(name, true, true);
             child.transform.SetParent(parent, false);
             child.isAsset = false;
