@@ -1,0 +1,189 @@
+// Stand-in plumbing for the engine's web requests (WWW, UnityWebRequest): one request sent with
+// HttpClient on the thread pool, counted as the loop's outside work while in flight. The loop
+// thread polls it (IsDone, Progress) and, at the start of each frame, applies timeouts and runs
+// the Completed callbacks of finished transfers; no engine object is touched off the loop thread.
+// The shared client keeps the platform's default proxy (the standard http_proxy / https_proxy /
+// no_proxy variables), so a server stand-in on this machine can answer for the hosts the game
+// names. file:// URLs are read from disk.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    internal sealed class HttpTransfer : IDisposable
+    {
+        private static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = true })
+        {
+            Timeout = System.Threading.Timeout.InfiniteTimeSpan,
+        };
+
+        private static readonly List<HttpTransfer> Active = new List<HttpTransfer>();
+
+        private readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        private readonly Stopwatch clock = Stopwatch.StartNew();
+        private readonly Task task;
+        private readonly int timeoutSeconds;
+        private long received;
+        private long expected = -1;
+        private volatile bool uploaded;
+        private string timeoutError;
+
+        public HttpTransfer(string method, string url, byte[] body, string contentType,
+            IDictionary<string, string> headers, int timeoutSeconds)
+        {
+            this.timeoutSeconds = timeoutSeconds;
+            var headerCopy = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers);
+            if (Active.Count == 0)
+            {
+                EngineLoop.FrameStarted -= PollAll;
+                EngineLoop.FrameStarted += PollAll;
+            }
+            Active.Add(this);
+            EngineLoop.BeginOutsideWork();
+            task = Task.Run(async () =>
+            {
+                try
+                {
+                    await Run(method, url, body, contentType, headerCopy);
+                }
+                finally
+                {
+                    EngineLoop.EndOutsideWork();
+                }
+            });
+        }
+
+        // Runs on the loop thread in the first frame that sees the transfer done.
+        public Action Completed { get; set; }
+
+        private static void PollAll()
+        {
+            foreach (var transfer in Active.ToArray())
+            {
+                if (!transfer.IsDone) continue;
+                Active.Remove(transfer);
+                if (transfer.Completed != null) transfer.Completed();
+            }
+        }
+
+        // Read only once IsDone is true.
+        public byte[] Bytes { get; private set; } = new byte[0];
+        public string Error { get; private set; }
+        public long StatusCode { get; private set; }
+        public Dictionary<string, string> ResponseHeaders { get; } = new Dictionary<string, string>();
+
+        // Polled from the loop; a request past its timeout is cancelled here and ends in error.
+        public bool IsDone
+        {
+            get
+            {
+                if (!task.IsCompleted && timeoutSeconds > 0 && clock.Elapsed.TotalSeconds > timeoutSeconds && timeoutError == null)
+                {
+                    timeoutError = "Request timeout";
+                    cancel.Cancel();
+                }
+                return task.IsCompleted;
+            }
+        }
+
+        public float Progress
+        {
+            get
+            {
+                if (IsDone) return 1f;
+                var total = Interlocked.Read(ref expected);
+                return total <= 0 ? 0f : Mathf.Clamp01((float)Interlocked.Read(ref received) / total);
+            }
+        }
+
+        public float UploadProgress
+        {
+            get { return uploaded || IsDone ? 1f : 0f; }
+        }
+
+        public long DownloadedBytes
+        {
+            get { return Interlocked.Read(ref received); }
+        }
+
+        public void Dispose()
+        {
+            if (!task.IsCompleted) cancel.Cancel();
+        }
+
+        private async Task Run(string method, string url, byte[] body, string contentType, Dictionary<string, string> headers)
+        {
+            try
+            {
+                Uri uri;
+                if (string.IsNullOrEmpty(url) || !Uri.TryCreate(url, UriKind.Absolute, out uri))
+                {
+                    Error = "<url> malformed";
+                    return;
+                }
+                if (uri.IsFile)
+                {
+                    Bytes = await File.ReadAllBytesAsync(uri.LocalPath, cancel.Token);
+                    StatusCode = 200;
+                    return;
+                }
+                using (var request = new HttpRequestMessage(new HttpMethod(method), uri))
+                {
+                    if (body != null)
+                    {
+                        request.Content = new ByteArrayContent(body);
+                        if (!string.IsNullOrEmpty(contentType))
+                            request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
+                    }
+                    foreach (var header in headers)
+                    {
+                        if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value) && request.Content != null)
+                        {
+                            request.Content.Headers.Remove(header.Key);
+                            request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                        }
+                    }
+                    using (var response = await Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+                    {
+                        uploaded = true;
+                        StatusCode = (long)response.StatusCode;
+                        foreach (var header in response.Headers) ResponseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
+                        foreach (var header in response.Content.Headers) ResponseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
+                        Interlocked.Exchange(ref expected, response.Content.Headers.ContentLength ?? -1);
+                        Bytes = await ReadBody(response);
+                        if (!response.IsSuccessStatusCode) Error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                Error = timeoutError ?? "Request aborted";
+            }
+            catch (Exception e)
+            {
+                Error = e.InnerException != null ? e.InnerException.Message : e.Message;
+            }
+        }
+
+        private async Task<byte[]> ReadBody(HttpResponseMessage response)
+        {
+            using (var stream = await response.Content.ReadAsStreamAsync(cancel.Token))
+            using (var memory = new MemoryStream())
+            {
+                var buffer = new byte[16384];
+                int read;
+                while ((read = await stream.ReadAsync(buffer, 0, buffer.Length, cancel.Token)) > 0)
+                {
+                    memory.Write(buffer, 0, read);
+                    Interlocked.Add(ref received, read);
+                }
+                return memory.ToArray();
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+// Stand-in for the engine's UnityEngine.UI.Graphic and MaskableGraphic: the base of every drawn
+// UI element. Nothing is drawn; colour, material and raycast target are kept as set.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        private Color graphicColor = Color.white;
+        private Material graphicMaterial;
+
+        public virtual Color color
+        {
+            get { return graphicColor; }
+            set { graphicColor = value; }
+        }
+
+        public virtual Material material
+        {
+            get { return graphicMaterial; }
+            set { graphicMaterial = value; }
+        }
+
+        public bool raycastTarget { get; set; } = true;
+
+        public virtual Texture mainTexture
+        {
+            get { return graphicMaterial == null ? null : graphicMaterial.mainTexture; }
+        }
+
+        public RectTransform rectTransform
+        {
+            get { return GetComponent<RectTransform>(); }
+        }
+
+        public Canvas canvas
+        {
+            get { return GetComponentInParent<Canvas>(); }
+        }
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            var c = color;
+            c.a = alpha;
+            color = c;
+        }
+
+        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
+        {
+            color = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, color.a);
+        }
+
+        public virtual void SetAllDirty() { }
+        public virtual void SetVerticesDirty() { }
+        public virtual void SetMaterialDirty() { }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable { get; set; } = true;
+    }
+}

@@ -1,0 +1,153 @@
+// Stand-in for the engine's UnityEngine.UI.ScrollRect. The scroll position is kept as a
+// normalized position (0..1 per axis; vertical 1 is the top): setting it moves the content
+// within the viewport by the part of the content that does not fit, updates the scrollbars and
+// invokes onValueChanged. A drag moves the content by the pointer's delta.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler,
+        IEndDragHandler, IScrollHandler
+    {
+        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
+
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        private Vector2 position = new Vector2(0f, 1f);
+        private Scrollbar hBar;
+        private Scrollbar vBar;
+
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public MovementType movementType { get; set; } = MovementType.Elastic;
+        public float elasticity { get; set; } = 0.1f;
+        public bool inertia { get; set; } = true;
+        public float decelerationRate { get; set; } = 0.135f;
+        public float scrollSensitivity { get; set; } = 1f;
+        public Vector2 velocity { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+        public Scrollbar horizontalScrollbar
+        {
+            get { return hBar; }
+            set { hBar = Attach(hBar, value, FollowHorizontalBar); }
+        }
+
+        public Scrollbar verticalScrollbar
+        {
+            get { return vBar; }
+            set { vBar = Attach(vBar, value, FollowVerticalBar); }
+        }
+
+        public Vector2 normalizedPosition
+        {
+            get { return position; }
+            set { SetPosition(value); }
+        }
+
+        public float horizontalNormalizedPosition
+        {
+            get { return position.x; }
+            set { SetPosition(new Vector2(value, position.y)); }
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get { return position.y; }
+            set { SetPosition(new Vector2(position.x, value)); }
+        }
+
+        public void StopMovement()
+        {
+            velocity = Vector2.zero;
+        }
+
+        public virtual void OnInitializePotentialDrag(PointerEventData eventData)
+        {
+            velocity = Vector2.zero;
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            velocity = Vector2.zero;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (eventData == null || !IsActive()) return;
+            Move(eventData.delta);
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnScroll(PointerEventData eventData)
+        {
+            if (eventData == null || !IsActive()) return;
+            Move(new Vector2(-eventData.scrollDelta.x, eventData.scrollDelta.y) * scrollSensitivity);
+        }
+
+        // The content moves with the pointer: dragging up (positive y) shows what lies below.
+        private void Move(Vector2 delta)
+        {
+            var hidden = HiddenSize();
+            var next = position;
+            if (horizontal && hidden.x > 0f) next.x -= delta.x / hidden.x;
+            if (vertical && hidden.y > 0f) next.y -= delta.y / hidden.y;
+            if (movementType != MovementType.Unrestricted)
+                next = new Vector2(Mathf.Clamp01(next.x), Mathf.Clamp01(next.y));
+            SetPosition(next);
+        }
+
+        private RectTransform ViewRect
+        {
+            get { return viewport != null ? viewport : GetComponent<RectTransform>(); }
+        }
+
+        private Vector2 HiddenSize()
+        {
+            if (content == null || ViewRect == null) return Vector2.zero;
+            return new Vector2(content.rect.width - ViewRect.rect.width, content.rect.height - ViewRect.rect.height);
+        }
+
+        // Content is laid out from the viewport's top-left: x 0 shows its left edge, y 1 its top.
+        private void SetPosition(Vector2 next)
+        {
+            if (next == position) return;
+            position = next;
+            var hidden = HiddenSize();
+            if (content != null)
+            {
+                var anchored = content.anchoredPosition;
+                if (hidden.x > 0f) anchored.x = -position.x * hidden.x;
+                if (hidden.y > 0f) anchored.y = (1f - position.y) * hidden.y;
+                content.anchoredPosition = anchored;
+            }
+            if (hBar != null) hBar.Set(position.x, false);
+            if (vBar != null) vBar.Set(position.y, false);
+            onValueChanged.Invoke(position);
+        }
+
+        private void FollowHorizontalBar(float value)
+        {
+            horizontalNormalizedPosition = value;
+        }
+
+        private void FollowVerticalBar(float value)
+        {
+            verticalNormalizedPosition = value;
+        }
+
+        private static Scrollbar Attach(Scrollbar old, Scrollbar bar, UnityAction<float> follow)
+        {
+            if (old != null) old.onValueChanged.RemoveListener(follow);
+            if (bar != null) bar.onValueChanged.AddListener(follow);
+            return bar;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+// Stand-in for the engine's UnityEngine.UI.Toggle: a click flips isOn; a change of isOn tells
+// the toggle's group and invokes onValueChanged.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        private bool on;
+        private ToggleGroup toggleGroup;
+
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public Graphic graphic { get; set; }
+
+        public ToggleGroup group
+        {
+            get { return toggleGroup; }
+            set
+            {
+                if (toggleGroup != null) toggleGroup.UnregisterToggle(this);
+                toggleGroup = value;
+                if (toggleGroup != null)
+                {
+                    toggleGroup.RegisterToggle(this);
+                    if (on) toggleGroup.NotifyToggleOn(this);
+                }
+            }
+        }
+
+        public bool isOn
+        {
+            get { return on; }
+            set { Set(value, true); }
+        }
+
+        internal void Set(bool value, bool sendCallback)
+        {
+            if (on == value) return;
+            on = value;
+            if (graphic != null) graphic.enabled = on;
+            if (on && toggleGroup != null && toggleGroup.isActiveAndEnabled) toggleGroup.NotifyToggleOn(this);
+            if (sendCallback) onValueChanged.Invoke(on);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
+            Flip();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Flip();
+        }
+
+        // In a group that may not be left empty, the toggle that is on stays on.
+        private void Flip()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            if (on && toggleGroup != null && toggleGroup.isActiveAndEnabled && !toggleGroup.allowSwitchOff) return;
+            isOn = !on;
+        }
+    }
+}
