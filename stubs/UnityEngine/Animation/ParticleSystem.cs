@@ -155,10 +155,21 @@ namespace UnityEngine
             playedFor += step;
             if (emitting)
             {
+                // Each particle due in this step is born at its own time and has aged since.
                 var emitUntil = loop ? playedFor : Mathf.Min(playedFor, duration);
-                var due = Mathf.FloorToInt(emitUntil * emissionRate) - Mathf.FloorToInt(emitted * emissionRate);
+                var first = Mathf.FloorToInt(emitted * emissionRate) + 1;
+                var last = Mathf.FloorToInt(emitUntil * emissionRate);
                 emitted = emitUntil;
-                if (due > 0) Emit(due);
+                for (var n = first; n <= last && emissionRate > 0f; n++)
+                {
+                    var age = playedFor - n / emissionRate;
+                    if (age >= startLifetime) continue;
+                    if (live.Count >= maxParticles) break;
+                    Emit(1);
+                    var born = live[live.Count - 1];
+                    born.lifetime = startLifetime - age;
+                    live[live.Count - 1] = born;
+                }
                 if (!loop && playedFor >= duration) emitting = false;
             }
             if (!emitting && live.Count == 0) playing = false;

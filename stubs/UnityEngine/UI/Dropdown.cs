@@ -23,8 +23,8 @@ namespace UnityEngine.UI
         private int current;
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        public Text captionText { get; set; }
-        public Image captionImage { get; set; }
+        // A field, so a dropdown the view builder makes has its caption as a child.
+        public Text captionText;
 
         public List<OptionData> options
         {
@@ -72,7 +72,6 @@ namespace UnityEngine.UI
         {
             var shown = current < optionList.Count ? optionList[current] : null;
             if (captionText != null) captionText.text = shown == null ? "" : shown.text ?? "";
-            if (captionImage != null) captionImage.sprite = shown == null ? null : shown.image;
         }
     }
 }

@@ -15,7 +15,8 @@ namespace UnityEngine.UI
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public Text textComponent { get; set; }
+        // A field, so an input field the view builder makes has its text as a child.
+        public Text textComponent;
         public Graphic placeholder { get; set; }
         public bool isFocused { get; private set; }
 

@@ -1,7 +1,8 @@
 // Stand-in for the engine's UnityEngine.UI.ScrollRect. The scroll position is kept as a
 // normalized position (0..1 per axis; vertical 1 is the top): setting it moves the content
 // within the viewport by the part of the content that does not fit, updates the scrollbars and
-// invokes onValueChanged. A drag moves the content by the pointer's delta.
+// invokes onValueChanged. A drag moves the content by the pointer's delta. Moving one of its
+// scrollbars (placed under it) scrolls it.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -16,10 +17,13 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private Vector2 position = new Vector2(0f, 1f);
-        private Scrollbar hBar;
-        private Scrollbar vBar;
 
-        public RectTransform content { get; set; }
+        // Fields, so the engine stand-in's view builder gives a built ScrollRect its content and
+        // scrollbars as children, as the engine's ScrollRect objects have.
+        public RectTransform content;
+        public Scrollbar horizontalScrollbar;
+        public Scrollbar verticalScrollbar;
+
         public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
@@ -30,18 +34,6 @@ namespace UnityEngine.UI
         public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-
-        public Scrollbar horizontalScrollbar
-        {
-            get { return hBar; }
-            set { hBar = Attach(hBar, value, FollowHorizontalBar); }
-        }
-
-        public Scrollbar verticalScrollbar
-        {
-            get { return vBar; }
-            set { vBar = Attach(vBar, value, FollowVerticalBar); }
-        }
 
         public Vector2 normalizedPosition
         {
@@ -128,26 +120,16 @@ namespace UnityEngine.UI
                 if (hidden.y > 0f) anchored.y = (1f - position.y) * hidden.y;
                 content.anchoredPosition = anchored;
             }
-            if (hBar != null) hBar.Set(position.x, false);
-            if (vBar != null) vBar.Set(position.y, false);
+            if (horizontalScrollbar != null) horizontalScrollbar.Set(position.x, false);
+            if (verticalScrollbar != null) verticalScrollbar.Set(position.y, false);
             onValueChanged.Invoke(position);
         }
 
-        private void FollowHorizontalBar(float value)
+        // A scrollbar of this scroll rect was moved.
+        internal void FollowBar(Scrollbar bar, float value)
         {
-            horizontalNormalizedPosition = value;
-        }
-
-        private void FollowVerticalBar(float value)
-        {
-            verticalNormalizedPosition = value;
-        }
-
-        private static Scrollbar Attach(Scrollbar old, Scrollbar bar, UnityAction<float> follow)
-        {
-            if (old != null) old.onValueChanged.RemoveListener(follow);
-            if (bar != null) bar.onValueChanged.AddListener(follow);
-            return bar;
+            if (bar == horizontalScrollbar) horizontalNormalizedPosition = value;
+            else if (bar == verticalScrollbar) verticalNormalizedPosition = value;
         }
     }
 }

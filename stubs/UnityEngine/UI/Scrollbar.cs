@@ -1,5 +1,5 @@
 // Stand-in for the engine's UnityEngine.UI.Scrollbar: a position in [0, 1] and a handle size;
-// a change invokes onValueChanged (a ScrollRect listens to its own scrollbars).
+// a change moves the ScrollRect above it that uses it, then invokes onValueChanged.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -33,7 +33,10 @@ namespace UnityEngine.UI
             var next = Mathf.Clamp01(input);
             if (current == next) return;
             current = next;
-            if (sendCallback) onValueChanged.Invoke(next);
+            if (!sendCallback) return;
+            var owner = GetComponentInParent<ScrollRect>();
+            if (owner != null) owner.FollowBar(this, next);
+            onValueChanged.Invoke(next);
         }
     }
 }
