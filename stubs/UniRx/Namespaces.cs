@@ -1,0 +1,3 @@
+// Stand-in for UniRx namespaces the game imports but takes nothing from.
+namespace UniRx.Operators { }
+namespace UniRx.Async { }

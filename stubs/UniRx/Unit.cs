@@ -1,0 +1,19 @@
+// Stand-in for UniRx.Unit: the value-less item of a stream (UniRx names it in its own namespace).
+using System;
+
+namespace UniRx
+{
+    [Serializable]
+    public struct Unit : IEquatable<Unit>
+    {
+        public static readonly Unit Default = new Unit();
+
+        public bool Equals(Unit other) => true;
+        public override bool Equals(object obj) => obj is Unit;
+        public override int GetHashCode() => 0;
+        public override string ToString() => "()";
+
+        public static bool operator ==(Unit a, Unit b) => true;
+        public static bool operator !=(Unit a, Unit b) => false;
+    }
+}
