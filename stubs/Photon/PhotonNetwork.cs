@@ -1,0 +1,351 @@
+// Stand-in for PUN classic's PhotonNetwork (global namespace). Nothing outside is contacted: the
+// "server" is this process. Connecting always succeeds; rooms live in a table of this process
+// (offline mode keeps its one room apart); the answers to each request — state changes and the
+// callbacks PUN sends by name to every active script (OnJoinedLobby, OnJoinedRoom,
+// OnPhotonJoinRoomFailed...) — come on the next frame of the engine loop, as a server's answer
+// would. Only this process's player is a client, so an RPC reaches the local view and no other.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ExitGames.Client.Photon;
+using UnityEngine;
+
+public static class PhotonNetwork
+{
+    public static ServerSettings PhotonServerSettings = new ServerSettings();
+    public static bool autoJoinLobby = true;
+    public static string gameVersion;
+
+    static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
+    static readonly Queue<Action> answers = new Queue<Action>();
+    static ClientState state = ClientState.PeerCreated;
+    static bool offline, hooked;
+
+    public static AuthenticationValues AuthValues { get; set; }
+    public static PhotonPlayer player { get; } = new PhotonPlayer(true, -1, string.Empty);
+    public static Room room { get; private set; }
+    public static string playerName { get => player.name; set => player.name = value; }
+
+    public static ClientState connectionStateDetailed =>
+        offline ? (room != null ? ClientState.Joined : ClientState.ConnectedToMaster) : state;
+
+    public static bool connected => offline || state != ClientState.PeerCreated && state != ClientState.Disconnected
+        && state != ClientState.Disconnecting && state != ClientState.ConnectingToMasterserver;
+
+    public static bool connectedAndReady => connected && (offline || state == ClientState.ConnectedToMaster
+        || state == ClientState.JoinedLobby || state == ClientState.Joined);
+
+    public static bool insideLobby => !offline && state == ClientState.JoinedLobby;
+
+    public static bool inRoom => room != null && (offline || state == ClientState.Joined);
+
+    public static PhotonPlayer[] playerList => room == null ? new PhotonPlayer[0] : room.players.ToArray();
+
+    public static PhotonPlayer[] otherPlayers => playerList.Where(p => !p.isLocal).ToArray();
+
+    public static PhotonPlayer masterClient => offline ? player : room?.MasterClient;
+
+    public static bool isMasterClient => offline || room != null && room.MasterClient == player;
+
+    // Offline mode "connects" at once (OnConnectedToMaster follows); leaving it drops the room.
+    public static bool offlineMode
+    {
+        get => offline;
+        set
+        {
+            if (value == offline) return;
+            if (value && connected)
+            {
+                Debug.LogError("Can't start OFFLINE mode while connected!");
+                return;
+            }
+            offline = value;
+            room = null;
+            player.ID = -1;
+            if (offline) SendLater("OnConnectedToMaster");
+        }
+    }
+
+    public static bool ConnectUsingSettings(string gameVersion)
+    {
+        if (offline) offline = false;
+        if (state != ClientState.PeerCreated && state != ClientState.Disconnected)
+        {
+            Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + state);
+            return false;
+        }
+        PhotonNetwork.gameVersion = gameVersion;
+        state = ClientState.ConnectingToMasterserver;
+        Later(() =>
+        {
+            Send("OnConnectedToPhoton");
+            ToMaster();
+        });
+        return true;
+    }
+
+    // On the master server: into the lobby when autoJoinLobby, as PUN classic does.
+    static void ToMaster()
+    {
+        state = ClientState.ConnectedToMaster;
+        if (!autoJoinLobby)
+        {
+            Send("OnConnectedToMaster");
+            return;
+        }
+        state = ClientState.JoinedLobby;
+        Send("OnJoinedLobby");
+        Send("OnReceivedRoomListUpdate");
+    }
+
+    public static void Disconnect()
+    {
+        if (offline)
+        {
+            offline = false;
+            bool wasInRoom = room != null;
+            room = null;
+            player.ID = -1;
+            state = ClientState.Disconnected;
+            Later(() =>
+            {
+                if (wasInRoom) Send("OnLeftRoom");
+                Send("OnDisconnectedFromPhoton");
+            });
+            return;
+        }
+        if (state == ClientState.PeerCreated || state == ClientState.Disconnected) return;
+        state = ClientState.Disconnecting;
+        Later(() =>
+        {
+            bool wasInRoom = Leave();
+            state = ClientState.Disconnected;
+            if (wasInRoom) Send("OnLeftRoom");
+            Send("OnDisconnectedFromPhoton");
+        });
+    }
+
+    public static bool JoinLobby()
+    {
+        if (offline || state != ClientState.ConnectedToMaster) return false;
+        state = ClientState.JoinedLobby;
+        SendLater("OnJoinedLobby");
+        return true;
+    }
+
+    public static bool LeaveLobby()
+    {
+        if (offline || state != ClientState.JoinedLobby) return false;
+        state = ClientState.ConnectedToMaster;
+        SendLater("OnLeftLobby");
+        return true;
+    }
+
+    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
+        Request("CreateRoom", roomName, roomOptions, canJoin: false, canCreate: true);
+
+    public static bool JoinRoom(string roomName) =>
+        Request("JoinRoom", roomName, null, canJoin: true, canCreate: false);
+
+    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
+        Request("JoinOrCreateRoom", roomName, roomOptions, canJoin: true, canCreate: true);
+
+    public static bool JoinRandomRoom()
+    {
+        if (!ReadyForRoom("JoinRandomRoom")) return false;
+        if (offline) return EnterOffline(null, null);
+        state = ClientState.Joining;
+        Later(() =>
+        {
+            var found = rooms.Values.FirstOrDefault(r => r.open && r.visible && !r.IsFull);
+            if (found != null) Enter(found, created: false);
+            else Fail("OnPhotonRandomJoinFailed", 32760, "No match found");
+        });
+        return true;
+    }
+
+    static bool Request(string operation, string roomName, RoomOptions options, bool canJoin, bool canCreate)
+    {
+        if (!ReadyForRoom(operation)) return false;
+        if (offline) return EnterOffline(roomName, options);
+        state = ClientState.Joining;
+        Later(() =>
+        {
+            rooms.TryGetValue(roomName ?? string.Empty, out var existing);
+            if (existing == null && canCreate)
+            {
+                var created = new Room(roomName ?? Guid.NewGuid().ToString(), options);
+                rooms[created.name] = created;
+                Enter(created, created: true);
+            }
+            else if (existing != null && canJoin && existing.open && !existing.IsFull) Enter(existing, created: false);
+            else if (existing != null && !canJoin) Fail("OnPhotonCreateRoomFailed", 32766, "A game with the specified id already exist.");
+            else if (existing == null) Fail("OnPhotonJoinRoomFailed", 32758, "Game does not exist");
+            else if (!existing.open) Fail("OnPhotonJoinRoomFailed", 32764, "Game closed");
+            else Fail("OnPhotonJoinRoomFailed", 32765, "Game full");
+        });
+        return true;
+    }
+
+    static bool ReadyForRoom(string operation)
+    {
+        if (offline ? room == null : connectedAndReady && room == null && state != ClientState.Joining) return true;
+        Debug.LogError(operation + " failed. Client is not on Master Server or not yet ready to call operations.");
+        return false;
+    }
+
+    static bool EnterOffline(string roomName, RoomOptions options)
+    {
+        room = new Room(roomName ?? "offline room", options);
+        room.players.Add(player);
+        player.ID = room.nextActorId++;
+        SendLater("OnCreatedRoom");
+        SendLater("OnJoinedRoom");
+        return true;
+    }
+
+    static void Enter(Room target, bool created)
+    {
+        room = target;
+        player.ID = target.nextActorId++;
+        target.players.Add(player);
+        state = ClientState.Joined;
+        if (created) Send("OnCreatedRoom");
+        Send("OnJoinedRoom");
+    }
+
+    static void Fail(string callback, short code, string message)
+    {
+        state = ClientState.JoinedLobby;
+        if (!autoJoinLobby) state = ClientState.ConnectedToMaster;
+        Send(callback, new object[] { code, message });
+    }
+
+    public static bool LeaveRoom()
+    {
+        if (room == null)
+        {
+            Debug.LogWarning("PhotonNetwork.LeaveRoom() failed: not in a room.");
+            return false;
+        }
+        if (offline)
+        {
+            room = null;
+            player.ID = -1;
+            SendLater("OnLeftRoom");
+            return true;
+        }
+        state = ClientState.Leaving;
+        Later(() =>
+        {
+            Leave();
+            Send("OnLeftRoom");
+            ToMaster();
+        });
+        return true;
+    }
+
+    // Takes the local player out of its room (an empty room closes); answers whether it was in one.
+    static bool Leave()
+    {
+        if (room == null) return false;
+        room.players.Remove(player);
+        if (room.players.Count == 0 && rooms.TryGetValue(room.name, out var r) && r == room)
+        {
+            rooms.Remove(room.name);
+            room.removedFromList = true;
+        }
+        room = null;
+        player.ID = -1;
+        return true;
+    }
+
+    // The master client asks a player to leave; the local player leaves by disconnecting.
+    public static bool CloseConnection(PhotonPlayer kickPlayer)
+    {
+        if (!connected || room == null) return false;
+        if (!isMasterClient)
+        {
+            Debug.LogError("CloseConnection: Only the masterclient can kick another player.");
+            return false;
+        }
+        if (kickPlayer == null)
+        {
+            Debug.LogError("CloseConnection: No such player connected!");
+            return false;
+        }
+        if (kickPlayer.isLocal) Disconnect();
+        else if (room.players.Remove(kickPlayer)) SendLater("OnPhotonPlayerDisconnected", kickPlayer);
+        return true;
+    }
+
+    // An RPC to everyone runs on the local view at once; one via the server runs on the next frame;
+    // one to others reaches no one, as no other client shares this process.
+    internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters)
+    {
+        if (!connected)
+        {
+            Debug.LogError("Could not execute RPC " + methodName + ". Not connected.");
+            return;
+        }
+        if (room == null)
+        {
+            Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
+            return;
+        }
+        switch (target)
+        {
+            case PhotonTargets.All:
+            case PhotonTargets.AllBuffered:
+                view.Execute(methodName, parameters, player);
+                break;
+            case PhotonTargets.MasterClient:
+                if (isMasterClient) view.Execute(methodName, parameters, player);
+                break;
+            case PhotonTargets.AllViaServer:
+            case PhotonTargets.AllBufferedViaServer:
+                Later(() => { if (view != null) view.Execute(methodName, parameters, player); });
+                break;
+        }
+    }
+
+    internal static void Merge(Hashtable into, Hashtable changes)
+    {
+        foreach (var pair in changes.ToArray())
+        {
+            if (pair.Value == null) into.Remove(pair.Key);
+            else into[pair.Key] = pair.Value;
+        }
+    }
+
+    // Queues a callback to every active script, delivered on the next frame.
+    internal static void SendLater(string callback, object argument = null) =>
+        Later(() => { if (argument == null) Send(callback); else Send(callback, argument); });
+
+    static void Later(Action answer)
+    {
+        answers.Enqueue(answer);
+        if (hooked) return;
+        hooked = true;
+        EngineLoop.FrameStarted += () =>
+        {
+            int count = answers.Count;
+            for (int i = 0; i < count; i++) answers.Dequeue()();
+        };
+    }
+
+    static void Send(string callback) => Send(callback, null, false);
+
+    static void Send(string callback, object argument) => Send(callback, argument, true);
+
+    static void Send(string callback, object argument, bool withArgument)
+    {
+        var objects = UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>().Select(b => b.gameObject).Distinct().ToArray();
+        foreach (var go in objects)
+        {
+            if (go == null) continue;
+            if (withArgument) go.SendMessage(callback, argument, SendMessageOptions.DontRequireReceiver);
+            else go.SendMessage(callback, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

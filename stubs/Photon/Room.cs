@@ -1,0 +1,53 @@
+// Stand-in for PUN classic's RoomInfo and Room (global namespace): a room of the stand-in's own
+// process, with its players (the first to join is master client), limits and custom properties.
+using System.Collections.Generic;
+using ExitGames.Client.Photon;
+
+public class RoomInfo
+{
+    public string name { get; internal set; }
+    public Hashtable customProperties { get; internal set; } = new Hashtable();
+    public byte maxPlayers { get; internal set; }
+    public bool open { get; internal set; } = true;
+    public bool visible { get; internal set; } = true;
+    public bool removedFromList { get; internal set; }
+    public virtual int playerCount { get; internal set; }
+
+    public override string ToString() =>
+        $"Room: '{name}' {(visible ? "visible" : "hidden")},{(open ? "open" : "closed")} {maxPlayers} max, {playerCount} players.";
+
+    public string ToStringFull() => ToString() + " customProps: " + customProperties.ToStringFull();
+}
+
+public class Room : RoomInfo
+{
+    internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+    internal int nextActorId = 1;
+
+    internal Room(string name, RoomOptions options)
+    {
+        this.name = name;
+        options = options ?? new RoomOptions();
+        base.maxPlayers = options.maxPlayers;
+        base.open = options.isOpen;
+        base.visible = options.isVisible;
+        if (options.customRoomProperties != null) PhotonNetwork.Merge(customProperties, options.customRoomProperties);
+    }
+
+    public new byte maxPlayers { get => base.maxPlayers; set => base.maxPlayers = value; }
+    public new bool open { get => base.open; set => base.open = value; }
+    public new bool visible { get => base.visible; set => base.visible = value; }
+    public override int playerCount => players.Count;
+
+    internal PhotonPlayer MasterClient => players.Count == 0 ? null : players[0];
+
+    internal bool IsFull => maxPlayers > 0 && players.Count >= maxPlayers;
+
+    // Merges the properties (a null value removes the key); members hear of it on the loop.
+    public void SetCustomProperties(Hashtable propertiesToSet)
+    {
+        if (propertiesToSet == null) return;
+        PhotonNetwork.Merge(customProperties, propertiesToSet);
+        if (PhotonNetwork.room == this) PhotonNetwork.SendLater("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for LeanTween's LeanTweenType (global namespace): the easing curves and loop kinds.
+public enum LeanTweenType
+{
+    notUsed, linear,
+    easeOutQuad, easeInQuad, easeInOutQuad,
+    easeInCubic, easeOutCubic, easeInOutCubic,
+    easeInQuart, easeOutQuart, easeInOutQuart,
+    easeInQuint, easeOutQuint, easeInOutQuint,
+    easeInSine, easeOutSine, easeInOutSine,
+    easeInExpo, easeOutExpo, easeInOutExpo,
+    easeInCirc, easeOutCirc, easeInOutCirc,
+    easeInBounce, easeOutBounce, easeInOutBounce,
+    easeInBack, easeOutBack, easeInOutBack,
+    easeInElastic, easeOutElastic, easeInOutElastic,
+    easeSpring, easeShake, punch, once, clamp, pingPong, animationCurve
+}
