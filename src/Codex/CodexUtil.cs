@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Newtonsoft.Json;
 using UnityEngine;
+using Codex.Operation;
 using UnityEngine.UI;
 
 namespace Codex

@@ -1,10 +1,10 @@
-using System;
-
 namespace Codex
 {
-	/// <summary>An owner of loaded sprite sheets: SpriteLoader keeps a sheet while one of its users lives.</summary>
+	/// <summary>
+	/// An owner of loaded sprite sheets (a marker): SpriteLoader keeps a sheet while one of its users
+	/// lives (an engine object that has not been destroyed).
+	/// </summary>
 	public interface ISpriteUser
 	{
-		IObservable<ISpriteUser> OnDestroyAsSpriteUserObservable();
 	}
 }

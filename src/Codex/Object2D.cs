@@ -22,16 +22,16 @@ namespace Codex
 			get { return _canvasGroup != null ? _canvasGroup : (_canvasGroup = gameObject.SafeAddComponent<CanvasGroup>()); }
 		}
 
-		protected override void Awake()
+		protected virtual void Awake()
 		{
 		}
 
-		protected new virtual IEnumerator Start()
+		protected virtual IEnumerator Start()
 		{
 			yield break;
 		}
 
-		protected override void OnEnable()
+		protected virtual void OnEnable()
 		{
 		}
 

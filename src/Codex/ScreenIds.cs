@@ -26,11 +26,6 @@ namespace Codex
 		public const int Quest = 90;
 	}
 
-	public enum ScreenId
-	{
-		GuardianDetail = 25,
-	}
-
 	public static class SCREENID
 	{
 		public const int SinglePlayDeckSelect = 95;
@@ -57,14 +52,6 @@ namespace Codex
 		}
 	}
 
-	public static class MainWindow
-	{
-		public enum ENUM
-		{
-			RewardMenu = 35,
-		}
-	}
-
 	public static class EnumDefine
 	{
 		public enum ScreenID
@@ -75,17 +62,4 @@ namespace Codex
 		}
 	}
 
-	public static class ASSET_NAMES
-	{
-		public static class Screen
-		{
-			public enum No
-			{
-				PREPARE = 61,
-				BOOT = 75,
-				TOP = 76,
-				ASSESS = 114,
-			}
-		}
-	}
 }

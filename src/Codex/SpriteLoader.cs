@@ -75,11 +75,21 @@ namespace Codex
 
 		private static void AddUser(Sheet sheet, ISpriteUser owner)
 		{
-			if (owner != null && sheet.users.Add(owner))
+			if (owner != null)
 			{
-				owner.OnDestroyAsSpriteUserObservable()
-					.Subscribe(user => sheet.users.Remove(user), _ => { });
+				sheet.users.Add(owner);
 			}
+		}
+
+		/// <summary>A user that is an engine object is gone once destroyed (it then compares equal to null).</summary>
+		private static bool IsAlive(ISpriteUser user)
+		{
+			var engineObject = user as UnityEngine.Object;
+			if (ReferenceEquals(engineObject, null))
+			{
+				return true;
+			}
+			return engineObject != null;
 		}
 
 		private static IObservable<Sprite[]> LoadSheetSprites(string tpsheet)
@@ -158,6 +168,10 @@ namespace Codex
 		/// <summary>Drops the sheets no living user holds, the single sprites and masks, then unloads unused assets.</summary>
 		public static void UnloadUnusedAssets()
 		{
+			foreach (var sheet in sheets.Values)
+			{
+				sheet.users.RemoveWhere(user => !IsAlive(user));
+			}
 			var unused = sheets.Where(x => x.Value.users.Count == 0).Select(x => x.Key).ToList();
 			foreach (var name in unused)
 			{

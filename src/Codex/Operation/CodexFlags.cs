@@ -1,4 +1,4 @@
-namespace Codex
+namespace Codex.Operation
 {
 	/// <summary>Build switches: the Japanese app (texts, prices, age checks) and the debug client (debug menu, logs).</summary>
 	public static class CodexFlags

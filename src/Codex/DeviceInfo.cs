@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Codex
+{
+	/// <summary>Whether the device is playing music of its own (then the game's BGM stays off).</summary>
+	public static class BGMChecker
+	{
+		/// <summary>This device has no music player of its own running, so the game's BGM plays.</summary>
+		public static bool IsPlayBGMusic()
+		{
+			return false;
+		}
+	}
+
+	/// <summary>Whether the system has warned of low memory since the start.</summary>
+	public static class MemoryWarning
+	{
+		private static int count;
+
+		/// <summary>Called when the system reports low memory.</summary>
+		public static void OnMemoryWarning()
+		{
+			count++;
+		}
+
+		public static bool ExistsMemoryWarning()
+		{
+			return count > 0;
+		}
+	}
+
+	/// <summary>Free space, in bytes, where the game keeps its downloads.</summary>
+	public static class getFreeByteSize
+	{
+		public static long GetFreeSize_AndroidExternal()
+		{
+			return FreeBytes(Application.persistentDataPath);
+		}
+
+		public static long GetFreeSize_AndroidInternal()
+		{
+			return FreeBytes(Application.temporaryCachePath);
+		}
+
+		private static long FreeBytes(string path)
+		{
+			try
+			{
+				var root = Path.GetPathRoot(Path.GetFullPath(path));
+				return new DriveInfo(root).AvailableFreeSpace;
+			}
+			catch (Exception ex)
+			{
+				CodexUtil.WLog("getFreeByteSize " + path + " : " + ex.Message);
+				return 0;
+			}
+		}
+	}
+}

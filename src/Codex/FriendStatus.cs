@@ -1,0 +1,8 @@
+namespace GIGALE
+{
+	public enum FRIEND_STATUS
+	{
+		NOT_SELECION,
+		SELECION,
+	}
+}

@@ -1,0 +1,8 @@
+namespace Codex.Title
+{
+	/// <summary>Screen ids the gacha views open.</summary>
+	public enum ScreenId
+	{
+		GuardianDetail = 25,
+	}
+}
