@@ -26,6 +26,7 @@ namespace DG.Tweening
     public delegate void DOSetter<in T>(T value);
 }
 
-// Only imported by the game; nothing from these namespaces is used.
-namespace DG.Tweening.Core { }
-namespace DG.Tweening.Plugins.Options { }
+// Only imported by the game; nothing from these namespaces is used. A namespace reaches another
+// assembly only through a type in it, hence the empty internal markers.
+namespace DG.Tweening.Core { internal static class NamespaceMarker { } }
+namespace DG.Tweening.Plugins.Options { internal static class NamespaceMarker { } }
