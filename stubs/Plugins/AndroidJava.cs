@@ -1,0 +1,49 @@
+// Stand-in for the engine's Android Java bridge (UnityEngine.AndroidJavaObject/AndroidJavaClass):
+// the "device" behind the game's Android plug-ins. No Java runs; a call answers from the device's
+// answer table by method name, else with the type's plain value (0, false, an empty string): an
+// empty push token, a movie that has already ended, no store products, and a purchase that is
+// never paid (the billing answer is "billing unavailable"). A test may change an answer.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        // Answers by Java method name; GetRequestCode/GetBillingCode 3 is BILLING_RESULT_BILLING_UNAVAILABLE.
+        public static readonly Dictionary<string, object> Answers = new Dictionary<string, object>
+        {
+            ["GetRequestCode"] = 3,
+            ["GetBillingCode"] = 3,
+        };
+
+        public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
+
+        public string ClassName { get; }
+
+        public void Call(string methodName, params object[] args) { }
+
+        public T Call<T>(string methodName, params object[] args) => Answer<T>(methodName);
+
+        public void CallStatic(string methodName, params object[] args) { }
+
+        public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName);
+
+        public T Get<T>(string fieldName) => Answer<T>(fieldName);
+
+        public T GetStatic<T>(string fieldName) => Answer<T>(fieldName);
+
+        public void Dispose() { }
+
+        static T Answer<T>(string name)
+        {
+            if (Answers.TryGetValue(name, out var value)) return (T)Convert.ChangeType(value, typeof(T));
+            return typeof(T) == typeof(string) ? (T)(object)string.Empty : default;
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
