@@ -34,7 +34,9 @@ namespace ExitGames.Client.Photon
     }
 }
 
-public static class Extensions
+// PUN names this class Extensions; here it is PhotonExtensions, as the game has its own
+// namespace Extensions.
+public static class PhotonExtensions
 {
     public static string ToStringFull(this IDictionary origin)
     {

@@ -1,5 +1,5 @@
 // Stand-in for the missing part of SRDebugger and SRF (the in-game debug panel): the enums, value
-// types and buffer the project's own SRDebugger interfaces name, the SRDebug.Instance service
+// types and ring buffer the project's own SRDebugger interfaces name, the SRDebug.Instance service
 // (the panel is never drawn; it only keeps whether it is open) and SRDebugger.Settings.
 using System;
 using System.Collections;
@@ -21,6 +21,40 @@ namespace SRDebugger
 
         public static InfoEntry Create(string name, object value, bool isPrivate = false) =>
             new InfoEntry { Title = name, Value = value, IsPrivate = isPrivate };
+    }
+
+    // A fixed-size ring buffer: once full, each new item drops the oldest. (SRF's; here, because
+    // the project's IProfilerService names it from SRDebugger.Services with no using.)
+    public class CircularBuffer<T> : IEnumerable<T>
+    {
+        readonly T[] items;
+        int start, count;
+
+        public CircularBuffer(int capacity) { items = new T[capacity]; }
+
+        public int Capacity => items.Length;
+        public int Count => count;
+        public T this[int index] => items[(start + index) % items.Length];
+
+        public void PushBack(T item)
+        {
+            if (items.Length == 0) return;
+            if (count < items.Length) items[(start + count++) % items.Length] = item;
+            else
+            {
+                items[start] = item;
+                start = (start + 1) % items.Length;
+            }
+        }
+
+        public void Clear() => start = count = 0;
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            for (int i = 0; i < count; i++) yield return this[i];
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public interface IDebugService
@@ -56,41 +90,8 @@ namespace SRDebugger.Internal
     }
 }
 
-namespace SRF
-{
-    // A fixed-size buffer: once full, each new item drops the oldest.
-    public class CircularBuffer<T> : IEnumerable<T>
-    {
-        readonly T[] items;
-        int start, count;
-
-        public CircularBuffer(int capacity) { items = new T[capacity]; }
-
-        public int Capacity => items.Length;
-        public int Count => count;
-        public T this[int index] => items[(start + index) % items.Length];
-
-        public void PushBack(T item)
-        {
-            if (items.Length == 0) return;
-            if (count < items.Length) items[(start + count++) % items.Length] = item;
-            else
-            {
-                items[start] = item;
-                start = (start + 1) % items.Length;
-            }
-        }
-
-        public void Clear() => start = count = 0;
-
-        public IEnumerator<T> GetEnumerator()
-        {
-            for (int i = 0; i < count; i++) yield return this[i];
-        }
-
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-}
+// SROptions.cs imports SRF; nothing else of it is needed.
+namespace SRF { internal static class ImportMarker { } }
 
 public static class SRDebug
 {

@@ -55,7 +55,7 @@ public static partial class LeanTween
 
     public static LTDescr value(GameObject gameObject, Action<Color> callOnUpdate, Color from, Color to, float time)
     {
-        var d = Push(gameObject, time, V(to), null, null).setOnUpdate(callOnUpdate);
+        var d = Push(gameObject, time, V(to), null, null).setOnUpdateColor(callOnUpdate);
         d.from = V(from);
         d.hasFrom = true;
         return d;
