@@ -1,7 +1,5 @@
-// Stand-in for LeanTween's alpha and colour tweens (global namespace). On a RectTransform they
-// change the UI graphics of it and its children, as LeanTween's canvas tweens do; on a GameObject,
-// the colour of its and its children's sprite renderers or materials.
-using System;
+// Stand-in for LeanTween's alpha and colour tweens on a RectTransform (global namespace): they
+// change the UI graphics of it and its children, as LeanTween's canvas tweens do.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,27 +29,5 @@ public static partial class LeanTween
         var own = rectTrans.GetComponent<Graphic>();
         return Push(rectTrans.gameObject, time, V(to), () => V(own != null ? own.color : Color.white),
             v => { foreach (var g in rectTrans.GetComponentsInChildren<Graphic>(true)) g.color = C(v); });
-    }
-
-    public static LTDescr alpha(GameObject gameObject, float to, float time) =>
-        Push(gameObject, time, V(to), () => V(RendererColor(gameObject).a),
-            v => SetRendererColor(gameObject, c => new Color(c.r, c.g, c.b, v.x)));
-
-    public static LTDescr color(GameObject gameObject, Color to, float time) =>
-        Push(gameObject, time, V(to), () => V(RendererColor(gameObject)), v => SetRendererColor(gameObject, c => C(v)));
-
-    static Color RendererColor(GameObject gameObject)
-    {
-        var sprite = gameObject.GetComponent<SpriteRenderer>();
-        if (sprite != null) return sprite.color;
-        var renderer = gameObject.GetComponent<Renderer>();
-        return renderer != null && renderer.material != null ? renderer.material.color : Color.white;
-    }
-
-    static void SetRendererColor(GameObject gameObject, Func<Color, Color> change)
-    {
-        foreach (var sprite in gameObject.GetComponentsInChildren<SpriteRenderer>(true)) sprite.color = change(sprite.color);
-        foreach (var renderer in gameObject.GetComponentsInChildren<Renderer>(true))
-            if (!(renderer is SpriteRenderer) && renderer.material != null) renderer.material.color = change(renderer.material.color);
     }
 }
