@@ -37,18 +37,13 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isMobilePlatform => true;
         public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Codex";
-        public static string companyName { get; set; } = "Codex";
         public static string bundleIdentifier { get; set; } = "jp.codex.client";
-        public static string identifier => bundleIdentifier;
         public static string unityVersion => "5.6.7f1";
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
         public static void OpenURL(string url) => Console.Out.WriteLine("OpenURL: " + url);
 
@@ -73,8 +68,6 @@ namespace UnityEngine
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
     public enum SystemLanguage
     {

@@ -23,15 +23,6 @@ namespace UnityEngine
             return _names.Count - 1;
         }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < _names.Count ? _names[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
-
         public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
@@ -39,20 +30,6 @@ namespace UnityEngine
     public static class Handheld
     {
         public static void Vibrate() => Debug.Log("Handheld.Vibrate");
-
-        public static bool PlayFullScreenMovie(string path) => PlayFullScreenMovie(path, Color.black);
-        public static bool PlayFullScreenMovie(string path, Color bgColor) =>
-            PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full);
-        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) =>
-            PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit);
-        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
-        {
-            Debug.Log("Handheld.PlayFullScreenMovie: " + path);
-            return true;
-        }
-
-        public static void StartActivityIndicator() { }
-        public static void StopActivityIndicator() { }
     }
 
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -64,8 +41,6 @@ namespace UnityEngine
         public static uint GetTotalAllocatedMemory() => (uint)System.GC.GetTotalMemory(false);
         public static uint GetTotalReservedMemory() => (uint)System.GC.GetGCMemoryInfo().HeapSizeBytes;
         public static uint GetTotalUnusedReservedMemory() => GetTotalReservedMemory() - GetTotalAllocatedMemory();
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
     }
 
     // The device keyboard: it stays open, holding the text the game gave it, until a command or

@@ -53,7 +53,7 @@ namespace UnityEngine
 
         internal static Component AddComponent(GameObject go, Type type)
         {
-            if (go.destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed");
+            if (go.destroyed) throw new UnityException("The object of type 'GameObject' has been destroyed");
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
                 throw new ArgumentException($"AddComponent: {type} is not a component type");
             if (typeof(Transform).IsAssignableFrom(type)) return AddTransform(go, type);

@@ -9,7 +9,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> _queued = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
         static readonly List<Touch> _touches = new List<Touch>();
 
         public static bool multiTouchEnabled { get; set; } = true;
@@ -17,23 +16,15 @@ namespace UnityEngine
         public static int touchCount => _touches.Count;
         public static Touch[] touches => _touches.ToArray();
         public static bool touchSupported => true;
-        public static bool anyKey => _held.Count > 0;
-        public static bool anyKeyDown => _down.Count > 0;
-        public static string inputString => "";
 
         public static Touch GetTouch(int index) => _touches[index];
 
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
         public static bool GetKey(KeyCode key) => _held.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
         public static bool GetMouseButtonDown(int button) => _down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButton(int button) => _held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => _up.Contains(KeyCode.Mouse0 + button);
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButton(string buttonName) => false;
-        public static float GetAxis(string axisName) => 0f;
 
-        // Presses the key during the next frame only (down and held that frame, up the frame after).
+        // Presses the key during the next frame only (down and held that frame).
         internal static void PressKey(KeyCode key) => _queued.Add(key);
 
         internal static void SetTouches(IEnumerable<Touch> touches)
@@ -44,13 +35,10 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
-            _up.Clear();
-            _up.UnionWith(_held);
             _held.Clear();
             _down.Clear();
             _down.UnionWith(_queued);
             _held.UnionWith(_queued);
-            _up.ExceptWith(_held);
             _queued.Clear();
         }
 
@@ -58,18 +46,14 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            _queued.Clear(); _down.Clear(); _held.Clear(); _up.Clear(); _touches.Clear();
+            _queued.Clear(); _down.Clear(); _held.Clear(); _touches.Clear();
         }
     }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 

@@ -14,13 +14,10 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            renderQueue = source.renderQueue;
             _properties = new Dictionary<string, object>(source._properties);
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 2000;
-        public string[] shaderKeywords { get; set; } = new string[0];
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
@@ -35,10 +32,6 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color value) => _properties[propertyName] = value;
         public float GetFloat(string propertyName) => GetValue(propertyName, 0f);
         public void SetFloat(string propertyName, float value) => _properties[propertyName] = value;
-        public int GetInt(string propertyName) => (int)GetFloat(propertyName);
-        public void SetInt(string propertyName, int value) => SetFloat(propertyName, value);
-        public Vector4 GetVector(string propertyName) => GetValue(propertyName, Vector4.zero);
-        public void SetVector(string propertyName, Vector4 value) => _properties[propertyName] = value;
         public Texture GetTexture(string propertyName) => GetValue<Texture>(propertyName, null);
         public void SetTexture(string propertyName, Texture value) => _properties[propertyName] = value;
 
@@ -46,14 +39,6 @@ namespace UnityEngine
         public void SetTextureOffset(string propertyName, Vector2 offset) => _properties[propertyName + "_ST_Offset"] = offset;
         public Vector2 GetTextureScale(string propertyName) => GetValue(propertyName + "_ST_Scale", Vector2.one);
         public void SetTextureScale(string propertyName, Vector2 scale) => _properties[propertyName + "_ST_Scale"] = scale;
-
-        public void EnableKeyword(string keyword) => _properties["#" + keyword] = true;
-        public void DisableKeyword(string keyword) => _properties.Remove("#" + keyword);
-        public bool IsKeywordEnabled(string keyword) => _properties.ContainsKey("#" + keyword);
-        public void CopyPropertiesFromMaterial(Material source)
-        {
-            foreach (var p in source._properties) _properties[p.Key] = p.Value;
-        }
     }
 
     public sealed class Shader : Object
@@ -61,13 +46,5 @@ namespace UnityEngine
         static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
 
         public static Shader Find(string name) => new Shader { name = name };
-
-        public static int PropertyToID(string name)
-        {
-            if (!_ids.TryGetValue(name, out int id)) _ids[name] = id = _ids.Count + 1;
-            return id;
-        }
-
-        public bool isSupported => true;
     }
 }

@@ -11,8 +11,6 @@ namespace UnityEngine
         [NonSerialized] internal bool onEnableCalled;
         [NonSerialized] internal bool started;
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine, null);
 
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -22,8 +20,6 @@ namespace UnityEngine
             var routine = Messages.InvokeForEnumerator(this, methodName, value);
             return routine == null ? null : Coroutines.Start(this, routine, methodName);
         }
-
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, routine);

@@ -23,8 +23,6 @@ namespace UnityEngine
             set => SetName(value);
         }
 
-        public HideFlags hideFlags { get; set; }
-
         internal virtual string GetName() => _name ?? "";
         internal virtual void SetName(string value) => _name = value;
 
@@ -54,7 +52,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => EngineWorld.ScheduleDestroy(obj, 0f);
         public static void DestroyImmediate(Object obj) => EngineWorld.DestroyNow(obj);
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => EngineWorld.DestroyNow(obj);
-        public static void DestroyObject(Object obj) => Destroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -85,19 +82,5 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => EngineWorld.FindObjects(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => EngineWorld.FindObjects(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) => EngineWorld.FindObjects(type).ToArray();
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 }

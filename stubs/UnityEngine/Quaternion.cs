@@ -25,7 +25,7 @@ namespace UnityEngine
             get
             {
                 float m = Mathf.Sqrt(Dot(this, this));
-                return m < Mathf.Epsilon ? identity : new Quaternion(x / m, y / m, z / m, w / m);
+                return m < 1e-12f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
             }
         }
 
@@ -48,7 +48,7 @@ namespace UnityEngine
         public static Quaternion Inverse(Quaternion q)
         {
             float d = Dot(q, q);
-            return d < Mathf.Epsilon ? identity : new Quaternion(-q.x / d, -q.y / d, -q.z / d, q.w / d);
+            return d < 1e-12f ? identity : new Quaternion(-q.x / d, -q.y / d, -q.z / d, q.w / d);
         }
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;

@@ -13,9 +13,6 @@ namespace UnityEngine
         Vector2 _sizeDelta = new Vector2(100f, 100f);
         float _z;
 
-        public enum Edge { Left, Right, Top, Bottom }
-        public enum Axis { Horizontal, Vertical }
-
         public Vector2 anchorMin { get => _anchorMin; set => _anchorMin = value; }
         public Vector2 anchorMax { get => _anchorMax; set => _anchorMax = value; }
         public Vector2 pivot { get => _pivot; set => _pivot = value; }
@@ -59,7 +56,7 @@ namespace UnityEngine
             }
         }
 
-        Rect ParentRect => parentT is RectTransform p ? p.rect : Rect.zero;
+        Rect ParentRect => parentT is RectTransform p ? p.rect : default(Rect);
 
         Vector2 AnchorReference
         {
@@ -75,25 +72,6 @@ namespace UnityEngine
         {
             get { var p = AnchorReference + _anchoredPosition; return new Vector3(p.x, p.y, _z); }
             set { _anchoredPosition = (Vector2)value - AnchorReference; _z = value.z; }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var parentSize = Vector2.Scale(ParentRect.size, _anchorMax - _anchorMin);
-            if (axis == Axis.Horizontal) _sizeDelta.x = size - parentSize.x;
-            else _sizeDelta.y = size - parentSize.y;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool horizontal = edge == Edge.Left || edge == Edge.Right;
-            bool fromMax = edge == Edge.Right || edge == Edge.Top;
-            int i = horizontal ? 0 : 1;
-            float anchor = fromMax ? 1f : 0f;
-            var min = _anchorMin; var max = _anchorMax; var sd = _sizeDelta; var ap = _anchoredPosition;
-            min[i] = anchor; max[i] = anchor; sd[i] = size;
-            ap[i] = fromMax ? -inset - size * (1f - _pivot[i]) : inset + size * _pivot[i];
-            _anchorMin = min; _anchorMax = max; _sizeDelta = sd; _anchoredPosition = ap;
         }
 
         public void GetLocalCorners(Vector3[] corners)

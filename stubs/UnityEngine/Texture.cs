@@ -9,10 +9,7 @@ namespace UnityEngine
         public virtual int width { get; set; }
         public virtual int height { get; set; }
         public Vector2 texelSize => new Vector2(width == 0 ? 0f : 1f / width, height == 0 ? 0f : 1f / height);
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
     }
 
     public class Texture2D : Texture
@@ -27,23 +24,9 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get; private set; }
-        public int mipmapCount => 1;
-
-        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
-        public static Texture2D blackTexture => new Texture2D(4, 4) { name = "black" };
 
         public bool LoadImage(byte[] data) => LoadImage(data, false);
         public bool LoadImage(byte[] data, bool markNonReadable) => data != null && data.Length > 0;
-        public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-        public Color GetPixel(int x, int y) => Color.clear;
-        public void SetPixel(int x, int y, Color color) { }
-        public Color[] GetPixels() => new Color[width * height];
-        public void SetPixels(Color[] colors) { }
-        public bool Resize(int w, int h) { width = w; height = h; return true; }
-        public byte[] EncodeToPNG() => Array.Empty<byte>();
-        public byte[] EncodeToJPG() => Array.Empty<byte>();
-        public void ReadPixels(Rect source, int destX, int destY) { }
     }
 
     public class RenderTexture : Texture
@@ -60,16 +43,12 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public bool antiAliasing { get; set; }
-        public static RenderTexture active { get; set; }
 
         public bool Create() => true;
         public void Release() { }
         public bool IsCreated() => true;
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
     public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7, RGB565 = 4, ARGB4444 = 5, DefaultHDR = 9 }

@@ -11,11 +11,6 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedTime => time;
-        public static float timeSinceLevelLoad => time;
-        public static int captureFramerate { get; set; }
 
         internal static void Advance(float realSeconds)
         {

@@ -1,5 +1,4 @@
-// Stand-in for the engine's exception types: UnityException, MissingReferenceException,
-// MissingComponentException.
+// Stand-in for the engine's UnityEngine.UnityException.
 using System;
 
 namespace UnityEngine
@@ -9,17 +8,5 @@ namespace UnityEngine
         public UnityException() { }
         public UnityException(string message) : base(message) { }
         public UnityException(string message, Exception innerException) : base(message, innerException) { }
-    }
-
-    public class MissingReferenceException : Exception
-    {
-        public MissingReferenceException() { }
-        public MissingReferenceException(string message) : base(message) { }
-    }
-
-    public class MissingComponentException : Exception
-    {
-        public MissingComponentException() { }
-        public MissingComponentException(string message) : base(message) { }
     }
 }
