@@ -49,8 +49,14 @@ namespace UnityEngine
 
         public static void Quit() => EngineLoop.RequestQuit();
 
+        // Handlers run on the loop's thread, as in the engine; a message logged elsewhere is passed on there.
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
+            if (!EngineLoop.OnLoopThread)
+            {
+                EngineLoop.Post(() => RaiseLog(condition, stackTrace, type));
+                return;
+            }
             var handlers = logMessageReceived;
             if (handlers == null) return;
             foreach (LogCallback h in handlers.GetInvocationList())

@@ -20,6 +20,7 @@ namespace UnityEngine
         static double _nextFrameAt;
         static int _outsideWork;
         static bool _quitSent;
+        static int _loopThread = -1;
 
         // Subscribers run every frame before the scripts' Update (UniRx's main-thread scheduler, tweens).
         public static event Action FrameStarted;
@@ -35,6 +36,9 @@ namespace UnityEngine
 
         public static int OutsideWorkCount => Volatile.Read(ref _outsideWork);
 
+        // True on the thread that runs the frames (or before any frame has run).
+        public static bool OnLoopThread => _loopThread < 0 || _loopThread == Environment.CurrentManagedThreadId;
+
         // Runs the action on the loop's thread at the start of the next frame; callable from any thread.
         public static void Post(Action action) => _posted.Enqueue(action);
 
@@ -46,6 +50,7 @@ namespace UnityEngine
 
         public static void RunFrame()
         {
+            _loopThread = Environment.CurrentManagedThreadId;
             Pace();
             Time.Advance(FrameSeconds);
             Input.BeginFrame();

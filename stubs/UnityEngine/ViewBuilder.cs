@@ -4,13 +4,15 @@
 // (GameObject, Transform, a component type, arrays and lists of them) is filled with a child object
 // named after the field carrying that component, recursively (at most MaxDepth levels and MaxObjects
 // objects a view). Art fields (Sprite, Texture, Material, AudioClip, Font) get blank placeholders named
-// after the field. views.json in the Resources folder
+// after the field. A GameObject field whose name ends in "Prefab" gets a separate asset object (like a
+// prefab reference) instead of a child. views.json in the Resources folder
 // overrides the rule per view or component type name:
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
+//                                                "asset": true,               // a separate prefab, not a child
 //                                                "fields": { ... } } } } }    // overrides one level down
 using System;
 using System.Collections;
@@ -157,8 +159,12 @@ namespace UnityEngine
         {
             _built++;
             var child = new GameObject(name, true, true);
-            child.transform.SetParent(parent, false);
-            child.isAsset = false;
+            bool asset = (bool?)spec?["asset"] ?? (type == typeof(GameObject) && name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase));
+            if (!asset)
+            {
+                child.transform.SetParent(parent, false);
+                child.isAsset = false;
+            }
             if ((bool?)spec?["active"] == false) child.SetActiveSilently(false);
             var extra = spec?["components"] as JArray;
             Component main = null;
