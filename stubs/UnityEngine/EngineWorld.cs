@@ -10,6 +10,12 @@ namespace UnityEngine
     {
         static readonly List<GameObject> _objects = new List<GameObject>();
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+        static readonly List<MonoBehaviour> _unstarted = new List<MonoBehaviour>();
+        static readonly Dictionary<string, List<MonoBehaviour>> _receivers = new Dictionary<string, List<MonoBehaviour>>
+        {
+            ["Update"] = new List<MonoBehaviour>(),
+            ["LateUpdate"] = new List<MonoBehaviour>()
+        };
         static readonly List<(Object obj, float at)> _pendingDestroys = new List<(Object, float)>();
 
         internal static void Register(GameObject go) => _objects.Add(go);
@@ -21,6 +27,14 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> RootObjects() => SceneObjects().Where(g => g.transform.parentT == null);
 
         internal static IEnumerable<MonoBehaviour> Behaviours() => _behaviours.ToArray().Where(b => !b.destroyed);
+
+        static void Track(MonoBehaviour mb)
+        {
+            _behaviours.Add(mb);
+            _unstarted.Add(mb);
+            foreach (var r in _receivers)
+                if (Messages.Has(mb, r.Key)) r.Value.Add(mb);
+        }
 
         internal static int RootIndex(Transform t) => RootObjects().Select(g => g.transform).ToList().IndexOf(t);
 
@@ -70,7 +84,7 @@ namespace UnityEngine
             go.components.Add(c);
             if (c is MonoBehaviour mb)
             {
-                _behaviours.Add(mb);
+                Track(mb);
                 if (go.activeInHierarchy) Activate(mb);
             }
             return c;
@@ -82,7 +96,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = go;
             go.components.Add(c);
-            if (c is MonoBehaviour mb) _behaviours.Add(mb);
+            if (c is MonoBehaviour mb) Track(mb);
             return c;
         }
 
@@ -173,19 +187,21 @@ namespace UnityEngine
 
         internal static void RunStarts()
         {
-            foreach (var mb in _behaviours.ToArray())
+            foreach (var mb in _unstarted.ToArray())
             {
                 if (mb.started || !Runs(mb)) continue;
                 mb.started = true;
+                _unstarted.Remove(mb);
                 if (Messages.Send(mb, "Start") is System.Collections.IEnumerator routine)
                     Coroutines.Start(mb, routine, "Start");
             }
         }
 
+        // Sends Update or LateUpdate to the started, enabled scripts of active objects that have it.
         internal static void RunUpdates(string message)
         {
-            foreach (var mb in _behaviours.ToArray())
-                if (mb.started && Messages.Has(mb, message) && Runs(mb))
+            foreach (var mb in _receivers[message].ToArray())
+                if (mb.started && Runs(mb))
                     Messages.Send(mb, message);
         }
 
@@ -212,6 +228,8 @@ namespace UnityEngine
             }
             _objects.RemoveAll(g => g.destroyed);
             _behaviours.RemoveAll(b => b.destroyed);
+            _unstarted.RemoveAll(b => b.destroyed);
+            foreach (var list in _receivers.Values) list.RemoveAll(b => b.destroyed);
         }
 
         internal static void DestroyNow(Object obj)
@@ -264,6 +282,8 @@ namespace UnityEngine
             foreach (var go in _objects.ToArray()) go.destroyed = true;
             _objects.Clear();
             _behaviours.Clear();
+            _unstarted.Clear();
+            foreach (var list in _receivers.Values) list.Clear();
             _pendingDestroys.Clear();
         }
     }
