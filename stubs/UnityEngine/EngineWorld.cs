@@ -26,8 +26,6 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> RootObjects() => SceneObjects().Where(g => g.transform.parentT == null);
 
-        internal static IEnumerable<MonoBehaviour> Behaviours() => _behaviours.ToArray().Where(b => !b.destroyed);
-
         static void Track(MonoBehaviour mb)
         {
             _behaviours.Add(mb);

@@ -116,7 +116,13 @@ namespace UnityEngine
                     return value is Delegate ? Skip : value;
             }
             var type = value.GetType();
-            if (type.IsValueType) return value;
+            if (type.IsValueType)
+            {
+                // A serializable struct of the game's may hold references to re-point; others copy as they are.
+                if (!type.IsPrimitive && !type.IsEnum && type.IsSerializable && type.Assembly != StubAssembly && !IsFramework(type))
+                    CopyDeclaredFields(value, value, type, map);
+                return value;
+            }
             if (map.TryGetValue(value, out var seen)) return seen;
             if (value is Array array)
             {
@@ -140,13 +146,15 @@ namespace UnityEngine
                 }
                 return list;
             }
-            bool framework = type.Namespace != null && (type.Namespace.StartsWith("System") || type.Namespace.StartsWith("Microsoft"));
-            if (framework || !(type.Assembly == StubAssembly || type.IsSerializable)) return Skip;
+            if (IsFramework(type) || !(type.Assembly == StubAssembly || type.IsSerializable)) return Skip;
             var clone = Create(type, value);
             map[value] = clone;
             CopyDeclaredFields(value, clone, type, map);
             return clone;
         }
+
+        static bool IsFramework(Type type) =>
+            type.Namespace != null && (type.Namespace.StartsWith("System") || type.Namespace.StartsWith("Microsoft"));
 
         static object Create(Type type, object original) =>
             type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
