@@ -17,8 +17,14 @@ namespace UnityEngine
         static readonly Dictionary<string, Action<string>> _handlers = new Dictionary<string, Action<string>>(StringComparer.OrdinalIgnoreCase);
         static readonly List<(int order, Action<TextWriter> part)> _screenParts = new List<(int, Action<TextWriter>)>();
 
-        // Where command answers and the screen listing are written (standard output unless set).
-        public static TextWriter Output { get; set; } = Console.Out;
+        static TextWriter _output;
+
+        // Where command answers and the screen listing are written (the current standard output unless set).
+        public static TextWriter Output
+        {
+            get => _output ?? Console.Out;
+            set => _output = value;
+        }
 
         static EngineCommands()
         {
