@@ -1,5 +1,4 @@
-// Stand-in for the engine's UnityEngine.Material and Shader: named placeholders keeping the property
-// values set on them.
+// Stand-in for the engine's UnityEngine.Material: a named placeholder keeping the property values set on it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -39,12 +38,5 @@ namespace UnityEngine
         public void SetTextureOffset(string propertyName, Vector2 offset) => _properties[propertyName + "_ST_Offset"] = offset;
         public Vector2 GetTextureScale(string propertyName) => GetValue(propertyName + "_ST_Scale", Vector2.one);
         public void SetTextureScale(string propertyName, Vector2 scale) => _properties[propertyName + "_ST_Scale"] = scale;
-    }
-
-    public sealed class Shader : Object
-    {
-        static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
-
-        public static Shader Find(string name) => new Shader { name = name };
     }
 }
