@@ -54,7 +54,7 @@ namespace UnityEngine
             Pace();
             Time.Advance(FrameSeconds);
             Input.BeginFrame();
-            while (_posted.TryDequeue(out var action)) Guard(action);
+            for (int n = _posted.Count; n > 0 && _posted.TryDequeue(out var action); n--) Guard(action);
             Raise(FrameStarted);
             Coroutines.Run(Coroutine.Wait.FixedUpdate);
             EngineWorld.RunStarts();
