@@ -95,7 +95,7 @@ namespace UnityEngine
                 bool engineType = t.Assembly == StubAssembly;
                 foreach (var f in t.GetFields(FieldFlags))
                 {
-                    if (f.IsLiteral || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (!engineType && (f.IsInitOnly || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
                     var value = CopyValue(f.GetValue(from), map);
                     if (value != Skip) f.SetValue(to, value);
@@ -119,7 +119,7 @@ namespace UnityEngine
             if (type.IsValueType)
             {
                 // A serializable struct of the game's may hold references to re-point; others copy as they are.
-                if (!type.IsPrimitive && !type.IsEnum && type.IsSerializable && type.Assembly != StubAssembly && !IsFramework(type))
+                if (!type.IsPrimitive && !type.IsEnum && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != StubAssembly && !IsFramework(type))
                     CopyDeclaredFields(value, value, type, map);
                 return value;
             }
@@ -146,7 +146,7 @@ namespace UnityEngine
                 }
                 return list;
             }
-            if (IsFramework(type) || !(type.Assembly == StubAssembly || type.IsSerializable)) return Skip;
+            if (IsFramework(type) || !(type.Assembly == StubAssembly || type.IsDefined(typeof(SerializableAttribute), false))) return Skip;
             var clone = Create(type, value);
             map[value] = clone;
             CopyDeclaredFields(value, clone, type, map);
@@ -172,7 +172,7 @@ namespace UnityEngine
                 for (var t = original.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                     foreach (var f in t.GetFields(FieldFlags))
                     {
-                        if (f.IsLiteral || f.IsNotSerialized) continue;
+                        if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                         var v = CopyValue(f.GetValue(original), map);
                         f.SetValue(copy, v == Skip ? f.GetValue(original) : v);
                     }

@@ -119,7 +119,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(FieldFlags))
                 {
-                    if (f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;
                     if (overrides != null && overrides.TryGetValue(f.Name, out spec) && spec.Type == JTokenType.Null) continue;
