@@ -44,14 +44,6 @@ namespace UnityEngine.Experimental.Networking
             return request;
         }
 
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(Encoding.UTF8.GetBytes(WWW.EscapeURL(postData))));
-            request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return request;
-        }
-
         public string url { get; set; }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
@@ -88,36 +80,15 @@ namespace UnityEngine.Experimental.Networking
             get { return transfer == null ? 0f : transfer.Progress; }
         }
 
-        public float uploadProgress
-        {
-            get { return transfer == null ? 0f : transfer.UploadProgress; }
-        }
-
-        public ulong downloadedBytes
-        {
-            get { return transfer == null ? 0 : (ulong)transfer.DownloadedBytes; }
-        }
-
         public void SetRequestHeader(string name, string value)
         {
             requestHeaders[name] = value;
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            string value;
-            return requestHeaders.TryGetValue(name, out value) ? value : null;
         }
 
         public string GetResponseHeader(string name)
         {
             string value;
             return Poll() && transfer.ResponseHeaders.TryGetValue(name.ToUpperInvariant(), out value) ? value : null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            return Poll() ? new Dictionary<string, string>(transfer.ResponseHeaders) : null;
         }
 
         public AsyncOperation Send()
@@ -135,14 +106,9 @@ namespace UnityEngine.Experimental.Networking
             return operation;
         }
 
-        public void Abort()
-        {
-            if (transfer != null) transfer.Dispose();
-        }
-
         public void Dispose()
         {
-            Abort();
+            if (transfer != null) transfer.Dispose();
         }
 
         // Hands the reply to the download handler the first time the transfer is seen done.

@@ -101,17 +101,6 @@ namespace UnityEngine
             return assetNames.Select(n => LoadAsset(n)).Where(a => a != null).ToArray();
         }
 
-        public T[] LoadAllAssets<T>() where T : Object
-        {
-            return assetNames.Select(n => LoadAsset(n, typeof(T)) as T).Where(a => a != null).ToArray();
-        }
-
-        public AssetBundleRequest LoadAllAssetsAsync()
-        {
-            var all = LoadAllAssets();
-            return new AssetBundleRequest(all.FirstOrDefault(), all);
-        }
-
         // With true, the assets loaded from the bundle go too.
         public void Unload(bool unloadAllLoadedObjects)
         {

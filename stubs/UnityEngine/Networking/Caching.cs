@@ -18,16 +18,10 @@ namespace UnityEngine
 
         public static bool enabled { get; set; } = true;
         public static long maximumAvailableDiskSpace { get; set; } = 4L * 1024 * 1024 * 1024;
-        public static int expirationDelay { get; set; } = 150 * 24 * 3600;
 
         public static long spaceOccupied
         {
             get { return Stored.Values.Sum(v => (long)v.Value.Length); }
-        }
-
-        public static long spaceFree
-        {
-            get { return maximumAvailableDiskSpace - spaceOccupied; }
         }
 
         public static bool IsVersionCached(string url, Hash128 hash)

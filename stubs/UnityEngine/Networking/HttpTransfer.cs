@@ -30,7 +30,6 @@ namespace UnityEngine
         private readonly int timeoutSeconds;
         private long received;
         private long expected = -1;
-        private volatile bool uploaded;
         private string timeoutError;
 
         public HttpTransfer(string method, string url, byte[] body, string contentType,
@@ -101,16 +100,6 @@ namespace UnityEngine
             }
         }
 
-        public float UploadProgress
-        {
-            get { return uploaded || IsDone ? 1f : 0f; }
-        }
-
-        public long DownloadedBytes
-        {
-            get { return Interlocked.Read(ref received); }
-        }
-
         public void Dispose()
         {
             if (!task.IsCompleted) cancel.Cancel();
@@ -150,7 +139,6 @@ namespace UnityEngine
                     }
                     using (var response = await Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                     {
-                        uploaded = true;
                         StatusCode = (long)response.StatusCode;
                         foreach (var header in response.Headers) ResponseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
                         foreach (var header in response.Content.Headers) ResponseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);

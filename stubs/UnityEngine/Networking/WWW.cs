@@ -50,19 +50,9 @@ namespace UnityEngine
             return new WWW(url, new Hash128(0, 0, 0, (uint)version));
         }
 
-        public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc)
-        {
-            return new WWW(url, hash);
-        }
-
         public static string EscapeURL(string s)
         {
             return Uri.EscapeDataString(s ?? "");
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return Uri.UnescapeDataString(s ?? "");
         }
 
         public string url { get; private set; }
@@ -89,16 +79,6 @@ namespace UnityEngine
         public float progress
         {
             get { return transfer == null ? 1f : transfer.Progress; }
-        }
-
-        public float uploadProgress
-        {
-            get { return transfer == null ? 1f : transfer.UploadProgress; }
-        }
-
-        public int bytesDownloaded
-        {
-            get { return transfer == null ? cachedBytes.Length : (int)transfer.DownloadedBytes; }
         }
 
         public string error
@@ -152,14 +132,6 @@ namespace UnityEngine
         public Texture2D textureNonReadable
         {
             get { return MakeTexture(); }
-        }
-
-        public void LoadImageIntoTexture(Texture2D target)
-        {
-            var size = ImageSize.Read(bytes);
-            if (target == null || size == null) return;
-            target.width = size.Value.width;
-            target.height = size.Value.height;
         }
 
         public void Dispose()

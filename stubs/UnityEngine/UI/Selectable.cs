@@ -16,7 +16,8 @@ namespace UnityEngine.UI
         {
             get
             {
-                if (target == null) target = GetComponent<Graphic>() ?? gameObject.AddComponent<Image>();
+                if (target == null) target = GetComponent<Graphic>();
+                if (target == null) target = gameObject.AddComponent<Image>();
                 return target;
             }
             set { target = value; }
