@@ -19,12 +19,12 @@ namespace UnityEngine.EventSystems
             currentSelectedGameObject = selected;
         }
 
-        private void OnEnable()
+        protected override void OnEnable()
         {
             if (active == null) active = this;
         }
 
-        private void OnDisable()
+        protected override void OnDisable()
         {
             if (active == this) active = null;
         }

@@ -1,17 +1,24 @@
-// Stand-in for the engine's UnityEngine.EventSystems.UIBehaviour: the base of the UI components.
-// Only OnDestroy is declared (a project ScrollRect overrides it); the other lifecycle messages
-// are found by name on the subclasses, as for any MonoBehaviour.
+// Stand-in for the engine's UnityEngine.EventSystems.UIBehaviour: the base of the UI components
+// (and of project views). Its lifecycle messages are empty virtuals a subclass may override; the
+// engine stand-in calls the most derived method of each name.
 namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+
         public virtual bool IsActive()
         {
             return isActiveAndEnabled;
         }
 
-        protected virtual void OnDestroy()
+        public bool IsDestroyed()
         {
+            return this == null;
         }
     }
 }
