@@ -1,6 +1,6 @@
 // Stand-in for the engine's UnityEngine.AudioSource and AudioListener. Nothing is heard: a
-// played clip runs on the loop's unscaled clock for its length (or forever when looping), and
-// `time` is how far into the clip it is.
+// played clip runs on the loop's unscaled clock for its length (or forever when looping; a
+// delayed play counts as playing from the call), and `time` is how far into the clip it is.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -20,7 +20,7 @@ namespace UnityEngine
 
         public bool isPlaying
         {
-            get { return playing && Elapsed() >= 0f && (loop || Elapsed() < Length); }
+            get { return playing && (loop || Elapsed() < Length); }
         }
 
         public float time

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         private ToggleGroup toggleGroup;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
 
         public ToggleGroup group
         {
@@ -40,7 +39,6 @@ namespace UnityEngine.UI
         {
             if (on == value) return;
             on = value;
-            if (graphic != null) graphic.enabled = on;
             if (on && toggleGroup != null && toggleGroup.isActiveAndEnabled) toggleGroup.NotifyToggleOn(this);
             if (sendCallback) onValueChanged.Invoke(on);
         }

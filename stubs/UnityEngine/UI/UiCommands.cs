@@ -38,11 +38,12 @@ namespace UnityEngine.UI
         }
 
         // Clicks the object: pointer down, up and click reach its handlers (Button.onClick,
-        // a Toggle's flip, pointer-handler components). Answers what happened.
+        // a Toggle's flip, pointer-handler components). Answers what happened; each command
+        // throws (the dispatcher reports a failed command) when nothing usable matches.
         public static string Tap(string name)
         {
             var target = Pick(name, IsTappable);
-            if (target == null) return "no tappable '" + name + "'";
+            if (target == null) throw new ArgumentException("no tappable '" + name + "'");
             var data = new PointerEventData(EventSystem.current)
             {
                 button = PointerEventData.InputButton.Left,
@@ -67,7 +68,7 @@ namespace UnityEngine.UI
         public static string Type(string name, string text)
         {
             var target = Pick(name, go => Usable(go.GetComponent<InputField>()));
-            if (target == null) return "no input field '" + name + "'";
+            if (target == null) throw new ArgumentException("no input field '" + name + "'");
             target.GetComponent<InputField>().Type(text ?? "");
             return "typed into " + PathOf(target.transform);
         }
@@ -76,19 +77,19 @@ namespace UnityEngine.UI
         public static string Set(string name, string value)
         {
             var target = Pick(name, go => Usable(go.GetComponent<Slider>()) || Usable(go.GetComponent<Toggle>()));
-            if (target == null) return "no slider or toggle '" + name + "'";
+            if (target == null) throw new ArgumentException("no slider or toggle '" + name + "'");
             var slider = target.GetComponent<Slider>();
             if (Usable(slider))
             {
                 float number;
                 if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
-                    return "not a number: '" + value + "'";
+                    throw new ArgumentException("not a number: '" + value + "'");
                 slider.value = number;
                 return "set " + PathOf(target.transform) + " to " + slider.value.ToString(CultureInfo.InvariantCulture);
             }
             var on = (value ?? "").Trim().ToLowerInvariant();
             if (on != "true" && on != "false" && on != "on" && on != "off" && on != "1" && on != "0")
-                return "not a toggle state: '" + value + "'";
+                throw new ArgumentException("not a toggle state: '" + value + "'");
             var toggle = target.GetComponent<Toggle>();
             toggle.isOn = on == "true" || on == "on" || on == "1";
             return "set " + PathOf(target.transform) + " to " + (toggle.isOn ? "on" : "off");
