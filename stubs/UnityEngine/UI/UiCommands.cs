@@ -95,8 +95,8 @@ namespace UnityEngine.UI
             return "set " + PathOf(target.transform) + " to " + (toggle.isOn ? "on" : "off");
         }
 
-        // The texts shown now (active, enabled, not empty, not in a fully transparent group),
-        // as "path: text", in drawing order.
+        // The texts shown now (active, enabled, not empty, not hidden by a disabled canvas or a
+        // fully transparent group), as "path: text", in drawing order.
         public static List<string> ActiveTexts()
         {
             var lines = new List<string>();
@@ -150,9 +150,11 @@ namespace UnityEngine.UI
                 && RaycastsReach(selectable.transform);
         }
 
-        // No enclosing enabled CanvasGroup stops raycasts (up to one that ignores its parents).
+        // No enclosing canvas is disabled and no enclosing enabled CanvasGroup stops raycasts (up
+        // to one that ignores its parents).
         private static bool RaycastsReach(Transform from)
         {
+            if (InDisabledCanvas(from)) return false;
             for (var t = from; t != null; t = t.parent)
             {
                 var stop = false;
@@ -167,8 +169,20 @@ namespace UnityEngine.UI
             return true;
         }
 
+        private static bool InDisabledCanvas(Transform from)
+        {
+            for (var t = from; t != null; t = t.parent)
+            {
+                var canvas = t.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled) return true;
+            }
+            return false;
+        }
+
+        // Not drawn: under a disabled canvas or a fully transparent group.
         private static bool Hidden(Transform from)
         {
+            if (InDisabledCanvas(from)) return true;
             for (var t = from; t != null; t = t.parent)
                 foreach (var group in t.GetComponents<CanvasGroup>())
                     if (group.enabled && group.alpha <= 0f) return true;
