@@ -39,19 +39,20 @@ namespace UnityEngine
             {
                 return null;
             }
-            var names = (json["assets"] as JArray ?? new JArray()).Select(t => ((string)t).ToLowerInvariant()).ToList();
+            var names = (json["assets"] as JArray ?? new JArray()).Select(t => (string)t).ToList();
             AssetBundleManifest manifest = null;
             if (json["manifest"] is JObject entries)
             {
                 manifest = AssetBundleManifest.FromJson(entries);
-                if (!names.Contains("assetbundlemanifest")) names.Add("assetbundlemanifest");
+                names.Add("AssetBundleManifest");
             }
             return new AssetBundle(name, names, manifest);
         }
 
+        // Lower case, as the engine lists them.
         public string[] GetAllAssetNames()
         {
-            return assetNames.ToArray();
+            return assetNames.Select(n => n.ToLowerInvariant()).ToArray();
         }
 
         public bool Contains(string name)
@@ -71,10 +72,12 @@ namespace UnityEngine
 
         public Object LoadAsset(string name, Type type)
         {
-            var path = Find(name);
-            if (path == null || unloaded) return null;
-            if (path == "assetbundlemanifest" && manifest != null) return manifest;
-            var asset = Resources.Load(StripExtension(path), type ?? TypeOf(path));
+            var entry = Find(name);
+            if (entry == null || unloaded) return null;
+            if (entry == "AssetBundleManifest" && manifest != null) return manifest;
+            // The caller's spelling of a whole path keeps its case (a view is named after it).
+            var path = string.Equals(StripExtension(entry), StripExtension(name), StringComparison.OrdinalIgnoreCase) ? name : entry;
+            var asset = Resources.Load(StripExtension(path), type ?? TypeOf(entry));
             if (asset != null) loaded.Add(asset);
             return asset;
         }
@@ -114,10 +117,10 @@ namespace UnityEngine
         private string Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
-            var wanted = name.ToLowerInvariant();
-            return assetNames.FirstOrDefault(n => n == wanted)
-                ?? assetNames.FirstOrDefault(n => StripExtension(n) == wanted)
-                ?? assetNames.FirstOrDefault(n => Path.GetFileName(n) == wanted || Path.GetFileNameWithoutExtension(n) == wanted);
+            var same = StringComparer.OrdinalIgnoreCase;
+            return assetNames.FirstOrDefault(n => same.Equals(n, name))
+                ?? assetNames.FirstOrDefault(n => same.Equals(StripExtension(n), name))
+                ?? assetNames.FirstOrDefault(n => same.Equals(Path.GetFileName(n), name) || same.Equals(Path.GetFileNameWithoutExtension(n), name));
         }
 
         private static string StripExtension(string path)
@@ -128,7 +131,7 @@ namespace UnityEngine
 
         private static Type TypeOf(string path)
         {
-            switch (Path.GetExtension(path))
+            switch (Path.GetExtension(path).ToLowerInvariant())
             {
                 case ".prefab": return typeof(GameObject);
                 case ".png": case ".jpg": case ".jpeg": case ".tga": case ".psd": return typeof(Texture2D);

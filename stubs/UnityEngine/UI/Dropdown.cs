@@ -23,7 +23,7 @@ namespace UnityEngine.UI
         private int current;
 
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        // A field, so a dropdown the view builder makes has its caption as a child.
+        // A serialized reference, as in the engine: a field a view builder can fill.
         public Text captionText;
 
         public List<OptionData> options

@@ -15,7 +15,7 @@ namespace UnityEngine.UI
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        // A field, so an input field the view builder makes has its text as a child.
+        // A serialized reference, as in the engine: a field a view builder can fill.
         public Text textComponent;
         public Graphic placeholder { get; set; }
         public bool isFocused { get; private set; }

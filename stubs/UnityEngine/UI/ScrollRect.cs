@@ -12,14 +12,13 @@ namespace UnityEngine.UI
         IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
 
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private Vector2 position = new Vector2(0f, 1f);
 
-        // Fields, so the engine stand-in's view builder gives a built ScrollRect its content and
-        // scrollbars as children, as the engine's ScrollRect objects have.
+        // Serialized references, as in the engine: fields a view builder can fill and a copy
+        // re-points.
         public RectTransform content;
         public Scrollbar horizontalScrollbar;
         public Scrollbar verticalScrollbar;
@@ -28,9 +27,6 @@ namespace UnityEngine.UI
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
-        public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
         public float scrollSensitivity { get; set; } = 1f;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
