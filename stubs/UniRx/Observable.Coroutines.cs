@@ -92,6 +92,12 @@ namespace UniRx
         public static Coroutine StartAsCoroutine<T>(this IObservable<T> source, Action<T> onResult, CancellationToken cancel = default(CancellationToken))
             => StartAsCoroutine(source, onResult, null, cancel);
 
+        // The error handler alone; its exception type is taken from the handler's declared
+        // parameter, so a handler written without a type still goes to onResult.
+        public static Coroutine StartAsCoroutine<T, TException>(this IObservable<T> source, Action<TException> onError, CancellationToken cancel = default(CancellationToken))
+            where TException : Exception
+            => StartAsCoroutine(source, null, e => onError(e as TException ?? throw e), cancel);
+
         public static Coroutine StartAsCoroutine<T>(this IObservable<T> source, Action<T> onResult, Action<Exception> onError, CancellationToken cancel = default(CancellationToken))
         {
             var instruction = new ObservableYieldInstruction<T>(source, false, cancel);

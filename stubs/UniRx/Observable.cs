@@ -19,6 +19,7 @@ namespace UniRx
         public static IObservable<T> Never<T>() => Rx.Never<T>();
         public static IObservable<T> Throw<T>(Exception error) => Rx.Throw<T>(error);
         public static IObservable<T> Throw<T>(Exception error, T witness) => Rx.Throw<T>(error);
+        public static IObservable<T> ToObservable<T>(this IEnumerable<T> source) => Rx.ToObservable(source, CurrentThreadScheduler.Instance);
         public static IObservable<int> Range(int start, int count) => Rx.Range(start, count, ImmediateScheduler.Instance);
 
         // Runs the function on the loop's next frame (UniRx ran it on a worker; here all is one thread).

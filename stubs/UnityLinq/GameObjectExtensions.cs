@@ -33,6 +33,8 @@ namespace Unity.Linq
             return children;
         }
 
+        public static IEnumerable<GameObject> Children(this Transform origin) => origin.gameObject.Children();
+
         public static IEnumerable<GameObject> ChildrenAndSelf(this GameObject origin)
         {
             yield return origin;
