@@ -19,5 +19,3 @@ namespace UnityEngine.Assertions { internal static class ImportMarker { } }
 namespace UnityEngine.SocialPlatforms.Impl { internal static class ImportMarker { } }
 namespace UnityEngine.UI.ProceduralImage { internal static class ImportMarker { } }
 namespace UnityEngine.UI.Extensions { internal static class ImportMarker { } }
-namespace UniRx.Operators { internal static class ImportMarker { } }
-namespace UniRx.Async { internal static class ImportMarker { } }
