@@ -4,43 +4,51 @@ using UnityEngine.EventSystems;
 
 namespace UniRx.Triggers
 {
-	/// <summary>Emits every frame while a pointer is held down on the object.</summary>
-	public class ObservablePressingTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler
+	/// <summary>
+	/// Reports a press held on this object: once when the pointer goes down, then, after the pointer
+	/// has stayed down for RepeatDelaySecond, every RepeatIntervalSecond until it is released.
+	/// Times are real (unscaled) seconds.
+	/// </summary>
+	[DisallowMultipleComponent]
+	public class ObservablePressingTrigger : ObservableTriggerBase, IPointerDownHandler, IPointerUpHandler
 	{
-		private readonly Subject<Unit> onPressing = new Subject<Unit>();
-		private bool pressing;
+		public float RepeatDelaySecond = 0.5f;
+		public float RepeatIntervalSecond = 0.1f;
 
-		private void Update()
+		[NonSerialized] Subject<Unit> onPressing;
+		[NonSerialized] float? nextRaiseTime;
+
+		void Update()
 		{
-			if (pressing)
-			{
-				onPressing.OnNext(Unit.Default);
-			}
+			if (nextRaiseTime == null || Time.unscaledTime < nextRaiseTime.Value) return;
+			nextRaiseTime = Time.unscaledTime + RepeatIntervalSecond;
+			if (onPressing != null) onPressing.OnNext(Unit.Default);
 		}
 
-		public void OnPointerDown(PointerEventData eventData)
+		void OnDisable()
 		{
-			pressing = true;
+			nextRaiseTime = null;
 		}
 
-		public void OnPointerUp(PointerEventData eventData)
+		void IPointerDownHandler.OnPointerDown(PointerEventData eventData)
 		{
-			pressing = false;
+			nextRaiseTime = Time.unscaledTime + RepeatDelaySecond;
+			if (onPressing != null) onPressing.OnNext(Unit.Default);
 		}
 
-		public void OnPointerExit(PointerEventData eventData)
+		void IPointerUpHandler.OnPointerUp(PointerEventData eventData)
 		{
-			pressing = false;
+			nextRaiseTime = null;
 		}
 
 		public IObservable<Unit> OnPressingAsObservable()
 		{
-			return onPressing.AsObservable();
+			return onPressing ?? (onPressing = new Subject<Unit>());
 		}
 
-		private void OnDestroy()
+		protected override void RaiseOnCompletedOnDestroy()
 		{
-			onPressing.OnCompleted();
+			if (onPressing != null) onPressing.OnCompleted();
 		}
 	}
 }
