@@ -11,14 +11,6 @@ namespace Codex
 		SHOP,
 	}
 
-	/// <summary>What a friend cell's dialog asks the list to do with the cell.</summary>
-	public enum FRIEND_CELL_ACTION
-	{
-		None,
-		Selection,
-		Destroy,
-	}
-
 	/// <summary>Vertical resolution setting (PlayerPrefs ScreenHeightType).</summary>
 	public enum ScreenHeightType
 	{
