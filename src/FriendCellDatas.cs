@@ -45,13 +45,13 @@ public class friend_t : IFriendData
 		return cache_stamp;
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnClickTask()
+	public IObservable<FRIEND_CELL_ACTION> OnClickTask()
 	{
 		return SingletonBase<ScreenManager>.Instance.ShowDialog ("FriendDetailDialog",null)
 			.SelectMany ( go => {return go.GetComponent<FriendDetailDialog>().SetFriendData (this, UID());});
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnCancelTask()
+	public IObservable<FRIEND_CELL_ACTION> OnCancelTask()
 	{
 		// Completes without emitting anything, so the cell takes no action.
 		return Observable.Empty<FRIEND_CELL_ACTION>(FRIEND_CELL_ACTION.None);
@@ -151,12 +151,12 @@ public class friend_order_t : IFriendData
 		return stamp;
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnClickTask()
+	public IObservable<FRIEND_CELL_ACTION> OnClickTask()
 	{
 		return Observable.Empty<FRIEND_CELL_ACTION>(FRIEND_CELL_ACTION.None);
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnCancelTask()
+	public IObservable<FRIEND_CELL_ACTION> OnCancelTask()
 	{
 		//フレンド解除してよろしいですか？
 		var dialogCommon = DatapoolFinderEx.findById(DATAPOOL.ROOT.Dialogcommon, 55);
@@ -215,13 +215,13 @@ public class friend_receive_t : IFriendData
 		return stamp;
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnClickTask()
+	public IObservable<FRIEND_CELL_ACTION> OnClickTask()
 	{
 		return SingletonBase<ScreenManager>.Instance.ShowDialog ("FriendApprovalDialog",null)
 			.SelectMany (go => go.GetComponent<FriendApprovalDialog>().SetCellData (UID()));
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnCancelTask()
+	public IObservable<FRIEND_CELL_ACTION> OnCancelTask()
 	{
 		return Observable.Empty<FRIEND_CELL_ACTION>(FRIEND_CELL_ACTION.None);
 	}
@@ -274,12 +274,12 @@ public class helper_lend_history_t : IFriendData
 		return stamp;
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnClickTask()
+	public IObservable<FRIEND_CELL_ACTION> OnClickTask()
 	{
 		return Observable.Empty<FRIEND_CELL_ACTION>(FRIEND_CELL_ACTION.None);
 	}
 
-	public UniRx.IObservable<FRIEND_CELL_ACTION> OnCancelTask()
+	public IObservable<FRIEND_CELL_ACTION> OnCancelTask()
 	{
 		return Observable.Empty<FRIEND_CELL_ACTION>(FRIEND_CELL_ACTION.None);
 	}

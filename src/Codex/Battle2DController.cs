@@ -150,7 +150,7 @@ namespace Codex
                 multiChangeButton.SetActive(true);
                 // A player who joined someone else's room cannot change the speed. Only the room
                 // host controls it.
-                if (gameInitData.setting.playStyle == PlayStyle.Style_MultiJoin)
+                if (gameInitData.setting.playStyle == Matching.PlayStyle.Style_MultiJoin)
                 {
                     multiChangeButton.GetComponent<Button>().interactable = false;
                 }

@@ -109,7 +109,7 @@ namespace Codex
             return ret;
         }
 
-        private readonly Subject<UniRx.Tuple<int,Vector2>> tapAction = new Subject<UniRx.Tuple<int,Vector2>>();
+        private readonly Subject<Tuple<int,Vector2>> tapAction = new Subject<Tuple<int,Vector2>>();
 
         private UnityEngine.GameObject[] enemys;
         private UnityEngine.GameObject[] players;

@@ -112,9 +112,9 @@ namespace Codex
             NEW
         }
 
-        public UniRx.IObservable<UniRx.Tuple<Arealist, long>> OnClickCellAsObservable()
+        public IObservable<Tuple<Arealist, long>> OnClickCellAsObservable()
         {
-            return Observable.Select<Unit, UniRx.Tuple<Arealist, long>>(SelfButton.OnClickAsObservable(), (Unit _) => UniRx.Tuple.Create<Arealist, long>(this.sdArea, eventEndDate));
+            return Observable.Select<Unit, Tuple<Arealist, long>>(SelfButton.OnClickAsObservable(), (Unit _) => Tuple.Create<Arealist, long>(this.sdArea, eventEndDate));
         }
 
         public void SetData(Arealist areaInfo)

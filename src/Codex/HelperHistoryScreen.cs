@@ -26,7 +26,7 @@ namespace Codex
 
 		#region implementation
 		
-		protected override IEnumerator BeforeInitializeScreen(UniRx.IObservable<UniRx.Unit> initialRequestDataAsObservable) {
+		protected override IEnumerator BeforeInitializeScreen(IObservable<UniRx.Unit> initialRequestDataAsObservable) {
 			// The history must be fetched first; SetHelperData reads the result from DATAPOOL.
 			yield return ObservableJRpc.GetHelperHistoryList().StartAsCoroutine();
 			yield return Observable.FromCoroutine(() => SetHelperData()).StartAsCoroutine();

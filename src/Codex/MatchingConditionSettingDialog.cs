@@ -201,7 +201,7 @@ namespace Codex
 		/// Each OK click closes the dialog and emits the live array, not a copy, so later clicks in
 		/// this dialog would change what subscribers hold.
 		/// </summary>
-		public UniRx.IObservable<int[]> onClickOkButtonAsObservable()
+		public IObservable<int[]> onClickOkButtonAsObservable()
 		{
 			return okButton.OnClickAsObservable().Select(_ =>
 			{

@@ -81,7 +81,7 @@ namespace Codex{
 			setConditionText();
 			// Opening this screen always sets the play style to joining another player's
 			// multiplayer room.
-			DATAPOOL.ROOT.matchSetting.playStyle = PlayStyle.Style_MultiJoin;
+			DATAPOOL.ROOT.matchSetting.playStyle = Matching.PlayStyle.Style_MultiJoin;
 			yield break;
 
 		}

@@ -1031,7 +1031,7 @@ namespace Codex
 		// システムテキスト
 		[SerializeField] private Text guardianSystemText;
 
-		protected override IEnumerator BeforeInitializeScreen(UniRx.IObservable<UniRx.Unit> initialRequestDataAsObservable)
+		protected override IEnumerator BeforeInitializeScreen(IObservable<UniRx.Unit> initialRequestDataAsObservable)
 		{
 			this.closeButton.OnClickAsObservable().Subscribe((UniRx.Unit _) =>{
 				SingletonBase<ScreenManager>.Instance.CloseDialog();

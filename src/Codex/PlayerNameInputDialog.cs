@@ -17,7 +17,7 @@ namespace Codex
         TouchScreenKeyboard keyboard;
         string playerName = string.Empty;
 
-        protected override IEnumerator BeforeInitializeScreen(UniRx.IObservable<UniRx.Unit> initialRequestDataAsObservable)
+        protected override IEnumerator BeforeInitializeScreen(IObservable<UniRx.Unit> initialRequestDataAsObservable)
         {
             // Everything is set up once the initial request data arrives, and each subscription is
             // tied to this GameObject's lifetime.

@@ -38,7 +38,7 @@ namespace Codex
 		}
 
 		/// 未解放時のダイアログ表示
-		public static UniRx.IObservable<UniRx.Unit> LockDialog(this playerskill_t self, int sid, int step = 1)
+		public static IObservable<UniRx.Unit> LockDialog(this playerskill_t self, int sid, int step = 1)
 		{
 			// If no static row matches the step, sd is null and building the dialog arguments
 			// throws.

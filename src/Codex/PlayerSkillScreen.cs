@@ -21,7 +21,7 @@ namespace Codex
 		[SerializeField]
 		private IntReactiveProperty skillPoint = new IntReactiveProperty();
 
-		protected override IEnumerator BeforeInitializeScreen(UniRx.IObservable<Unit> initialRequestDataAsObservable)
+		protected override IEnumerator BeforeInitializeScreen(IObservable<Unit> initialRequestDataAsObservable)
 		{
 
 			// Player skill data is fetched only once; later visits reuse the cached value.

@@ -438,7 +438,7 @@ namespace Codex
 		///
 		/// </summary>
 
-		public UniRx.IObservable<GameObject> PushScreen(int screenKey, object arg = null, LoadSceneMode mode = LoadSceneMode.Single)
+		public IObservable<GameObject> PushScreen(int screenKey, object arg = null, LoadSceneMode mode = LoadSceneMode.Single)
 		{
 			this.screenMode = mode;
 			if (this.screenMode == LoadSceneMode.Additive)

@@ -60,7 +60,7 @@ public class SpeedClearView : Object2D
 	/// <summary>
 	/// SPカウント演出
 	/// </summary>
-	/// <returns>The <see cref="UniRx.IObservable"/>.</returns>
+	/// <returns>The <see cref="IObservable"/>.</returns>
 	/// <param name="addsp">Addsp.</param>
 	public IObservable<Unit> SpCountAddEffect(int addsp)
 	{

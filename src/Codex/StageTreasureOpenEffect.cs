@@ -24,7 +24,7 @@ namespace Codex
         /// Fills the box, reward sprite and count, then enables the animator so it plays; the
         /// returned stream completes after the first end-of-animation event.
         /// </summary>
-        public UniRx.IObservable<UniRx.Unit> PlayEffect(Datapool.Staticdata.CodexRewardData rewardData)
+        public IObservable<UniRx.Unit> PlayEffect(Datapool.Staticdata.CodexRewardData rewardData)
         {
             boxImage.sprite = rewardData.TreasureBox(true);
             reward.sprite = rewardData.Sprite();
@@ -38,7 +38,7 @@ namespace Codex
             return onAnimationComplete();
         }
 
-        UniRx.IObservable<UniRx.Unit> onAnimationComplete()
+        IObservable<UniRx.Unit> onAnimationComplete()
         {
             // FirstOrDefault makes the stream emit once and complete, so callers waiting on it
             // resume after a single animation end.

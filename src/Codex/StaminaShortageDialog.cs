@@ -28,7 +28,7 @@ namespace Codex
         [UnityEngine.SerializeField]
         Text Message;
 
-        protected override IEnumerator BeforeInitializeScreen(UniRx.IObservable<UniRx.Unit> initialRequestDataAsObservable)
+        protected override IEnumerator BeforeInitializeScreen(IObservable<UniRx.Unit> initialRequestDataAsObservable)
         {
             // Shop entry 11 supplies the coin cost shown here and charged in InitializeScreen, so
             // both read the same price.

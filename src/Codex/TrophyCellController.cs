@@ -40,7 +40,7 @@ namespace Codex
         /// <value>トロフィーの結果</value>
         trophy_t tropyData;
 
-        public UniRx.IObservable<Unit> CreateTrophyAsObservable(
+        public IObservable<Unit> CreateTrophyAsObservable(
             Datapool.Staticdata.Trophy data, trophy_t trophy, bool light = false)
         {
             return Observable.FromCoroutine(() => CreateTrophy(data, trophy, light));

@@ -24,7 +24,7 @@ namespace Codex
         [SerializeField]
         TrophyKiraAnimation kiraAnimation;
 
-        protected override IEnumerator BeforeInitializeScreen(UniRx.IObservable<UniRx.Unit> initialRequestDataAsObservable)
+        protected override IEnumerator BeforeInitializeScreen(IObservable<UniRx.Unit> initialRequestDataAsObservable)
         {
             // Argument is expected to be a Trophy; a different type leaves param null and the name
             // lookup below throws.

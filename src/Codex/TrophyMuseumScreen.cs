@@ -28,7 +28,7 @@ namespace  Codex
 		private Dictionary<int, GameObject> trophyViewDic = new Dictionary<int, GameObject>();
 		private Dictionary<int, GameObject> lightViewDic = new Dictionary<int, GameObject>();
 
-		protected override IEnumerator BeforeInitializeScreen(UniRx.IObservable<UniRx.Unit> initialRequestDataAsObservable)
+		protected override IEnumerator BeforeInitializeScreen(IObservable<UniRx.Unit> initialRequestDataAsObservable)
 		{
 			// Tabsリストのセットアップ
 			var tabs = SetUpTab ();

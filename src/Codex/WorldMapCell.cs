@@ -82,7 +82,7 @@ public class WorldMapCell : Object2D {
         yield return onAnimationComplete().StartAsCoroutine();
     }
 
-    UniRx.IObservable<Unit> onAnimationComplete()
+    IObservable<Unit> onAnimationComplete()
     {
         return _animeBase.onEndAnimation().AsUnitObservable().FirstOrDefault();
     }
@@ -90,7 +90,7 @@ public class WorldMapCell : Object2D {
     /// <summary>
     /// MapIdが入った
     /// </summary>
-    public UniRx.IObservable<int> OnClickAsObservable()
+    public IObservable<int> OnClickAsObservable()
     {
         // Emits the map ID for one click only.
         return _selfButton.OnClickAsObservableOnce().Select(_ => mapId);
