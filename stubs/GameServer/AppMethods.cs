@@ -1,0 +1,307 @@
+// Stand-in for the game server: the app server's JSON-RPC methods (RequestApp) that boot, login and
+// the first home call. Each reply is computed from the call, the player's state and the tables.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public sealed class AppMethods
+    {
+        private static readonly string[] ItemLists = { "item_gear", "item_guardian", "item_stone", "item_ticket" };
+
+        private readonly GameState state;
+        private readonly Dictionary<string, Func<RpcParams, JObject>> table;
+
+        public IReadOnlyDictionary<string, Func<RpcParams, JObject>> Table => table;
+
+        public AppMethods(GameState state)
+        {
+            this.state = state;
+            table = new Dictionary<string, Func<RpcParams, JObject>>
+            {
+                ["staticdata/enumerate"] = StaticdataEnumerate,
+                ["session/gamestatus"] = _ => new JObject { ["maintenance"] = state.Server["maintenance"].DeepClone() },
+                ["session/bridge/nativetoken"] = NativeToken,
+                ["session/bridge/bridgelogin"] = BridgeLogin,
+                ["session/createuserdata"] = CreateUserData,
+                ["session/login"] = Login,
+                ["player/peopleget"] = _ => new JObject { ["people_get"] = state.Player["people_get"].DeepClone(), ["uselimit"] = state.Player["uselimit"].DeepClone() },
+                ["player/setpush"] = SetPush,
+                ["player/registreward"] = RegistReward,
+                ["map/enumerate"] = _ => new JObject { ["map"] = state.List("map") },
+                ["quest/enumerate"] = _ => new JObject { ["quest_receive"] = state.List("quest_receive"), ["quest_clear"] = state.Player["quest_clear"].DeepClone(), ["userdata"] = state.Userdata() },
+                ["gear/enumerate"] = _ => new JObject { ["gear"] = state.List("gear"), ["userdata"] = state.Userdata() },
+                ["guardian/enumerate"] = _ => new JObject { ["guardian"] = state.List("guardian"), ["userdata"] = state.Userdata() },
+                ["item/enumerate"] = ItemEnumerate,
+                ["player/skill_enumerate"] = _ => new JObject { ["playerskill"] = state.Player["playerskill"].DeepClone(), ["userdata"] = state.Userdata() },
+                ["present/enumerate"] = PresentEnumerate,
+                ["info/enumerate"] = InfoEnumerate,
+                ["trophy/enumerate"] = TrophyEnumerate,
+            };
+        }
+
+        /// <summary>
+        /// params: the table names wanted (none = every table the server holds). The result carries
+        /// dataver, the maintenance status and each table held under its DATAPOOL member name; a name
+        /// the server holds no table for is left out, so the client's copy is kept.
+        /// </summary>
+        private JObject StaticdataEnumerate(RpcParams p)
+        {
+            var result = new JObject
+            {
+                ["dataver"] = state.Server["dataver"].DeepClone(),
+                ["maintenance"] = state.Server["maintenance"].DeepClone(),
+            };
+            var names = p.Count == 0 ? state.TableNames.ToList() : p.Strings().ToList();
+            foreach (string name in names)
+            {
+                if (name == null) throw RpcError.BadParams();
+                if (state.TableNames.Contains(name))
+                    result[GameState.ReplyMember(name)] = state.Table(name).DeepClone();
+            }
+            return result;
+        }
+
+        private JObject NativeToken(RpcParams p)
+        {
+            state.NativeToken = state.NewId("nt");
+            return new JObject
+            {
+                ["nativetoken"] = new JObject
+                {
+                    ["responseBody"] = new JObject { ["nativeToken"] = state.NativeToken },
+                    ["statusCode"] = 200,
+                },
+            };
+        }
+
+        /// <summary>params: [nativeSessionId, hikitugistatus]. Opens a new session for the one player.</summary>
+        private JObject BridgeLogin(RpcParams p)
+        {
+            if (p.Count < 2) throw RpcError.BadParams();
+            p.Int(1);
+            state.Sid = state.NewId("sid");
+            return new JObject { ["uid"] = state.Uid, ["sid"] = state.Sid };
+        }
+
+        private JObject CreateUserData(RpcParams p)
+        {
+            CheckSession(p.Str(0));
+            return new JObject { ["uid"] = state.Uid };
+        }
+
+        /// <summary>
+        /// params: [sid] at login, or none for the later login-bonus check within the session.
+        /// </summary>
+        private JObject Login(RpcParams p)
+        {
+            if (p.Count > 0) CheckSession(p.Str(0));
+            else if (state.Sid == null) throw RpcError.Game("rc_session_error");
+            long now = state.Now;
+            var ud = (JObject)state.Player["userdata"];
+            ud["login_stamp"] = now;
+            var friendPoints = CollectHelperPoints(now);
+            return new JObject
+            {
+                ["battle_resume"] = state.Player["battle_resume"].DeepClone(),
+                ["notice_friend_request"] = state.List("friend_receive").Count,
+                ["helper_friendpoint_get"] = friendPoints,
+                ["loginbonus_get"] = LoginBonuses(now),
+                ["matchSetting"] = state.Player["matchSetting"].DeepClone(),
+                ["userdata"] = state.Userdata(),
+                ["people_get"] = state.Player["people_get"].DeepClone(),
+            };
+        }
+
+        private void CheckSession(string sid)
+        {
+            if (string.IsNullOrEmpty(sid) || sid != state.Sid) throw RpcError.Game("rc_session_error");
+        }
+
+        /// <summary>
+        /// Friend points for the helpers lent since the last collection: Helper_friendpoint row 1 is
+        /// the points per lend to a friend, row 2 per lend to anyone else.
+        /// </summary>
+        private JObject CollectHelperPoints(long now)
+        {
+            long since = (long?)state.Player["helper_friendpoint_stamp"] ?? 0;
+            var lends = state.List("helper_lend_history").Where(h => (long?)h["stamp"] > since).ToList();
+            int friends = lends.Count(h => (int?)h["is_friend"] == 1);
+            int others = lends.Count - friends;
+            int point = friends * HelperPoint(1) + others * HelperPoint(2);
+            var ud = (JObject)state.Player["userdata"];
+            ud["friend_point"] = (int)ud["friend_point"] + point;
+            state.Player["helper_friendpoint_stamp"] = now;
+            return new JObject { ["friend_num"] = friends, ["other_num"] = others, ["point"] = point, ["stamp"] = now };
+        }
+
+        private int HelperPoint(int id) => (int?)state.Row("Helper_friendpoint", id)?["point"] ?? 0;
+
+        /// <summary>
+        /// One step of each login-bonus campaign (Loginbonus_group, rewards from its
+        /// Loginbonus_catalog_dict tab) per UTC day; the rewards go to the present box.
+        /// </summary>
+        private JArray LoginBonuses(long now)
+        {
+            var result = new JArray();
+            long today = now / 86400;
+            var progress = (JObject)(state.Player["loginbonus"] ??= new JObject());
+            foreach (var group in state.Table("Loginbonus_group").Properties().Select(g => (JObject)g.Value))
+            {
+                if (!TimeActive((int)group["tm_id"], now)) continue;
+                string id = (string)group["ID"];
+                var mine = (JObject)(progress[id] ??= new JObject { ["days"] = 0, ["day"] = 0 });
+                if ((long)mine["day"] == today) continue;
+                var tab = state.Table("Loginbonus_catalog_dict")[(string)group["catalog_tab"]] as JObject;
+                if (tab == null) continue;
+                int days = (int)mine["days"] + 1;
+                if (tab[days.ToString()] == null)
+                {
+                    if ((int)group["is_loop"] != 1) continue;
+                    days = 1;
+                }
+                var step = (JObject)tab[days.ToString()];
+                mine["days"] = days;
+                mine["day"] = today;
+                var rewards = new JArray();
+                foreach (var r in step["reward"] ?? new JArray())
+                {
+                    var reward = new JObject { ["item_type"] = r["type"], ["item_id"] = r["id"], ["item_num"] = r["num"] };
+                    rewards.Add(reward);
+                    AddPresent(reward, new JObject { ["id"] = group["ID"], ["t"] = 1, ["opt"] = days.ToString() }, now);
+                }
+                result.Add(new JObject { ["bonus_id"] = group["ID"], ["days"] = days, ["pos"] = days, ["rewards"] = rewards });
+            }
+            return result;
+        }
+
+        /// <summary>tm_id 0 is always on; otherwise one of the Timemanagement windows holds now.</summary>
+        private bool TimeActive(int tmId, long now)
+        {
+            if (tmId == 0) return true;
+            var tm = state.Row("Timemanagement", tmId);
+            if (tm == null) return false;
+            var begins = tm["tm_begin"].Select(t => (long)t).ToList();
+            var ends = tm["tm_end"].Select(t => (long)t).ToList();
+            return begins.Where((b, i) => b <= now && i < ends.Count && now < ends[i]).Any();
+        }
+
+        private void AddPresent(JObject item, JObject cause, long now)
+        {
+            var box = (JArray)(state.Player["presentbox"] ??= new JArray());
+            box.Add(new JObject
+            {
+                ["box_id"] = state.NewId("pb"),
+                ["uid"] = state.Uid,
+                ["item_type"] = item["item_type"],
+                ["item_id"] = item["item_id"],
+                ["item_num"] = item["item_num"],
+                ["cause_type"] = cause["t"],
+                ["cause"] = cause,
+                ["is_get"] = 0,
+                ["is_open"] = 0,
+                ["stamp"] = now,
+                ["limit_stamp"] = 0,
+            });
+        }
+
+        private JObject SetPush(RpcParams p)
+        {
+            string token = p.Str(0);
+            if (token == null) throw RpcError.BadParams();
+            state.Player["people_get"]["androidRegistrationId"] = token;
+            return new JObject();
+        }
+
+        /// <summary>
+        /// The account-link reward, once: server.json's registreward items go to the present box.
+        /// </summary>
+        private JObject RegistReward(RpcParams p)
+        {
+            var ud = (JObject)state.Player["userdata"];
+            if ((long)ud["registreward_stamp"] != 0) throw RpcError.Game("rc_already_received");
+            long now = state.Now;
+            ud["registreward_stamp"] = now;
+            var rewards = new JArray();
+            foreach (var r in state.Server["registreward"])
+            {
+                rewards.Add(new JObject { ["big"] = 0, ["type"] = r["type"], ["id"] = r["id"], ["num"] = r["num"] });
+                AddPresent(new JObject { ["item_type"] = r["type"], ["item_id"] = r["id"], ["item_num"] = r["num"] },
+                    new JObject { ["id"] = -1, ["t"] = 0, ["opt"] = "", ["jp"] = r["jp"], ["en"] = r["en"] }, now);
+            }
+            return new JObject { ["userdata"] = state.Userdata(), ["people_get"] = state.Player["people_get"].DeepClone(), ["reward"] = rewards };
+        }
+
+        /// <summary>params: the item lists wanted (item_gear, item_guardian, item_stone, item_ticket); none = all.</summary>
+        private JObject ItemEnumerate(RpcParams p)
+        {
+            var names = p.Count == 0 ? ItemLists : p.Strings().ToArray();
+            var result = new JObject();
+            foreach (string name in names)
+            {
+                if (!ItemLists.Contains(name)) throw RpcError.BadParams();
+                result[name] = state.List(name);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The present box: unread = not yet taken, history = taken; is_expire is set once the box's
+        /// limit_stamp (0 = none) has passed. params: box ids to restrict it to, or none.
+        /// </summary>
+        private JObject PresentEnumerate(RpcParams p)
+        {
+            long now = state.Now;
+            var wanted = p.Count == 0 ? null : new HashSet<string>(p.Strings());
+            var unread = new JArray();
+            var history = new JArray();
+            foreach (JObject box in state.List("presentbox"))
+            {
+                if (wanted != null && !wanted.Contains((string)box["box_id"])) continue;
+                long limit = (long?)box["limit_stamp"] ?? 0;
+                box.Remove("limit_stamp");
+                box["is_expire"] = limit != 0 && limit < now ? 1 : 0;
+                ((int)box["is_get"] == 0 ? unread : history).Add(box);
+            }
+            return new JObject { ["presentbox_enum"] = new JObject { ["unread"] = unread, ["history"] = history } };
+        }
+
+        /// <summary>params: [startIndex]. The notices of server.json whose startAt..endAt holds now.</summary>
+        private JObject InfoEnumerate(RpcParams p)
+        {
+            int start = p.Count == 0 ? 0 : p.Int(0);
+            var now = DateTimeOffset.FromUnixTimeSeconds(state.Now);
+            var live = state.Server["notices"]
+                .Where(n => DateTimeOffset.Parse((string)n["startAt"], CultureInfo.InvariantCulture) <= now
+                         && now < DateTimeOffset.Parse((string)n["endAt"], CultureInfo.InvariantCulture))
+                .ToList();
+            int perPage = (int)state.Server["notices_per_page"];
+            return new JObject
+            {
+                ["information_get"] = new JObject
+                {
+                    ["statusCode"] = 200,
+                    ["url"] = "",
+                    ["responseBody"] = new JObject
+                    {
+                        ["entry"] = new JArray(live.Skip(start).Take(perPage).Select(n => n.DeepClone())),
+                        ["startIndex"] = start,
+                        ["itemsPerPage"] = perPage,
+                        ["totalResults"] = live.Count,
+                    },
+                },
+            };
+        }
+
+        /// <summary>The player's trophies, for the trophies the Trophy table defines.</summary>
+        private JObject TrophyEnumerate(RpcParams p)
+        {
+            var defined = state.Table("Trophy");
+            var mine = state.List("trophy").Where(t => defined[(string)t["trophy_id"]] != null);
+            return new JObject { ["trophy"] = new JArray(mine) };
+        }
+    }
+}

@@ -1,0 +1,98 @@
+// Stand-in for the game server: the HTTP host. Routes by path only (the host name is ignored, so
+// requests that reach it through http_proxy with an absolute URI for the game's fixed host work too).
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
+
+namespace GameServer
+{
+    public sealed class GameServerHost : IDisposable
+    {
+        public const string AppPath = "/app";
+        public const string BattlePath = "/battle";
+
+        private readonly WebApplication app;
+
+        public int Port { get; }
+        public string BaseUrl => "http://127.0.0.1:" + Port;
+        public GameState State { get; }
+
+        private GameServerHost(WebApplication app, GameState state, int port)
+        {
+            this.app = app;
+            State = state;
+            Port = port;
+        }
+
+        /// <summary>Starts listening on 127.0.0.1:port (0 picks a free port, see Port).</summary>
+        public static GameServerHost Start(int port, string dataDir)
+        {
+            var state = new GameState(dataDir);
+            var appRpc = new JsonRpcEndpoint("app", new AppMethods(state).Table, state);
+            var battleRpc = new JsonRpcEndpoint("battle", new BattleMethods(state).Table, state);
+
+            var builder = WebApplication.CreateSlimBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
+            var web = builder.Build();
+            web.Run(ctx => Route(ctx, appRpc, battleRpc));
+            web.StartAsync().GetAwaiter().GetResult();
+
+            var address = web.Services.GetService(typeof(Microsoft.AspNetCore.Hosting.Server.IServer)) is Microsoft.AspNetCore.Hosting.Server.IServer s
+                ? s.Features.Get<IServerAddressesFeature>().Addresses.First() : null;
+            int chosen = new Uri(address).Port;
+            return new GameServerHost(web, state, chosen);
+        }
+
+        private static async Task Route(HttpContext ctx, JsonRpcEndpoint appRpc, JsonRpcEndpoint battleRpc)
+        {
+            string path = ctx.Request.Path.Value ?? "/";
+            int localPort = ctx.Connection.LocalPort;
+            if (HttpMethods.IsGet(ctx.Request.Method) && path.EndsWith("/version.json", StringComparison.Ordinal))
+            {
+                string body = ServerList.Build("http://127.0.0.1:" + localPort, appRpc.State);
+                Console.WriteLine("GET " + path + " -> server list");
+                await Write(ctx, 200, body);
+                return;
+            }
+            if (HttpMethods.IsPost(ctx.Request.Method) && (path == AppPath || path == AppPath + "/"))
+            {
+                await Write(ctx, 200, appRpc.Handle(await ReadBody(ctx)));
+                return;
+            }
+            if (HttpMethods.IsPost(ctx.Request.Method) && (path == BattlePath || path == BattlePath + "/"))
+            {
+                await Write(ctx, 200, battleRpc.Handle(await ReadBody(ctx)));
+                return;
+            }
+            Console.WriteLine(ctx.Request.Method + " " + path + " -> 404");
+            await Write(ctx, 404, "{\"error\":\"not found\"}");
+        }
+
+        private static async Task<string> ReadBody(HttpContext ctx)
+        {
+            using var reader = new StreamReader(ctx.Request.Body);
+            return await reader.ReadToEndAsync();
+        }
+
+        private static Task Write(HttpContext ctx, int status, string json)
+        {
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = "application/json; charset=utf-8";
+            return ctx.Response.WriteAsync(json);
+        }
+
+        public void Dispose()
+        {
+            app.StopAsync().GetAwaiter().GetResult();
+            ((IDisposable)app).Dispose();
+        }
+    }
+}

@@ -1,0 +1,98 @@
+// Stand-in for the game server: everything it knows. The static tables (data/static/<Table>.json,
+// each a dictionary keyed by the row ID as text), the server settings (data/server.json) and one
+// player's state (data/player.json), kept in memory and changed only by the calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public sealed class GameState
+    {
+        /// <summary>
+        /// Tables whose DATAPOOL property of the same name is read-only: the reply carries them under
+        /// the settable property that backs it, so the client can deserialize a result into DATAPOOL.
+        /// </summary>
+        private static readonly Dictionary<string, string> SettableMember = new Dictionary<string, string>
+        {
+            ["Playername"] = "PlayerNames", ["Camerawork"] = "CameraWork", ["Enemygroup"] = "EnemyGroup",
+            ["Enemypattern"] = "EnemyPattern", ["Hiteffect"] = "HitEffect", ["Ability"] = "Abilities",
+            ["Player_guardian"] = "PlayerGuardians", ["Enemy_guardian"] = "EnemyGuardians",
+            ["Areainfo"] = "AreaInfo", ["Areawave"] = "AreaWave", ["Item"] = "Items",
+            ["Model3dbgcolorcurrection"] = "BgColorCurrection", ["Model3dguardianaction"] = "GuardianAction",
+        };
+
+        private readonly Dictionary<string, JObject> tables = new Dictionary<string, JObject>();
+        private int serial;
+
+        public JObject Server { get; }
+        public JObject Player { get; }
+        public string Sid { get; set; }
+        public string NativeToken { get; set; }
+
+        public GameState(string dataDir)
+        {
+            foreach (string file in Directory.GetFiles(Path.Combine(dataDir, "static"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                tables[Path.GetFileNameWithoutExtension(file)] = JObject.Parse(File.ReadAllText(file));
+            Server = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "server.json")));
+            Player = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "player.json")));
+        }
+
+        public long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+        public IEnumerable<string> TableNames => tables.Keys;
+
+        public static string ReplyMember(string table) => SettableMember.TryGetValue(table, out var m) ? m : table;
+
+        /// <summary>The whole table, or an empty one when the server has no rows for that name.</summary>
+        public JObject Table(string name) => tables.TryGetValue(name, out var t) ? t : new JObject();
+
+        public JObject Row(string table, int id) => Table(table)[id.ToString()] as JObject;
+
+        /// <summary>A new id for a session, token or owned object.</summary>
+        public string NewId(string prefix)
+        {
+            serial++;
+            return prefix + Now.ToString("x") + serial.ToString("x4");
+        }
+
+        public string Uid => (string)Player["userdata"]["uid"];
+
+        /// <summary>
+        /// The player's userdata as of now: stamina recovers one point per interval up to the rank's
+        /// maximum (Playerrank.stamina_max), and ap.nowtime carries the server time.
+        /// </summary>
+        public JObject Userdata()
+        {
+            var ud = (JObject)Player["userdata"];
+            var ap = (JObject)ud["ap"];
+            long now = Now;
+            var rank = Row("Playerrank", (int)ud["rank"]);
+            int max = rank != null ? (int)rank["stamina_max"] : (int)ap["maximum"];
+            int interval = (int)ap["interval"];
+            long stamp = (long?)Player["ap_stamp"] ?? now;
+            int current = (int)ap["current"];
+            if (current >= max)
+            {
+                stamp = now;
+            }
+            else
+            {
+                long gained = (now - stamp) / interval;
+                current = (int)Math.Min(max, current + gained);
+                stamp = current >= max ? now : stamp + gained * interval;
+            }
+            ap["current"] = current;
+            ap["maximum"] = max;
+            ap["nowtime"] = now;
+            ap["timeleft"] = current >= max ? interval : (int)(interval - (now - stamp));
+            Player["ap_stamp"] = stamp;
+            return (JObject)ud.DeepClone();
+        }
+
+        /// <summary>A copy of a player list (guardian, gear, item_stone…), empty when absent.</summary>
+        public JArray List(string name) => (JArray)(Player[name] ?? new JArray()).DeepClone();
+    }
+}

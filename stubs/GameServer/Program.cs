@@ -1,0 +1,33 @@
+// Stand-in for the game server: the console entry point. Usage: GameServer [--port 5080] [--data DIR]
+using System;
+using System.IO;
+using System.Threading;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port = 5080;
+            string dataDir = Path.Combine(AppContext.BaseDirectory, "data");
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--port") port = int.Parse(args[i + 1]);
+                else if (args[i] == "--data") dataDir = args[i + 1];
+                else { Console.Error.WriteLine("usage: GameServer [--port N] [--data DIR]"); return 2; }
+            }
+
+            var stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();
+
+            using (var server = GameServerHost.Start(port, dataDir))
+            {
+                Console.WriteLine("GameServer listening on " + server.BaseUrl + " (data: " + dataDir + ")");
+                stop.Wait();
+            }
+            return 0;
+        }
+    }
+}
