@@ -142,7 +142,8 @@ namespace GameServer
 
         /// <summary>
         /// One step of each login-bonus campaign (Loginbonus_group, rewards from its
-        /// Loginbonus_catalog_dict tab) per UTC day; the rewards go to the present box.
+        /// Loginbonus_catalog_dict tab, keyed by the title-cased catalog_tab as PresentCell reads it)
+        /// per UTC day; the rewards go to the present box.
         /// </summary>
         private JArray LoginBonuses(long now)
         {
@@ -155,15 +156,18 @@ namespace GameServer
                 string id = (string)group["ID"];
                 var mine = (JObject)(progress[id] ??= new JObject { ["days"] = 0, ["day"] = 0 });
                 if ((long)mine["day"] == today) continue;
-                var tab = state.Table("Loginbonus_catalog_dict")[(string)group["catalog_tab"]] as JObject;
+                string tabKey = CultureInfo.InvariantCulture.TextInfo.ToTitleCase((string)group["catalog_tab"]);
+                var tab = state.Table("Loginbonus_catalog_dict")[tabKey] as JObject;
                 if (tab == null) continue;
                 int days = (int)mine["days"] + 1;
-                if (tab[days.ToString()] == null)
+                var step = CatalogDay(tab, days);
+                if (step == null)
                 {
                     if ((int)group["is_loop"] != 1) continue;
                     days = 1;
+                    step = CatalogDay(tab, days);
+                    if (step == null) continue;
                 }
-                var step = (JObject)tab[days.ToString()];
                 mine["days"] = days;
                 mine["day"] = today;
                 var rewards = new JArray();
@@ -177,6 +181,9 @@ namespace GameServer
             }
             return result;
         }
+
+        private static JObject CatalogDay(JObject tab, int days) =>
+            tab.Properties().Select(p => (JObject)p.Value).FirstOrDefault(r => (int)r["days"] == days);
 
         /// <summary>tm_id 0 is always on; otherwise one of the Timemanagement windows holds now.</summary>
         private bool TimeActive(int tmId, long now)

@@ -9,6 +9,8 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace GameServer
@@ -40,6 +42,7 @@ namespace GameServer
 
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
+            builder.Services.AddSingleton<IHostLifetime>(new QuietLifetime());
             builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
             var web = builder.Build();
             web.Run(ctx => Route(ctx, appRpc, battleRpc));
@@ -87,6 +90,13 @@ namespace GameServer
             ctx.Response.StatusCode = status;
             ctx.Response.ContentType = "application/json; charset=utf-8";
             return ctx.Response.WriteAsync(json);
+        }
+
+        /// <summary>No console or signal handling inside the host: whoever started it stops it.</summary>
+        private sealed class QuietLifetime : IHostLifetime
+        {
+            public Task WaitForStartAsync(System.Threading.CancellationToken token) => Task.CompletedTask;
+            public Task StopAsync(System.Threading.CancellationToken token) => Task.CompletedTask;
         }
 
         public void Dispose()

@@ -1,6 +1,7 @@
 // Stand-in for the game server: the console entry point. Usage: GameServer [--port 5080] [--data DIR]
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace GameServer
@@ -19,8 +20,8 @@ namespace GameServer
             }
 
             var stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();
+            using var onInt = PosixSignalRegistration.Create(PosixSignal.SIGINT, ctx => { ctx.Cancel = true; stop.Set(); });
+            using var onTerm = PosixSignalRegistration.Create(PosixSignal.SIGTERM, ctx => { ctx.Cancel = true; stop.Set(); });
 
             using (var server = GameServerHost.Start(port, dataDir))
             {
