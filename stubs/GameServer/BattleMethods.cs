@@ -9,13 +9,6 @@ namespace GameServer
 {
     public sealed class BattleMethods
     {
-        private readonly GameState state;
-
-        public BattleMethods(GameState state)
-        {
-            this.state = state;
-        }
-
         public IReadOnlyDictionary<string, Func<RpcParams, JObject>> Table { get; } = new Dictionary<string, Func<RpcParams, JObject>>();
     }
 }

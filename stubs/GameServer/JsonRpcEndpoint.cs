@@ -81,7 +81,7 @@ namespace GameServer
         public string Handle(string body)
         {
             JToken id = JValue.CreateNull();
-            string method = "?";
+            string method = null;
             JObject reply;
             try
             {
@@ -112,7 +112,7 @@ namespace GameServer
                     ["error"] = new JObject { ["code"] = e.Code, ["message"] = e.Message },
                     ["id"] = id,
                 };
-                Console.WriteLine("[" + name + "] " + method + " -> error " + e.Code + " " + e.Message);
+                Console.WriteLine("[" + name + "] " + (method ?? "?") + " -> error " + e.Code + " " + e.Message);
             }
             return reply.ToString(Formatting.None);
         }
