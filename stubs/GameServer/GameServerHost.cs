@@ -7,7 +7,6 @@ using System.Net;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -48,10 +47,7 @@ namespace GameServer
             web.Run(ctx => Route(ctx, appRpc, battleRpc));
             web.StartAsync().GetAwaiter().GetResult();
 
-            var address = web.Services.GetService(typeof(Microsoft.AspNetCore.Hosting.Server.IServer)) is Microsoft.AspNetCore.Hosting.Server.IServer s
-                ? s.Features.Get<IServerAddressesFeature>().Addresses.First() : null;
-            int chosen = new Uri(address).Port;
-            return new GameServerHost(web, state, chosen);
+            return new GameServerHost(web, state, new Uri(web.Urls.First()).Port);
         }
 
         private static async Task Route(HttpContext ctx, JsonRpcEndpoint appRpc, JsonRpcEndpoint battleRpc)
