@@ -15,7 +15,8 @@ namespace UnityEngine.UI
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public Text textComponent { get; set; }
+        // A serialized reference, as in the engine: a field a view builder can fill.
+        public Text textComponent;
         public Graphic placeholder { get; set; }
         public bool isFocused { get; private set; }
 
