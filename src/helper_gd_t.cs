@@ -1,5 +1,4 @@
 using Codex;
-using DATAPOOL;
 using Datapool.Staticdata;
 
 /// <summary>
@@ -39,7 +38,7 @@ public class helper_gd_t : IGuardian_t
 
     public Player_guardian Sdata()
     {
-        return DATAPOOL.DatapoolFinderEx.findById<Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, this.guardian_id);
+        return DatapoolFinderEx.findById<Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, this.guardian_id);
     }
 
     // 常に名前情報は存在する
