@@ -105,19 +105,13 @@ namespace DG.Tweening
         public static Tweener DOOffset(this Material material, Vector2 endValue, string property, float duration) =>
             Vec2(material, () => TextureOffset(material, property), v => SetTextureOffset(material, property, v), endValue, duration);
 
-        // A texture's offset, kept as Unity keeps it: the z and w of the "<name>_ST" vector.
-        static Vector2 TextureOffset(Material m, string property)
-        {
-            if (property == "_MainTex") return m.mainTextureOffset;
-            var st = m.GetVector(property + "_ST");
-            return new Vector2(st.z, st.w);
-        }
+        static Vector2 TextureOffset(Material m, string property) =>
+            property == "_MainTex" ? m.mainTextureOffset : m.GetTextureOffset(property);
 
         static void SetTextureOffset(Material m, string property, Vector2 offset)
         {
-            if (property == "_MainTex") { m.mainTextureOffset = offset; return; }
-            var st = m.GetVector(property + "_ST");
-            m.SetVector(property + "_ST", new Vector4(st.x, st.y, offset.x, offset.y));
+            if (property == "_MainTex") m.mainTextureOffset = offset;
+            else m.SetTextureOffset(property, offset);
         }
 
         static float Snap(float v, bool snapping) => snapping ? Mathf.Round(v) : v;
