@@ -97,7 +97,7 @@ public class DATAPOOL {
     public string name { get; set; }
     public result_code result_code { get; set; }
 	public maintenance_t maintenance { get; set; }
-	public userdata_t userdata { get; set; }
+	public Datapool.Staticdata.userdata_t userdata { get; set; }
     /// <summary>
     /// guardian and the other delta lists below are Lists. Their paired _change arrays are
     /// fixed-size arrays, and both kinds are replaced whole during a merge.

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Datapool.Staticdata;
-using DATAPOOL;
+using static DATAPOOL;
 using DG.Tweening;
 
 using UniRx;

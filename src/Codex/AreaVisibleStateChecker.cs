@@ -22,7 +22,7 @@ namespace Codex
         {
             List<MapAreaVisibleState> areaOpenState = new List<MapAreaVisibleState>();
 
-            Datapool.Staticdata.Maplist mapSd = Datapool.DATAPOOL.ROOT.Maplist.findById(mapId.ToString());
+            Datapool.Staticdata.Maplist mapSd = DATAPOOL.ROOT.Maplist.findById(mapId.ToString());
 
             if (mapSd == null)
             {
@@ -37,7 +37,7 @@ namespace Codex
                 // An area id of 0 is treated as an empty slot and skipped without a lookup.
                 if(sd_Id != 0)
                 {
-                    areaSd = Datapool.DATAPOOL.ROOT.Arealist.findById(mapSd.area_id[i].ToString());
+                    areaSd = DATAPOOL.ROOT.Arealist.findById(mapSd.area_id[i].ToString());
                 }
 
                 if(areaSd == null)
@@ -48,9 +48,9 @@ namespace Codex
                 // Player progress may be missing entirely; rootMap and rootArea then stay null and
                 // are passed on as null to IsClearedArea.
                 map_t rootMap = null;
-                if (Datapool.DATAPOOL.ROOT.map != null && Datapool.DATAPOOL.ROOT.map.Count > 0)
+                if (DATAPOOL.ROOT.map != null && DATAPOOL.ROOT.map.Count > 0)
                 {
-                    rootMap = Datapool.DATAPOOL.ROOT.map.FirstOrDefault(x => x.map_id == mapSd.ID);
+                    rootMap = DATAPOOL.ROOT.map.FirstOrDefault(x => x.map_id == mapSd.ID);
                 }
 
                 area_t rootArea = null;

@@ -375,8 +375,8 @@ namespace Codex
 
             //BGMループ
             var bgmName = !BattlePlayer.Instance.battleData.IsBossWave
-                ? Datapool.DatapoolFinderEx.findById<Datapool.Staticdata.Areainfo, int>(DATAPOOL.ROOT.Areainfo, BattlePlayer.Instance.battleData.StageId).normal_bgm
-                : Datapool.DatapoolFinderEx.findById<Datapool.Staticdata.Areainfo, int>(DATAPOOL.ROOT.Areainfo, BattlePlayer.Instance.battleData.StageId).boss_bgm;
+                ? DatapoolFinderEx.findById<Datapool.Staticdata.Areainfo, int>(DATAPOOL.ROOT.Areainfo, BattlePlayer.Instance.battleData.StageId).normal_bgm
+                : DatapoolFinderEx.findById<Datapool.Staticdata.Areainfo, int>(DATAPOOL.ROOT.Areainfo, BattlePlayer.Instance.battleData.StageId).boss_bgm;
             SingletonBase<BGMPlayer>.Instance.LoadLoop(bgmName)
                 .ToObservable()
                 .StartAsCoroutine((onNext) =>
@@ -819,7 +819,7 @@ namespace Codex
             yield return StartCoroutine(BattlePlayer.Instance.Controller3D.DestroyPlayerGuardians());
             yield return StartCoroutine(BattleResourceCache.Instance().DestroyAllPreCacheObjects());
 
-            var bgmData = Datapool.DatapoolFinderEx.findById<Datapool.Staticdata.Bgm, int>(DATAPOOL.ROOT.Bgm, 7);
+            var bgmData = DatapoolFinderEx.findById<Datapool.Staticdata.Bgm, int>(DATAPOOL.ROOT.Bgm, 7);
 
             yield return SingletonBase<BGMPlayer>.Instance.LoadLoop(bgmData.name)
                 .ToObservable()
@@ -1209,7 +1209,7 @@ namespace Codex
 
         IEnumerator PlayBattleBGM(BattleData battleData)
         {
-            var areaInfo = Datapool.DatapoolFinderEx.findById<Datapool.Staticdata.Areainfo, int>(DATAPOOL.ROOT.Areainfo, battleData.StageId);
+            var areaInfo = DatapoolFinderEx.findById<Datapool.Staticdata.Areainfo, int>(DATAPOOL.ROOT.Areainfo, battleData.StageId);
             var bgmId = !battleData.IsBossWave ? areaInfo.normal_bgm : areaInfo.boss_bgm;
             // areaInfo is read before this null check, so a null Areainfo table fails on the
             // lookup above and the check does not guard it.

@@ -5,12 +5,11 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Codex.CONSTPARAM;
 using UniRx;
 using Datapool.Staticdata;
 using TMPro;
 using DG.Tweening;
-using Codex.SpriteLoader;
+using static Codex.SpriteLoader;
 using Unity.Linq;
 using Codex;
 

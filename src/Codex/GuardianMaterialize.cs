@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using Datapool.Staticdata;
-using Sprite;
 using UnityEngine.SceneManagement;
 
 namespace Codex

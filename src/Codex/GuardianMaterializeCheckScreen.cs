@@ -8,7 +8,6 @@ using System.Linq;
 using UniRx;
 using Unity.Linq;
 using Datapool.Staticdata;
-using Sprite;
 using UniRx.Triggers;
 
 namespace Codex

@@ -6,7 +6,6 @@ using Global;
 using UniRx;
 using SimpleJSON;
 using Datapool.Staticdata;
-using Sprite;
 using System;
 using ZM;
 

@@ -3,7 +3,6 @@ using UniRx;
 using System;
 using SimpleJSON;
 using Datapool.Staticdata;
-using Sprite;
 using UniRx.Triggers;
 using UnityEngine;
 using System.Linq;

@@ -85,7 +85,7 @@ namespace Codex
 		public PlayerGuardianInfo(IGuardian_t g, int id)
 		{
 			if (g != null) {
-				this.sd = DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(Datapool.Staticdata.DATAPOOL.ROOT.Player_guardian, id);
+				this.sd = DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, id);
 				if (this.sd == null) {
 					CodexUtil.ELog(string.Format("ガーディアンID[{0}]は存在しません", id));
 				}
@@ -219,7 +219,7 @@ namespace Codex
 				if (this.sd.evo_id == 0) {
 					return this.sd.rarity == 5;
 				}
-				Player_guardian evoSd = DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(Datapool.Staticdata.DATAPOOL.ROOT.Player_guardian, this.sd.evo_id);
+				Player_guardian evoSd = DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, this.sd.evo_id);
 				if (evoSd == null) {
 					CodexUtil.ELog(string.Format("ID[{0}]のガーディアンに存在しない進化先IDが指定されています", this.sd.ID));
 					return this.sd.rarity == 5;
@@ -231,8 +231,8 @@ namespace Codex
 		// ガーディアンが固定かどうか
 		public bool isLock {
 			get {
-				if (this.gd as Datapool.guardian_t is guardian_t) {
-					var t = (Datapool.guardian_t)this.gd;
+				if (this.gd as guardian_t is guardian_t) {
+					var t = (guardian_t)this.gd;
 					return t.lock_flg == 1;
 				}
 				return false;
@@ -242,8 +242,8 @@ namespace Codex
 		// ガーディアンが主人公かどうか
 		public bool isSelection {
 			get {
-				if (this.gd as Datapool.guardian_t is guardian_t) {
-					var t = (Datapool.guardian_t)this.gd;
+				if (this.gd as guardian_t is guardian_t) {
+					var t = (guardian_t)this.gd;
 					return t.selection_flg == 1;
 				}
 				return false;
@@ -361,7 +361,7 @@ namespace Codex
 		{
 			// Returns null, not an empty array, when there are no gears. Null slots inside the
 			// array are dropped.
-			if (Gears.NullOrEmpty<Datapool.guardian_gear_t>()) {
+			if (Gears.NullOrEmpty<guardian_gear_t>()) {
 				return null;
 			}
 			return
@@ -582,7 +582,7 @@ namespace Codex
 		{
 			return from p in this.sd.passive
 				where p > 0
-				select DatapoolFinderEx.findById<Datapool.Staticdata.Ability, int>(Datapool.Staticdata.DATAPOOL.ROOT.Ability, p);
+				select DatapoolFinderEx.findById<Datapool.Staticdata.Ability, int>(DATAPOOL.ROOT.Ability, p);
 		}
 
 		public Datapool.Staticdata.Ability ExAbility {
@@ -783,8 +783,8 @@ namespace Codex
 		// ガーディアンの雇用日時
 		public int bornStamp {
 			get {
-				if (this.gd as Datapool.guardian_t is guardian_t) {
-					var t = (Datapool.guardian_t)this.gd;
+				if (this.gd as guardian_t is guardian_t) {
+					var t = (guardian_t)this.gd;
 					return t.born_stamp;
 				}
 				return 0;

@@ -1,5 +1,5 @@
 using Codex.Home;
-using DATAPOOL;
+using static DATAPOOL;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -32,7 +32,7 @@ public class cache_gd_t : Codex.IGuardian_t
 	/// <summary>
 	/// Looks up the static master row by guardian_id on every call; the result is not stored.
 	/// </summary>
-	public Datapool.Staticdata.Player_guardian  Sdata() { return DATAPOOL.DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, this.guardian_id); }
+	public Datapool.Staticdata.Player_guardian  Sdata() { return DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, this.guardian_id); }
 
 	// 常に名前情報は存在する
 	public string  Name()            { return string.IsNullOrEmpty(name) ? Sdata().name : name; }
@@ -75,7 +75,7 @@ namespace Codex
 		public string Uid() { return "gacha_uid"; }
 		public string UniqueId() { return "gacha_unique"; }
 
-		public Datapool.Staticdata.Player_guardian  Sdata() { return DATAPOOL.DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, this.guardian_id); }
+		public Datapool.Staticdata.Player_guardian  Sdata() { return DatapoolFinderEx.findById<Datapool.Staticdata.Player_guardian, int>(DATAPOOL.ROOT.Player_guardian, this.guardian_id); }
 
 		// 常に名前情報は存在する
 		public string Name() { return Sdata().name; }

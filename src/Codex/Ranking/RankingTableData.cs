@@ -1,5 +1,5 @@
 using System;
-using DATAPOOL;
+using static DATAPOOL;
 namespace Codex.Ranking
 {
     [Serializable]

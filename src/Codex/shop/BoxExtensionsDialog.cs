@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Datapool;
 using Datapool.Staticdata;
-using DatapoolFinderEx;
+using static DatapoolFinderEx;
 namespace Codex.shop
 {
 	public class BoxExtensionsDialog : ScreenBase
