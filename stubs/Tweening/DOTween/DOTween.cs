@@ -22,10 +22,14 @@ namespace DG.Tweening
 
         internal static void Remove(Tween t) => running.Remove(t);
 
+        // A callback that throws is logged, as DOTween's safe mode does; the other tweens go on.
         internal static void Update(float deltaTime, float unscaledDeltaTime)
         {
             foreach (var t in running.ToArray())
-                t.Tick(t.isIndependentUpdate ? unscaledDeltaTime : deltaTime);
+            {
+                try { t.Tick(t.isIndependentUpdate ? unscaledDeltaTime : deltaTime); }
+                catch (Exception e) { UnityEngine.Debug.LogException(e); }
+            }
         }
 
         public static Sequence Sequence() => new Sequence();

@@ -11,13 +11,15 @@ public static partial class LeanTween
 {
     static readonly List<LTDescr> running = new List<LTDescr>();
 
+    // A tween whose object was destroyed ends; a callback that throws is logged and the others go on.
     internal static void Update(float deltaTime, float unscaledDeltaTime)
     {
         foreach (var d in running.ToArray())
         {
             if (d.done) continue;
             if (!ReferenceEquals(d.target, null) && d.target == null) { d.done = true; continue; }
-            if (!d.Update(d.ignoreTimeScale ? unscaledDeltaTime : deltaTime)) d.done = true;
+            try { if (!d.Update(d.ignoreTimeScale ? unscaledDeltaTime : deltaTime)) d.done = true; }
+            catch (Exception e) { Debug.LogException(e); }
         }
         running.RemoveAll(d => d.done);
     }
