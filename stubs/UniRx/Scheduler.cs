@@ -18,6 +18,8 @@ namespace UniRx
     public sealed class MainThreadScheduler : IScheduler
     {
         static readonly DateTimeOffset Epoch = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
+        // The clock is a float sum of frame steps; work due within this of a frame's time runs in it.
+        static readonly TimeSpan Tolerance = TimeSpan.FromMilliseconds(1);
 
         readonly bool ignoreTimeScale;
         readonly List<Item> queue = new List<Item>();
@@ -51,7 +53,7 @@ namespace UniRx
         {
             if (Time.frameCount < lastFrame) queue.Clear(); // the engine was reset
             lastFrame = Time.frameCount;
-            var now = Now;
+            var now = Now + Tolerance;
             var limit = nextId;
             while (true)
             {
