@@ -1,0 +1,134 @@
+// The first scene, as the engine would load it: the root objects and the scripts each carries, named
+// as a scene file names them. Every object is created inactive and its serialized fields are filled by
+// the engine's view rule (ViewBuilder, with src/Resources/views.json); then the scene-level references
+// are set and the objects are activated in order, so every script exists before any Awake runs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class FirstScene
+    {
+        // Root objects in activation order: ScreenManager before ApplicationManager (whose Awake finds
+        // and hides it), SoundLoader before SePlayer (whose Awake calls it).
+        static readonly (string name, string[] scripts)[] Roots =
+        {
+            ("DefaultCamera", new[] { "Camera" }),
+            ("EventSystem", new[] { "EventSystem" }),
+            ("ScreenManager", new[] { "ScreenManager" }),
+            ("SoundLoader", new[] { "SoundLoader" }),
+            ("SePlayer", new[] { "SePlayer" }),
+            ("BGMPlayer", new[] { "BGMPlayer" }),
+            ("VoicePlayer", new[] { "VoicePlayer" }),
+            ("MoviePlayer", new[] { "MoviePlayer" }),
+            ("TutorialController", new[] { "TutorialController" }),
+            ("ADVController", new[] { "ADVController" }),
+            ("StaminaManager", new[] { "StaminaManager" }),
+            ("DebugInfo", new[] { "DebugInfo" }),
+            ("ErrorLogView", new[] { "ErrorLogView" }),
+            ("PhotonManager", new[] { "PhotonManager", "PunObservableTrigger" }),
+            ("AssetBundleDownloader", new[] { "AssetBundleDownloader" }),
+            ("FoxSDKManager", new[] { "FoxSDKManager" }),
+            ("FoxAnalyticsSession", new[] { "FoxAnalyticsSession" }),
+            ("ConnectionStateChecker", new[] { "ConnectionStateChecker" }),
+            ("ApplicationManager", new[] { "ApplicationManager" }),
+        };
+
+        static bool screenLineAdded;
+
+        // The scripts the scene names that the build lacks (each such object is still created, as the
+        // engine keeps an object whose script is missing).
+        public static List<string> MissingScripts { get; } = new List<string>();
+
+        // Builds the scene and activates it; the first frame then runs the Start methods.
+        public static void Build()
+        {
+            MissingScripts.Clear();
+            var objects = new List<GameObject>();
+            foreach (var (name, scripts) in Roots)
+            {
+                var go = new GameObject(name);
+                go.SetActive(false);
+                foreach (var script in scripts)
+                {
+                    var type = ViewBuilder.FindComponentType(script);
+                    if (type == null)
+                    {
+                        MissingScripts.Add(script);
+                        continue;
+                    }
+                    var component = go.GetComponent(type) ?? go.AddComponent(type);
+                    ViewBuilder.Fill(component);
+                }
+                objects.Add(go);
+            }
+            if (MissingScripts.Count > 0)
+                Debug.LogWarning("first scene: scripts missing from the build: " + string.Join(", ", MissingScripts));
+            SetSceneReferences(objects.Find(g => g.name == "ScreenManager"), objects.Find(g => g.name == "DefaultCamera"));
+            foreach (var go in objects) go.SetActive(true);
+        }
+
+        // What the view rule cannot know because it belongs to the scene: the screen manager draws with
+        // the scene's camera, and its background images sit in a holder of their own (the screen
+        // settings show and hide that holder) with a starting sprite.
+        static void SetSceneReferences(GameObject screenManager, GameObject camera)
+        {
+            var manager = screenManager.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == "ScreenManager");
+            if (manager == null) return;
+            manager.GetType().GetField("DefaultCamera")?.SetValue(manager, camera.GetComponent<Camera>());
+
+            var holder = new GameObject("Background", typeof(RectTransform));
+            holder.transform.SetParent(screenManager.transform, false);
+            holder.transform.SetSiblingIndex(0);
+            foreach (var name in new[] { "backgroundImage", "backgroundRawImage" })
+            {
+                var child = screenManager.transform.Find(name);
+                if (child != null) child.SetParent(holder.transform, false);
+            }
+            var image = holder.transform.Find("backgroundImage")?.GetComponent<Image>();
+            if (image != null) image.sprite = (Sprite)Resources.Placeholder(typeof(Sprite), "none");
+        }
+
+        // Adds the first line of the `screen` listing once: the current screen's class and its dialogs.
+        public static void AddScreenLine()
+        {
+            if (screenLineAdded) return;
+            screenLineAdded = true;
+            EngineCommands.AddScreenPart(10, WriteScreenLine);
+        }
+
+        // "screen: BootScreen" and, when dialogs are open, "dialogs: TermsDialog" (bottom to top),
+        // read from the ScreenManager.
+        public static void WriteScreenLine(TextWriter output)
+        {
+            var type = ViewBuilder.FindComponentType("ScreenManager");
+            var manager = type == null ? null : Object.FindObjectOfType(type);
+            if (manager == null)
+            {
+                output.WriteLine("screen: (no ScreenManager)");
+                return;
+            }
+            var current = type.GetProperty("CurrentScreen")?.GetValue(manager) as Object;
+            output.WriteLine("screen: " + (current == null ? "(none)" : current.GetType().Name));
+            var stack = type.GetField("dialogStack", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(manager) as IEnumerable;
+            var dialogs = stack == null ? new List<string>()
+                : stack.Cast<GameObject>().Where(d => d != null).Reverse().Select(ScreenClassOf).ToList();
+            if (dialogs.Count > 0) output.WriteLine("dialogs: " + string.Join(", ", dialogs));
+        }
+
+        // The class of the screen script an object carries (one deriving from ScreenBase), else its name.
+        static string ScreenClassOf(GameObject go)
+        {
+            foreach (var c in go.GetComponents<MonoBehaviour>())
+                for (var t = c.GetType(); t != null; t = t.BaseType)
+                    if (t.Name == "ScreenBase") return c.GetType().Name;
+            return go.name;
+        }
+    }
+}
