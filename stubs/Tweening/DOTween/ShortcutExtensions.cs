@@ -103,7 +103,16 @@ namespace DG.Tweening
             Float(material, () => material.GetFloat(property), f => material.SetFloat(property, f), endValue, duration);
 
         public static Tweener DOOffset(this Material material, Vector2 endValue, string property, float duration) =>
-            Vec2(material, () => material.GetTextureOffset(property), v => material.SetTextureOffset(property, v), endValue, duration);
+            Vec2(material, () => TextureOffset(material, property), v => SetTextureOffset(material, property, v), endValue, duration);
+
+        static Vector2 TextureOffset(Material m, string property) =>
+            property == "_MainTex" ? m.mainTextureOffset : m.GetTextureOffset(property);
+
+        static void SetTextureOffset(Material m, string property, Vector2 offset)
+        {
+            if (property == "_MainTex") m.mainTextureOffset = offset;
+            else m.SetTextureOffset(property, offset);
+        }
 
         static float Snap(float v, bool snapping) => snapping ? Mathf.Round(v) : v;
 
