@@ -13,6 +13,12 @@ namespace Codex
 	/// </summary>
 	public static class CodexUtil
 	{
+		/// <summary>Screen ids the shared code opens.</summary>
+		public static class SCREEN_ID
+		{
+			public const int MAP_SCREEN_ID = 15;
+		}
+
 		#region logging
 
 		public static void DLog(object message)
@@ -158,6 +164,11 @@ namespace Codex
 				return;
 			}
 			bar.fillAmount = max <= 0f ? 0f : Mathf.Clamp01(now / max);
+		}
+
+		public static void SetScale(Transform target, Vector3 scale)
+		{
+			target.localScale = scale;
 		}
 
 		public static void SetPositionX(RectTransform target, float x)

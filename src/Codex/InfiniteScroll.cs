@@ -52,7 +52,7 @@ namespace Codex
 			itemBase.gameObject.SetActive(false);
 			for (int i = 0; i < instantateItemCount; i++)
 			{
-				var item = Object.Instantiate(itemBase.gameObject).GetComponent<RectTransform>();
+				var item = UnityEngine.Object.Instantiate(itemBase.gameObject).GetComponent<RectTransform>();
 				item.SetParent(transform, false);
 				item.name = itemBase.name + i;
 				item.anchoredPosition = new Vector2(0f, -ItemScale * i);

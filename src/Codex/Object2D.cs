@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Codex
 {
@@ -8,7 +9,7 @@ namespace Codex
 	/// Base of the game's UI parts: a UIBehaviour with its RectTransform and CanvasGroup at hand.
 	/// Subclasses override Awake, the coroutine Start, OnEnable and OnDestroy.
 	/// </summary>
-	public class Object2D : UIBehaviour
+	public class Object2D : UIBehaviour, ISpriteUser
 	{
 		private RectTransform _rect;
 		public RectTransform rect
@@ -20,6 +21,13 @@ namespace Codex
 		public CanvasGroup canvasGroup
 		{
 			get { return _canvasGroup != null ? _canvasGroup : (_canvasGroup = gameObject.SafeAddComponent<CanvasGroup>()); }
+		}
+
+		private Image _image;
+		/// <summary>The part's own Image.</summary>
+		public Image image
+		{
+			get { return _image != null ? _image : (_image = GetComponent<Image>()); }
 		}
 
 		protected virtual void Awake()
@@ -37,6 +45,11 @@ namespace Codex
 
 		protected override void OnDestroy()
 		{
+		}
+
+		public void SetActive(bool isActive)
+		{
+			gameObject.SetActive(isActive);
 		}
 
 		public bool GetActive()

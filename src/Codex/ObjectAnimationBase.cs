@@ -6,7 +6,7 @@ using UniRx;
 namespace Codex
 {
 	/// <summary>An object that plays one animation for a given value and reports its end.</summary>
-	public abstract class ObjectAnimationBase<T> : MonoBehaviour
+	public abstract class ObjectAnimationBase<T> : MonoBehaviour, ISpriteUser
 	{
 		protected abstract IEnumerator AnimationCore(T value);
 

@@ -16,7 +16,7 @@ namespace Codex
 	/// finished (when ScreenManager fires the subject it passed to PrepareAsync), then the show
 	/// animation and ViewDidAppear follow.
 	/// </summary>
-	public class ScreenBase : MonoBehaviour
+	public class ScreenBase : MonoBehaviour, ISpriteUser
 	{
 		/// <summary>What the caller handed to SetNextScreen/PushScreen/ShowDialog.</summary>
 		public object Argument;
@@ -221,7 +221,7 @@ namespace Codex
 		{
 			if (root3D != null)
 			{
-				root3D.Destroy();
+				UnityEngine.Object.Destroy(root3D);
 				root3D = null;
 			}
 		}
@@ -231,7 +231,7 @@ namespace Codex
 			OnClickMenuButton.OnCompleted();
 			if (root3D != null)
 			{
-				root3D.Destroy();
+				UnityEngine.Object.Destroy(root3D);
 				root3D = null;
 			}
 		}

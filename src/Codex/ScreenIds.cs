@@ -60,6 +60,34 @@ namespace Codex
 			MY_TEAMS = 49,
 			TOP_SCREEN = 76,
 		}
+
+		/// <summary>battle_resume.state: the kind of battle left unfinished at the last session.</summary>
+		public enum BattlePauseState
+		{
+			NONE = 0,
+			SINGLE_RESUME = 1,
+			MULTI_RESUME = 2,
+		}
 	}
 
+	public static class ScreenIndex
+	{
+		public const int GuardianDetail = 25;
+	}
+
+	public static class ScreenCategory
+	{
+		public const int GUARDIAN_DETAIL = 25;
+	}
+
+	public static class screen_name_enum
+	{
+		public const int GUARDIAN_GEAR = 85;
+	}
+
+	/// <summary>Ids of dialogs shown outside the screen table (an argument that is not 0 tells them apart).</summary>
+	public enum ScreenIdsAdditional
+	{
+		SERVICE_REFUND_ATTENTION_DIALOG = 1,
+	}
 }

@@ -67,14 +67,14 @@ namespace Codex
 				return;
 			}
 			transform.position = originPosition + new Vector3(
-				Random.Range(-intensity, intensity),
-				Random.Range(-intensity, intensity),
-				Random.Range(-intensity, intensity));
+				UnityEngine.Random.Range(-intensity, intensity),
+				UnityEngine.Random.Range(-intensity, intensity),
+				UnityEngine.Random.Range(-intensity, intensity));
 			transform.rotation = new Quaternion(
-				originRotation.x + Random.Range(-intensity, intensity) * 0.2f,
-				originRotation.y + Random.Range(-intensity, intensity) * 0.2f,
-				originRotation.z + Random.Range(-intensity, intensity) * 0.2f,
-				originRotation.w + Random.Range(-intensity, intensity) * 0.2f);
+				originRotation.x + UnityEngine.Random.Range(-intensity, intensity) * 0.2f,
+				originRotation.y + UnityEngine.Random.Range(-intensity, intensity) * 0.2f,
+				originRotation.z + UnityEngine.Random.Range(-intensity, intensity) * 0.2f,
+				originRotation.w + UnityEngine.Random.Range(-intensity, intensity) * 0.2f);
 			intensity -= decay;
 			if (intensity <= 0f)
 			{

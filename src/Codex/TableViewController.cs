@@ -43,7 +43,7 @@ namespace Codex
 			{
 				if (cell != null)
 				{
-					Object.Destroy(cell.gameObject);
+					UnityEngine.Object.Destroy(cell.gameObject);
 				}
 			}
 			cells.Clear();
@@ -51,7 +51,7 @@ namespace Codex
 			float top = 0f;
 			for (int i = 0; i < tableData.Count; i++)
 			{
-				var obj = Object.Instantiate(cellBase.gameObject) as GameObject;
+				var obj = UnityEngine.Object.Instantiate(cellBase.gameObject) as GameObject;
 				obj.transform.SetParent(content, false);
 				obj.SetActive(true);
 				var cell = obj.GetComponent<TableViewCell<T>>();

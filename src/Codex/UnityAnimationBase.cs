@@ -5,21 +5,18 @@ using UniRx;
 namespace Codex
 {
 	/// <summary>
-	/// Plays an Animator state and reports its end: either an animation event calls OnEndAnimation,
-	/// or the state's length (animationLength seconds) runs out.
+	/// Plays the Animator's states and reports each end with the clip that ended: when the playing
+	/// state has run through its clip (normalized time 1, for a state that does not loop) or when an
+	/// animation event calls OnEndAnimation.
 	/// </summary>
 	public class UnityAnimationBase : MonoBehaviour
 	{
 		[SerializeField]
 		private Animator _animator;
-		[SerializeField]
-		private string defaultState = string.Empty;
-		[SerializeField]
-		private float animationLength = 1f;
 
-		private readonly Subject<Unit> endAnimation = new Subject<Unit>();
-		private float elapsed;
+		private readonly Subject<AnimationClip> endAnimation = new Subject<AnimationClip>();
 		private bool playing;
+		private string playingState;
 
 		public Animator animator
 		{
@@ -28,25 +25,24 @@ namespace Codex
 
 		private void OnEnable()
 		{
-			elapsed = 0f;
 			playing = true;
 		}
 
 		private void Update()
 		{
-			if (!playing)
+			if (!playing || animator == null || !animator.enabled)
 			{
 				return;
 			}
-			elapsed += Time.deltaTime;
-			if (elapsed >= animationLength)
+			var state = animator.GetCurrentAnimatorStateInfo(0);
+			if (!state.loop && state.normalizedTime >= 1f)
 			{
 				OnEndAnimation();
 			}
 		}
 
-		/// <summary>Emits each time the playing animation ends.</summary>
-		public IObservable<Unit> onEndAnimation()
+		/// <summary>Emits the clip each time the playing animation ends.</summary>
+		public IObservable<AnimationClip> onEndAnimation()
 		{
 			return endAnimation.AsObservable();
 		}
@@ -59,32 +55,44 @@ namespace Codex
 				return;
 			}
 			playing = false;
-			endAnimation.OnNext(Unit.Default);
+			endAnimation.OnNext(CurrentClip());
+		}
+
+		private AnimationClip CurrentClip()
+		{
+			if (animator != null)
+			{
+				var clips = animator.GetCurrentAnimatorClipInfo(0);
+				if (clips.Length > 0 && clips[0].clip != null)
+				{
+					return clips[0].clip;
+				}
+			}
+			var clip = new AnimationClip();
+			clip.name = playingState ?? string.Empty;
+			return clip;
 		}
 
 		public void PlayAnim(string stateName)
 		{
+			playingState = stateName;
 			if (animator != null)
 			{
 				animator.enabled = true;
 				animator.Play(stateName, 0, 0f);
 			}
-			elapsed = 0f;
 			playing = true;
 		}
 
+		/// <summary>Plays the current state again from its start.</summary>
 		public void ReStart()
 		{
-			if (!string.IsNullOrEmpty(defaultState))
-			{
-				PlayAnim(defaultState);
-				return;
-			}
 			if (animator != null)
 			{
 				animator.enabled = true;
+				var state = animator.GetCurrentAnimatorStateInfo(0);
+				animator.Play(state.shortNameHash, 0, 0f);
 			}
-			elapsed = 0f;
 			playing = true;
 		}
 

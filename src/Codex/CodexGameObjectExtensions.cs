@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Codex
 {
 	/// <summary>The project's own helpers on engine objects.</summary>
-	public static class GameObjectExtensions
+	public static class CodexGameObjectExtensions
 	{
 		/// <summary>The component of type T on the object, added first if it has none.</summary>
 		public static T SafeAddComponent<T>(this GameObject self) where T : Component
