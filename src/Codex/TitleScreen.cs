@@ -5,21 +5,20 @@ using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 using Codex.Define;
+using Codex.Operation;
 
 namespace Codex
 {
     /// <summary>
     /// Title screen (screen 76, after BootScreen). A tap starts the game: on the first start the
     /// terms are accepted (TermsDialog) and a UUID is made; then a session is opened through the
-    /// bridge (native token, bridge login, and the user data for a new account), a new account
-    /// picks its first name (PlayerNameInputDialog), and the tips/download screen takes over.
-    /// When the boot could not fetch the server list, a tap boots again instead.
+    /// bridge (native token, bridge login, and the user data while the account has none yet), a new
+    /// account picks its first name (PlayerNameInputDialog), and the tips/download screen takes over.
+    /// When the boot could not fetch the server list, a tap boots again instead. The screen changes
+    /// are not tied to this screen's lifetime: the change destroys this screen on its way.
     /// </summary>
     public class TitleScreen : ScreenBase
     {
-        /// <summary>TipsDownloadScreen's screen id in Screensetting.</summary>
-        private const int TIPS_DOWNLOAD_SCREEN = 61;
-
         [SerializeField]
         private Button startButton;
 
@@ -40,12 +39,11 @@ namespace Codex
             if (TemporarilySaved.isInitializeError)
             {
                 TemporarilySaved.isInitializeError = false;
-                SetNextScreen((int)SCREEN_INDEX.QUIT).Subscribe().AddTo(this);
+                SetNextScreen((int)SCREEN_INDEX.QUIT).Subscribe();
                 yield break;
             }
 
-            bool newAccount = !PlayerPrefsData.hasAccount();
-            if (newAccount)
+            if (!PlayerPrefsData.hasAccount())
             {
                 TemporarilySaved.termstatus = -1;
                 yield return ShowDialogUntilClosed("TermsDialog");
@@ -55,9 +53,10 @@ namespace Codex
                     yield break;
                 }
                 PlayerPrefsData.CreateUUID();
-                PlayerPrefsData.CreatedUID = true;
             }
 
+            // CREATE_UID is set once the server holds the account's user data.
+            bool newAccount = !PlayerPrefsData.CreatedUID;
             bool opened = false;
             yield return OpenSession(newAccount).StartAsCoroutine(_ => opened = true, e => CodexUtil.ELog("TitleScreen session: " + e.Message));
             if (!opened)
@@ -68,9 +67,10 @@ namespace Codex
 
             if (newAccount)
             {
+                PlayerPrefsData.CreatedUID = true;
                 yield return ShowDialogUntilClosed("PlayerNameInputDialog");
             }
-            SetNextScreen(TIPS_DOWNLOAD_SCREEN).Subscribe().AddTo(this);
+            SetNextScreen((int)ASSET_NAMES.Screen.No.PREPARE).Subscribe();
         }
 
         /// <summary>
