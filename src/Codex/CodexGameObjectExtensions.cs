@@ -27,6 +27,15 @@ namespace Codex
 			return self != null && self.gameObject.activeSelf;
 		}
 
+		/// <summary>Moves the object to x in its parent's space.</summary>
+		public static Transform SetPositionX(this Transform self, float x)
+		{
+			var pos = self.localPosition;
+			pos.x = x;
+			self.localPosition = pos;
+			return self;
+		}
+
 		public static Transform SetScaleX(this Transform self, float x)
 		{
 			var scale = self.localScale;

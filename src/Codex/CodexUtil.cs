@@ -41,6 +41,11 @@ namespace Codex
 			UnityEngine.Debug.LogError(message);
 		}
 
+		public static void ELog(object message, Exception ex)
+		{
+			UnityEngine.Debug.LogError(message + " " + ex);
+		}
+
 		/// <summary>An error the developers want to see; logged as an error.</summary>
 		public static void DError(object message)
 		{

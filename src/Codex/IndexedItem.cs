@@ -99,11 +99,5 @@ namespace System.Linq
 		{
 			return source[UnityEngine.Random.Range(0, source.Length)];
 		}
-
-		/// <summary>True with the given chance in percent.</summary>
-		public static bool Percentage(this Random random, int percent)
-		{
-			return random.Next(100) < percent;
-		}
 	}
 }

@@ -250,9 +250,9 @@ namespace Codex
 			return ScreenManager.Instance.SetNextScreen(screenId, arg);
 		}
 
-		public IObservable<GameObject> ShowDialog(GameObject dialogRes, object arg = null)
+		public IObservable<GameObject> ShowDialog(GameObject dialogRes, object arg = null, bool closeDialog = false)
 		{
-			return ScreenManager.Instance.ShowDialog(dialogRes, arg);
+			return ScreenManager.Instance.ShowDialog(dialogRes, arg, closeDialog);
 		}
 
 		/// <summary>true blocks every touch on the screen, false lets them through again.</summary>
@@ -265,14 +265,26 @@ namespace Codex
 		/// <summary>Starts a coroutine that ends when the source completes (or fails).</summary>
 		public Coroutine StartCoroutineAsObservable<T>(IObservable<T> source)
 		{
-			return StartCoroutine(WaitObservable(source));
+			return StartCoroutine(WaitObservable(source, null));
 		}
 
-		private IEnumerator WaitObservable<T>(IObservable<T> source)
+		/// <summary>As above, handing each value to onNext.</summary>
+		public Coroutine StartCoroutineAsObservable<T>(IObservable<T> source, Action<T> onNext)
+		{
+			return StartCoroutine(WaitObservable(source, onNext));
+		}
+
+		private IEnumerator WaitObservable<T>(IObservable<T> source, Action<T> onNext)
 		{
 			bool done = false;
 			var subscription = source.Subscribe(
-				_ => { },
+				x =>
+				{
+					if (onNext != null)
+					{
+						onNext(x);
+					}
+				},
 				ex =>
 				{
 					CodexUtil.ELog(name + " : " + ex);

@@ -32,7 +32,7 @@ namespace Codex
 		}
 
 		/// <summary>Index of the period (tm_begin[i] &lt;= now &lt; tm_end[i]) running now, or -1.</summary>
-		public static int CheckEvent(Timemanagement timemanagement)
+		public static int CheckEvent(this Timemanagement timemanagement)
 		{
 			if (timemanagement == null || timemanagement.tm_begin == null || timemanagement.tm_end == null)
 			{
