@@ -19,9 +19,9 @@ namespace Codex
 		}
 
 		/// <summary>The object the cells live under.</summary>
-		public RectTransform content
+		public GameObject content
 		{
-			get { return scrollRect != null && scrollRect.content != null ? scrollRect.content : rect; }
+			get { return scrollRect != null && scrollRect.content != null ? scrollRect.content.gameObject : gameObject; }
 		}
 
 		protected override IEnumerator Start()
@@ -33,12 +33,12 @@ namespace Codex
 		/// <summary>Instantiates the cell under the content and returns it.</summary>
 		public GameObject AddCell(GameObject cellRes)
 		{
-			return content.gameObject.Add(cellRes, TransformCloneType.KeepOriginal);
+			return content.Add(cellRes, TransformCloneType.KeepOriginal);
 		}
 
 		public IEnumerable<GameObject> Children()
 		{
-			return content.gameObject.Children();
+			return content.Children();
 		}
 
 		/// <summary>Vertical position, 1 the top and 0 the bottom.</summary>
