@@ -157,6 +157,7 @@ public static class PhotonNetwork
         state = ClientState.Joining;
         Later(() =>
         {
+            if (state != ClientState.Joining) return;
             var found = rooms.Values.FirstOrDefault(r => r.open && r.visible && !r.IsFull);
             if (found != null) Enter(found, created: false);
             else Fail("OnPhotonRandomJoinFailed", 32760, "No match found");
@@ -164,6 +165,7 @@ public static class PhotonNetwork
         return true;
     }
 
+    // Answered on the next frame, unless the client left the server meanwhile.
     static bool Request(string operation, string roomName, RoomOptions options, bool canJoin, bool canCreate)
     {
         if (!ReadyForRoom(operation)) return false;
@@ -171,6 +173,7 @@ public static class PhotonNetwork
         state = ClientState.Joining;
         Later(() =>
         {
+            if (state != ClientState.Joining) return;
             rooms.TryGetValue(roomName ?? string.Empty, out var existing);
             if (existing == null && canCreate)
             {
@@ -189,7 +192,7 @@ public static class PhotonNetwork
 
     static bool ReadyForRoom(string operation)
     {
-        if (offline ? room == null : connectedAndReady && room == null && state != ClientState.Joining) return true;
+        if (offline ? room == null : connectedAndReady && room == null) return true;
         Debug.LogError(operation + " failed. Client is not on Master Server or not yet ready to call operations.");
         return false;
     }
