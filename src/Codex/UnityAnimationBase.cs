@@ -1,0 +1,109 @@
+using System;
+using UnityEngine;
+using UniRx;
+
+namespace Codex
+{
+	/// <summary>
+	/// Plays the Animator's states and reports each end with the clip that ended: when the playing
+	/// state has run through its clip (normalized time 1, for a state that does not loop) or when an
+	/// animation event calls OnEndAnimation.
+	/// </summary>
+	public class UnityAnimationBase : MonoBehaviour
+	{
+		[SerializeField]
+		private Animator _animator;
+
+		private readonly Subject<AnimationClip> endAnimation = new Subject<AnimationClip>();
+		private bool playing;
+		private string playingState;
+
+		public Animator animator
+		{
+			get { return _animator != null ? _animator : (_animator = GetComponent<Animator>()); }
+		}
+
+		private void OnEnable()
+		{
+			playing = true;
+		}
+
+		private void Update()
+		{
+			if (!playing || animator == null || !animator.enabled)
+			{
+				return;
+			}
+			var state = animator.GetCurrentAnimatorStateInfo(0);
+			if (!state.loop && state.normalizedTime >= 1f)
+			{
+				OnEndAnimation();
+			}
+		}
+
+		/// <summary>Emits the clip each time the playing animation ends.</summary>
+		public IObservable<AnimationClip> onEndAnimation()
+		{
+			return endAnimation.AsObservable();
+		}
+
+		/// <summary>Animation event at the end of a clip.</summary>
+		public void OnEndAnimation()
+		{
+			if (!playing)
+			{
+				return;
+			}
+			playing = false;
+			endAnimation.OnNext(CurrentClip());
+		}
+
+		private AnimationClip CurrentClip()
+		{
+			if (animator != null)
+			{
+				var clips = animator.GetCurrentAnimatorClipInfo(0);
+				if (clips.Length > 0 && clips[0].clip != null)
+				{
+					return clips[0].clip;
+				}
+			}
+			var clip = new AnimationClip();
+			clip.name = playingState ?? string.Empty;
+			return clip;
+		}
+
+		public void PlayAnim(string stateName)
+		{
+			playingState = stateName;
+			if (animator != null)
+			{
+				animator.enabled = true;
+				animator.Play(stateName, 0, 0f);
+			}
+			playing = true;
+		}
+
+		/// <summary>Plays the current state again from its start.</summary>
+		public void ReStart()
+		{
+			if (animator != null)
+			{
+				animator.enabled = true;
+				var state = animator.GetCurrentAnimatorStateInfo(0);
+				animator.Play(state.shortNameHash, 0, 0f);
+			}
+			playing = true;
+		}
+
+		/// <summary>Stops the animation where it is.</summary>
+		public void Pose()
+		{
+			playing = false;
+			if (animator != null)
+			{
+				animator.enabled = false;
+			}
+		}
+	}
+}
