@@ -132,11 +132,9 @@ namespace UniRx
             });
         }
 
-        public static IObservable<T> DoOnError<T>(this IObservable<T> source, Action<Exception> onError) => Rx.Do(source, _ => { }, onError);
 
         public static IObservable<T> DoOnCompleted<T>(this IObservable<T> source, Action onCompleted) => Rx.Do(source, _ => { }, onCompleted);
 
-        public static IObservable<T> DoOnTerminate<T>(this IObservable<T> source, Action onTerminate) => Rx.Do(source, _ => { }, _ => onTerminate(), onTerminate);
 
         public static IObservable<T> DoOnSubscribe<T>(this IObservable<T> source, Action onSubscribe)
         {

@@ -26,6 +26,9 @@ namespace UniRx
         public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component target)
             => target == null ? Rx.Empty<T>() : TakeUntilDestroy(source, target.gameObject);
 
+        public static IObservable<T> TakeUntilDisable<T>(this IObservable<T> source, Component target)
+            => target == null ? Rx.Empty<T>() : Rx.TakeUntil(source, target.OnDisableAsObservable());
+
         // Everything already runs on the loop's thread; these pass items on at the loop's next frame
         // start, as UniRx's dispatcher did.
         public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) => Rx.ObserveOn(source, Scheduler.MainThread);

@@ -16,11 +16,8 @@ namespace UniRx
         public static IObservable<T> Return<T>(T value) => Rx.Return(value);
         public static IObservable<T> Empty<T>() => Rx.Empty<T>();
         public static IObservable<T> Empty<T>(T witness) => Rx.Empty<T>();
-        public static IObservable<T> Never<T>() => Rx.Never<T>();
         public static IObservable<T> Throw<T>(Exception error) => Rx.Throw<T>(error);
-        public static IObservable<T> Throw<T>(Exception error, T witness) => Rx.Throw<T>(error);
         public static IObservable<T> ToObservable<T>(this IEnumerable<T> source) => Rx.ToObservable(source, CurrentThreadScheduler.Instance);
-        public static IObservable<int> Range(int start, int count) => Rx.Range(start, count, ImmediateScheduler.Instance);
 
         // Runs the function on the loop's next frame (UniRx ran it on a worker; here all is one thread).
         public static IObservable<T> Start<T>(Func<T> function) => Rx.Start(function, Scheduler.MainThread);
@@ -58,8 +55,6 @@ namespace UniRx
         public static IObservable<IList<T>> CombineLatest<T>(params IObservable<T>[] sources) => Rx.CombineLatest(sources);
         public static IObservable<R> Zip<A, B, R>(this IObservable<A> left, IObservable<B> right, Func<A, B, R> selector) => Rx.Zip(left, right, selector);
         public static IObservable<IList<T>> Zip<T>(params IObservable<T>[] sources) => Rx.Zip(sources);
-        public static IObservable<T> Amb<T>(this IObservable<T> first, IObservable<T> second) => Rx.Amb(first, second);
-        public static IObservable<T> Switch<T>(this IObservable<IObservable<T>> sources) => Rx.Switch(sources);
         public static IObservable<T> StartWith<T>(this IObservable<T> source, params T[] values) => Rx.StartWith(source, values);
 
         // Projection and filtering
@@ -72,25 +67,16 @@ namespace UniRx
         public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, IObservable<R> other) => Rx.SelectMany(source, other);
         public static IObservable<R> SelectMany<T, R>(this IObservable<T> source, Func<T, IEnumerable<R>> selector) => Rx.SelectMany(source, selector);
         public static IObservable<R> SelectMany<T, C, R>(this IObservable<T> source, Func<T, IObservable<C>> selector, Func<T, C, R> resultSelector) => Rx.SelectMany(source, selector, resultSelector);
-        public static IObservable<R> Cast<T, R>(this IObservable<T> source) => Rx.Cast<R>(Rx.Select(source, x => (object)x));
-        public static IObservable<R> OfType<T, R>(this IObservable<T> source) => Rx.OfType<R>(Rx.Select(source, x => (object)x));
-        public static IObservable<T> Distinct<T>(this IObservable<T> source) => Rx.Distinct(source);
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) => Rx.DistinctUntilChanged(source);
-        public static IObservable<T> DistinctUntilChanged<T, K>(this IObservable<T> source, Func<T, K> keySelector) => Rx.DistinctUntilChanged(source, keySelector);
         public static IObservable<T> Scan<T>(this IObservable<T> source, Func<T, T, T> accumulator) => Rx.Scan(source, accumulator);
-        public static IObservable<A> Scan<T, A>(this IObservable<T> source, A seed, Func<A, T, A> accumulator) => Rx.Scan(source, seed, accumulator);
         public static IObservable<T> DefaultIfEmpty<T>(this IObservable<T> source) => Rx.DefaultIfEmpty(source);
         public static IObservable<T> DefaultIfEmpty<T>(this IObservable<T> source, T defaultValue) => Rx.DefaultIfEmpty(source, defaultValue);
         public static IObservable<T[]> ToArray<T>(this IObservable<T> source) => Rx.ToArray(source);
         public static IObservable<IList<T>> ToList<T>(this IObservable<T> source) => Rx.ToList(source);
 
         public static IObservable<T> Take<T>(this IObservable<T> source, int count) => Rx.Take(source, count);
-        public static IObservable<T> TakeWhile<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.TakeWhile(source, predicate);
         public static IObservable<T> TakeUntil<T, U>(this IObservable<T> source, IObservable<U> other) => Rx.TakeUntil(source, other);
-        public static IObservable<T> TakeLast<T>(this IObservable<T> source, int count) => Rx.TakeLast(source, count);
         public static IObservable<T> Skip<T>(this IObservable<T> source, int count) => Rx.Skip(source, count);
-        public static IObservable<T> SkipWhile<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.SkipWhile(source, predicate);
-        public static IObservable<T> SkipUntil<T, U>(this IObservable<T> source, IObservable<U> other) => Rx.SkipUntil(source, other);
 
         // UniRx's First/Last/Single are streams of one item, not blocking calls.
         public static IObservable<T> First<T>(this IObservable<T> source) => Rx.FirstAsync(source);
@@ -101,8 +87,6 @@ namespace UniRx
         public static IObservable<T> Last<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.LastAsync(source, predicate);
         public static IObservable<T> LastOrDefault<T>(this IObservable<T> source) => Rx.LastOrDefaultAsync(source);
         public static IObservable<T> LastOrDefault<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.LastOrDefaultAsync(source, predicate);
-        public static IObservable<T> Single<T>(this IObservable<T> source) => Rx.SingleAsync(source);
-        public static IObservable<T> SingleOrDefault<T>(this IObservable<T> source) => Rx.SingleOrDefaultAsync(source);
 
         // Side effects, errors, repetition, sharing
 
@@ -110,33 +94,20 @@ namespace UniRx
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) => Rx.Do(source, onNext, onError);
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) => Rx.Do(source, onNext, onCompleted);
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) => Rx.Do(source, onNext, onError, onCompleted);
-        public static IObservable<T> Do<T>(this IObservable<T> source, IObserver<T> observer) => Rx.Do(source, observer);
-        public static IObservable<T> Finally<T>(this IObservable<T> source, Action finallyAction) => Rx.Finally(source, finallyAction);
         public static IObservable<T> Catch<T, TException>(this IObservable<T> source, Func<TException, IObservable<T>> handler) where TException : Exception => Rx.Catch(source, handler);
         public static IObservable<T> Catch<T>(this IObservable<T> source, IObservable<T> second) => Rx.Catch(source, second);
-        public static IObservable<T> Retry<T>(this IObservable<T> source) => Rx.Retry(source);
-        public static IObservable<T> Retry<T>(this IObservable<T> source, int retryCount) => Rx.Retry(source, retryCount);
         public static IObservable<T> Repeat<T>(this IObservable<T> source) => Rx.Repeat(source);
-        public static IObservable<T> Repeat<T>(this IObservable<T> source, int count) => Rx.Repeat(source, count);
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) => Rx.AsObservable(source);
         public static System.Reactive.Subjects.IConnectableObservable<T> Publish<T>(this IObservable<T> source) => Rx.Publish(source);
         public static System.Reactive.Subjects.IConnectableObservable<T> Publish<T>(this IObservable<T> source, T initialValue) => Rx.Publish(source, initialValue);
-        public static System.Reactive.Subjects.IConnectableObservable<T> PublishLast<T>(this IObservable<T> source) => Rx.PublishLast(source);
-        public static System.Reactive.Subjects.IConnectableObservable<T> Replay<T>(this IObservable<T> source) => Rx.Replay(source);
         public static IObservable<T> RefCount<T>(this System.Reactive.Subjects.IConnectableObservable<T> source) => Rx.RefCount(source);
 
         // Time, on the loop's scheduler
 
         public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Delay(source, dueTime, Scheduler.MainThread);
-        public static IObservable<T> Delay<T>(this IObservable<T> source, TimeSpan dueTime, IScheduler scheduler) => Rx.Delay(source, dueTime, scheduler);
-        public static IObservable<T> DelaySubscription<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.DelaySubscription(source, dueTime, Scheduler.MainThread);
         public static IObservable<T> Throttle<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Throttle(source, dueTime, Scheduler.MainThread);
         public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Timeout(source, dueTime, Scheduler.MainThread);
-        public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime, IScheduler scheduler) => Rx.Timeout(source, dueTime, scheduler);
         public static IObservable<T> Sample<T>(this IObservable<T> source, TimeSpan interval) => Rx.Sample(source, interval, Scheduler.MainThread);
-        public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, int count) => Rx.Buffer(source, count);
         public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, TimeSpan timeSpan) => Rx.Buffer(source, timeSpan, Scheduler.MainThread);
-        public static IObservable<T> ObserveOn<T>(this IObservable<T> source, IScheduler scheduler) => Rx.ObserveOn(source, scheduler);
-        public static IObservable<T> SubscribeOn<T>(this IObservable<T> source, IScheduler scheduler) => Rx.SubscribeOn(source, scheduler);
     }
 }

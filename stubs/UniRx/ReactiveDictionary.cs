@@ -36,7 +36,6 @@ namespace UniRx
         [NonSerialized] Subject<DictionaryRemoveEvent<TKey, TValue>> remove;
         [NonSerialized] Subject<DictionaryReplaceEvent<TKey, TValue>> replace;
         [NonSerialized] Subject<int> countChanged;
-        [NonSerialized] Subject<Unit> reset;
 
         public ReactiveDictionary()
         {
@@ -90,7 +89,6 @@ namespace UniRx
         {
             var before = Count;
             inner.Clear();
-            reset?.OnNext(Unit.Default);
             if (before > 0) countChanged?.OnNext(Count);
         }
 
@@ -108,7 +106,6 @@ namespace UniRx
         public IObservable<DictionaryAddEvent<TKey, TValue>> ObserveAdd() => add ?? (add = new Subject<DictionaryAddEvent<TKey, TValue>>());
         public IObservable<DictionaryRemoveEvent<TKey, TValue>> ObserveRemove() => remove ?? (remove = new Subject<DictionaryRemoveEvent<TKey, TValue>>());
         public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => replace ?? (replace = new Subject<DictionaryReplaceEvent<TKey, TValue>>());
-        public IObservable<Unit> ObserveReset() => reset ?? (reset = new Subject<Unit>());
 
         public IObservable<int> ObserveCountChanged(bool notifyCurrentCount = false)
         {
@@ -122,7 +119,6 @@ namespace UniRx
             remove?.OnCompleted();
             replace?.OnCompleted();
             countChanged?.OnCompleted();
-            reset?.OnCompleted();
         }
     }
 

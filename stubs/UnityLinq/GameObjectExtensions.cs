@@ -1,5 +1,5 @@
 // Stand-in for LINQ to GameObject (namespace Unity.Linq): walking the hierarchy (Parent, Child,
-// Children, Ancestors, Descendants, siblings), cloning into it (Add, AddFirst, AddBeforeSelf,
+// Children, Ancestors, Descendants), cloning into it (Add, AddFirst, AddBeforeSelf,
 // AddAfterSelf), moving within it (MoveToLast, MoveToBeforeSelf, MoveToAfterSelf) and Destroy.
 // TransformCloneType and TransformMoveType are the game's own (src/Unity/Linq, compiled after this
 // library), so the methods take them as a type parameter and read the member's name.
@@ -35,21 +35,9 @@ namespace Unity.Linq
 
         public static IEnumerable<GameObject> Children(this Transform origin) => origin.gameObject.Children();
 
-        public static IEnumerable<GameObject> ChildrenAndSelf(this GameObject origin)
-        {
-            yield return origin;
-            foreach (var child in origin.Children()) yield return child;
-        }
-
         public static IEnumerable<GameObject> Ancestors(this GameObject origin)
         {
             for (var t = origin.transform.parent; t != null; t = t.parent) yield return t.gameObject;
-        }
-
-        public static IEnumerable<GameObject> AncestorsAndSelf(this GameObject origin)
-        {
-            yield return origin;
-            foreach (var ancestor in origin.Ancestors()) yield return ancestor;
         }
 
         // Depth first, each object before its children.
@@ -59,35 +47,6 @@ namespace Unity.Linq
             {
                 yield return child;
                 foreach (var grandChild in child.Descendants()) yield return grandChild;
-            }
-        }
-
-        public static IEnumerable<GameObject> DescendantsAndSelf(this GameObject origin)
-        {
-            yield return origin;
-            foreach (var descendant in origin.Descendants()) yield return descendant;
-        }
-
-        public static IEnumerable<GameObject> BeforeSelf(this GameObject origin)
-        {
-            var parent = origin.Parent();
-            if (parent == null) yield break;
-            foreach (var sibling in parent.Children())
-            {
-                if (sibling == origin) yield break;
-                yield return sibling;
-            }
-        }
-
-        public static IEnumerable<GameObject> AfterSelf(this GameObject origin)
-        {
-            var parent = origin.Parent();
-            if (parent == null) yield break;
-            var after = false;
-            foreach (var sibling in parent.Children())
-            {
-                if (after) yield return sibling;
-                else if (sibling == origin) after = true;
             }
         }
 
@@ -153,12 +112,6 @@ namespace Unity.Linq
 
         public static GameObject MoveToLast(this GameObject parent, GameObject child)
             => Move(child, parent.transform, () => int.MaxValue, Placement.DoNothing);
-
-        public static GameObject MoveToLast<TMoveType>(this GameObject parent, GameObject child, TMoveType moveType) where TMoveType : struct, Enum
-            => Move(child, parent.transform, () => int.MaxValue, PlacementOf(moveType));
-
-        public static GameObject MoveToFirst(this GameObject parent, GameObject child)
-            => Move(child, parent.transform, () => 0, Placement.DoNothing);
 
         public static GameObject MoveToBeforeSelf(this GameObject self, GameObject child)
             => Move(child, self.transform.parent, () => Beside(self, child, 0), Placement.DoNothing);

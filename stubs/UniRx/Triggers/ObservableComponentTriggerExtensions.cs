@@ -12,18 +12,15 @@ namespace UniRx.Triggers
         public static IObservable<Unit> AwakeAsObservable(this Component component) => Trigger<ObservableAwakeTrigger>(component)?.AwakeAsObservable() ?? Observable.ReturnUnit();
         public static IObservable<Unit> StartAsObservable(this Component component) => Trigger<ObservableStartTrigger>(component)?.StartAsObservable() ?? Observable.ReturnUnit();
         public static IObservable<Unit> UpdateAsObservable(this Component component) => Trigger<ObservableUpdateTrigger>(component)?.UpdateAsObservable() ?? Observable.Empty<Unit>();
+        public static IObservable<Unit> OnEnableAsObservable(this Component component) => Trigger<ObservableEnableTrigger>(component)?.OnEnableAsObservable() ?? Observable.Empty<Unit>();
+        public static IObservable<Unit> OnDisableAsObservable(this Component component) => Trigger<ObservableEnableTrigger>(component)?.OnDisableAsObservable() ?? Observable.Empty<Unit>();
         public static IObservable<Unit> OnDestroyAsObservable(this Component component) => Trigger<ObservableDestroyTrigger>(component)?.OnDestroyAsObservable() ?? Observable.ReturnUnit();
         public static IObservable<Unit> OnDestroyAsObservable(this GameObject gameObject) => Trigger<ObservableDestroyTrigger>(gameObject)?.OnDestroyAsObservable() ?? Observable.ReturnUnit();
 
         public static IObservable<PointerEventData> OnPointerClickAsObservable(this UIBehaviour component) => Trigger<ObservablePointerClickTrigger>(component)?.OnPointerClickAsObservable() ?? Observable.Empty<PointerEventData>();
         public static IObservable<PointerEventData> OnPointerDownAsObservable(this UIBehaviour component) => Trigger<ObservablePointerDownTrigger>(component)?.OnPointerDownAsObservable() ?? Observable.Empty<PointerEventData>();
-        public static IObservable<PointerEventData> OnPointerUpAsObservable(this UIBehaviour component) => Trigger<ObservablePointerUpTrigger>(component)?.OnPointerUpAsObservable() ?? Observable.Empty<PointerEventData>();
-        public static IObservable<PointerEventData> OnPointerEnterAsObservable(this UIBehaviour component) => Trigger<ObservablePointerEnterTrigger>(component)?.OnPointerEnterAsObservable() ?? Observable.Empty<PointerEventData>();
-        public static IObservable<PointerEventData> OnPointerExitAsObservable(this UIBehaviour component) => Trigger<ObservablePointerExitTrigger>(component)?.OnPointerExitAsObservable() ?? Observable.Empty<PointerEventData>();
-        public static IObservable<PointerEventData> OnBeginDragAsObservable(this UIBehaviour component) => Trigger<ObservableBeginDragTrigger>(component)?.OnBeginDragAsObservable() ?? Observable.Empty<PointerEventData>();
         public static IObservable<PointerEventData> OnDragAsObservable(this UIBehaviour component) => Trigger<ObservableDragTrigger>(component)?.OnDragAsObservable() ?? Observable.Empty<PointerEventData>();
         public static IObservable<PointerEventData> OnEndDragAsObservable(this UIBehaviour component) => Trigger<ObservableEndDragTrigger>(component)?.OnEndDragAsObservable() ?? Observable.Empty<PointerEventData>();
-        public static IObservable<PointerEventData> OnDropAsObservable(this UIBehaviour component) => Trigger<ObservableDropTrigger>(component)?.OnDropAsObservable() ?? Observable.Empty<PointerEventData>();
 
         // The trigger on the component's GameObject, added if missing; null for a destroyed target.
         static T Trigger<T>(Component component) where T : Component

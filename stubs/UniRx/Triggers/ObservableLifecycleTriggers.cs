@@ -1,5 +1,5 @@
 // Stand-in for UniRx's lifecycle triggers: components added on demand that report a GameObject's
-// Awake, Start, Update and OnDestroy.
+// Awake, Start, Update, OnEnable/OnDisable and OnDestroy.
 using System;
 using UnityEngine;
 
@@ -24,6 +24,24 @@ namespace UniRx.Triggers
         public IObservable<Unit> UpdateAsObservable() => update ?? (update = new Subject<Unit>());
 
         protected override void RaiseOnCompletedOnDestroy() => update?.OnCompleted();
+    }
+
+    public class ObservableEnableTrigger : ObservableTriggerBase
+    {
+        [NonSerialized] Subject<Unit> onEnable;
+        [NonSerialized] Subject<Unit> onDisable;
+
+        void OnEnable() => onEnable?.OnNext(Unit.Default);
+        void OnDisable() => onDisable?.OnNext(Unit.Default);
+
+        public IObservable<Unit> OnEnableAsObservable() => onEnable ?? (onEnable = new Subject<Unit>());
+        public IObservable<Unit> OnDisableAsObservable() => onDisable ?? (onDisable = new Subject<Unit>());
+
+        protected override void RaiseOnCompletedOnDestroy()
+        {
+            onEnable?.OnCompleted();
+            onDisable?.OnCompleted();
+        }
     }
 
     // Carries what AddTo ties to the object; disposes it on destroy, also when the object is

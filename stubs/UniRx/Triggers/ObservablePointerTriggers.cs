@@ -29,30 +29,6 @@ namespace UniRx.Triggers
         public IObservable<PointerEventData> OnPointerDownAsObservable() => Stream();
     }
 
-    public class ObservablePointerUpTrigger : ObservableEventDataTrigger, IPointerUpHandler
-    {
-        void IPointerUpHandler.OnPointerUp(PointerEventData eventData) => Raise(eventData);
-        public IObservable<PointerEventData> OnPointerUpAsObservable() => Stream();
-    }
-
-    public class ObservablePointerEnterTrigger : ObservableEventDataTrigger, IPointerEnterHandler
-    {
-        void IPointerEnterHandler.OnPointerEnter(PointerEventData eventData) => Raise(eventData);
-        public IObservable<PointerEventData> OnPointerEnterAsObservable() => Stream();
-    }
-
-    public class ObservablePointerExitTrigger : ObservableEventDataTrigger, IPointerExitHandler
-    {
-        void IPointerExitHandler.OnPointerExit(PointerEventData eventData) => Raise(eventData);
-        public IObservable<PointerEventData> OnPointerExitAsObservable() => Stream();
-    }
-
-    public class ObservableBeginDragTrigger : ObservableEventDataTrigger, IBeginDragHandler
-    {
-        void IBeginDragHandler.OnBeginDrag(PointerEventData eventData) => Raise(eventData);
-        public IObservable<PointerEventData> OnBeginDragAsObservable() => Stream();
-    }
-
     public class ObservableDragTrigger : ObservableEventDataTrigger, IDragHandler
     {
         void IDragHandler.OnDrag(PointerEventData eventData) => Raise(eventData);
@@ -63,11 +39,5 @@ namespace UniRx.Triggers
     {
         void IEndDragHandler.OnEndDrag(PointerEventData eventData) => Raise(eventData);
         public IObservable<PointerEventData> OnEndDragAsObservable() => Stream();
-    }
-
-    public class ObservableDropTrigger : ObservableEventDataTrigger, IDropHandler
-    {
-        void IDropHandler.OnDrop(PointerEventData eventData) => Raise(eventData);
-        public IObservable<PointerEventData> OnDropAsObservable() => Stream();
     }
 }
