@@ -11,8 +11,6 @@ namespace UniRx
     {
         public static readonly MainThreadScheduler MainThread = new MainThreadScheduler(false);
         public static readonly MainThreadScheduler MainThreadIgnoreTimeScale = new MainThreadScheduler(true);
-        public static IScheduler Immediate => ImmediateScheduler.Instance;
-        public static IScheduler CurrentThread => CurrentThreadScheduler.Instance;
     }
 
     public sealed class MainThreadScheduler : IScheduler
