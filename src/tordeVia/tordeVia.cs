@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace tordeVia
 {
-	public class tordevia 
+	public partial class tordevia 
 	{
 		public enum   AlgorithmResultCode
 		{
@@ -41,19 +41,13 @@ namespace tordeVia
 #else
 		const string sqmDll = "DaltalorEncryptionDll";
 #endif
-		[DllImport(sqmDll, EntryPoint = "aysm")]
-		private unsafe static extern byte* 	 	NativeConvert(byte* data, Int32 size, ref int resultSize);
-		[DllImport(sqmDll, EntryPoint = "Kzno")]
-		private unsafe static extern void 	 	NativeFreeBuffer(byte* buffer);
-		[DllImport(sqmDll, EntryPoint = "SuPR")]
-		private unsafe static extern bool 		NativeRunAlgorithmArray(byte[] data, Int32 size, ref AlgorithmResult result, byte* context);
-		[DllImport(sqmDll, EntryPoint = "CGDl")]
-		private unsafe static extern bool 		NativeRunAlgorithmPointer(byte* data, Int32 size, ref AlgorithmResult result, byte* context);
-		[DllImport(sqmDll, EntryPoint = "Vfer")]
-		private static extern void 				NativeReleaseResult(ref AlgorithmResult result);
-		[DllImport(sqmDll)]
-		public unsafe static extern bool		bvDL(byte* data, Int32 size);
-		[DllImport(sqmDll)]
-		public unsafe static extern bool		EOaS(byte* data, Int32 size);
+		// The native library is replaced by a managed stand-in (stubs/Plugins/DaltalorEncryptionDll.cs).
+		private unsafe static byte* NativeConvert(byte* data, Int32 size, ref int resultSize) => DaltalorEncryptionDll.aysm(data, size, ref resultSize);
+		private unsafe static void NativeFreeBuffer(byte* buffer) => DaltalorEncryptionDll.Kzno(buffer);
+		private unsafe static bool NativeRunAlgorithmArray(byte[] data, Int32 size, ref AlgorithmResult result, byte* context) => DaltalorEncryptionDll.SuPR(data, size, ref result, context);
+		private unsafe static bool NativeRunAlgorithmPointer(byte* data, Int32 size, ref AlgorithmResult result, byte* context) => DaltalorEncryptionDll.CGDl(data, size, ref result, context);
+		private static void NativeReleaseResult(ref AlgorithmResult result) => DaltalorEncryptionDll.Vfer(ref result);
+		public unsafe static bool bvDL(byte* data, Int32 size) => DaltalorEncryptionDll.bvDL(data, size);
+		public unsafe static bool EOaS(byte* data, Int32 size) => DaltalorEncryptionDll.EOaS(data, size);
 	}
 }
