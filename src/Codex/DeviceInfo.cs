@@ -17,17 +17,10 @@ namespace Codex
 	/// <summary>Whether the system has warned of low memory since the start.</summary>
 	public static class MemoryWarning
 	{
-		private static int count;
-
-		/// <summary>Called when the system reports low memory.</summary>
-		public static void OnMemoryWarning()
-		{
-			count++;
-		}
-
+		/// <summary>The engine stand-in sends no low-memory warning, so none has come.</summary>
 		public static bool ExistsMemoryWarning()
 		{
-			return count > 0;
+			return false;
 		}
 	}
 

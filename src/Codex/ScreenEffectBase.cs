@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UniRx;
+using UniRx.Triggers;
 
 namespace Codex
 {
@@ -12,19 +13,10 @@ namespace Codex
 	{
 		public object Argument;
 
-		private readonly Subject<Unit> animationEnd = new Subject<Unit>();
-
-		/// <summary>Emits once when the effect's animation has ended.</summary>
+		/// <summary>Emits once when the effect's animation has ended: by default, when the effect is destroyed.</summary>
 		public virtual IObservable<Unit> onAnimationEnd()
 		{
-			return animationEnd.AsObservable().FirstOrDefault();
-		}
-
-		/// <summary>Subclasses call this when their animation has ended.</summary>
-		protected void EndAnimation()
-		{
-			animationEnd.OnNext(Unit.Default);
-			animationEnd.OnCompleted();
+			return this.OnDestroyAsObservable().FirstOrDefault();
 		}
 
 		/// <summary>Runs act at the point of the effect the subclass chooses; by default at once.</summary>

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.ScreenManagement;
 using UniRx;
 using Codex;
 
@@ -33,7 +32,7 @@ namespace Codex.Operation
 		public IObservable<GuardianDeckListScreen> onClickDeckList()
 		{
 			return button.OnClickAsObservable()
-				.SelectMany(_ => ScreenManager.Instance.PushScreen(ScreenKey.GUARDIAN_PARTY_SCREEN, null, LoadSceneMode.Single).Take(1))
+				.SelectMany(_ => ScreenManager.Instance.PushScreen(ScreenKey.GUARDIAN_PARTY_SCREEN).Take(1))
 				.Select(go =>
 				{
 					var list = go.GetComponent<GuardianDeckListScreen>();
