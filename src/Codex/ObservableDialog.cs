@@ -30,9 +30,10 @@ namespace Codex
 		{
 			return Observable.Create<DialogButton>(observer =>
 			{
+				// The ShowDialog stream runs the dialog's lifecycle until it is shown, so it is kept
+				// subscribed (disposing it early would stop that coroutine).
 				var disposables = new CompositeDisposable();
 				ScreenManager.Instance.ShowDialog(CommonDialogPrefab, new CommonDialogParams(row, args))
-					.Take(1)
 					.Subscribe(go =>
 					{
 						var dialog = go.GetComponent<CommonDialog>();

@@ -32,7 +32,7 @@ namespace Codex.Operation
 		public IObservable<GuardianDeckListScreen> onClickDeckList()
 		{
 			return button.OnClickAsObservable()
-				.SelectMany(_ => ScreenManager.Instance.PushScreen(ScreenKey.GUARDIAN_PARTY_SCREEN).Take(1))
+				.SelectMany(_ => ScreenManager.Instance.PushScreen(ScreenKey.GUARDIAN_PARTY_SCREEN))
 				.Select(go =>
 				{
 					var list = go.GetComponent<GuardianDeckListScreen>();
