@@ -34,6 +34,7 @@ namespace Codex
 
         private readonly List<PlayerController> playerControllers = new List<PlayerController>();
         private float shownY;
+        private bool watchingTargetSelect;
 
         public PlayerController[] PlayerControllers
         {
@@ -47,9 +48,15 @@ namespace Codex
                 playerControllerRes.gameObject.SetActive(false);
         }
 
-        void Start()
+        /// <summary>
+        /// From the first panels on (the battle player exists by then), the panels flash as
+        /// targets for as long as a friendly target is being chosen.
+        /// </summary>
+        void WatchTargetSelect()
         {
-            // The panels flash as targets for as long as a friendly target is being chosen.
+            if (watchingTargetSelect)
+                return;
+            watchingTargetSelect = true;
             BattlePlayer.Instance.ObserveEveryValueChanged(b => b.IsTargetSelect)
                 .Subscribe(selecting =>
                 {
@@ -63,6 +70,7 @@ namespace Codex
         public void SetGuardinaInfo(PlayerGuardian_Net[] guardians)
         {
             gameObject.SetActive(true);
+            WatchTargetSelect();
             guardians = guardians ?? new PlayerGuardian_Net[0];
 
             while (playerControllers.Count > guardians.Length)
