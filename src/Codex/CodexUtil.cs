@@ -13,6 +13,12 @@ namespace Codex
 	/// </summary>
 	public static class CodexUtil
 	{
+		/// <summary>Screen ids the shared code opens.</summary>
+		public static class SCREEN_ID
+		{
+			public const int MAP_SCREEN_ID = 15;
+		}
+
 		#region logging
 
 		public static void DLog(object message)
@@ -33,6 +39,11 @@ namespace Codex
 		public static void ELog(object message)
 		{
 			UnityEngine.Debug.LogError(message);
+		}
+
+		public static void ELog(object message, Exception ex)
+		{
+			UnityEngine.Debug.LogError(message + " " + ex);
 		}
 
 		/// <summary>An error the developers want to see; logged as an error.</summary>
@@ -158,6 +169,11 @@ namespace Codex
 				return;
 			}
 			bar.fillAmount = max <= 0f ? 0f : Mathf.Clamp01(now / max);
+		}
+
+		public static void SetScale(Transform target, Vector3 scale)
+		{
+			target.localScale = scale;
 		}
 
 		public static void SetPositionX(RectTransform target, float x)

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Codex
 {
 	/// <summary>The project's own helpers on engine objects.</summary>
-	public static class GameObjectExtensions
+	public static class CodexGameObjectExtensions
 	{
 		/// <summary>The component of type T on the object, added first if it has none.</summary>
 		public static T SafeAddComponent<T>(this GameObject self) where T : Component
@@ -25,6 +25,15 @@ namespace Codex
 		public static bool GetActive(this Component self)
 		{
 			return self != null && self.gameObject.activeSelf;
+		}
+
+		/// <summary>Moves the object to x in its parent's space.</summary>
+		public static Transform SetPositionX(this Transform self, float x)
+		{
+			var pos = self.localPosition;
+			pos.x = x;
+			self.localPosition = pos;
+			return self;
 		}
 
 		public static Transform SetScaleX(this Transform self, float x)
