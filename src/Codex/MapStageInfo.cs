@@ -1,4 +1,5 @@
 using System.Linq;
+using Codex.Operation;
 using Datapool.Staticdata;
 
 namespace Codex
@@ -18,7 +19,7 @@ namespace Codex
 
 		public int id { get { return sd.ID; } }
 
-		public string name { get { return ApplicationManager.IsJpApp ? sd.name : sd.name_eng; } }
+		public string name { get { return CodexFlags.IS_LANGUAGE_JP ? sd.name : sd.name_eng; } }
 
 		public int useStamina { get { return sd.use_stamina; } }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Codex.Operation;
 
 namespace Codex.shop
 {
@@ -15,11 +16,12 @@ namespace Codex.shop
 		/// <summary>
 		/// True for a JP-app player under ADULT_AGE today. A birth month that is missing or cannot
 		/// be read counts as a minor: an unknown age is never let through as an adult. Outside the
-		/// JP app no purchase age rules apply (as ShopExtensions.IsMinorAge), so it is false there.
+		/// JP app (ApplicationManager.IsJpApp, that is CodexFlags.IS_LANGUAGE_JP) no purchase age
+		/// rules apply (as ShopExtensions.IsMinorAge), so it is false there.
 		/// </summary>
 		public static bool IsMinorAge(this string birthYearMonth)
 		{
-			if (!ApplicationManager.IsJpApp)
+			if (!CodexFlags.IS_LANGUAGE_JP)
 			{
 				return false;
 			}
