@@ -83,7 +83,7 @@ namespace Codex
 				var headers = new Dictionary<string, string> { { "Content-Type", "application/json" } };
 				return Observable.Select(
 					Observable.Catch<string, Exception>(
-						Observable.Timeout(ObservableWWW.Post(url, Encoding.UTF8.GetBytes(body), headers), TimeSpan.FromSeconds(TimeoutSeconds), Scheduler.MainThreadIgnoreTimeScale),
+						Observable.Timeout(ObservableWWW.Post(url, Encoding.UTF8.GetBytes(body), headers), TimeSpan.FromSeconds(TimeoutSeconds)),
 						ex =>
 						{
 							Debug.LogWarning("JSON-RPC " + method + " to " + url + " failed: " + ex.Message);

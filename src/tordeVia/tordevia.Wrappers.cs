@@ -6,8 +6,7 @@ namespace tordeVia
 	/// <summary>
 	/// The managed side of the native DaltalorEncryptionDll: z7ms runs a string through the
 	/// library's algorithm before it is stored, d4Kb runs a stored string back, _aysm hashes.
-	/// Stored text is the algorithm's bytes in Base64. The calls go to the library's entry points
-	/// (CGDl runs the algorithm, Vfer releases its result, aysm hashes, Kzno frees a buffer).
+	/// Stored text is the algorithm's bytes in Base64.
 	/// </summary>
 	public partial class tordevia
 	{
@@ -44,7 +43,7 @@ namespace tordeVia
 			byte* hash;
 			fixed (byte* p = data)
 			{
-				hash = DaltalorEncryptionDll.aysm(p, data.Length, ref size);
+				hash = NativeConvert(p, data.Length, ref size);
 			}
 			try
 			{
@@ -57,7 +56,7 @@ namespace tordeVia
 			}
 			finally
 			{
-				DaltalorEncryptionDll.Kzno(hash);
+				NativeFreeBuffer(hash);
 			}
 		}
 
@@ -67,7 +66,7 @@ namespace tordeVia
 			result.reset();
 			fixed (byte* p = data)
 			{
-				if (!DaltalorEncryptionDll.CGDl(p, data.Length, ref result, null) || result.m_resultCode != AlgorithmResultCode.E_ALGO_RESULT_SUCCESS)
+				if (!NativeRunAlgorithmPointer(p, data.Length, ref result, null) || result.m_resultCode != AlgorithmResultCode.E_ALGO_RESULT_SUCCESS)
 				{
 					throw new InvalidOperationException("DaltalorEncryptionDll: " + result.m_resultCode);
 				}
@@ -80,7 +79,7 @@ namespace tordeVia
 			}
 			finally
 			{
-				DaltalorEncryptionDll.Vfer(ref result);
+				NativeReleaseResult(ref result);
 			}
 		}
 	}
