@@ -11,6 +11,7 @@ namespace Codex
 	using GIGALE;
 	using Datapool.Staticdata;
 	using UnityEngine.SceneManagement;
+	using UnityEngine.ScreenManagement;
 
 	/// <summary>
 	/// Shows a creature's thumbnail, element and level; a long press opens its detail screen.

@@ -303,7 +303,7 @@ public class GuardianDetailScreen : ScreenBase {
 
         element.sprite = info.elementSprite();
 
-        name.SubscribeToText(info.NameRP).AddTo(this);
+        info.NameRP.SubscribeToText(name).AddTo(this);
 
         type.text = info.RaceName;
         info.IsLockRP.Select(flag => SpriteLoader.loadSprite(flag ? "g_detail_lockicon02" : "g_detail_lockicon01"))

@@ -8,6 +8,7 @@ using System.Linq;
 using UniRx;
 using Datapool.Staticdata;
 using UnityEngine.SceneManagement;
+using UnityEngine.ScreenManagement;
 
 namespace Codex
 {

@@ -38,10 +38,10 @@ namespace Codex
         {
             Codex.CodexUtil.DLog ("MiniGacha" +data.group.gacha_group_title);
             SetUpButton (data);
-            string path = Datapool.Staticdata.BannerInfoExtension.GetBannerImageDirectoryPath(1);
-           yield return Observable.StartAsCoroutine (() => AssetLoader.loadSprite (path+ data.group.gacha_banner_main),
+            string path = BannerInfoExtension.GetBannerImageDirectoryPath(1);
+           yield return AssetLoader.loadSprite (path+ data.group.gacha_banner_main).StartAsCoroutine (
                 sp => Banner.sprite = sp);
-           yield return Observable.StartAsCoroutine (() => AssetLoader.loadSprite ("IMG/Gachaimg/" + data.group.gacha_banner_sub),
+           yield return AssetLoader.loadSprite ("IMG/Gachaimg/" + data.group.gacha_banner_sub).StartAsCoroutine (
                 sp => Picture.sprite = sp);
 
             DetailButton.OnClickAsObservable().SelectMany(_ =>

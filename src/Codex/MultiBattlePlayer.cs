@@ -805,7 +805,7 @@ namespace Codex {
         // マスターからの通知を待つ
         yield return enemyHalfReplayWait
           .Timeout(TimeSpan.FromSeconds(10))
-          .StartAsCoroutine((exp) => {
+          .StartAsCoroutine((Exception exp) => {
             timeoutError = exp;
           });
 

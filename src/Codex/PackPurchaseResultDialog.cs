@@ -6,6 +6,7 @@ using Datapool.Staticdata;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Unity.Linq;
 
 using CONSTPARAM;
 

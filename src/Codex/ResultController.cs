@@ -106,7 +106,7 @@ namespace Codex
 			this.BattleAchievement();
 			// Waits for both the battle result sheet and the per-result sheets before guardians or
 			// layers are built.
-			yield return Observable.StartAsCoroutine<Unit>(Observable.WhenAll<Unit>(spriteLoadList), default(CancellationToken));
+			yield return Observable.StartAsCoroutine<Unit>(Observable.WhenAll(spriteLoadList), default(CancellationToken));
 			this.SetGuardians(guardianArray);
 			this.SetMultiMode(!this.resultInfo.isSinglePlay);
 			CodexUtil.DLog("resultInfo = \n" + CodexUtil.DebugToJson(this.resultInfo));

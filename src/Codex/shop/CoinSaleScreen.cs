@@ -7,6 +7,7 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Unity.Linq;
 using Debug = UnityEngine.Debug;
 
 namespace Codex.shop{
