@@ -2288,7 +2288,7 @@ namespace Codex
                 if (playerGuardian_Net != null)
                 {
                     int next = UnityEngine.Random.Range(0, playerGuardian_Net.Length);
-                    var randomVoiceType = UnityEngine.Random.Range(0, 2) == 1 ? VoicePlayer.VoiceType.BattleStart2 : VoicePlayer.VoiceType.BattleStart1;                    
+                    var randomVoiceType = UnityEngine.Random.Range(0, 2) == 1 ? VoicePlayer.VoiceType.Start_B : VoicePlayer.VoiceType.Start_A;                    
                     SingletonBase<VoicePlayer>.Instance.Play(playerGuardian_Net[next].SD_Guardian.voice, randomVoiceType);
                 }
             });

@@ -33,8 +33,8 @@ namespace Codex
         {
             itemImage.sprite = data.rewardData.Sprite();
             itemImage.material = data.rewardData.Material();
-            itemText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.HOME_LOGINBONUS_D_06, data.rewardData.Name(), data.Num.ToString());
-            dayText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.HOME_LOGINBONUS_D_05, days.ToString());
+            itemText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.HOME_LOGINBONUS_D_06, data.rewardData.Name(), data.Num.ToString());
+            dayText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.HOME_LOGINBONUS_D_05, days.ToString());
         }
 
         public void DontGetItem()

@@ -70,7 +70,7 @@ namespace Codex
 			
 			string time = string.Format ("{0:D2}:{1:D2}", tenTime, oneTime);
             
-			NextTime.text = TextLocalize.CreateText( Screen_text.ENUM_ID.DIALOG_B_54, time);
+			NextTime.text = TextLocalize.CreateText( CONSTPARAM.Screen_text.ENUM_ID.DIALOG_B_54, time);
 
             // Once the count reaches zero the dialog object destroys itself.
             if( nextTimer <= 0)

@@ -140,7 +140,7 @@ namespace Codex
             // The floor count is the highest Floor across all layers. Max throws if the map has no
             // layers.
             int floorNum = Enumerable.Max(from x in DATAPOOL.ROOT.stageRouteData.layers select x.Floor);
-            FloorNumText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.MAP_AREA_A_07, floorNum);
+            FloorNumText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.MAP_AREA_A_07, floorNum);
             if (sdArea.is_multi == 1)
             {
                 ModeLabel.sprite = SpriteLoader.loadSprite("m_label_multi");
@@ -378,12 +378,12 @@ namespace Codex
                 EndL.SetActive(false);
                 if (remainingTime.Days > 0)
                 {
-                    AtLText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.MAP_AREA_A_14, remainingTime.Days.ToString());
+                    AtLText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.MAP_AREA_A_14, remainingTime.Days.ToString());
                     AtL.SetActive(true);
                 }
                 else if (remainingTime.Hours < 24 && remainingTime.Hours > 0)
                 {
-                    AtLText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.MAP_AREA_A_16, remainingTime.Hours + ":" + remainingTime.Minutes.ToString("D2"));
+                    AtLText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.MAP_AREA_A_16, remainingTime.Hours + ":" + remainingTime.Minutes.ToString("D2"));
                     AtL.SetActive(true);
                 }
                 else if (remainingTime.Hours <= 0 && remainingTime.Minutes >= 0)
@@ -405,13 +405,13 @@ namespace Codex
             {
                 if (remainingTime.Days > 0)
                 {
-                    AtText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.MAP_AREA_A_15, remainingTime.Days.ToString());
+                    AtText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.MAP_AREA_A_15, remainingTime.Days.ToString());
                     At.SetActive(true);
                     DropPerImage.enabled = true;
                 }
                 else if (remainingTime.Hours < 24 && remainingTime.Hours > 0)
                 {
-                    AtText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.BATTLE_C, remainingTime.Hours + ":" + remainingTime.Minutes.ToString("D2"));
+                    AtText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.BATTLE_C, remainingTime.Hours + ":" + remainingTime.Minutes.ToString("D2"));
                     At.SetActive(true);
                     DropPerImage.enabled = true;
                 }

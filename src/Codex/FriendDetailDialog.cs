@@ -60,7 +60,7 @@ namespace Codex
 		private friend_t friendData;
 
 		protected override IEnumerator BeforeInitializeScreen(IObservable<Unit> initialRequestDataAsObservable) {
-			var sheet = SpriteLoader.LoadSpriteSheet(Spritesheet.ENUM_ID.GUARDIAN_SCREEN, this);
+			var sheet = SpriteLoader.LoadSpriteSheet(CONSTPARAM.Spritesheet.ENUM_ID.GUARDIAN_SCREEN, this);
 
 			// Throws if friendData or its cache_userdata is still null, so the friend must be set
 			// first.
@@ -125,7 +125,7 @@ namespace Codex
 			var dialogResult = cancelButton.OnClickAsObservable() 
 				.SelectMany(_ => 
 				{
-					Dialogcommon dialogData = DatapoolFinderEx.findById(DATAPOOL.ROOT.Dialogcommon, (int)Dialogcommon.ENUM_ID.U1145);
+					Dialogcommon dialogData = DatapoolFinderEx.findById(DATAPOOL.ROOT.Dialogcommon, (int)CONSTPARAM.Dialogcommon.ENUM_ID.U1145);
 					return ObservableDialog.Create(dialogData);
 				}).Publish().RefCount();
 
@@ -194,27 +194,27 @@ namespace Codex
 			TimeSpan time = TimeUtils.GetRemainingTime(timestamp, serverTime);
 			if (time.Days != 0)
 			{
-				LastLoginDayText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.FRIEND_G_08, time.Days.ToString());
+				LastLoginDayText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.FRIEND_G_08, time.Days.ToString());
 				LastLoginDayText.enabled = true;
 				LastLoginText.enabled = false;
 				LastLoginMinuteText.enabled = false;
 			}
 			else if (time.Hours != 0)
 			{
-				LastLoginText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.FRIEND_A_09, time.Hours.ToString());
+				LastLoginText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.FRIEND_A_09, time.Hours.ToString());
 				LastLoginDayText.enabled = false;
 				LastLoginText.enabled = true;
 				LastLoginMinuteText.enabled = false;
 			}
 			else if (time.Minutes != 0)
 			{
-				LastLoginMinuteText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.FRIEND_G_07, time.Minutes.ToString());
+				LastLoginMinuteText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.FRIEND_G_07, time.Minutes.ToString());
 				LastLoginDayText.enabled = false;
 				LastLoginText.enabled = false;
 				LastLoginMinuteText.enabled = true;
 			}
 			else {
-				LastLoginMinuteText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.FRIEND_G_07, "0");
+				LastLoginMinuteText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.FRIEND_G_07, "0");
 				LastLoginDayText.enabled = false;
 				LastLoginText.enabled = false;
 				LastLoginMinuteText.enabled = true;

@@ -142,25 +142,25 @@ namespace Codex
 			//最終ログイン
 			if(twoTime.Days != 0) {
 				//X日前
-				LastLoginDayText.text = TextLocalize.CreateText( Screen_text.ENUM_ID.FRIEND_G_08, twoTime.Days.ToString());
+				LastLoginDayText.text = TextLocalize.CreateText( CONSTPARAM.Screen_text.ENUM_ID.FRIEND_G_08, twoTime.Days.ToString());
 				LastLoginDayText.enabled = true;
 				LastLoginText.enabled = false;
 				LastLoginMinuteText.enabled = false;
 				
 			}else if(twoTime.Hours != 0) {
 				//X時間前
-				LastLoginText.text = TextLocalize.CreateText( Screen_text.ENUM_ID.FRIEND_A_09, twoTime.Hours.ToString());
+				LastLoginText.text = TextLocalize.CreateText( CONSTPARAM.Screen_text.ENUM_ID.FRIEND_A_09, twoTime.Hours.ToString());
 				LastLoginDayText.enabled = false;
 				LastLoginText.enabled = true;
 				LastLoginMinuteText.enabled = false;
 			}else if(twoTime.Minutes != 0) {
 				//X分前
-				LastLoginMinuteText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.FRIEND_G_07, twoTime.Minutes.ToString());
+				LastLoginMinuteText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.FRIEND_G_07, twoTime.Minutes.ToString());
 				LastLoginDayText.enabled = false;
 				LastLoginText.enabled = false;
 				LastLoginMinuteText.enabled = true;
 			}else{
-				LastLoginMinuteText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.FRIEND_G_07, "0");
+				LastLoginMinuteText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.FRIEND_G_07, "0");
 				LastLoginDayText.enabled 	= false;
 				LastLoginText.enabled 		= false;
 				LastLoginMinuteText.enabled = true;

@@ -18,6 +18,6 @@ namespace Codex
         /// <summary>
         /// Never read within this class.
         /// </summary>
-        private Screen_text.ENUM_ID textConst = Screen_text.ENUM_ID.DIALOG_B_90;
+        private CONSTPARAM.Screen_text.ENUM_ID textConst = CONSTPARAM.Screen_text.ENUM_ID.DIALOG_B_90;
     }
 }

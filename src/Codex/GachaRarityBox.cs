@@ -18,7 +18,7 @@ namespace Codex{
         public void CreateGachaText(Gacha_title_info_v2 titleInfo){
             StringBuilder sb = new StringBuilder();
 
-            sb.AppendLine(TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_18));
+            sb.AppendLine(TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_18));
             //レアリティまとめ
             for(int i = 5; i >= 1; --i)
             {
@@ -30,7 +30,7 @@ namespace Codex{
                 {
                     percent = rare.percent;
                 }
-                sb.AppendLine(TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_19, i, percent));
+                sb.AppendLine(TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_19, i, percent));
             }
             sb.AppendLine(" ");
             rarityBoxText.text = sb.ToString();
@@ -40,7 +40,7 @@ namespace Codex{
             //エントリーリスト全種
             foreach (var item in titleInfo.items.OrderByDescending(a => a.rarity)){
                 var rewardData = new CodexRewardData(item.item_id, item.item_type);
-                var text = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_21, item.rarity, rewardData.Name());
+                var text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_21, item.rarity, rewardData.Name());
                 // ○星　○○○
                 sb.AppendLine(text);
             }
@@ -50,7 +50,7 @@ namespace Codex{
             // 排出確率
             foreach (var item in titleInfo.items.OrderByDescending(a => a.rarity))
             {
-                var text = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_22, item.percent);
+                var text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_22, item.percent);
                 sb.AppendLine(text);
             }
             charaPerBoxText.text = sb.ToString();

@@ -171,15 +171,15 @@ namespace Codex
                 // the type label empty.
                 if (gacha_title_raw.consume_type == 5)
                 {
-                    empty = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_15, new object[0]);
+                    empty = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_15, new object[0]);
                 }
                 else if (gacha_title_raw.bulkdraw == 1)
                 {
-                    empty = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_04, new object[0]);
+                    empty = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_04, new object[0]);
                 }
                 else if (gacha_title_raw.bulkdraw == 10)
                 {
-                    empty = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_14, new object[0]);
+                    empty = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_14, new object[0]);
                 }
                 this.gachaType.text = empty;
                 string str2 = string.Empty;
@@ -191,15 +191,15 @@ namespace Codex
                 {
                     if ((1 < this.gachadata[value].rares.Length) && (3 < showRarity))
                     {
-                        str2 = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_43, new object[] { showRarity });
+                        str2 = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_43, new object[] { showRarity });
                     }
                     else if ((this.gachadata[value].rares.Length == 1) && (3 < showRarity))
                     {
-                        str2 = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_44, new object[] { showRarity });
+                        str2 = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_44, new object[] { showRarity });
                     }
                     else
                     {
-                        str2 = TextLocalize.CreateText(Screen_text.ENUM_ID.GACHA_A_30, new object[0]);
+                        str2 = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_30, new object[0]);
                     }
                 }
                 else
@@ -207,23 +207,23 @@ namespace Codex
                     // When both loop_n and lot_n are positive, lot_n wins, because it is checked
                     // second and overwrites count and text.
                     int count = 0;
-                    Screen_text.ENUM_ID text = Screen_text.ENUM_ID.GACHA_A_31;
+                    CONSTPARAM.Screen_text.ENUM_ID text = CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_31;
                     if (0 < this.gachadata[value].selector.loop_n)
                     {
                         count = this.gachadata[value].selector.loop_n;
                         if (this.gachadata[value].rares.Length == 1)
                         {
-                            text = Screen_text.ENUM_ID.GACHA_A_32;
+                            text = CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_32;
                         }
                         else
                         {
-                            text = Screen_text.ENUM_ID.GACHA_A_34;
+                            text = CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_34;
                         }
                         // A lowest rarity of exactly 3 picks a text that takes only the count,
                         // which matches the single argument passed below.
                         if (showRarity == 3)
                         {
-                            text = Screen_text.ENUM_ID.GACHA_A_42;
+                            text = CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_42;
                         }
                     }
                     if (0 < this.gachadata[value].selector.lot_n)
@@ -231,15 +231,15 @@ namespace Codex
                         count = this.gachadata[value].selector.lot_n;
                         if (this.gachadata[value].rares.Length == 1)
                         {
-                            text = Screen_text.ENUM_ID.GACHA_A_31;
+                            text = CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_31;
                         }
                         else
                         {
-                            text = Screen_text.ENUM_ID.GACHA_A_33;
+                            text = CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_33;
                         }
                         if (showRarity == 3)
                         {
-                            text = Screen_text.ENUM_ID.GACHA_A_41;
+                            text = CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_41;
                         }
                     }
                     if (showRarity == 3)

@@ -49,7 +49,7 @@ namespace Codex
 		protected override IEnumerator BeforeInitializeScreen (IObservable<UniRx.Unit> initialRequestDataAsObservable)
 		{
 			// 読み込むスプライトのリストを作成し、ロードする. 全画面で共通のUIに使うスプライト.
-			yield return SpriteLoader.LoadSpriteSheet (Spritesheet.ENUM_ID.GUARDIAN_SCREEN, this).StartAsCoroutine ();
+			yield return SpriteLoader.LoadSpriteSheet (CONSTPARAM.Spritesheet.ENUM_ID.GUARDIAN_SCREEN, this).StartAsCoroutine ();
 			//SE類を読み込む.
 			yield return PreloadEffectSE ().StartAsCoroutine ();
 
@@ -83,15 +83,15 @@ namespace Codex
 
 			if (baseRank == matRank)
 			{
-				RankStateText.text = TextLocalize.GetLocalizeText (Screen_text.ENUM_ID.GUARDIAN_GEAR_A_12);
+				RankStateText.text = TextLocalize.GetLocalizeText (CONSTPARAM.Screen_text.ENUM_ID.GUARDIAN_GEAR_A_12);
 			}
 			else if ((int)baseRank < (int)matRank)
 			{
-				RankStateText.text = TextLocalize.GetLocalizeText (Screen_text.ENUM_ID.GUARDIAN_GEAR_A_10);
+				RankStateText.text = TextLocalize.GetLocalizeText (CONSTPARAM.Screen_text.ENUM_ID.GUARDIAN_GEAR_A_10);
 			}
 			else
 			{
-				RankStateText.text = TextLocalize.GetLocalizeText (Screen_text.ENUM_ID.GUARDIAN_GEAR_A_11);
+				RankStateText.text = TextLocalize.GetLocalizeText (CONSTPARAM.Screen_text.ENUM_ID.GUARDIAN_GEAR_A_11);
 			}
 
 		}

@@ -64,7 +64,7 @@ public class GuardianDeckListScreen : ScreenBase
                 // columnIndex is 1-based here, so a columnIndex of 0 would index -1 and throw.
                 if (formationData[columnIndex - 1] == string.Empty)
                 {
-                    yield return ObservableDialog.Create(Dialogcommon.ENUM_ID.UNSET_LEADER_GUARDIAN)
+                    yield return ObservableDialog.Create(CONSTPARAM.Dialogcommon.ENUM_ID.UNSET_LEADER_GUARDIAN)
                         .Do(_ => { SingletonBase<ScreenManager>.Instance.CloseDialog(); })
                         .ToYieldInstruction();
                     yield break;

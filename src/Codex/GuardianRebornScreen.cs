@@ -116,7 +116,7 @@ namespace Codex
 			if (guardian.RebornCountRP.Value >= 6)
 			{
 				//transcendence max warning
-				IObservable<bool> task = ObservableDialog.Create(Dialogcommon.ENUM_ID.REBORN_MAX_WARNING)
+				IObservable<bool> task = ObservableDialog.Create(CONSTPARAM.Dialogcommon.ENUM_ID.REBORN_MAX_WARNING)
 					.Do(_ => ScreenManager.Instance.CloseDialog(false))
 					.Select(db => db == DialogButton.OK ? false : true);
 				yield return task.StartAsCoroutine (x => buttonResult = x, CancellationToken.Empty);

@@ -845,7 +845,7 @@ namespace Codex
 		 */
 		public string RemainExpText()
 		{
-			return TextLocalize.CreateText(Screen_text.ENUM_ID.BATTLE_C, NecessaryExp);
+			return TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.BATTLE_C, NecessaryExp);
 		}
 
 		// ガーディアンのレベルの上限
@@ -954,7 +954,7 @@ namespace Codex
 					return null;
 				}
 				var huntNum = this.sd.book_reward[lv - 1].gettype;
-				return TextLocalize.CreateText(Screen_text.ENUM_ID.GUARDIAN_PICTUREBOOK_B_05, huntNum);
+				return TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GUARDIAN_PICTUREBOOK_B_05, huntNum);
 			}
 		}
 

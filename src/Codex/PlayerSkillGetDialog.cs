@@ -26,7 +26,7 @@ namespace Codex
 			var skillStep = Argument as PlayerSkillStep;
 
 			// 能力詳細文言を上書き
-			detailText.text = TextLocalize.CreateText(Screen_text.ENUM_ID.PLAYER_SKILL_B_02, skillStep.Point(), skillStep.Name(), skillStep.DetailText());
+			detailText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.PLAYER_SKILL_B_02, skillStep.Point(), skillStep.Name(), skillStep.DetailText());
 
 			yield break;
 		}

@@ -81,8 +81,8 @@ namespace Codex
 			stepData = data;
 
 			// 文字情報取得
-			playerRankText.text = TextLocalize.CreateText(Codex.CONSTPARAM.Screen_text.ENUM_ID.PLAYER_SKILL_A_07 , stepData.Rank());
-			skillPointText.text = TextLocalize.CreateText(Codex.CONSTPARAM.Screen_text.ENUM_ID.PLAYER_SKILL_A_08 , stepData.Point()); 
+			playerRankText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.PLAYER_SKILL_A_07 , stepData.Rank());
+			skillPointText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.PLAYER_SKILL_A_08 , stepData.Point()); 
 			stepNameText.text = data.EffectText();
 			
 			// Texts are filled first so the view is complete before the status swaps images.
@@ -198,7 +198,7 @@ namespace Codex
 		{
 			// Shows the learned step's name, step and details; the dialog closes after its first
 			// result.
-			return ObservableDialog.Create(Codex.CONSTPARAM.Dialogcommon.ENUM_ID.PLAYERSKILL_LEARNED,
+			return ObservableDialog.Create(CONSTPARAM.Dialogcommon.ENUM_ID.PLAYERSKILL_LEARNED,
 										   this.stepData.Name(), this.stepData.Step(), this.stepData.DetailText())
 			.ForEachAsync(_ => SingletonBase<ScreenManager>.Instance.CloseDialog());
 		}

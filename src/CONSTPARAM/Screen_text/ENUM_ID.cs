@@ -1537,11 +1537,17 @@ namespace CONSTPARAM.Screen_text
         GACHA_A_43 = 1190,
         GACHA_A_44 = 1191,
         /// <summary>
-        /// END_C, at 1194, is the highest value. A new key takes 1195 next, whatever family it
-        /// belongs to.
+        /// SLOT_SELECT_TEXT_1, at 1200, is the highest value. A new key takes 1201 next, whatever
+        /// family it belongs to.
         /// </summary>
         END_A = 1192,
         END_B = 1193,
-        END_C = 1194
+        END_C = 1194,
+        GACHA_E_TITLE = 1195,
+        GACHA_I_TITLE = 1196,
+        GUARDIAN_GEAR_S_MAIN = 1197,
+        GUARDIAN_GEAR_S_SUB = 1198,
+        SLOT_SELECT_TEXT_0 = 1199,
+        SLOT_SELECT_TEXT_1 = 1200
     }
 }

@@ -263,7 +263,7 @@ namespace Codex.Matching
         /// </summary>
         public override IEnumerator InitialRequestData()
         {
-            yield return ObservableJRpc.GetTrophyList().StartAsCoroutine();
+            yield return Codex.ObservableJRpc.GetTrophyList().StartAsCoroutine();
         }
 
         /// <summary>
@@ -555,7 +555,7 @@ namespace Codex.Matching
                     CodexUtil.DLog("proom.roomstatus = " + r.roomStatus);
 
                     if (r.roomStatus == RoomStatus.ROOM_STARTED)
-                        throw new RoomJoinException("room is started");
+                        throw new RoomJoinException(new object[] { "room is started" });
 
                     return Unit.Default;
                 })
@@ -710,14 +710,14 @@ namespace Codex.Matching
             SingletonBase<ScreenManager>.Instance.SetTipsView(true, false);
 
             //陣形セット
-            yield return ObservableJRpc.GuardianSetformation(DATAPOOL.ROOT.matchSetting.deckIndex).StartAsCoroutine();
+            yield return Codex.ObservableJRpc.GuardianSetformation(DATAPOOL.ROOT.matchSetting.deckIndex).StartAsCoroutine();
 
             // Slot 0 is the host. Up to three helpers follow.
             var helpers = myRoomInfo.guardians.Skip(1).Take(3).Select(x => x.PInfo.uid).ToList();
             CodexUtil.DLog(string.Format("helpers {0}", helpers.ToResult()));
 
             //通信
-            yield return ObservableJRpc.NPC_multi_start(myRoomInfo.stageId, helpers.ToArray()).StartAsCoroutine();
+            yield return Codex.ObservableJRpc.NPC_multi_start(myRoomInfo.stageId, helpers.ToArray()).StartAsCoroutine();
 
             //シーン切り替え
             var gameData = new GameInitializeData
@@ -1019,7 +1019,7 @@ namespace Codex.Matching
                 joinGuardian = MakeRoomInfoGuardian(dummyGuardian, guest1.Owner, guest1.PlayerName, guest1.Ucrown, false, false);
                 break;
             case 2:
-                joinGuardian = MakeRoomInfoGuardian (deckSet [1].gd, DATAPOOL.ROOT.userdata.uid, DATAPOOL.ROOT.userdata.name, DATAPOOL.ROOT.userdata.counter.trp.stg, false, false);
+                joinGuardian = MakeRoomInfoGuardian ((guardian_t)deckSet [1].gd, DATAPOOL.ROOT.userdata.uid, DATAPOOL.ROOT.userdata.name, DATAPOOL.ROOT.userdata.counter.trp.stg, false, false);
                 break;
             }
 

@@ -38,10 +38,10 @@ namespace Codex.Test {
 		public void DoDialog() {
 			if (dialogKey == null || dialogKey ==  string.Empty) return;
 			string enumKey = dialogKey.ToUpper();
-			if (!Enum.IsDefined(typeof(Dialogcommon.ENUM_ID), enumKey)) return;
-			Dialogcommon.ENUM_ID? result = Enum.Parse(typeof(Dialogcommon.ENUM_ID), enumKey) as Dialogcommon.ENUM_ID?;
+			if (!Enum.IsDefined(typeof(CONSTPARAM.Dialogcommon.ENUM_ID), enumKey)) return;
+			CONSTPARAM.Dialogcommon.ENUM_ID? result = Enum.Parse(typeof(CONSTPARAM.Dialogcommon.ENUM_ID), enumKey) as CONSTPARAM.Dialogcommon.ENUM_ID?;
 			if (result == null) return;
-			Dialogcommon.ENUM_ID dialogType = (Dialogcommon.ENUM_ID)result;
+			CONSTPARAM.Dialogcommon.ENUM_ID dialogType = (CONSTPARAM.Dialogcommon.ENUM_ID)result;
 
 			// Disposes any earlier dialog subscription so only the newest one closes the dialog.
 			if (cancel != null) cancel.Dispose();

@@ -118,7 +118,7 @@ public class GearBoxExtensionsDialog : ScreenBase
         // ギア所持数
         var haveGuardianNum = GearExtentions.HaveGears(DATAPOOL.ROOT).Count();
 
-        string itemName = TextLocalize.CreateText (Screen_text.ENUM_ID.DIALOG_B_85);
+        string itemName = TextLocalize.CreateText (CONSTPARAM.Screen_text.ENUM_ID.DIALOG_B_85);
 
         // 拡張個数
         var sdAddNum = sdFunctionItem.value;
@@ -145,7 +145,7 @@ public class GearBoxExtensionsDialog : ScreenBase
         }
 
         
-        Message.text = string.Format(TextLocalize.CreateText (Screen_text.ENUM_ID.DIALOG_B_86), sd.coin_use, itemName, sdAddNum, maxNum);
+        Message.text = string.Format(TextLocalize.CreateText (CONSTPARAM.Screen_text.ENUM_ID.DIALOG_B_86), sd.coin_use, itemName, sdAddNum, maxNum);
         BoxText.text = string.Format("{0} +{1}", itemName, sdAddNum);
         BeforeNumText.text = string.Format("{0}/{1}", haveGuardianNum, nowMaxNum);
         AfterNumText.text = string.Format("{0}/<color=#EA9C00FF>{1}</color>", haveGuardianNum, afterNum);
@@ -226,7 +226,7 @@ public class GearBoxExtensionsDialog : ScreenBase
                     var dialog = DatapoolFinderEx.findById<Dialogcommon,int>(DATAPOOL.ROOT.Dialogcommon , (int)CONSTPARAM.AsyncDialog.ID.SHOP_COIN_MANY );
                     // When coins are short, a notice dialog is shown instead, and it closes the
                     // dialog when dismissed.
-                    var sharedOkReturn = ObservableDialog.Create( dialog , TextLocalize.CreateText (Screen_text.ENUM_ID.DIALOG_B_129)).Share();
+                    var sharedOkReturn = ObservableDialog.Create( dialog , TextLocalize.CreateText (CONSTPARAM.Screen_text.ENUM_ID.DIALOG_B_129)).Share();
                     sharedOkReturn.Subscribe(result => {
 
                         SingletonBase<ScreenManager>.Instance.CloseDialog(true);

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using UniRx;
 using Datapool;
+using Staticdata = Datapool.Staticdata;
 using DOTweenAnimation = DG.Tweening.DOTweenAnimation;
 
 namespace Codex.shop {

@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine.UI;
 using UniRx;
 using Datapool;
+using Staticdata = Datapool.Staticdata;
 using DOTweenAnimation = DG.Tweening.DOTweenAnimation;
 
 namespace Codex.shop {
