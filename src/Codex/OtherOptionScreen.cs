@@ -91,7 +91,7 @@ namespace Codex
             base.managedAwake();
             // Flips the slider between 0 and 1; the slider's own change handler then stores and
             // saves the value.
-            turnButton.OnClickObservable().Subscribe(_ =>
+            turnButton.OnClickAsObservable().Subscribe(_ =>
             {
                 if (turnNotification.value == 0)
                 {
@@ -102,7 +102,7 @@ namespace Codex
                     turnNotification.value = 0;
                 }
             }).AddTo(this);
-            savingButton.OnClickObservable().Subscribe(_ =>
+            savingButton.OnClickAsObservable().Subscribe(_ =>
             {
                 if (energySaving.value == 0)
                 {
@@ -113,7 +113,7 @@ namespace Codex
                     energySaving.value = 0;
                 }
             }).AddTo(this);
-            sutaminaButton.OnClickObservable().Subscribe(_ =>
+            sutaminaButton.OnClickAsObservable().Subscribe(_ =>
             {
                 if(sutamina.value == 0)
                 {
@@ -124,7 +124,7 @@ namespace Codex
                     sutamina.value = 0;
                 }
             }).AddTo(this);
-            treasureButton.OnClickObservable().Subscribe(_ =>
+            treasureButton.OnClickAsObservable().Subscribe(_ =>
             {
                 if (treasure.value == 0)
                 {
@@ -235,7 +235,7 @@ namespace Codex
             // undone.
             var isAction = false;
             var graphicvalue = 0f;
-            defultButton.OnClickObservable().Subscribe(_ =>
+            defultButton.OnClickAsObservable().Subscribe(_ =>
             {
                 if (isAction)
                 {
@@ -312,19 +312,19 @@ namespace Codex
             }).AddTo(this);
 
             // テストプレイ
-            SEText.GetComponent<Text>().OnClickAsObservable().Subscribe(_ =>
+            SEText.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
             {
                 // テストプレイすることで設定が保存されるわけではない
                 // ので，セーブを呼び出そう！
                 SingletonBase<SePlayer>.Instance.Play(SE_ID);
                 ApplicationManager.Instance.SaveOptionDatas();
             }).AddTo(this);
-            voiceText.GetComponent<Text>().OnClickAsObservable().Subscribe(_ =>
+            voiceText.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
             {
                 SingletonBase<VoicePlayer>.Instance.PlayAdv(VOICE_ID);
                 ApplicationManager.Instance.SaveOptionDatas();
             }).AddTo(this);
-            BGMText.GetComponent<Text>().OnClickAsObservable().Subscribe(_ =>
+            BGMText.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
             {
                 ApplicationManager.Instance.SaveOptionDatas();
             }).AddTo(this);

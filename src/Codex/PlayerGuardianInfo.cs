@@ -479,7 +479,7 @@ namespace Codex
 			var lvHP = 0;
 			// Stat = level value * personality percent / 100 + equipped proc value. Example: 250 *
 			// 110 / 100 = 275, plus the proc 101 total.
-			ret = lvHP = this.growth.lv_hp(this.sd, level);
+			ret = lvHP = growth.lv_hp(this.sd, level);
 			// 性格補正を加味
 			ret = ret * this.PersonalityBonus.hp / 100;
 			ret += this.GearProcPlus(101); // HPが参照するプロセス効果値
@@ -495,7 +495,7 @@ namespace Codex
 		{
 			var ret = 0;
 			var lvLuck = 0;
-			ret = lvLuck = this.growth.lv_luck(this.sd, level);
+			ret = lvLuck = growth.lv_luck(this.sd, level);
 			// 性格補正を加味
 			ret += this.PersonalityBonus.luck;
 			ret += this.GearProcPlus(11); // LUKが参照するプロセス効果値
@@ -507,7 +507,7 @@ namespace Codex
 		{
 			var ret = 0;
 			var lvAtk = 0;
-			ret = lvAtk = this.growth.lv_phyatk(this.sd, level);
+			ret = lvAtk = growth.lv_phyatk(this.sd, level);
 			// 性格補正を加味
 			ret = ret * this.PersonalityBonus.at / 100;
 			ret += this.GearProcPlus(102); // 攻撃力が参照するプロセス効果値
@@ -520,7 +520,7 @@ namespace Codex
 		{
 			var ret = 0;
 			var lvDef = 0;
-			ret = lvDef = this.growth.lv_phydef(this.sd, level);
+			ret = lvDef = growth.lv_phydef(this.sd, level);
 			// 性格補正を加味
 			ret = ret * this.PersonalityBonus.df / 100;
 			ret += this.GearProcPlus(103); // 防御力が参照するプロセス効果値
@@ -533,7 +533,7 @@ namespace Codex
 		{
 			var ret = 0;
 			var lvMatk = 0;
-			ret = lvMatk = this.growth.lv_magatk(this.sd, level);
+			ret = lvMatk = growth.lv_magatk(this.sd, level);
 			// 性格補正を加味
 			ret = ret * this.PersonalityBonus.mat / 100;
 			ret += this.GearProcPlus(104); // 魔法攻撃力が参照するプロセス効果値
@@ -546,7 +546,7 @@ namespace Codex
 		{
 			var ret = 0;
 			var lvMdef = 0;
-			ret = lvMdef = this.growth.lv_magdef(this.sd, level);
+			ret = lvMdef = growth.lv_magdef(this.sd, level);
 			// 性格補正を加味
 			ret = ret * this.PersonalityBonus.mdf / 100;
 			ret += this.GearProcPlus(105); // 魔法防御力が参照するプロセス効果値
@@ -713,7 +713,7 @@ namespace Codex
 			// Integer division happens before the multiply. Example: lv_hp 250 / 100 = 2, times
 			// reincarnation_bonus 10 = 20, times 3 rebirths = 60. Any level stat below 100 gives
 			// 0. No bonus applies when IsEvolto5 is true.
-			return (this.IsEvolto5) ? 0 : (this.growth.lv_hp(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
+			return (this.IsEvolto5) ? 0 : (growth.lv_hp(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
 		}
 
 		public int BonusLuck {
@@ -735,7 +735,7 @@ namespace Codex
 		}
 		public int CalBonusAtk(int rebornCount)
 		{
-			return this.IsEvolto5 ? 0 : (this.growth.lv_phyatk(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
+			return this.IsEvolto5 ? 0 : (growth.lv_phyatk(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
 		}
 
 		public int BonusDef {
@@ -745,7 +745,7 @@ namespace Codex
 		}
 		public int CalBonusDef(int rebornCount)
 		{
-			return this.IsEvolto5 ? 0 : (this.growth.lv_phydef(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
+			return this.IsEvolto5 ? 0 : (growth.lv_phydef(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
 		}
 
 		public int BonusMatk {
@@ -755,7 +755,7 @@ namespace Codex
 		}
 		public int CalBonusMatk(int rebornCount)
 		{
-			return this.IsEvolto5 ? 0 : (this.growth.lv_magatk(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
+			return this.IsEvolto5 ? 0 : (growth.lv_magatk(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
 		}
 
 		public int BonusMdef {
@@ -765,7 +765,7 @@ namespace Codex
 		}
 		public int CalBonusMdef(int rebornCount)
 		{
-			return this.IsEvolto5 ? 0 : (this.growth.lv_magdef(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
+			return this.IsEvolto5 ? 0 : (growth.lv_magdef(this.sd, this.Level) / 100 * this.sd.reincarnation_bonus) * rebornCount;
 		}
 
 		public int GrowthType {
