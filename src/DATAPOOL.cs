@@ -402,6 +402,8 @@ public class DATAPOOL {
 
     public Dictionary<string, Datapool.Staticdata.Adv_voice> Adv_voice { get; set; }
 
+    public Dictionary<string, Datapool.Staticdata.Adv_chara> Adv_chara { get; set; }
+
     public Dictionary<string, Datapool.Staticdata.Photonsvlist> Photonsvlist { get; set; }
 
     public GachaRarity[] gacha_title_info { get; set; }
@@ -946,6 +948,9 @@ public class DATAPOOL {
         }
         if (src.Adv_voice != null) {
             Adv_voice = src.Adv_voice;
+        }
+        if (src.Adv_chara != null) {
+            Adv_chara = src.Adv_chara;
         }
         if (src.Photonsvlist != null) {
             Photonsvlist = src.Photonsvlist;

@@ -1,6 +1,7 @@
 using System;
 using UniRx;
 using UnityEngine;
+using Codex;
 
 public class FromEventTest : MonoBehaviour
 {

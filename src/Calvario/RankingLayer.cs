@@ -2,6 +2,7 @@ using System.Collections;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Codex;
 
 namespace Calvario
 {

@@ -179,6 +179,12 @@ namespace Codex
             return _skipButton.OnClickAsObservable().Do(_ => SkipNow = true);
         }
 
+        /// <summary>Emits once a tap has counted as advancing, that is once the TapEvent handler set isTap.</summary>
+        public IObservable<Unit> OnTapEventObservable()
+        {
+            return this.ObserveEveryValueChanged(x => x.isTap).Where(tap => tap).AsUnitObservable();
+        }
+
         IEnumerator InitPage(ADVData data)
         {
             // This runs before any command, so isSelectNext stays false for every normal page

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Unity.Linq;
 using UniRx;
 using UnityEngine.EventSystems;
 

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using Unity.Linq;
 using System.Collections;
 using Codex;
 using AbodeUtil;

@@ -216,7 +216,7 @@ namespace Codex.shop {
 			return needPermission;
 		}
 		
-		public static void OpenCoinShopScreen (GameObject invoker, int invokerScreenKey) {
+		public static void OpenCoinShopScreen (this GameObject invoker, int invokerScreenKey) {
 			if (ApplicationManager.IsJpApp) {
 
 				// 年齢を確認して未取得なら確認させる。
