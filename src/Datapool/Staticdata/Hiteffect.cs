@@ -42,6 +42,9 @@ namespace Datapool.Staticdata
 		public Single ae_pe_def_point_camera_span { get; set; }
 		public Single ae_pe_def_point_camera_start_span { get; set; }
 		public Int32 ae_pe_def_scale { get; set; }
+		public Int32 ge_graphic { get; set; }
+		public String ge_null { get; set; }
+		public Int32 ge_scale { get; set; }
 		/// <summary>
 		/// Holds the ID of a Hiteffectparameter row.
 		/// </summary>
@@ -51,5 +54,7 @@ namespace Datapool.Staticdata
 		/// Int32 flag. There is no bool.
 		/// </summary>
 		public Int32 preload { get; set; }
+		public String prefab_name1 { get; set; }
+		public String prefab_name2 { get; set; }
 	}
 }

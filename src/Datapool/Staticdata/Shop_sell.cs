@@ -37,5 +37,9 @@ namespace Datapool.Staticdata
 		public String product_id { get; set; }
 		public Int32 reset_stamp { get; set; }
 		public Int32 tm_id { get; set; }
+
+		public enum ENABLE_FLAG { DISABLE = 0, ENABLE = 1 }
+		public enum DEBUG_FLAG { OFF = 0, ON = 1 }
+		public enum JP_FLAG { OFF = 0, ON = 1 }
 	}
 }

@@ -12,5 +12,8 @@ namespace Datapool.Staticdata
 		public Int32[] tm_begin { get; set; }
 		public Int32[] tm_end { get; set; }
 		public Int32 week_cycle { get; set; }
+
+		/// <summary>OUTSIDE is TimeUtils.CheckEvent's answer when no period of the row is running.</summary>
+		public enum ADD_TYPE { OUTSIDE = -1 }
 	}
 }
