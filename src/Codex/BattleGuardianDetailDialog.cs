@@ -98,7 +98,7 @@ namespace Codex
             // toggles are turned on.
             abilityView.SetActive(false);
 
-			gearView.SetData(gd.playerGuardianInfo, isAbility: true);
+			gearView.SetData(gd.playerGuardianInfo, isBattle: true);
             gearView.SetActive(false);
 
             statusToggle.OnValueChangedAsObservable()

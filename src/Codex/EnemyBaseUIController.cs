@@ -89,6 +89,9 @@ namespace Codex
             get { return isDeadView; }
         }
 
+        /// <summary>The boss portrait that EnemyLayerController placed on this UI when the boss spawned or resumed.</summary>
+        public GameObject DeadUI;
+
         public abstract void HpUp(int before, int after);
         public abstract void HpDown(int before, int after,int damage);
 

@@ -140,7 +140,7 @@ public class EnemyLayerController : MonoBehaviour {
         {
             ui.HideEnemyName();
         }
-        foreach (EnemyGuardian_Net guardian in battleData.enemy_guardians.Where(e => e.boss))
+        foreach (EnemyGuardian_Net guardian in battleData.EnemyGuardians.Where(e => e.boss))
         {
             // The boss image is kept in enemyUIRes and handed to the boss controller after two
             // frames; OnDestroy clears this reference.
@@ -151,14 +151,14 @@ public class EnemyLayerController : MonoBehaviour {
             // throws.
             EnemyUIs[guardian.index].DeadUI = ((BossUIController)EnemyUIs[guardian.index]).Resume(enemyUIRes);
         }
-        foreach (EnemyGuardian_Net guardian in battleData.enemy_guardians.Where(e => !e.boss))
+        foreach (EnemyGuardian_Net guardian in battleData.EnemyGuardians.Where(e => !e.boss))
         {
             EnemyUIs[guardian.index].CreateEnemyName();
         }
         // Positions must be set before the markers are rebuilt, because ResetTargetMark places new
         // markers from the same screen positions.
         SetEnemyUIPosition();
-        ResetTargetMark(battleData.enemy_guardians);
+        ResetTargetMark(battleData.EnemyGuardians);
     }
 
     private void CameraMoveObserver()
@@ -301,7 +301,7 @@ public class EnemyLayerController : MonoBehaviour {
         }
         // ToList takes a snapshot before the yields, so the guardian list is not walked lazily
         // across frames.
-        foreach (EnemyGuardian_Net guardian in data.enemy_guardians.Where(e => e.boss).ToList()) {
+        foreach (EnemyGuardian_Net guardian in data.EnemyGuardians.Where(e => e.boss).ToList()) {
             enemyUIRes = guardian.image.ToGameObject();
             yield return 0;
             yield return 0;

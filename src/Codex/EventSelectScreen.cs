@@ -146,7 +146,7 @@ namespace Codex
                 if (CONSTPARAM.Screensetting.ENUM_screen_key.MATCHING_SEARCH_SETTING == key)
                 {
                     SingletonBase<ScreenManager>.Instance
-                        .PushScreen(CONSTPARAM.Screensetting.ENUM_screen_key.MATCHING_SEARCH_SETTING, null, LoadSceneMode.Additive)
+                        .PushScreen((int)CONSTPARAM.Screensetting.ENUM_screen_key.MATCHING_SEARCH_SETTING, null, LoadSceneMode.Additive)
                         .Do(_ => SingletonBase<ScreenManager>.Instance.PopLastPushHistory())
                         .StartAsCoroutine();
                 }
@@ -158,7 +158,7 @@ namespace Codex
             nextButton.OnClickAsObservable().Where(x => !isMove).Where(x => currentPageIndex != pageNum - 1).Do(a => currentPageIndex++).SelectMany(a => LoadEventCells(currentPageIndex)).DelayFrame(1, FrameCountType.EndOfFrame).Subscribe(a => { SetScrollPosition(false); UpdateScrollButton(); MovePage(); }).AddTo(gameObject);
             returnButton.OnClickAsObservable().Where(x => !isMove).Where(x => currentPageIndex != 0).Do(a => currentPageIndex--).SelectMany(a => LoadEventCells(currentPageIndex)).DelayFrame(1, FrameCountType.EndOfFrame).Subscribe(a => { SetScrollPosition(false); UpdateScrollButton(); MovePage(); }).AddTo(gameObject);
 
-            scaduleButton.OnClickAsObservable().Do(a => SingletonBase<ScreenManager>.Instance.SetTipsViewBlack(true)).SelectMany(a => SingletonBase<ScreenManager>.Instance.SetNextScreen(CONSTPARAM.Screensetting.ENUM_screen_key.EVENT_SCHEDULE, null)).Subscribe().AddTo(gameObject);
+            scaduleButton.OnClickAsObservable().Do(a => SingletonBase<ScreenManager>.Instance.SetTipsViewBlack(true)).SelectMany(a => SingletonBase<ScreenManager>.Instance.SetNextScreen((int)CONSTPARAM.Screensetting.ENUM_screen_key.EVENT_SCHEDULE, null)).Subscribe().AddTo(gameObject);
 
             BackButton.OnClickAsObservable().Subscribe(a => SingletonBase<ScreenManager>.Instance.OnBackPressed()).AddTo(gameObject);
 
@@ -350,14 +350,14 @@ namespace Codex
                     else
                     {
                             //チケットのチェックは AreaSelectScreen で行われる
-                        SingletonBase<ScreenManager>.Instance.SetNextScreen(CONSTPARAM.Screensetting.ENUM_screen_key.AREASELECT, eventData.Item1.ID)
+                        SingletonBase<ScreenManager>.Instance.SetNextScreen((int)CONSTPARAM.Screensetting.ENUM_screen_key.AREASELECT, eventData.Item1.ID)
                             .Subscribe()
                             .AddTo(gameObject);
                     }
                 }
                 else
                 {
-                    SingletonBase<ScreenManager>.Instance.SetNextScreen(CONSTPARAM.Screensetting.ENUM_screen_key.AREASELECT, eventData.Item1.ID)
+                    SingletonBase<ScreenManager>.Instance.SetNextScreen((int)CONSTPARAM.Screensetting.ENUM_screen_key.AREASELECT, eventData.Item1.ID)
                         .Subscribe()
                         .AddTo(gameObject);
                 }

@@ -249,7 +249,7 @@ namespace Codex
             public PlayerGuardianInfo gdInfo;
             public GearInheritanceData BaseGear;
 
-            public GearScreenSetting(int type, PlayerGuardianInfo info, GearInheritanceData baseGear = null)
+            public GearScreenSetting(int type, PlayerGuardianInfo info = null, GearInheritanceData baseGear = null)
             {
                 Type = type;
                 gdInfo = info;
