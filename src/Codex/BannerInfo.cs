@@ -10,7 +10,7 @@ namespace Codex
         /// <summary>
         /// Zero means there is no time window, so the banner always shows.
         /// </summary>
-        public static bool CheckDisplay(int tm_id)
+        public static bool CheckDisplay(this int tm_id)
         {
             if (tm_id == 0)
             {

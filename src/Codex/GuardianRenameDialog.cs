@@ -8,7 +8,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using OutGameDataCache;
-using CONSTPARAM = global::CONSTPARAM;
 
 namespace Codex
 {

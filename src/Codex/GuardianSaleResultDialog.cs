@@ -8,7 +8,6 @@ using Unity.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using CONSTPARAM = global::CONSTPARAM;
 
 namespace Codex
 {

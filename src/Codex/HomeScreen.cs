@@ -6,6 +6,7 @@ using UniRx;
 using Unity.Linq;
 using DG.Tweening;
 using Datapool;
+using Datapool.Staticdata;
 using System.Linq;
 using System;
 using Codex;

@@ -8,6 +8,7 @@ using UniRx;
 using UniRx.Triggers;
 using System;
 using Unity.Linq;
+using Calvario;
 
 namespace Codex {
 	/// <summary>

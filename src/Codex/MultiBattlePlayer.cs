@@ -149,7 +149,7 @@ namespace Codex {
         .Where( x => PhotonManager.IsMasterClient)
         .Where( x => x == maxPlayer.Value)
         .Subscribe( x => {
-          RPC("PlayerSyncEndRPC");
+          RPC("PlayerSyncEndRPC", PhotonTargets.All);
           ownerReactiveCollection.Clear();
         }).AddTo(manualDispose);
 
@@ -356,7 +356,7 @@ namespace Codex {
       roombreakPhase = true;
 
       if (disconnectMembers.Any(p => p.owner.Equals(battleData.roomCreater))) {
-        RPC("RoomBreakUp");
+        RPC("RoomBreakUp", PhotonTargets.Others);
         RetireLocal(true);
         return Observable.Empty<Unit>();
       }
@@ -369,7 +369,7 @@ namespace Codex {
         BattlePlayer.Retire();
       }
       else if (battleData.isRoomCreater) {
-        RPC("ActionReadyRPC");
+        RPC("ActionReadyRPC", PhotonTargets.All);
         yield return isActionEnemyHalfReplayOk
           .FirstOrDefault(b => b)
           .Timeout(TimeSpan.FromSeconds(MaxWaitSeconds))
@@ -385,7 +385,7 @@ namespace Codex {
           waitingMasterWindow = Controller2D.AddChild(go);
         });
 
-        RPC("ActionReadyRPC");
+        RPC("ActionReadyRPC", PhotonTargets.All);
       }
     }
 
@@ -541,7 +541,7 @@ namespace Codex {
       CodexUtil.DLog("OtherPlayerWaitAsync");
 
       Observable.NextFrame().Subscribe(_ => {
-        RPC("ActionReadyRPC");
+        RPC("ActionReadyRPC", PhotonTargets.All);
       }).AddTo(this);
 
       return isActionEnemyHalfReplayOk
@@ -553,7 +553,7 @@ namespace Codex {
 
           isActionEnemyHalfReplayOk.Value = false;
           readyMemberCount.Clear();
-          RPC("ActionReadyRPC");
+          RPC("ActionReadyRPC", PhotonTargets.All);
         })
         .ForEachAsync(_ => {
           isActionEnemyHalfReplayOk.Value = false;
@@ -723,7 +723,7 @@ namespace Codex {
       if (owners.Contains(DATAPOOL.ROOT.uid)) {// 切断した本人だった場合、切断フラグが立ってるものを 強制リタイア
         ObservableJsonrpcClient.ReportMultiBattleEvent("RetiredByConnectionClose", string.Empty);
         if (battleData.roomCreater.Equals(DATAPOOL.ROOT.uid)) { // ルーム作成者だったらルーム解散、入ってた人全員強制リタイアさせる
-          RPC("RoomBreakUp");
+          RPC("RoomBreakUp", PhotonTargets.Others);
         }
         RetireLocal(true);
 
@@ -778,7 +778,7 @@ namespace Codex {
           BattleLog = log;
         });
 
-        RPC("ActionReadyRPC");
+        RPC("ActionReadyRPC", PhotonTargets.All);
 
         CodexUtil.DLog("isActionenemyHalfReplayOk1 = " + isActionEnemyHalfReplayOk);
         // 全員の準備完了を待つ
@@ -800,7 +800,7 @@ namespace Codex {
         CodexUtil.DLog("enemyHalfReplayWait now");
         System.Exception timeoutError = null;
 
-        RPC("ActionReadyRPC");
+        RPC("ActionReadyRPC", PhotonTargets.All);
 
         // マスターからの通知を待つ
         yield return enemyHalfReplayWait

@@ -326,7 +326,7 @@ namespace Codex
         {
             //　性能ボタン
             GuardianDetailButton.OnClickAsObservable()
-                .SelectMany(_ => SingletonBase<ScreenManager>.Instance.SetNextScreen((int)ScreenId.GuardianDetail, new GuardianDetailScreen.GuardianDetailSetting(new PlayerGuardianInfo(new GachaGd_t(guardians[currentIndex.Value].ID)), isFromGacha: true)))
+                .SelectMany(_ => SingletonBase<ScreenManager>.Instance.SetNextScreen((int)ScreenId.GuardianDetail, new GuardianDetailScreen.GuardianDetailSetting(new PlayerGuardianInfo(new GachaGd_t(guardians[currentIndex.Value].ID)), friend: true)))
                 .Do(_ => CodexUtil.DLog(guardians[currentIndex.Value].Name))
                 .Subscribe()
                 .AddTo(gameObject);

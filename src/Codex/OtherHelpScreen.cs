@@ -6,6 +6,7 @@ using System;
 using UnityEngine.ScreenManagement;
 using Common.UI;
 using Datapool;
+using Datapool.Staticdata;
 using UniRx;
 using Unity.Linq;
 using System.Linq;

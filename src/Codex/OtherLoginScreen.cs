@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using System;
 using Common.UI;
 using Datapool;
+using Datapool.Staticdata;
 using CodexUI;
 using Unity.Linq;
 using UniRx;

@@ -24,7 +24,7 @@ namespace Codex
 
         protected override IEnumerator BeforeInitializeScreen(IObservable<Unit> initialRequestDataAsObservable)
         {
-            htmlString = Datapool.DatapoolApi.DALTALOR_BRIDGE_WEBSITE_URL;
+            htmlString = DatapoolApi.DALTALOR_BRIDGE_WEBSITE_URL;
             WWW www = new WWW(htmlString);
             Debug.Log(htmlString);
             yield return www;

@@ -126,9 +126,9 @@ namespace Codex
 				.Do (_ => ScreenManager.Instance.UpdateBadge ())
 				.Subscribe (result => {
 
-					// INSUFFICIENT leads to the success path: items are reloaded before the
-					// received dialog is shown and the cells rebuilt.
-					if (result == ObservableJRpc.PRESENT_RESULLT.INSUFFICIENT) {
+					// On success items are reloaded before the received dialog is shown and the
+					// cells rebuilt.
+					if (result == ObservableJRpc.PRESENT_RESULLT.SUCCESS) {
 						UpdateRequsts ()
                             .Subscribe (_ => {
 								ScreenManager.Instance.ShowDialog (getItemDialog)
@@ -174,7 +174,7 @@ namespace Codex
 				.Do (_ => ScreenManager.Instance.UpdateBadge ())
 				.Subscribe (result => {
 
-					if (result == ObservableJRpc.PRESENT_RESULLT.INSUFFICIENT) {
+					if (result == ObservableJRpc.PRESENT_RESULLT.SUCCESS) {
 						UpdateRequsts ()
 							.Subscribe (_ => {
 								ScreenManager.Instance.ShowDialog (SingleReadDialog)

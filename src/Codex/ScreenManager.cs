@@ -327,7 +327,7 @@ namespace Codex
 					});
 		}
 
-		public IObservable<GameObject> ShowDialog(GameObject dialogRes, object arg = null, bool closeDialog = false)
+		public IObservable<GameObject> ShowDialog(GameObject dialogRes, object arg = null, bool closeDialog = false, bool isScaleTween = true)
 		{
 			if (closeDialog) {
 				CloseDialog();
@@ -335,7 +335,7 @@ namespace Codex
 
 			dialogBackgroud.enabled = true;
 
-			var stream = Observable.FromCoroutine<GameObject>(observer => ShowDialogCore(observer,dialogRes, arg));
+			var stream = Observable.FromCoroutine<GameObject>(observer => ShowDialogCore(observer,dialogRes, arg, isScaleTween));
 
 			return stream.CatchIgnore((System.Exception ex) =>
 			{
@@ -348,7 +348,7 @@ namespace Codex
 		/// <summary>
 		/// ダイアログを表示する
 		/// </summary>
-		IEnumerator ShowDialogCore(IObserver<GameObject> observer, GameObject res, object arg)
+		IEnumerator ShowDialogCore(IObserver<GameObject> observer, GameObject res, object arg, bool isScaleTween)
 		{
 			fadeScreen.enabled = true;
 
@@ -406,10 +406,12 @@ namespace Codex
 		
 			RectTransform dialogRect = dialog.GetComponent<RectTransform>();
 
+			if (isScaleTween) {
 			var seq = DOTween.Sequence();
 			dialogRect.SetScale(new Vector2(0.4f, 0.4f));
 			seq.Append(dialogRect.DOScale(1f, 0.3f).SetEase(Ease.OutQuart));
 			yield return seq.CompletedAsObservable().StartAsCoroutine();
+			}
 
 			screenBase.ViewDidAppear();
 

@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Unity.Linq;
 using UniRx.Triggers;
-using TextLocalize = SampleClassLibrary.TextLocalize;
+using TextLocalize = Codex.TextLocalize;
 using Codex.CountUp;
 using Codex.shop;
 

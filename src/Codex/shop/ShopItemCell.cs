@@ -66,7 +66,7 @@ namespace Codex.shop {
 								SingletonBase<PurchaseManager>.Instance.OnCompletePurchaseObservable().Subscribe(result =>
 								                              		{
 								                              			switch( result ) {
-								                              			case PurchaseManager.PurchaseResult.Success:
+								                              			case PurchaseManager.PurchaseResult.Sccess:
 								                              				if( selfData == null ) {
 								                              					Debug.LogError("selfDataIsNull");
 								                              					break;
