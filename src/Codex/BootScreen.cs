@@ -182,7 +182,7 @@ namespace Codex
         {
             SingletonBase<MoviePlayer>.Instance.PlayMovie_Android("opening")
                    .SelectMany(_ => SingletonBase<ScreenManager>.Instance.SetNextScreen((int)SCREEN_INDEX.TITLE))
-                   .Subscribe(obj => { SingletonBase<ScreenManager>.Instance.SetTipsViewBlack(false); }).StartAsCoroutine();
+                   .Subscribe(obj => { SingletonBase<ScreenManager>.Instance.SetTipsViewBlack(false); });
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Codex{
 
             //エントリーリスト全種
             foreach (var item in titleInfo.items.OrderByDescending(a => a.rarity)){
-                var rewardData = new CodexRewardData(item.item_id, item.item_type);
+                var rewardData = new CodexRewardData(item.item_id, item.item_type, 1);
                 var text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.GACHA_A_21, item.rarity, rewardData.Name());
                 // ○星　○○○
                 sb.AppendLine(text);

@@ -42,7 +42,7 @@ public class GuardianDeckListScreen : ScreenBase
             .SelectMany(cell => makeDialog(cell))
             .Subscribe().AddTo(this);
 
-        yield return guardianList.CreateScreenAsync(isOwner: false, deckIndex: deckIndex).ToYieldInstruction();
+        yield return guardianList.CreateScreenAsync(false, deckIndex).ToYieldInstruction();
     }
 
     public override IEnumerator InitialRequestData()

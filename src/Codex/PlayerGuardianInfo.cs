@@ -820,6 +820,10 @@ namespace Codex
 			get {
 				return this.gd.Exp();
 			}
+			// Only an owned guardian (guardian_t) keeps its own exp.
+			set {
+				((guardian_t)this.gd).exp = value;
+			}
 		}
 
 		// ガーディアンの次のレベルの到達経験値

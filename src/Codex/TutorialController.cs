@@ -653,7 +653,7 @@ namespace Codex
 					gobj.GetComponent<Button>().onClick.Invoke();
 					_centerMask.enabled = false;
 					windowAnime.enabled = true;
-															}).StartAsCoroutine();
+															});
 				}
 			}
 			else
