@@ -2,6 +2,7 @@ using System;
 using Datapool.Staticdata;
 using System.Linq;
 using System.Collections.Generic;
+using Codex.shop;
 
 namespace Codex
 {

@@ -229,6 +229,55 @@ namespace Codex
             }
         }
 
+        /// <summary>
+        /// One hit for every target of the timeline (hitfx_disp_type 1): the hit effect of the
+        /// first hit entry plays once, then all targets react together, each with its death motion
+        /// when it died and its hit motion otherwise. Drop items are collected once after deaths.
+        /// </summary>
+        public IEnumerator AbilityOneHitForAll(IObserver<JALRARENTimeLine[]> observer, JALRARENTimeLine[] timeline)
+        {
+            var hits = timeline.Where(x => x.does == CDXstorytype.ABILITY_HIT).ToArray();
+            if (hits.Length == 0)
+            {
+                StartCoroutine(PushObserver(observer, timeline));
+                yield break;
+            }
+
+            var ability = hits[0].SD_Ability();
+            var hitFxCoroutine = GenerateHitEffect(hits[0], IsInDeathBossTimeLine(timeline), true);
+
+            yield return new WaitForSeconds(GetHitMotionDelayTime(ability, JALRARENTimelineUtil.IsPlayer(hits[0])));
+
+            StartCoroutine(PushObserver(observer, timeline));
+
+            if (StaticDataExt.IsDamage(ability))
+            {
+                var deaths = timeline.Where(x => x.does == CDXstorytype.DEATH || x.does == CDXstorytype.DEATH_BOSS).ToArray();
+                var motions = new List<Coroutine>();
+                foreach (var hit in hits)
+                {
+                    var death = deaths.FirstOrDefault(x => x.side == hit.side && x.who == hit.who);
+                    motions.Add(death != null
+                        ? StartCoroutine(PlayDeathMotion(death, true))
+                        : StartCoroutine(PlayHitMotion(hit, hit.side == CDXsidecode.PLAYER)));
+                }
+                foreach (var motion in motions)
+                {
+                    yield return motion;
+                }
+                if (deaths.Length > 0)
+                {
+                    collectDropItems.CollectAllDropItems();
+                }
+            }
+            else
+            {
+                yield return new WaitForSeconds(1f);
+            }
+
+            yield return hitFxCoroutine;
+        }
+
         private bool IsInDeathBossTimeLine(JALRARENTimeLine[] timeline)
         {
             if (timeline == null) { return false; }

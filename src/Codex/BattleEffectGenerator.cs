@@ -825,7 +825,7 @@ namespace Codex
 		/// invokedFxNum is a cursor into invokeFx.effect that is shared between calls; each call
 		/// uses up to invokeNum entries and moves it forward.
 		/// </summary>
-		public void GenerateAttackEffectGameObject(GameObject attackerObject, InvokeEffect invokeFx, int invokeNum, ref int invokedFxNum, bool isOnPlayerGuardianLayerFx, Action<List<BattleEffect>> onGeneratedBattleEffect)
+		public void GenerateAttackEffectGameObject(GameObject attackerObject, InvokeEffect invokeFx, int invokeNum, ref int invokedFxNum, bool isOnPlayerGuardianLayerFx, Action<List<BattleEffect>> onGeneratedBattleEffect = null)
 		{
 			List<BattleEffect> battleEfectList = new List<BattleEffect>();
 

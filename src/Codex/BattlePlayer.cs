@@ -729,7 +729,7 @@ namespace Codex
 				Observable.FromCoroutine(
 					()=>Controller2D.AbilityHit(observer, timeline)),
 				Observable.FromCoroutine(
-					()=>Controller3D.AbilityHit(observer, timeline)));
+					()=>Controller3D.AbilityHit(observer, timeline, true, true)));
 		}
 
 		// 状態アイコンの表示

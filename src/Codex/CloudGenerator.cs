@@ -160,6 +160,35 @@ namespace Codex
             spawnTime = table.spawn_turm;
         }
 
+        /// <summary>
+        /// Places the starting clouds, then every spawn_turm seconds adds one on the spawn line
+        /// while fewer than max_num are shown; every frame each cloud drifts and is removed once it
+        /// has left the area. Initialize must have run first.
+        /// </summary>
+        public void GenerateClouds()
+        {
+            for (int i = 0; i < startCloudNum; i++)
+            {
+                Generate(StartPosList);
+            }
+
+            Observable.Interval(TimeSpan.FromSeconds(spawnTime))
+                .Where(_ => cloudList.Count < maxCloudNum)
+                .Subscribe(_ => Generate(initPosList))
+                .AddTo(this);
+
+            Observable.EveryUpdate()
+                .Subscribe(_ =>
+                {
+                    foreach (var cloud in cloudList.ToList())
+                    {
+                        Move(cloud);
+                        DestroyCheck(cloud);
+                    }
+                })
+                .AddTo(this);
+        }
+
         private void Generate(List<Vector2> posList)
         {
             if(resCloud == null)

@@ -409,6 +409,34 @@ namespace Codex
 			return ret;
 		}
 
+		/// <summary>
+		/// Plays the motion of the action id from its start. onAnimationEnd runs (after the pending
+		/// hit and effect actions are flushed) once the motion has played to its end, or on the next
+		/// tick when the guardian has no clip for the action.
+		/// </summary>
+		public void PlayMotion(int actionId, System.Action onAnimationEnd = null)
+		{
+			_onAnimationEnd.Enqueue(onAnimationEnd);
+			if (animationEndCheckDisposable != null)
+			{
+				animationEndCheckDisposable.Dispose();
+			}
+			animationEndCheckDisposable = new CompositeDisposable();
+
+			AnimationClip clip = (animator != null && animator.runtimeAnimatorController != null) ? GetAnimationClip(actionId) : null;
+			if (clip == null)
+			{
+				CodexUtil.WLog("MotionNotFound actionId:" + actionId + " guardianId:" + GuardianId);
+				Observable.Timer(TimeSpan.Zero).Subscribe(OnAnimationEndTimer).AddTo(animationEndCheckDisposable);
+				return;
+			}
+
+			motionState = MotionState.None;
+			currentAnimationClipHash = Animator.StringToHash(clip.name);
+			animator.Play(clip.name, 0, 0f);
+			Observable.EveryUpdate().AsUnitObservable().Subscribe(CheckAnimationEnd).AddTo(animationEndCheckDisposable);
+		}
+
 		public void SetShadowOff()
 		{
 			Renderer[] renderers = GetComponentsInChildren<Renderer>();

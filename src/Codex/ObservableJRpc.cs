@@ -1096,7 +1096,7 @@ namespace Codex
           DATAPOOL.ROOT.cacheEventRanking = (ranking_type_t) null;
           DATAPOOL.ROOT.cacheTrophyRanking = (ranking_type_t) null;
           GameObject errorObj = Resources.Load<GameObject>("Screen/Common/ConnectionErrorDialog");
-          Observable.StartAsCoroutine<DATAPOOL>(Observable.SelectMany<GameObject, DATAPOOL>(SingletonBase<ScreenManager>.Instance.ShowDialog(errorObj, (object) new ConnectionErrorDialogParams("rc_ranking_changed"), false), (Func<GameObject, IObservable<DATAPOOL>>) (error => error.GetComponent<ConnectionErrorDialog>().SetDialogObservable(null, null))), new CancellationToken());
+          Observable.StartAsCoroutine<Unit>(Observable.SelectMany<GameObject, Unit>(SingletonBase<ScreenManager>.Instance.ShowDialog(errorObj, (object) new ConnectionErrorDialogParams("rc_ranking_changed"), false), (Func<GameObject, IObservable<Unit>>) (error => error.GetComponent<ConnectionErrorDialog>().SetDialogObservable(null, null))), new CancellationToken());
           return false;
         }
         ranking_type_t cache = !isTrophy ? DATAPOOL.ROOT.cacheEventRanking : DATAPOOL.ROOT.cacheTrophyRanking;

@@ -359,7 +359,7 @@ namespace Codex.shop {
 		/// </summary>
 		/// <returns><c>true</c>, if  in sale period was  is, <c>false</c> otherwise.</returns>
 		/// <param name="sell">Sell.</param>
-		public static bool IsInSalePeriod( Staticdata.Shop_sell sell) {
+		public static bool IsInSalePeriod(this Staticdata.Shop_sell sell) {
 
 			var tmId = sell.tm_id;
 			// A tm_id of 0 means there is no time limit, so the item is always on sale.
