@@ -2,6 +2,7 @@ using System;
 using Datapool.Staticdata;
 using System.Linq;
 using System.Collections.Generic;
+using Codex.shop;
 
 namespace Codex
 {
@@ -10,7 +11,7 @@ namespace Codex
         /// <summary>
         /// Zero means there is no time window, so the banner always shows.
         /// </summary>
-        public static bool CheckDisplay(int tm_id)
+        public static bool CheckDisplay(this int tm_id)
         {
             if (tm_id == 0)
             {

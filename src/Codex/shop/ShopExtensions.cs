@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using UniRx;
 using Datapool;
+using Staticdata = Datapool.Staticdata;
 using DOTweenAnimation = DG.Tweening.DOTweenAnimation;
 
 namespace Codex.shop {
@@ -215,7 +216,7 @@ namespace Codex.shop {
 			return needPermission;
 		}
 		
-		public static void OpenCoinShopScreen (GameObject invoker, int invokerScreenKey) {
+		public static void OpenCoinShopScreen (this GameObject invoker, int invokerScreenKey) {
 			if (ApplicationManager.IsJpApp) {
 
 				// 年齢を確認して未取得なら確認させる。
@@ -358,7 +359,7 @@ namespace Codex.shop {
 		/// </summary>
 		/// <returns><c>true</c>, if  in sale period was  is, <c>false</c> otherwise.</returns>
 		/// <param name="sell">Sell.</param>
-		public static bool IsInSalePeriod( Staticdata.Shop_sell sell) {
+		public static bool IsInSalePeriod(this Staticdata.Shop_sell sell) {
 
 			var tmId = sell.tm_id;
 			// A tm_id of 0 means there is no time limit, so the item is always on sale.
