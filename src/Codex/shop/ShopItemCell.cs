@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine.UI;
 using UniRx;
 using Datapool;
+using Staticdata = Datapool.Staticdata;
 using DOTweenAnimation = DG.Tweening.DOTweenAnimation;
 
 namespace Codex.shop {
@@ -65,7 +66,7 @@ namespace Codex.shop {
 								SingletonBase<PurchaseManager>.Instance.OnCompletePurchaseObservable().Subscribe(result =>
 								                              		{
 								                              			switch( result ) {
-								                              			case PurchaseManager.PurchaseResult.Success:
+								                              			case PurchaseManager.PurchaseResult.Sccess:
 								                              				if( selfData == null ) {
 								                              					Debug.LogError("selfDataIsNull");
 								                              					break;
