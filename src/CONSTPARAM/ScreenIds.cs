@@ -42,4 +42,19 @@ namespace CONSTPARAM
 			BATTLE_ERROR_4 = 3,
 		}
 	}
+
+	/// <summary>Screen ids of the start flow: the app restarts from the boot screen (after its data was replaced).</summary>
+	public static class Screen_id
+	{
+		public const int TUTORIAL_OPTION_DIALOG = 75;
+	}
+
+	/// <summary>Dialogcommon ids (CONSTPARAM.Dialogcommon.DEF_ID) of the shop's box-extension dialogs.</summary>
+	public static class AsyncDialog
+	{
+		public enum ID
+		{
+			SHOP_COIN_MANY = 16,
+		}
+	}
 }

@@ -28,7 +28,7 @@ namespace Codex
 
 	public static class SCREENID
 	{
-		public const int SinglePlayDeckSelect = 24;
+		public const int SinglePlayDeckSelect = 95;
 	}
 
 	public static class ENUM_SCREEN
