@@ -17,6 +17,22 @@ namespace Codex
 			return self.gameObject.SafeAddComponent<T>();
 		}
 
+		/// <summary>Removes the object's component of type T, if it has one.</summary>
+		public static void RemoveComponent<T>(this GameObject self) where T : Component
+		{
+			var component = self.GetComponent<T>();
+			if (component != null)
+			{
+				UnityEngine.Object.Destroy(component);
+			}
+		}
+
+		/// <summary>The Text on the object or its children (a button's label).</summary>
+		public static UnityEngine.UI.Text ChildText(this Component self)
+		{
+			return self.GetComponentInChildren<UnityEngine.UI.Text>(true);
+		}
+
 		public static bool GetActive(this GameObject self)
 		{
 			return self != null && self.activeSelf;
