@@ -14,6 +14,18 @@ namespace Codex
     /// </summary>
     public static class QuestExtensions
     {
+        /// <summary>
+        /// Otukailist.clear_type values read by name: QUEST is a quest's closing story errand (6,
+        /// as OtukaiClearConditionType.QUEST_CLEAR); OWNER_ALIVE and BOSS_BATTLE_COUNT show no
+        /// progress counter and take the codes after COUNT (7).
+        /// </summary>
+        public enum CLEAR_TYPE
+        {
+            QUEST = 6,
+            OWNER_ALIVE = 8,
+            BOSS_BATTLE_COUNT = 9,
+        }
+
         public static bool IsEventQuest(this Questlist self)
         {
             return self.type == 3;

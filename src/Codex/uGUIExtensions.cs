@@ -101,7 +101,7 @@ namespace Codex
 			return sprite;
 		}
 
-		public static void SetActive( this UIBehaviour self, bool isActive )
+		public static void SetActive<T>( this T self, bool isActive ) where T : UIBehaviour
 		{
 			if ( self != null ) {
 				self.gameObject.SetActive( isActive );
