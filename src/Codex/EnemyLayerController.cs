@@ -14,7 +14,6 @@ using UniRx;
 using Codex;
 using Unity.Linq;
 
-using StaticName = Datapool.Staticdata.Constants.Name;
 
 namespace Codex
 {

@@ -125,7 +125,7 @@ namespace Codex
 			var dialogResult = cancelButton.OnClickAsObservable() 
 				.SelectMany(_ => 
 				{
-					Dialogcommon dialogData = DatapoolFinderEx.findById(DATAPOOL.ROOT.Dialogcommon, (int)CONSTPARAM.Dialogcommon.ENUM_ID.U1145);
+					Dialogcommon dialogData = DatapoolFinderEx.findById(DATAPOOL.ROOT.Dialogcommon, (int)CONSTPARAM.Dialogcommon.ENUM_ID.FRIEND_RELEASE);
 					return ObservableDialog.Create(dialogData);
 				}).Publish().RefCount();
 

@@ -11,7 +11,6 @@ using CONSTPARAM;
 using UnityEngine.UI;
 using Codex.Operation;
 
-using BundleType = CONSTPARAM.AssetBundle.ENUM_TYPE;
 
 namespace Codex
 {

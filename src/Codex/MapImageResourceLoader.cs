@@ -566,7 +566,7 @@ namespace Codex
 			List<int> openareaids = new List<int>();
 			for (int i = 0; i < areastate.Count; i++)
 			{
-				if (areastate[i].VisibleState == AreaIconStatus.Visible)
+				if (areastate[i].VisibleState == AreaVisibleState.VisibleArea)
 				{
 					openareaids.Add(areastate[i].AreaId);
 				}

@@ -37,7 +37,7 @@ namespace Codex.Ranking
             // TOTAL rankings show EventPoint here, and other types overwrite it with ClearNum
             // below.
             this.TrophyNumText.text = this.cacheItemData.EventPoint.ToString();
-            if (this.cacheItemData.RankingType != RankingType.TOTAL)
+            if (this.cacheItemData.RankingType != RANKING_VIEW_TYPE.TOTAL)
             {
                 this.TrophyNumText.text = this.cacheItemData.ClearNum.ToString();
                 // For example, 12345 points gives "12,345" with a smaller "pt" after it.
