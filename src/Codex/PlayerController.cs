@@ -152,7 +152,7 @@ namespace Codex{
 			/// アイテム使用の通知を通知（増加）
 			var itemAddStream = battlePlayer.DropItemCollectAsObservable() 
 				.Where(x => PlayerGuardian.owner.Equals(DATAPOOL.ROOT.uid) || battlePlayer.battleData.IsSingle)
-				.Select(x => new { item = DATAPOOL.ROOT.Item.findById (x.itemId), value = x.value })
+				.Select(x => new ari<Item, int>(DATAPOOL.ROOT.Item.findById (x.itemId), x.value))
 				.Publish().RefCount ();
 
 			itemAddStream.Where (x => x.item.method == 5)
