@@ -538,7 +538,7 @@ namespace Codex
             if (hideui)
             {
                 HideUi(true).Subscribe().AddTo(this.gameObject);
-                SingletonBase<ScreenManager>.Instance.ADVShowUIAnimation(hideQuestInfo: true).Subscribe().AddTo(this.gameObject);
+                SingletonBase<ScreenManager>.Instance.ADVShowUIAnimation().Subscribe().AddTo(this.gameObject);
             }
 
             // Runs on every path, so input is always restored when the check ends.
@@ -830,7 +830,7 @@ namespace Codex
             DATAPOOL.ROOT.userdata_changes = null;
 
             HideUi(true).Subscribe().AddTo(this.gameObject);
-            SingletonBase<ScreenManager>.Instance.ADVShowUIAnimation(hideQuestInfo: true).Subscribe().AddTo(this.gameObject);
+            SingletonBase<ScreenManager>.Instance.ADVShowUIAnimation().Subscribe().AddTo(this.gameObject);
             SingletonBase<ScreenManager>.Instance.SetScreenTouchEnable(false);
             // Clearing this flag is what releases the wait loop in CheckEvent.
             isAdventurePlay = false;
