@@ -312,19 +312,19 @@ namespace Codex
             }).AddTo(this);
 
             // テストプレイ
-            SEText.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+            SEText.GetComponentInParent<Button>().OnClickAsObservable().Subscribe(_ =>
             {
                 // テストプレイすることで設定が保存されるわけではない
                 // ので，セーブを呼び出そう！
                 SingletonBase<SePlayer>.Instance.Play(SE_ID);
                 ApplicationManager.Instance.SaveOptionDatas();
             }).AddTo(this);
-            voiceText.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+            voiceText.GetComponentInParent<Button>().OnClickAsObservable().Subscribe(_ =>
             {
                 SingletonBase<VoicePlayer>.Instance.PlayAdv(VOICE_ID);
                 ApplicationManager.Instance.SaveOptionDatas();
             }).AddTo(this);
-            BGMText.GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+            BGMText.GetComponentInParent<Button>().OnClickAsObservable().Subscribe(_ =>
             {
                 ApplicationManager.Instance.SaveOptionDatas();
             }).AddTo(this);
