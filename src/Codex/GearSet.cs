@@ -1,5 +1,6 @@
 using CodexInfoParam;
 using UnityEngine;
+using System.Linq;
 using UnityEngine.UI;
 
 namespace Codex

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using System.Linq;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UniRx;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 using ExitGames.Client.Photon;
 namespace Codex {

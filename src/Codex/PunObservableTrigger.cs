@@ -1,5 +1,6 @@
 using UniRx;
 using UnityEngine;
+using System.Linq;
 using ExitGames.Client.Photon;
 using Photon;
 

@@ -2,6 +2,7 @@ namespace Codex
 {
     using System.Collections;
     using UnityEngine;
+    using System.Linq;
     using UnityEngine.UI;
 
     public class ResultLuckCell : Object2D
