@@ -22,6 +22,13 @@ namespace Codex
 {
 	public class ScreenManager : SingletonBase<ScreenManager>, ISpriteUser
 	{
+		/// <summary>Screen keys (Screensetting.screen_key) reached by name.</summary>
+		public static class Screen
+		{
+			/// <summary>The room a guest joins (MatchingReceptionScreen); MatchingJoinDeckScreen pushes it directly when no password is needed.</summary>
+			public const int MatchingJoiningOrderScreen = 43;
+		}
+
 		[SerializeField] private Image fadeScreen;
 		[SerializeField] private LoadingTips LoadingTips;
 		[SerializeField] private GameObject homeInstance;
