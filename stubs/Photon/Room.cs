@@ -7,7 +7,7 @@ public class RoomInfo
 {
     public string name { get; internal set; }
     public Hashtable customProperties { get; internal set; } = new Hashtable();
-    public byte maxPlayers { get; internal set; }
+    public int maxPlayers { get; internal set; }
     public bool open { get; internal set; } = true;
     public bool visible { get; internal set; } = true;
     public bool removedFromList { get; internal set; }
@@ -34,7 +34,7 @@ public class Room : RoomInfo
         if (options.customRoomProperties != null) PhotonNetwork.Merge(customProperties, options.customRoomProperties);
     }
 
-    public new byte maxPlayers { get => base.maxPlayers; set => base.maxPlayers = value; }
+    public new int maxPlayers { get => base.maxPlayers; set => base.maxPlayers = value; }
     public new bool open { get => base.open; set => base.open = value; }
     public new bool visible { get => base.visible; set => base.visible = value; }
     public override int playerCount => players.Count;

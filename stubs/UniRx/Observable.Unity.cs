@@ -39,6 +39,9 @@ namespace UniRx
         public static IObservable<Unit> SelectMany<T>(this IObservable<T> source, Func<IEnumerator> coroutine, bool publishEveryYield = false)
             => Rx.SelectMany(source, _ => FromCoroutine(coroutine, publishEveryYield));
 
+        public static IObservable<Unit> SelectMany<T>(this IObservable<T> source, IEnumerator coroutine, bool publishEveryYield = false)
+            => SelectMany(source, () => coroutine, publishEveryYield);
+
         public static IObservable<Unit> SelectMany<T>(this IObservable<T> source, Func<T, IEnumerator> coroutine)
             => Rx.SelectMany(source, x => FromCoroutine(() => coroutine(x)));
     }

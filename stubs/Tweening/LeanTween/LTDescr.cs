@@ -78,6 +78,7 @@ public class LTDescr
     public LTDescr setOnUpdateVector2(Action<Vector2> onUpdate) { onUpdateVector2 = onUpdate; return this; }
     public LTDescr setOnUpdateVector3(Action<Vector3> onUpdate) { onUpdateVector3 = onUpdate; return this; }
     public LTDescr setOnUpdateColor(Action<Color> onUpdate) { onUpdateColor = onUpdate; return this; }
+    public LTDescr setOnUpdate(Action<Color> onUpdate) => setOnUpdateColor(onUpdate);
     public LTDescr pause() { paused = true; return this; }
     public LTDescr resume() { paused = false; return this; }
 

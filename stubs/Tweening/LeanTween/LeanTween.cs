@@ -63,6 +63,15 @@ public static partial class LeanTween
         return d;
     }
 
+    public static LTDescr value(GameObject gameObject, Vector2 from, Vector2 to, float time) =>
+        Push(gameObject, time, V(to.x, to.y), null, null).setFrom(new Vector3(from.x, from.y, 0f));
+
+    public static LTDescr value(GameObject gameObject, Vector3 from, Vector3 to, float time) =>
+        Push(gameObject, time, V(to), null, null).setFrom(from);
+
+    public static LTDescr value(GameObject gameObject, Color from, Color to, float time) =>
+        value(gameObject, (Action<Color>)null, from, to, time);
+
     public static LTDescr delayedCall(float delayTime, Action callback) => delayedCall(null, delayTime, callback);
 
     public static LTDescr delayedCall(float delayTime, Action<object> callback) => delayedCall(null, delayTime, callback);
@@ -218,10 +227,12 @@ public static partial class LeanTween
 
     public static void cancel(GameObject gameObject, int uniqueId) => cancel(uniqueId);
 
-    public static void cancel(int uniqueId)
+    public static void cancel(int uniqueId) => cancel(uniqueId, false);
+
+    public static void cancel(int uniqueId, bool callOnComplete)
     {
         var d = running.Find(x => x.uniqueId == uniqueId && !x.done);
-        if (d != null) Stop(d, false);
+        if (d != null) Stop(d, callOnComplete);
     }
 
     public static void cancelAll() => cancelAll(false);
