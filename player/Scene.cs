@@ -37,8 +37,16 @@ namespace Player
             ("AssetBundleDownloader", new[] { "AssetBundleDownloader" }),
             ("FoxSDKManager", new[] { "FoxSDKManager" }),
             ("FoxAnalyticsSession", new[] { "FoxAnalyticsSession" }),
-            ("ConnectionStateChecker", new[] { "ConnectionStateChecker" }),
+            ("ConnectionStateChecker", new[] { "ConnectionStateChecker", "Text" }),
             ("ApplicationManager", new[] { "ApplicationManager" }),
+        };
+
+        // Children the scripts look up by path rather than through a serialized field.
+        static readonly (string root, string path, string component)[] Children =
+        {
+            ("DebugInfo", "Vertical/ScreenTransitionTimeLog", "Text"),
+            ("DebugInfo", "Vertical/MemoryUsage", "Text"),
+            ("DebugInfo", "DependedABLoadTimeLog", "Text"),
         };
 
         static bool screenLineAdded;
@@ -50,6 +58,8 @@ namespace Player
         // Builds the scene and activates it; the first frame then runs the Start methods.
         public static void Build()
         {
+            // The game's scripts (src/Codex.csproj), loaded as the engine loads its script assembly.
+            Assembly.Load("Codex");
             MissingScripts.Clear();
             var objects = new List<GameObject>();
             foreach (var (name, scripts) in Roots)
@@ -69,31 +79,55 @@ namespace Player
                 }
                 objects.Add(go);
             }
+            foreach (var (root, path, component) in Children)
+                AddChild(objects.Find(g => g.name == root).transform, path, ViewBuilder.FindComponentType(component));
             if (MissingScripts.Count > 0)
                 Debug.LogWarning("first scene: scripts missing from the build: " + string.Join(", ", MissingScripts));
             SetSceneReferences(objects.Find(g => g.name == "ScreenManager"), objects.Find(g => g.name == "DefaultCamera"));
             foreach (var go in objects) go.SetActive(true);
         }
 
+        static void AddChild(Transform parent, string path, Type component)
+        {
+            foreach (var name in path.Split('/'))
+            {
+                var child = parent.Find(name);
+                if (child == null)
+                {
+                    child = new GameObject(name, typeof(RectTransform)).transform;
+                    child.SetParent(parent, false);
+                }
+                parent = child;
+            }
+            if (component != null && parent.GetComponent(component) == null) parent.gameObject.AddComponent(component);
+        }
+
         // What the view rule cannot know because it belongs to the scene: the screen manager draws with
-        // the scene's camera, and its background images sit in a holder of their own (the screen
-        // settings show and hide that holder) with a starting sprite.
+        // the scene's camera; the scripts that show and hide their parent (the background images as
+        // the screen settings say, the connecting circle) sit in holders of their own, the circle's
+        // hidden until a request shows it; the background starts with a blank sprite.
         static void SetSceneReferences(GameObject screenManager, GameObject camera)
         {
             var manager = screenManager.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == "ScreenManager");
             if (manager == null) return;
             manager.GetType().GetField("DefaultCamera")?.SetValue(manager, camera.GetComponent<Camera>());
 
-            var holder = new GameObject("Background", typeof(RectTransform));
-            holder.transform.SetParent(screenManager.transform, false);
-            holder.transform.SetSiblingIndex(0);
-            foreach (var name in new[] { "backgroundImage", "backgroundRawImage" })
-            {
-                var child = screenManager.transform.Find(name);
-                if (child != null) child.SetParent(holder.transform, false);
-            }
-            var image = holder.transform.Find("backgroundImage")?.GetComponent<Image>();
+            var background = Holder(screenManager.transform, "Background", true, true, "backgroundImage", "backgroundRawImage");
+            Holder(screenManager.transform, "Connecting", false, false, "connectingView");
+            var image = background.Find("backgroundImage")?.GetComponent<Image>();
             if (image != null) image.sprite = (Sprite)Resources.Placeholder(typeof(Sprite), "none");
+        }
+
+        // A holder drawn first (behind the screens) or last (over them and the dialogs).
+        static Transform Holder(Transform parent, string name, bool active, bool behind, params string[] children)
+        {
+            var holder = new GameObject(name, typeof(RectTransform)).transform;
+            holder.SetParent(parent, false);
+            if (behind) holder.SetSiblingIndex(0);
+            foreach (var child in children.Select(parent.Find).Where(c => c != null).ToList())
+                child.SetParent(holder, false);
+            holder.gameObject.SetActive(active);
+            return holder;
         }
 
         // Adds the first line of the `screen` listing once: the current screen's class and its dialogs.
