@@ -47,9 +47,10 @@ namespace Codex
 			});
 		}
 
-		public static IObservable<T> load<T>(string path) where T : UnityEngine.Object
+		/// <summary>Loads at once (from Resources); null when absent.</summary>
+		public static T load<T>(string path) where T : UnityEngine.Object
 		{
-			return fromAB<T>(path);
+			return LoadFromResources<T>(path);
 		}
 
 		/// <summary>A prefab by its name (e.g. a dialog's class name).</summary>

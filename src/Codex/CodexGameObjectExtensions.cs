@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Codex
@@ -31,6 +33,24 @@ namespace Codex
 		public static UnityEngine.UI.Text ChildText(this Component self)
 		{
 			return self.GetComponentInChildren<UnityEngine.UI.Text>(true);
+		}
+
+		/// <summary>Sets every object active or inactive at once; returns the same objects.</summary>
+		public static IEnumerable<GameObject> SetActive(this IEnumerable<GameObject> self, bool isActive)
+		{
+			var objects = self.ToList();
+			foreach (var obj in objects)
+			{
+				obj.SetActive(isActive);
+			}
+			return objects;
+		}
+
+		/// <summary>Shows or hides the component's object.</summary>
+		public static T SetActive<T>(this T self, bool isActive) where T : Component
+		{
+			self.gameObject.SetActive(isActive);
+			return self;
 		}
 
 		public static bool GetActive(this GameObject self)

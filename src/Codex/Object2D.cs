@@ -47,6 +47,12 @@ namespace Codex
 		{
 		}
 
+		/// <summary>Destroys the part's object (at the end of the frame).</summary>
+		public void Destroy()
+		{
+			UnityEngine.Object.Destroy(gameObject);
+		}
+
 		public void SetActive(bool isActive)
 		{
 			gameObject.SetActive(isActive);
