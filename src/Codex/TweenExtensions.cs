@@ -40,5 +40,17 @@ namespace Codex
 			});
 			return subject.AsObservable();
 		}
+
+		/// <summary>Emits the description once the LeanTween tween starts (after its delay).</summary>
+		public static IObservable<LTDescr> OnStartAsync(this LTDescr descr)
+		{
+			var subject = new AsyncSubject<LTDescr>();
+			descr.setOnStart(() =>
+			{
+				subject.OnNext(descr);
+				subject.OnCompleted();
+			});
+			return subject.AsObservable();
+		}
 	}
 }
