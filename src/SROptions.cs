@@ -51,7 +51,7 @@ public class SROptions
 
         ResourceLoader.Instance.LoadAsync(path, false, (GameObject obj) =>
         {
-            ScreenManager.Instance.ShowDialog(obj, ((int)ReportType.REFUND).ToString()).StartAsCoroutine();
+            ScreenManager.Instance.ShowDialog(obj, OtherContactDialog.REFUND.ToString()).StartAsCoroutine();
         });
     }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
+using Codex;
 
 /// <summary>
 /// Asset holding the title background camera path objects, looked up by stage name or picked at

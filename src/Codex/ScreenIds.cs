@@ -18,6 +18,11 @@ namespace Codex
 		public const int GUARDIAN_MATERIALIZE_SCREEN = 105;
 	}
 
+	public static class ScreenType
+	{
+		public const int GUARDIAN_DETAIL_SCREEN = 25;
+	}
+
 	public static class ScreenID
 	{
 		public const int Map = 15;

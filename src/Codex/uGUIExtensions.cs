@@ -101,7 +101,7 @@ namespace Codex
 			return sprite;
 		}
 
-		public static void SetActive<T>( this T self, bool isActive ) where T : UIBehaviour
+		public static void SetActive( this UIBehaviour self, bool isActive )
 		{
 			if ( self != null ) {
 				self.gameObject.SetActive( isActive );
