@@ -65,6 +65,16 @@ namespace Codex {
 
 		public JALRARENTimelineContainer timeliner {get;set;}
 
+		/// <summary>The timeline DoTimeline plays, with the battle player's handlers attached.</summary>
+		public JALRARENTimelineContainer AreaTimelines {
+			get {
+				if (timeliner.subsccriber.Count == 0) {
+					timeliner.subsccriber.AddRange (BattlePlayer.Instance.TimelineHandlers ());
+				}
+				return timeliner;
+			}
+		}
+
         public ResultInfo resultInfo { get; set; }
 
         /// <summary>
@@ -194,6 +204,8 @@ namespace Codex {
 		public int hp { get { return after.hp; } }
 		public int maxhp { get { return after.maxhp; } }
 		public bool boss { get { return after.is_boss == 1; } }
+		/// <summary>The guardian's portrait art, named by its static row's g_icon.</summary>
+		public Sprite image { get { return SpriteLoader.loadSprite(SD_Guardian.g_icon); } }
 		public int element { get { return SD_Guardian.element; } }
 		/// <summary>
 		/// Ability id 0 or less marks an empty slot and is skipped.

@@ -185,7 +185,58 @@ namespace Codex
 
 		protected virtual void Start()
 		{
+			lamdaMap = new Dictionary<CDXstorytype, Func<JALRARENTimeLine[], IObservable<Unit>>> {
+				{ CDXstorytype.NEXTWAVE, ObservableNextWave },
+				{ CDXstorytype.ENEMY_SPAWN, ObservableEnemySpawn },
+				{ CDXstorytype.PLAYER_STATE, ObservablePlayerState },
+				{ CDXstorytype.ENEMY_STATE, ObservableEnemyState },
+				{ CDXstorytype.DAMAGE, ObservableDamage },
+				{ CDXstorytype.ABILITY_USE, ObservableAbilityUse },
+				{ CDXstorytype.ABILITY_HIT, ObservableAbilityHitDivide },
+				{ CDXstorytype.ABILITY_DIFFERED, ObservableAbilityDifferd },
+				{ CDXstorytype.ABILITY_PASSIVE, ObservableAbilityPassive },
+				{ CDXstorytype.DEATH, ObservableDeath },
+				{ CDXstorytype.DEATH_BOSS, ObservableDeathBoss },
+				{ CDXstorytype.REVIVE, ObservableRevive },
+				{ CDXstorytype.HEAL, ObservableHeal },
+				{ CDXstorytype.HP_UP, ObservableHpUp },
+				{ CDXstorytype.HP_DOWN, ObservableHpDown },
+				{ CDXstorytype.SP_UP, ObservableSpUp },
+				{ CDXstorytype.SP_DOWN, ObservableSpDown },
+				{ CDXstorytype.MP_UP, ObservableMpUp },
+				{ CDXstorytype.MP_DOWN, ObservableMpDown },
+				{ CDXstorytype.ITEM_DROP, ObservableItemDrop },
+				{ CDXstorytype.ITEM_DROP_END, ObservableItemDropEnd },
+				{ CDXstorytype.PLAYER_FOCUS, ObservablePlayerFocus },
+				{ CDXstorytype.PLAYER_UNFOCUS, ObservablePlayerUnFocus },
+				{ CDXstorytype.STATUS_ICON_ADD, ObservableStatusIconAdd },
+				{ CDXstorytype.STATUS_ICON_DEL, ObservableStatusIconDel },
+				{ CDXstorytype.STATUS_ICON_LIVE, ObservableStatusIconLive },
+				{ CDXstorytype.PROMPT, ObservablePrompt },
+				{ CDXstorytype.SKIP_PARALIZE, ObservableSkipParalyze },
+				{ CDXstorytype.SKIP_DEAD, ObservableSkipDead },
+				{ CDXstorytype.MAYBE_ENEMY, ObservableMaybeEnemy },
+				{ CDXstorytype.WAVE_CLEARED, ObservableWaveCleared },
+				{ CDXstorytype.WAVE_LOSE, ObservableWaveLose },
+				{ CDXstorytype.ANGRY, ObservableAngry },
+				{ CDXstorytype.ENEMY_WAITING, ObservableEnemyWaiting },
+				{ CDXstorytype.TRANQUILIZE, ObservableTranquilize },
+				{ CDXstorytype.CONTINUE, ObservableContinue },
+				{ CDXstorytype.STAGE_CLEARED, ObservableStageCleared },
+				{ CDXstorytype.HALF_END, ObservableHalfEnd },
+				{ CDXstorytype.RUN_AWAY, ObservableRunAway },
+				{ CDXstorytype.AB_LAST_STAND, ObservableAbLastStand },
+				{ CDXstorytype.HALF_RESUME, ObservableHalfResume },
+				{ CDXstorytype.MP_DAMAGE, ObservableMpDamage },
+				{ CDXstorytype.WAVE_HEAL, ObservableWaveHeal },
+				{ CDXstorytype.RESISTED, ObservableAbilityResistedEffect },
+			};
+		}
 
+		/// <summary>One timeline subscriber per kind of group this player can play.</summary>
+		public IEnumerable<JALRARENTimelineSubscriber> TimelineHandlers()
+		{
+			return lamdaMap.Select(kv => new JALRARENTimelineSubscriber(kv.Key, kv.Value));
 		}
 
 		public bool IsTutorial() {
@@ -247,11 +298,11 @@ namespace Codex
 		protected IEnumerator DoTimeline(IObserver<Unit> observer, CancellationToken cancel){
 			foreach(var row in battleData.AreaTimelines.Items){
 				foreach(JALRARENTimelineSubscriber sub in battleData.AreaTimelines.subsccriber){
-					if(sub.targetTiming == row.does){
+					if(sub.targetTiming == row.does()){
 						yield return sub.doit(row).StartAsCoroutine(_ => { }, e => CodexUtil.ELog("error", e), cancel);
 					}
 					else{
-						CodexUtil.WLog(string.Concat(row.does," not found!"));
+						CodexUtil.WLog(string.Concat(row.does()," not found!"));
 					}
 				}
 				if(cancel.IsCancellationRequested) {

@@ -7,6 +7,14 @@ namespace Codex
 	/// <summary>The project's own helpers on engine objects.</summary>
 	public static class CodexGameObjectExtensions
 	{
+		/// <summary>A new UI object showing the sprite, named after it.</summary>
+		public static GameObject ToGameObject(this Sprite self)
+		{
+			var go = new GameObject(self != null ? self.name : "image");
+			go.AddComponent<UnityEngine.UI.Image>().sprite = self;
+			return go;
+		}
+
 		/// <summary>The component of type T on the object, added first if it has none.</summary>
 		public static T SafeAddComponent<T>(this GameObject self) where T : Component
 		{

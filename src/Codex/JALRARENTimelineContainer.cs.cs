@@ -108,6 +108,12 @@ public class JALRARENTimelineContainer {
 					}
 		}
 
+		/// <summary>The groups in playing order.</summary>
+		public List<JALRARENTimelineSubscriber> Items { get { return mTimelines; } }
+
+		/// <summary>The handlers the battle player registered, one per kind of group.</summary>
+		public List<JALRARENTimelineSubscriber> subsccriber = new List<JALRARENTimelineSubscriber> ();
+
 		public JALRARENTimelineSubscriber First ()
 		{
 				return mTimelines.First ();

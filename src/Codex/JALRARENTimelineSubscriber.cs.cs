@@ -20,6 +20,25 @@ public class JALRARENTimelineSubscriber {
 				timeline = timelines;
 		}
 
+		/// <summary>
+		/// A handler for one kind of timeline group: DoTimeline plays every group whose kind is
+		/// targetTiming through doit.
+		/// </summary>
+		public JALRARENTimelineSubscriber (CDXstorytype timing, System.Func<JALRARENTimeLine[], System.IObservable<UniRx.Unit>> handler)
+		{
+				targetTiming = timing;
+				play = handler;
+		}
+
+		private System.Func<JALRARENTimeLine[], System.IObservable<UniRx.Unit>> play;
+
+		public CDXstorytype targetTiming { get; private set; }
+
+		public System.IObservable<UniRx.Unit> doit (JALRARENTimelineSubscriber row)
+		{
+				return play (row.GetTimeline ());
+		}
+
 		public JALRARENTimeLine[] GetTimeline ()
 		{
 				return timeline;

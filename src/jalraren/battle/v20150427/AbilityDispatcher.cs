@@ -5,7 +5,7 @@ namespace jalraren.battle.v20150427
 {
 	using Datapool;
 	using Datapool.Staticdata;
-	using awaken_ability;
+	using static awaken_ability;
 
 	/// <summary>
 	/// Expands one chosen ability into hit tasks: validates it, pays its cost, picks targets and
@@ -62,7 +62,7 @@ namespace jalraren.battle.v20150427
 				throw new NotHaveAbility("" +this.ability_id+ " not have," + this.fromteam[this.from_gid].ToString());
 			}
 
-			List<Datapool.Staticdata.Ability> self_ability_list = Datapool.DatapoolFinder.findbySeries(Datapool.DATAPOOL.ROOT.Ability, this.ability_id).ToList();
+			List<Datapool.Staticdata.Ability> self_ability_list = DatapoolFinder.findbySeries(DATAPOOL.ROOT.Ability, this.ability_id).ToList();
 			// 妨害チェック
 			int crash_series = 0;
 			// The disturb check runs on the first entry before type 7 trimming, so it always sees
@@ -144,7 +144,7 @@ namespace jalraren.battle.v20150427
 					if(ability_two_id <= 0) {
 						ability_two_id = 1;//1=てくてく
 					}
-					self_ability_list.AddRange(Datapool.DatapoolFinder.findbySeries(Datapool.DATAPOOL.ROOT.Ability, ability_two_id));
+					self_ability_list.AddRange(DatapoolFinder.findbySeries(DATAPOOL.ROOT.Ability, ability_two_id));
 				}
 			}
 

@@ -1,8 +1,6 @@
 using PP = jalraren.battle.v20150427;
 using SLP = jalraren.battle.v20150427.SingleTurnbattleLogs;
-using BSI = jalraren.battle.v20150427.battlesysteminit_t;
 using AWK = jalraren.battle.v20150427.awakemisc1;
-using ATKRSL = jalraren.battle.v20150427.AttackResult;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -92,20 +90,20 @@ namespace jalraren.battle.v20150427
 			// in when saved.
 			switch (gamedata.gamestates) {
 			case gamephasing.HALF_1_PLAYER:
-				this.battlesequenceimpl.PromptTLProc (this);
+				battlesequenceimpl.PromptTLProc (this);
 				break;
 			case gamephasing.INITIAL:
 			case gamephasing.NEED_NEXTWAVE:
-				this.battlesequenceimpl.PromptTLProc (this);
+				battlesequenceimpl.PromptTLProc (this);
 				break;
 			case gamephasing.HALF_2_ENEMY:
-				this.battlesequenceimpl.HalfEndTLProc (this);
+				battlesequenceimpl.HalfEndTLProc (this);
 				break;
 			case gamephasing.PLAYER_WIN:
-				this.battlesequenceimpl.PromptTLProc (this);
+				battlesequenceimpl.PromptTLProc (this);
 				break;
 			default:
-				this.battlesequenceimpl.SafeHalfEndTLProc (this);
+				battlesequenceimpl.SafeHalfEndTLProc (this);
 				break;
 			}
 			var r = buildCurrentTurnResultLog ();
@@ -124,9 +122,9 @@ namespace jalraren.battle.v20150427
 			).Append ();
 
 			if (gamedata.gamestates == gamephasing.HALF_1_PLAYER) {
-				this.battlesequenceimpl.PromptTLProc (this);
+				battlesequenceimpl.PromptTLProc (this);
 			} else {
-				this.battlesequenceimpl.SafeHalfEndTLProc (this);
+				battlesequenceimpl.SafeHalfEndTLProc (this);
 			}
 			var r = buildCurrentTurnResultLog ();
 			r.player_after = gamedata.player.enumerateAllGuardiansStates ();
@@ -621,7 +619,7 @@ namespace jalraren.battle.v20150427
 			guardian_gear_ability_misc.install_gear_ability (scenario, this.gamedata);
 		}
 
-		public void initializeRoomTransaction (string room_id, int stage_id, PP.battlesysteminit_t init, PP.ROOT gamedata = null)
+		public void initializeRoomTransaction (string room_id, int stage_id, battlesysteminit_t init, PP.ROOT gamedata = null)
 		{
 			guardian_gear_ability_misc.set_normal_mode (this);
 
@@ -739,7 +737,7 @@ namespace jalraren.battle.v20150427
 			return chunk;
 		}
 
-		internal void loadEnemyTeamSD (PP.battlesysteminit_waves_meta_t data, bool install_passive = true)
+		internal void loadEnemyTeamSD (battlesysteminit_waves_meta_t data, bool install_passive = true)
 		{
 			var newTeam = new List <PP.EnemyGuardian> ();
 
@@ -772,7 +770,7 @@ namespace jalraren.battle.v20150427
 			}
 		}
 
-		protected void overrideEnemyTeamSD (PP.battlesysteminit_waves_meta_t data)
+		protected void overrideEnemyTeamSD (battlesysteminit_waves_meta_t data)
 		{
 			var newTeam = new List <PP.EnemyGuardian> ();
 
@@ -847,7 +845,7 @@ namespace jalraren.battle.v20150427
 			return false;
 		}
 
-		internal PP.battlesysteminit_waves_meta_t[] eachwaveinfo {
+		internal battlesysteminit_waves_meta_t[] eachwaveinfo {
 			get {
 				return gamedata.preset.waves_meta;
 			}
@@ -921,7 +919,7 @@ namespace jalraren.battle.v20150427
 
 			if (b_to_b) {
 				overrideEnemyTeamSD (c);
-				foreach (var en in gamedata.enemy.enumAllGuardians()) {
+				foreach (EnemyGuardian en in gamedata.enemy.enumAllGuardians()) {
 					en.continuesRoutineActions (-1, -1, false);
 				}
 
@@ -933,7 +931,7 @@ namespace jalraren.battle.v20150427
 				}
 			} else {
 				loadEnemyTeamSD (c, false);
-				foreach (var en in gamedata.enemy.enumAllGuardians()) {
+				foreach (EnemyGuardian en in gamedata.enemy.enumAllGuardians()) {
 					en.continuesRoutineActions (-1, -1, false);
 				}
 			}
@@ -948,9 +946,7 @@ namespace jalraren.battle.v20150427
 				foreach (var g in gamedata.player.g) {
 					ability_triggers.launch_passive_abilities_as (
 						g,
-						isfirsth: true,
-						isdisplay: false,
-						isopening: false
+						stage_start_only: true
 					);
 				}
 			}
@@ -1048,10 +1044,10 @@ namespace jalraren.battle.v20150427
 			initialCurrentTurnLog ();
 			recover_cause_Continue ();
 
-			foreach (var en in gamedata.enemy.enumAllGuardians()) {
+			foreach (EnemyGuardian en in gamedata.enemy.enumAllGuardians()) {
 				if (en.is_live ()) {
 					using (var builder = this.__timeline.builder (
-						     en, CDXstorytype.ENEMY_WAITING, fromTo: new JALRARENTimeLine.detail {
+						     en, CDXstorytype.ENEMY_WAITING, opt: new JALRARENTimeLine.detail {
 							     after = en.beforehead,
 							     before = en.beforehead,
 						     }

@@ -161,7 +161,7 @@ namespace jalraren.battle.v20150427
                     {
                         var _1 = __timeline.builder(
                             /*actor:*/this,
-                            /*how:*/(is_boss > 0) ? CDXstorytype.BOSS_DEAD : CDXstorytype.LIFE_DEAD);
+                            /*how:*/(is_boss > 0) ? CDXstorytype.DEATH_BOSS : CDXstorytype.DEATH);
                         _1.data.opt = new JALRARENTimeLine.detail { is_boss = (is_boss > 0) };
 
                         _1.Append();
@@ -170,7 +170,7 @@ namespace jalraren.battle.v20150427
 
                     changelogger(
                         before: _hp,
-                        how: _hp > value ? CDXstorytype.LIFE_DOWN : CDXstorytype.LIFE_UP,
+                        how: _hp > value ? CDXstorytype.HP_DOWN : CDXstorytype.HP_UP,
                         after: value);
                 }
                 // Assigned even when logging is skipped, so HP still changes for unlogged
@@ -195,8 +195,7 @@ namespace jalraren.battle.v20150427
         {
             get
             {
-                // Buffs add and debuffs subtract in slot 2; debuff sums are stored negated, so a
-                // debuff raises this.
+                // Buffs add and debuffs subtract in slot 2.
                 return rawmaxhp + calc_buff_params()[2] - calc_debuff_params()[2];
             }
         }
@@ -565,7 +564,7 @@ namespace jalraren.battle.v20150427
             var rv_ = _buff_initial();
             foreach (var _ in _debuff)
                 if (_.is_effective() == true)
-                    rv_[_.abilityspec[0]] -= _.abilityspec[1];
+                    rv_[_.abilityspec[0]] += _.abilityspec[1];
             return rv_;
         }
         protected SByte calc_debuff_params(int param_to)

@@ -489,13 +489,13 @@ namespace jalraren.battle.v20150427
 			{
 				case neutralizeimpl.type.SPOILED:
 					getnotify().skip_cause_guarded = true;
-					__timeline.builder(target, CDXstorytype.SPECIAL_ABILITY_PASSIVE
+					__timeline.builder(target, CDXstorytype.ABILITY_PASSIVE
 						, 0, neutralize_target_buff_id
 						, new JALRARENTimeLine.detail { is_resist = false}
 					).Append();
 					return;
 				case neutralizeimpl.type.REFLECT:
-					__timeline.builder(target, CDXstorytype.SPECIAL_ABILITY_PASSIVE
+					__timeline.builder(target, CDXstorytype.ABILITY_PASSIVE
 						, 0, neutralize_target_buff_id
 						, new JALRARENTimeLine.detail { is_resist = false}
 					).Append();
@@ -530,7 +530,7 @@ namespace jalraren.battle.v20150427
 							damage0 = (int)System.Math.Floor(damage0 * 1.5f);
 							crit = true;
 						}
-						__timeline.builder(target, CDXstorytype.SPECIAL_ABILITY_ACTIVE, 0, this.sdata.ID,
+						__timeline.builder(target, CDXstorytype.ABILITY_HIT, 0, this.sdata.ID,
 							new JALRARENTimeLine.detail {
 								damage = damage0,
 								is_avoid = avoid}
@@ -560,7 +560,7 @@ namespace jalraren.battle.v20150427
 					break;
 				case (int)awaken_ability.EffecttType.POSITIVE_BUFFER:
 				case (int)awaken_ability.EffecttType.POSITIVE_REINFORCER:
-					__timeline.builder(target, CDXstorytype.SPECIAL_ABILITY_ACTIVE
+					__timeline.builder(target, CDXstorytype.ABILITY_HIT
 						, 0, this.sdata.ID
 						, new JALRARENTimeLine.detail { is_resist = false}
 					).Append();
@@ -589,7 +589,7 @@ namespace jalraren.battle.v20150427
 					if(resist)
 					{
 						if (this.sdata.type == (int)awaken_ability.EffecttType.NAGATIVE_DEBUFFER_MEGA) {
-							__timeline.builder(target, CDXstorytype.SPECIAL_ABILITY_ACTIVE
+							__timeline.builder(target, CDXstorytype.ABILITY_HIT
 								, 0, this.sdata.ID
 								, new JALRARENTimeLine.detail { is_resist = false}
 							).Append();
@@ -602,7 +602,7 @@ namespace jalraren.battle.v20150427
 						// 無効表示確認が入る
 						if(what_buff_id > 0)
 						{
-							using (var keep = __timeline.builder(target, CDXstorytype.ABILITY_KEEP, 0))
+							using (var keep = __timeline.builder(target, CDXstorytype.RESISTED, 0))
 							{
 								keep.data.what = what_buff_id;
 								keep.Append();
@@ -612,7 +612,7 @@ namespace jalraren.battle.v20150427
 					}
 					else
 					{
-						__timeline.builder(target, CDXstorytype.SPECIAL_ABILITY_ACTIVE
+						__timeline.builder(target, CDXstorytype.ABILITY_HIT
 							, 0, this.sdata.ID
 							, new JALRARENTimeLine.detail {
 								is_resist = resist}
@@ -649,7 +649,7 @@ namespace jalraren.battle.v20150427
 				case (int)awaken_ability.EffecttType.AWAKENING:
 					if (target.is_dead())
 					{
-						__timeline.builder(target, CDXstorytype.SPECIAL_ABILITY_ACTIVE
+						__timeline.builder(target, CDXstorytype.ABILITY_HIT
 							, 0, this.sdata.ID
 							, new JALRARENTimeLine.detail {
 								is_resist = false}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using DATAPOOL;
 
 namespace jalraren.battle.v20150427
 {

@@ -6,9 +6,6 @@ using nn.battle;
 
 
 namespace jalraren.battle.v20150427 {
-	using istype	=AffirmativesCheck		;
-	using err		=Const_BATTLE_P1_ERRORS	;
-	using isreplay	=ClassicPowerControlRodTestersClosed;
 	public class ROOT {
 		internal BattleCorePP __parent	;
 		public ROOT() {

@@ -8,7 +8,6 @@ namespace jalraren.battle.v20150427
 	using Datapool;
 	using Datapool.Staticdata;
 
-	using NodeMove = PathNodeUtility.timeline_nodemove;
 	public static class abilitymisc
 	{
 		/// <summary>
@@ -36,7 +35,7 @@ namespace jalraren.battle.v20150427
 		}
 		public static int race_as(this IAnyGuardian self) {
 			if(self is EnemyGuardian) {
-				return Datapool.DATAPOOL.ROOT.Enemy_guardian[self.data_id.ToString()].race;
+				return DATAPOOL.ROOT.Enemy_guardian[self.data_id.ToString()].race;
 			}
 			return -1;
 		}
@@ -65,7 +64,7 @@ namespace jalraren.battle.v20150427
 				liveEffects r1 = buff.Where(sui).ToArray()[0];
 				if(r1.ability == newer.ability) {
 					r1.live = newer.live;// 上書きして終了 
-					whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_UPDATE, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
+					whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_LIVE, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
 					return;
 				}
 				// 別のアビリティに切り替わるときは消えるのを待つ
@@ -83,7 +82,7 @@ namespace jalraren.battle.v20150427
 			}
 			buff.Add(newer);
 			if(add_log) {
-				whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_ENTER, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
+				whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_ADD, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
 			}
 			return;
 		}
@@ -115,7 +114,7 @@ namespace jalraren.battle.v20150427
 				w = buff[ability_1.proc];
 				if(w.ability == newer.ability) {
 					w.live = newer.live; // 上書きして終了 
-					whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_UPDATE, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
+					whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_LIVE, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
 					return;
 				}
 				// 別のアビリティに切り替わるときは消えるのを待つ
@@ -129,7 +128,7 @@ namespace jalraren.battle.v20150427
 			}
 			buff[ability_1.proc] = newer;
 			if(add_log) {
-				whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_ENTER, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
+				whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_ADD, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();
 			}
 			return;
 		}

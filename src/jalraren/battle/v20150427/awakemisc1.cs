@@ -19,7 +19,7 @@ namespace jalraren.battle.v20150427
 		/// </summary>
 		internal static abilityAwake[] build_response_AbilityList (this BattleCorePP self)
 		{
-			return build_response_AbilityList (self.gamedata.player [self.gamedata.currentplayer]);
+			return build_response_AbilityList (self.gamedata.player.g [self.gamedata.currentplayer]);
 		}
 		internal static abilityAwake[] build_response_AbilityList (this PlayerGuardian pg)
 		{
@@ -30,10 +30,10 @@ namespace jalraren.battle.v20150427
 			}
 
 			var phyDisturb = 0;
-			var disturbPhy = Disturbimpl.is_disturb_physical (pg, out phyDisturb);
+			var disturbPhy = Disturbimpl.is_disturb_physical (pg, ref phyDisturb);
 			// The same out variable is reused for both checks, so the physical count is
 			// overwritten.
-			var disturbMDE = Disturbimpl.is_disturb_magical (pg, out phyDisturb);
+			var disturbMDE = Disturbimpl.is_disturb_magical (pg, ref phyDisturb);
 
 			foreach (var ab in pg.ability_has) {
 				// First throws if an owned id has no level entry whose current id matches it.

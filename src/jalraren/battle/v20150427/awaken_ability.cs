@@ -39,6 +39,30 @@ namespace jalraren.battle.v20150427
 
 		public bool is_suspend { get; set; }
 
+		/// <summary>
+		/// What an ability does, by its type (Ability.type; the numbers of CONSTPARAM.ENUM_ability_type
+		/// where that has them: 1 heals a share of maxhp, 8 heals a share of the damage just dealt,
+		/// 10 applies its proc at once, 12 acts on the dead).
+		/// </summary>
+		public enum EffecttType
+		{
+			DAMAGE = 0,
+			DECADANCE = 1,
+			POSITIVE_BUFFER = 2,
+			POSITIVE_REINFORCER = 3,
+			NAGATIVE_DEBUFFER = 4,
+			NAGATIVE_INFECTIOUS = 5,
+			WEATHER = 6,
+			CONFUSION = 7,
+			HEAL = 8,
+			BATTLESTYLE = 9,
+			NAGATIVE_DEBUFFER_MEGA = 10,
+			DARKEN = 11,
+			AWAKENING = 12,
+			LEARNING = 13,
+			APPLY_PROC = 14,
+		}
+
 		public enum disturb_type
 		{
 			NONE = 0,

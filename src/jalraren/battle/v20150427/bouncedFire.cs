@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace jalraren.battle.v20150427
 {
-	using NodeMove = PathNodeUtility.timeline_nodemove;
 	
 	// 押し出し魔法弾
 	internal class bouncedFire : IAngryCheckTrigger, IBulletTask {

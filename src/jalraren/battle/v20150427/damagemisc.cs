@@ -3,9 +3,6 @@ using System;
 using jalraren.utility;
 
 namespace jalraren.battle.v20150427 {
-    using istype    =AffirmativesCheck      ;
-    using err       =Const_BATTLE_P1_ERRORS ;
-    using isreplay  =ClassicPowerControlRodTestersClosed;
     public static class damagemisc {
 
         internal const int T2_OFFSET = 5;

@@ -7,9 +7,6 @@ using System.Text;
 using nn.battle;
 
 namespace jalraren.battle.v20150427 {
-	using istype	=AffirmativesCheck		;
-	using err		=Const_BATTLE_P1_ERRORS	;
-	using isreplay	=ClassicPowerControlRodTestersClosed;
 	/// <summary>
 	/// Compact battle log record packed into four bytes and two ushorts so that each record
 	/// serializes to exactly chunksize (4) ints.

@@ -188,7 +188,7 @@ namespace jalraren.battle.v20150427
                             }else{
                                 hitme = groupatk[groupatk.Length - h2ndchain];
                                 //ターン開始時に巻き戻して過去につながる数を再計算
-                                start_attack = checkregion.Where(ox=>ox.does==CDXstorytype.ABILITY_USE && ox.side == CDXsidecode.FRIEND && (ox.action_id == hitme.action_id-1 || ox.action_id == hitme.action_id)).FirstOrDefault();
+                                start_attack = checkregion.Where(ox=>ox.does==CDXstorytype.ABILITY_USE && ox.side == CDXsidecode.PLAYER && (ox.action_id == hitme.action_id-1 || ox.action_id == hitme.action_id)).FirstOrDefault();
                                 // Trims older cached percentages so damage_threshold below sees
                                 // the current chain. The trim is capped at groupatk.Length-1.
                                 int h2_ndchain_back = Math.Min(h2ndchain-2, groupatk.Length -1);
@@ -266,7 +266,7 @@ namespace jalraren.battle.v20150427
                         //どっちが死ぬとしても取り巻きで死ぬので参照しない
                         var tmp = checkregion.Where(o=>(o.side == CDXsidecode.ENEMY && o.does == CDXstorytype.DEATH)).FirstOrDefault();
                         if(tmp != null){
-                            var hit_me = checkregion.Where(o=>(o.side == CDXsidecode.FRIEND && o.does == CDXstorytype.ABILITY_USE)).FirstOrDefault();
+                            var hit_me = checkregion.Where(o=>(o.side == CDXsidecode.PLAYER && o.does == CDXstorytype.ABILITY_USE)).FirstOrDefault();
                             if(null != hit_me)
                             {
                                 throw new __raiseAngry(hit_me, tmp, self);
@@ -278,7 +278,7 @@ namespace jalraren.battle.v20150427
                         // Every ability that is not a basic attack counts, so any skill use by the
                         // player triggers anger.
                         int[] anyability = (from ab in DATAPOOL.ROOT.Ability.Values where( ! ab.is_basic_attack()) select ab.ID).ToArray();
-                        var hitme_other_ability = checkregion.Where(ob=>( ob.side == CDXsidecode.FRIEND && ob.does == CDXstorytype.ABILITY_USE && anyability.Any(ids=> ids == ob.what))) ;
+                        var hitme_other_ability = checkregion.Where(ob=>( ob.side == CDXsidecode.PLAYER && ob.does == CDXstorytype.ABILITY_USE && anyability.Any(ids=> ids == ob.what))) ;
                         if(Enumerable.Count(hitme_other_ability)>0){
                             throw new __raiseAngry(hitme_other_ability.FirstOrDefault(), hitme, self);
                         }
@@ -286,7 +286,7 @@ namespace jalraren.battle.v20150427
                     }
                     case 7:{//反射の向こう側（ボス）
                         // Triggered by a player hit that the enemy avoided or resisted.
-                        var mirrors = checkregion.Where(o=>o.opt!=null && o.does ==CDXstorytype.ABILITY_HIT && (o.side == CDXsidecode.FRIEND) && (o.opt.is_avoid==true || o.opt.is_resist==true)).FirstOrDefault();
+                        var mirrors = checkregion.Where(o=>o.opt!=null && o.does ==CDXstorytype.ABILITY_HIT && (o.side == CDXsidecode.PLAYER) && (o.opt.is_avoid==true || o.opt.is_resist==true)).FirstOrDefault();
                         if(mirrors != null){
                             var hits = new __raiseAngry(mirrors, enemy:self);
                             throw hits;
@@ -313,7 +313,7 @@ namespace jalraren.battle.v20150427
                     self.routine.target = enterAngry.sibling;
                 }
 
-                var tx = self.__timeline.builder(self, CDXstorytype.ENTER_ANGRY, enterAngry.target, self.routine.nextability, new JALRARENTimeLine.detail{is_boss = !(self.is_boss == 0) });
+                var tx = self.__timeline.builder(self, CDXstorytype.ANGRY, enterAngry.target, self.routine.nextability, new JALRARENTimeLine.detail{is_boss = !(self.is_boss == 0) });
                 tx.Append();
             }
         }
@@ -326,7 +326,7 @@ namespace jalraren.battle.v20150427
         internal class __raiseAngry : Exception{public int target=-1, sibling=-1, cause=-1;
             public __raiseAngry(){}
             internal __raiseAngry(JALRARENTimeLine target, JALRARENTimeLine sibling =null, EnemyGuardian enemy = null){
-                if(target!=null && target.side == CDXsidecode.FRIEND){
+                if(target!=null && target.side == CDXsidecode.PLAYER){
                     this.target = target.who;
                 }
                 if(sibling!=null && sibling.side == CDXsidecode.ENEMY){

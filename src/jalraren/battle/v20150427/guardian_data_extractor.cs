@@ -1,5 +1,4 @@
 using System.Linq;
-using DATAPOOL;
 using Datapool;
 
 namespace jalraren.battle.v20150427
@@ -40,15 +39,15 @@ namespace jalraren.battle.v20150427
         }
         /// <summary></summary>
         /// <param name="srcdata"></param>
-        public static guardian_data_extractor build_from_DP_guardian_t(Datapool.guardian_t srcdata)
+        public static guardian_data_extractor build_from_DP_guardian_t(guardian_t srcdata)
         {
             var rv= new guardian_data_extractor();
             rv.import_from_player_guardian_t(srcdata);
             return rv;
         }
-        void import_from_player_guardian_t(Datapool.guardian_t srcdata)
+        void import_from_player_guardian_t(guardian_t srcdata)
         {
-            var sd = DatapoolFinder.findbyID(DATAPOOL.DATAPOOL.ROOT.Player_guardian, srcdata.guardian_id);
+            var sd = DatapoolFinder.findbyID(DATAPOOL.ROOT.Player_guardian, srcdata.guardian_id);
             // Duplicate ability ids are removed.
             this.ability_has = sd.all_ability(srcdata.level).Distinct().ToArray();
             this.buff_params = new int[]{ }; // 空
@@ -77,7 +76,7 @@ namespace jalraren.battle.v20150427
             var reincarnation_bonus_luk = growth.lv_luck(sd,
                 srcdata.level) /100*sd.reincarnation_bonus * srcdata.reincarnation;
             var reincarnation_bonus_luk_up = 5 * srcdata.reincarnation;
-            var personalitybonus = DATAPOOL.DATAPOOL.ROOT.Personalitybonus[srcdata.personal_id + ""];
+            var personalitybonus = DATAPOOL.ROOT.Personalitybonus[srcdata.personal_id + ""];
 
             // Personality scales stats as a percentage, truncated toward zero, before
             // reincarnation bonuses are added.
@@ -124,7 +123,7 @@ namespace jalraren.battle.v20150427
         void build_enemy( int guardian_id, int g_level )
         {
 
-            var sd = DatapoolFinder.findbyID(DATAPOOL.DATAPOOL.ROOT.Enemy_guardian, guardian_id);
+            var sd = DatapoolFinder.findbyID(DATAPOOL.ROOT.Enemy_guardian, guardian_id);
             this.ability_has = sd.ability;
             this.buff_params = new int[] { }; // 空
 

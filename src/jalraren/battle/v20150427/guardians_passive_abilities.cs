@@ -86,7 +86,7 @@ namespace jalraren.battle.v20150427
 					switch(sdata.type)
 					{
 					case 2:
-						self.ability_effect_add (self.buff, sdata);
+						self.ability_effect_add (self.buff, sdata, 0);
 						list.Add (ability_id);
 						continue;
 					case 3:

@@ -27,7 +27,7 @@ namespace jalraren.battle.v20150427
 			IEnumerable<IAnyGuardian> rev = PP_targettingmisc.enumAllGuardians(team).Where(o=> o.order != copy_target_num && o.reinforce.ContainsKey(100));
 			foreach(IAnyGuardian x in rev) {
 				target_num = copy_target_num = x.order;
-				(x as OAnyGuardian).__timeline.builder(x, CDXstorytype.ABILITY_PASSIVE, ability: x.reinforce [100].ability).Append();
+				(x as OAnyGuardian).__timeline.builder(x, CDXstorytype.ABILITY_PASSIVE, ability_id: x.reinforce [100].ability).Append();
 				break;
 			}
 		}

@@ -5,10 +5,6 @@ namespace jalraren.battle.v20150427
 	using Datapool;
 	using Datapool.Staticdata;
 
-	using NodeMove = PathNodeUtility.timeline_nodemove;
-	using CostTickets = BattleField.CostTickets;
-	using MoveInfact = PathNodeUtility.lockonfulledtask;
-	using FastMove = PathNodeUtility.fastmove;
 	internal static class mpproc {
 		/// <summary>
 		/// Example: a cost of 50 with a 30 percent reduction becomes 35. Any nonzero cost stays at
@@ -20,7 +16,7 @@ namespace jalraren.battle.v20150427
 			}
 			if(self.reinforce.ContainsKey(71)) {
 				liveEffects mpreduce = self.reinforce[71];
-				self.__timeline.builder(self, CDXstorytype.ABILITY_PASSIVE, ability: mpreduce.ability).Append();
+				self.__timeline.builder(self, CDXstorytype.ABILITY_PASSIVE, ability_id: mpreduce.ability).Append();
 				src = src * (100 - mpreduce.abilityspec[1]) / 100;
 				if(src <= 0) {
 					src = 1;

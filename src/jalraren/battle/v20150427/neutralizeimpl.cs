@@ -5,7 +5,7 @@ namespace jalraren.battle.v20150427
 	using Datapool;
 	using Datapool.Staticdata;
 
-	using awaken_ability;
+	using static awaken_ability;
 
 	internal static class neutralizeimpl
 	{
