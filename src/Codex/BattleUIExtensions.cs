@@ -6,15 +6,6 @@ namespace Codex
     /// <summary>Helpers the battle effects and the command layer use on their UI parts.</summary>
     public static class BattleUIExtensions
     {
-        /// <summary>Moves the part along x in its parent's space, keeping y and z.</summary>
-        public static RectTransform SetPositionX(this RectTransform self, float x)
-        {
-            var pos = self.localPosition;
-            pos.x = x;
-            self.localPosition = pos;
-            return self;
-        }
-
         /// <summary>Moves the part along z in its parent's space (depth of a particle anchor), keeping x and y.</summary>
         public static RectTransform SetPositionZ(this RectTransform self, float z)
         {
