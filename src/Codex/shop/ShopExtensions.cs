@@ -37,8 +37,6 @@ namespace Codex.shop {
 		/// </summary>
 		public static int CurrentMonthChargeUpperLimit {
 			get {
-				// GetCurrentAge always returns -1 as written, so this property currently always
-				// yields -1.
 				var age = GetCurrentAge (DATAPOOL.ROOT.people_get.birthYearMonth);
 				// -1 means no limit applies or the age is unknown; callers have to treat it as no
 				// cap, not as a number.
@@ -268,16 +266,15 @@ namespace Codex.shop {
 		/// </summary>
 		/// <param name="birthYearMonth">Birth year month.</param>
 		public static int GetCurrentAge(string birthYearMonth) {
-			// Always returns -1 as written, so IsMinorAge is always false and the age limits are
-			// never applied.
-			return -1;
+			int age;
+			return MinorAgeExtensions.TryGetAge (birthYearMonth, TimeUtils.GetLocalDate (), out age) ? age : -1;
 		}
 		
 		/// <summary>
 		/// 未成年かどうかを返す
 		/// </summary>
 		/// <returns><c>true</c>, if minor age was ised, <c>false</c> otherwise.</returns>
-		public static bool IsMinorAge (string birthYearMonth) {
+		public static bool IsMinorAge (this string birthYearMonth) {
 			if( !ApplicationManager.IsJpApp )
 			{
 				return false;
