@@ -97,12 +97,16 @@ namespace Codex
 
 		/// <summary>
 		/// Runs BeforeInitializeScreen now and InitializeScreen once InitialRequestData has finished
-		/// (ScreenManager fires initialRequestDataAsObservable at that point).
+		/// (ScreenManager fires initialRequestDataAsObservable at that point) and the screen is
+		/// active (ScreenManager activates it right after), since InitializeScreen starts coroutines.
 		/// </summary>
 		public IObservable<Unit> PrepareAsync(Subject<Unit> initialRequestDataAsObservable)
 		{
 			var requestDone = initialRequestDataAsObservable.AsObservable();
-			requestDone.First().Subscribe(_ => InitializeScreen(), _ => { }).AddTo(this);
+			var enabled = UniRx.Triggers.ObservableComponentTriggerExtensions.OnEnableAsObservable(this);
+			requestDone.First()
+				.SelectMany(_ => gameObject.activeInHierarchy ? Observable.ReturnUnit() : enabled.First())
+				.Subscribe(_ => InitializeScreen(), _ => { }).AddTo(this);
 			return Observable.FromCoroutine(() => BeforeInitializeScreen(requestDone));
 		}
 
