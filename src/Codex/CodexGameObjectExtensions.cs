@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Codex
@@ -5,6 +7,14 @@ namespace Codex
 	/// <summary>The project's own helpers on engine objects.</summary>
 	public static class CodexGameObjectExtensions
 	{
+		/// <summary>A new UI object showing the sprite, named after it.</summary>
+		public static GameObject ToGameObject(this Sprite self)
+		{
+			var go = new GameObject(self != null ? self.name : "image");
+			go.AddComponent<UnityEngine.UI.Image>().sprite = self;
+			return go;
+		}
+
 		/// <summary>The component of type T on the object, added first if it has none.</summary>
 		public static T SafeAddComponent<T>(this GameObject self) where T : Component
 		{
@@ -31,6 +41,24 @@ namespace Codex
 		public static UnityEngine.UI.Text ChildText(this Component self)
 		{
 			return self.GetComponentInChildren<UnityEngine.UI.Text>(true);
+		}
+
+		/// <summary>Sets every object active or inactive at once; returns the same objects.</summary>
+		public static IEnumerable<GameObject> SetActive(this IEnumerable<GameObject> self, bool isActive)
+		{
+			var objects = self.ToList();
+			foreach (var obj in objects)
+			{
+				obj.SetActive(isActive);
+			}
+			return objects;
+		}
+
+		/// <summary>Shows or hides the component's object.</summary>
+		public static T SetActive<T>(this T self, bool isActive) where T : Component
+		{
+			self.gameObject.SetActive(isActive);
+			return self;
 		}
 
 		public static bool GetActive(this GameObject self)
