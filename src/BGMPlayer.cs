@@ -49,7 +49,7 @@ public class BGMPlayer : SingletonBase<BGMPlayer> {
 				CodexUtil.ELog (ex.Message);
 			})
 			.Subscribe (isPlayBGM => {
-				if(DebugInfo.instance.isEnable.Value)
+				if(DebugInfo.Instance.isEnable.Value)
 				{
 					CodexUtil.DLog("IsPlayBGM = " + isPlayBGM);
 				}
@@ -78,7 +78,7 @@ public class BGMPlayer : SingletonBase<BGMPlayer> {
 					}
 				}
 
-				if(DebugInfo.instance.isEnable.Value)
+				if(DebugInfo.Instance.isEnable.Value)
 				{
 					// デバッグ表示(loopAudioSource, introAudioSource)
 					CodexUtil.DLog(string.Format("[loopAudioSource is Playing] :{0},[introAudioSource is Playing] :{1}",loopAudioSource.isPlaying,introAudioSource.isPlaying));

@@ -249,9 +249,17 @@ namespace Codex
 			return OnClickMenuButton.AsObservable();
 		}
 
+		/// <summary>
+		/// Starts the change at once. The change destroys this screen, which disposes whatever the
+		/// screen tied to itself, so the caller's subscription only watches the change and never
+		/// stops it halfway.
+		/// </summary>
 		public IObservable<GameObject> SetNextScreen(int screenId, object arg = null)
 		{
-			return ScreenManager.Instance.SetNextScreen(screenId, arg);
+			var change = new ReplaySubject<GameObject>();
+			ScreenManager.Instance.SetNextScreen(screenId, arg)
+				.Subscribe(change.OnNext, e => { Debug.LogException(e); change.OnError(e); }, change.OnCompleted);
+			return change;
 		}
 
 		public IObservable<GameObject> ShowDialog(GameObject dialogRes, object arg = null, bool closeDialog = false)
@@ -266,16 +274,19 @@ namespace Codex
 			canvasGroup.interactable = !isKill;
 		}
 
-		/// <summary>Starts a coroutine that ends when the source completes (or fails).</summary>
+		/// <summary>
+		/// Starts a coroutine that ends when the source completes (or fails). It runs on the main-thread
+		/// dispatcher, as a screen is still inactive while it prepares.
+		/// </summary>
 		public Coroutine StartCoroutineAsObservable<T>(IObservable<T> source)
 		{
-			return StartCoroutine(WaitObservable(source, null));
+			return MainThreadDispatcher.StartCoroutine(WaitObservable(source, null));
 		}
 
 		/// <summary>As above, handing each value to onNext.</summary>
 		public Coroutine StartCoroutineAsObservable<T>(IObservable<T> source, Action<T> onNext)
 		{
-			return StartCoroutine(WaitObservable(source, onNext));
+			return MainThreadDispatcher.StartCoroutine(WaitObservable(source, onNext));
 		}
 
 		private IEnumerator WaitObservable<T>(IObservable<T> source, Action<T> onNext)

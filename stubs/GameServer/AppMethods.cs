@@ -30,6 +30,7 @@ namespace GameServer
                 ["session/login"] = Login,
                 ["player/peopleget"] = _ => new JObject { ["people_get"] = state.Player["people_get"].DeepClone(), ["uselimit"] = state.Player["uselimit"].DeepClone() },
                 ["player/setpush"] = SetPush,
+                ["player/setname"] = SetName,
                 ["player/registreward"] = RegistReward,
                 ["map/enumerate"] = _ => new JObject { ["map"] = state.List("map") },
                 ["quest/enumerate"] = _ => new JObject { ["quest_receive"] = state.List("quest_receive"), ["quest_clear"] = state.Player["quest_clear"].DeepClone(), ["userdata"] = state.Userdata() },
@@ -221,6 +222,17 @@ namespace GameServer
             if (token == null) throw RpcError.BadParams();
             state.Player["people_get"]["androidRegistrationId"] = token;
             return new JObject();
+        }
+
+        /// <summary>params: the new name; it becomes the player's name and name_stamp the time it was set.</summary>
+        private JObject SetName(RpcParams p)
+        {
+            string name = p.Str(0);
+            if (string.IsNullOrEmpty(name)) throw RpcError.BadParams();
+            var ud = (JObject)state.Player["userdata"];
+            ud["name"] = name;
+            ud["name_stamp"] = state.Now;
+            return new JObject { ["name"] = name, ["userdata"] = state.Userdata() };
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 // Stand-in for the engine's Android Java bridge (UnityEngine.AndroidJavaObject/AndroidJavaClass):
 // the "device" behind the game's Android plug-ins. No Java runs; a call answers from the device's
 // answer table by method name, else with the type's plain value (0, false, an empty string): an
-// empty push token, a movie that has already ended, no store products, and a purchase that is
+// empty push token, a movie that ends as soon as it has started, no store products, and a purchase that is
 // never paid (the billing answer is "billing unavailable"). A test may change an answer.
 using System;
 using System.Collections.Generic;
@@ -25,7 +25,14 @@ namespace UnityEngine
 
         public T Call<T>(string methodName, params object[] args) => Answer<T>(methodName);
 
-        public void CallStatic(string methodName, params object[] args) { }
+        // A movie started with MediaPlay reports playing for one check, then has ended.
+        static int movieChecksLeft;
+
+        public void CallStatic(string methodName, params object[] args)
+        {
+            if (methodName == "MediaPlay") movieChecksLeft = 1;
+            if (methodName == "MediaStop") movieChecksLeft = 0;
+        }
 
         public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName);
 
@@ -37,6 +44,7 @@ namespace UnityEngine
 
         static T Answer<T>(string name)
         {
+            if (name == "IsMediaPlay") return (T)(object)(movieChecksLeft-- > 0);
             if (Answers.TryGetValue(name, out var value)) return (T)Convert.ChangeType(value, typeof(T));
             return typeof(T) == typeof(string) ? (T)(object)string.Empty : default;
         }

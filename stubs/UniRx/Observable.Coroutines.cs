@@ -110,7 +110,7 @@ namespace UniRx
             if (instruction.IsCanceled) yield break;
             if (instruction.HasError)
             {
-                if (onError == null) throw instruction.Error;
+                if (onError == null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(instruction.Error).Throw();
                 onError(instruction.Error);
             }
             else if (instruction.HasResult)

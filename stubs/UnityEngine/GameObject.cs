@@ -99,13 +99,17 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive) => ComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => ComponentsInParent(type, includeInactive).ToArray();
 
+        // The object itself is always searched (the game reads a fresh clone's own Text while its
+        // screen is still hidden); below it, inactive children are skipped unless asked for.
         IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
             foreach (var c in components.ToArray()) if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
             foreach (var child in _transform.children.ToArray())
+            {
+                if (!includeInactive && !child.gameObject.activeSelf) continue;
                 foreach (var c in child.gameObject.ComponentsInChildren(type, includeInactive))
                     yield return c;
+            }
         }
 
         IEnumerable<Component> ComponentsInParent(Type type, bool includeInactive)

@@ -123,21 +123,34 @@ namespace UnityEngine
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;
                     if (overrides != null && overrides.TryGetValue(f.Name, out spec) && spec.Type == JTokenType.Null) continue;
-                    var value = BuildFieldValue(target.transform, f.FieldType, f.Name, spec as JObject, path, depth);
+                    // A collection of plain values the script initialised keeps its items; one of engine
+                    // objects is filled, as long as the script made it (at least one) unless views.json says.
+                    var current = f.GetValue(target) as ICollection;
+                    if (current != null && !HoldsEngineObjects(f.FieldType)) continue;
+                    var value = BuildFieldValue(target.transform, f.FieldType, f.Name, spec as JObject, path, depth, Math.Max(1, current?.Count ?? 1));
                     if (value != null) f.SetValue(target, value);
                 }
             }
             path.Remove(type);
         }
 
-        static object BuildFieldValue(Transform parent, Type fieldType, string name, JObject spec, HashSet<Type> path, int depth)
+        static bool HoldsEngineObjects(Type t)
+        {
+            var element = t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : null;
+            return element != null && (IsEngineObjectType(element) || ArtTypes.Contains(element));
+        }
+
+        static object BuildFieldValue(Transform parent, Type fieldType, string name, JObject spec, HashSet<Type> path, int depth, int defaultLength = 1)
         {
             if (IsEngineObjectType(fieldType)) return BuildChild(parent, fieldType, name, spec, path, depth);
             if (ArtTypes.Contains(fieldType)) return Resources.Placeholder(fieldType, name);
             Type element = fieldType.IsArray ? fieldType.GetElementType()
                 : fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) ? fieldType.GetGenericArguments()[0] : null;
-            if (element == null || !IsEngineObjectType(element) && !ArtTypes.Contains(element)) return null;
-            int length = (int?)spec?["length"] ?? 1;
+            if (element == null) return null;
+            // A serialized list or array of plain values comes out of a prefab empty, never null.
+            if (!IsEngineObjectType(element) && !ArtTypes.Contains(element))
+                return fieldType.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(fieldType);
+            int length = (int?)spec?["length"] ?? defaultLength;
             var items = new List<object>();
             for (int i = 0; i < length; i++)
                 items.Add(IsEngineObjectType(element) ? BuildChild(parent, element, $"{name}[{i}]", spec, path, depth)
