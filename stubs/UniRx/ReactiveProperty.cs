@@ -19,7 +19,7 @@ namespace UniRx
     [Serializable]
     public class ReactiveProperty<T> : IReactiveProperty<T>, IDisposable
     {
-        T value;
+        [UnityEngine.SerializeField] T value;
         [NonSerialized] bool hasValue;
         [NonSerialized] bool isDisposed;
         [NonSerialized] Subject<T> publisher;

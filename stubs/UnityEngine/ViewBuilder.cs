@@ -123,6 +123,11 @@ namespace UnityEngine
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;
                     if (overrides != null && overrides.TryGetValue(f.Name, out spec) && spec.Type == JTokenType.Null) continue;
+                    if (IsSerializablePlain(f.FieldType))
+                    {
+                        f.SetValue(target, BuildSerializable(target.transform, f.FieldType, f.GetValue(target), f.Name, spec as JObject, path, depth));
+                        continue;
+                    }
                     // A collection of plain values the script initialised keeps its items; one of engine
                     // objects is filled, as long as the script made it (at least one) unless views.json says.
                     var current = f.GetValue(target) as ICollection;
@@ -132,6 +137,27 @@ namespace UnityEngine
                 }
             }
             path.Remove(type);
+        }
+
+        static bool IsSerializablePlain(Type t) =>
+            t.IsClass && t.IsSerializable && t != typeof(string) && !IsEngineObjectType(t) && !ArtTypes.Contains(t)
+            && !typeof(IEnumerable).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t);
+
+        // A [Serializable] plain object in a serialized field exists after loading, as the engine's
+        // serializer makes it; its engine-object fields (e.g. a ReactiveProperty's Toggle) are filled
+        // with a child named after the outer field.
+        static object BuildSerializable(Transform parent, Type type, object current, string name, JObject spec, HashSet<Type> path, int depth)
+        {
+            var obj = current ?? Activator.CreateInstance(type, true);
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(FieldFlags | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    if (IsEngineObjectType(f.FieldType) && f.GetValue(obj) == null)
+                        f.SetValue(obj, BuildChild(parent, f.FieldType, name, spec, path, depth));
+                }
+            return obj;
         }
 
         static bool HoldsEngineObjects(Type t)
