@@ -3,12 +3,13 @@
 // thread polls it (IsDone, Progress) and, at the start of each frame, applies timeouts and runs
 // the Completed callbacks of finished transfers; no engine object is touched off the loop thread.
 // The shared client keeps the platform's default proxy (the standard http_proxy / https_proxy /
-// no_proxy variables), so a server stand-in on this machine can answer for the hosts the game
-// names. file:// URLs are read from disk.
+// no_proxy variables) unless the host sets HostProxy.Url, so a server stand-in on this machine can
+// answer for the hosts the game names. file:// URLs are read from disk.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,7 +18,7 @@ namespace UnityEngine
 {
     internal sealed class HttpTransfer : IDisposable
     {
-        private static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = true })
+        private static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = true, Proxy = new HostProxy() })
         {
             Timeout = System.Threading.Timeout.InfiniteTimeSpan,
         };
@@ -173,5 +174,22 @@ namespace UnityEngine
                 return memory.ToArray();
             }
         }
+    }
+
+    /// <summary>
+    /// The proxy every engine request goes through: the standard proxy variables, or the URL a host
+    /// sets (a test points it at its own server stand-in, as run.sh does with http_proxy).
+    /// </summary>
+    public sealed class HostProxy : IWebProxy
+    {
+        public static string Url { get; set; }
+
+        IWebProxy Current => string.IsNullOrEmpty(Url) ? HttpClient.DefaultProxy : new WebProxy(Url);
+
+        public ICredentials Credentials { get; set; }
+
+        public Uri GetProxy(Uri destination) => Current.GetProxy(destination);
+
+        public bool IsBypassed(Uri host) => Current.IsBypassed(host);
     }
 }
