@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    public sealed class AppMethods
+    public sealed partial class AppMethods
     {
         private static readonly string[] ItemLists = { "item_gear", "item_guardian", "item_stone", "item_ticket" };
 
@@ -42,6 +42,7 @@ namespace GameServer
                 ["info/enumerate"] = InfoEnumerate,
                 ["trophy/enumerate"] = TrophyEnumerate,
             };
+            AddPresentMethods();
         }
 
         /// <summary>
