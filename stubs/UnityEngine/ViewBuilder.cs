@@ -13,6 +13,7 @@
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
 //                                                "asset": true,               // a separate prefab, not a child
+//                                                "children": { "Name": { ... } },  // named children found by transform.Find
 //                                                "fields": { ... } } } } }    // overrides one level down
 using System;
 using System.Collections;
@@ -214,6 +215,10 @@ namespace UnityEngine
                 if (concrete != null) main = AddAndFill(child, concrete, spec?["fields"] != null ? spec : null, path, depth + 1);
             }
             AddComponents(child, extra, main?.GetType(), path, depth + 1);
+            // Children the scripts find by name (transform.Find) rather than through a field.
+            if (spec?["children"] is JObject named)
+                foreach (var c in named.Properties())
+                    BuildChild(child.transform, typeof(GameObject), c.Name, c.Value as JObject, path, depth + 1);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;
