@@ -989,7 +989,11 @@ namespace Codex
 
 			screenHistory.PopLast();
 			screenHistory.Add(setting);
-			return Observable.FromCoroutine<GameObject>(observer => SetNextScreenCore(observer, arg,true,false));
+			// The change destroys the screen that asked, whose subscriptions end with it: start it at
+			// once so the caller's subscription only watches it (as ScreenBase.SetNextScreen does).
+			var change = new ReplaySubject<GameObject>();
+			Observable.FromCoroutine<GameObject>(observer => SetNextScreenCore(observer, arg,true,false)).Subscribe(change);
+			return change;
 		}
 
 		public void FadeAction(float time = 0.1f, float wait = 0.0f)

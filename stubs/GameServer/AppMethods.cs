@@ -43,6 +43,7 @@ namespace GameServer
                 ["trophy/enumerate"] = TrophyEnumerate,
             };
             AddPresentMethods();
+            AddFriendMethods();
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Codex.Tests
 {
 	/// <summary>
 	/// The presents job: a new player at home opens the present box, takes the starter stones and
-	/// then every other present; the stones are counted and the box is empty.
+	/// then every other present; the stones are counted, the box is empty and the history tab lists them.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class PresentsJobTests : IDisposable
@@ -47,7 +47,7 @@ namespace Codex.Tests
 		}
 
 		[Fact]
-		public void PlayerOpensPresentsFromHomeAndTheBoxEmpties()
+		public void PlayerOpensPresentsFromHomeAndTheBoxEmptiesIntoTheHistory()
 		{
 			Player.FirstScene.Build();
 			Player.FirstScene.AddScreenLine();
@@ -67,19 +67,24 @@ namespace Codex.Tests
 				"screen",
 				"tap allItemGetButton",
 				"wait 2",
+				"screen",
+				"tap closeButton",
+				"tap presentHistoryButton",
+				"wait 3",
 				"screen")));
 
-			string all = output.ToString();
-			string before = all.Substring(0, all.LastIndexOf("screen:", StringComparison.Ordinal));
-			before = before.Substring(before.LastIndexOf("screen:", StringComparison.Ordinal));
-			Assert.StartsWith("screen: PresentScreen", before);
+			string[] screens = output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+			string before = screens[screens.Length - 3], after = screens[screens.Length - 2], history = screens[screens.Length - 1];
+			Assert.StartsWith("PresentScreen", before);
 			Assert.Contains("presentCell(Clone)/presentName: Fire Stone x 2", before);
 
-			string after = all.Substring(all.LastIndexOf("screen:", StringComparison.Ordinal));
-			Assert.StartsWith("screen: PresentScreen\ndialogs: ReadMessageDialog", after.Replace("\r", ""));
+			Assert.StartsWith("PresentScreen\ndialogs: ReadMessageDialog", after);
 			Assert.Contains("ItemCell(Clone)/rewardText: Fire Stone", after);
 			Assert.Contains("PresentScreen(Clone)/NotGetItemNumText: 0", after);
 			Assert.DoesNotContain("presentCell(Clone)", after);
+
+			Assert.StartsWith("ReceiveHistoryScreen", history);
+			Assert.Contains("presentCell(Clone)/presentName: Fire Stone x 2", history);
 			Assert.Empty(DATAPOOL.ROOT.presentbox_enum.unread);
 			Assert.Equal(5, DATAPOOL.ROOT.item_stone.Single(i => i.id == 1).num);
 		}
