@@ -42,6 +42,7 @@ namespace GameServer
                 ["info/enumerate"] = InfoEnumerate,
                 ["trophy/enumerate"] = TrophyEnumerate,
             };
+            GuardianMethods.Register(state, table);
         }
 
         /// <summary>

@@ -13,7 +13,9 @@
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
 //                                                "asset": true,               // a separate prefab, not a child
-//                                                "fields": { ... } } } } }    // overrides one level down
+//                                                "ancestor": true,            // the nearest ancestor's component of the field's type
+//                                                "fields": { ... } } } } }    // overrides one level down, for each
+//                                                                             // component the child carries
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -99,14 +101,14 @@ namespace UnityEngine
             return c;
         }
 
-        static void AddComponents(GameObject go, JToken names, Type already, HashSet<Type> path, int depth)
+        static void AddComponents(GameObject go, JToken names, Type already, HashSet<Type> path, int depth, JObject entry = null)
         {
             if (!(names is JArray list)) return;
             foreach (var n in list.Select(x => (string)x))
             {
                 var t = FindComponentType(n);
                 if (t == null) { Debug.LogWarning($"views.json: no component type '{n}'"); continue; }
-                if (t != already && !t.IsAbstract) AddAndFill(go, t, null, path, depth);
+                if (t != already && !t.IsAbstract) AddAndFill(go, t, entry, path, depth);
             }
         }
 
@@ -148,7 +150,9 @@ namespace UnityEngine
         // with a child named after the outer field.
         static object BuildSerializable(Transform parent, Type type, object current, string name, JObject spec, HashSet<Type> path, int depth)
         {
-            var obj = current ?? Activator.CreateInstance(type, true);
+            // Made without a constructor call when the class has no parameterless one, as the engine's serializer does.
+            var obj = current ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(FieldFlags | BindingFlags.DeclaredOnly))
                 {
@@ -196,6 +200,16 @@ namespace UnityEngine
 
         static object BuildChild(Transform parent, Type type, string name, JObject spec, HashSet<Type> path, int depth)
         {
+            // A reference back up the prefab (a row pointing at the list holding it).
+            if ((bool?)spec?["ancestor"] == true)
+            {
+                for (var t = parent; t != null; t = t.parent)
+                {
+                    var c = t.gameObject.GetComponent(type);
+                    if (c != null) return c;
+                }
+                return null;
+            }
             _built++;
             var child = new GameObject(name, true, true);
             bool asset = (bool?)spec?["asset"] ?? (type == typeof(GameObject) && name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase));
@@ -213,7 +227,8 @@ namespace UnityEngine
                 var concrete = listed ?? (type.IsAbstract ? null : type);
                 if (concrete != null) main = AddAndFill(child, concrete, spec?["fields"] != null ? spec : null, path, depth + 1);
             }
-            AddComponents(child, extra, main?.GetType(), path, depth + 1);
+            // The child's listed fields are set on whichever of its components holds them.
+            AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;
