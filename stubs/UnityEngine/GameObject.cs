@@ -112,11 +112,13 @@ namespace UnityEngine
             }
         }
 
+        // As for children, the object itself is always searched (a screen's managedAwake reads it
+        // while the new screen is still hidden).
         IEnumerable<Component> ComponentsInParent(Type type, bool includeInactive)
         {
             for (var t = _transform; t != null; t = t.parentT)
             {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+                if (!includeInactive && t != _transform && !t.gameObject.activeInHierarchy) continue;
                 foreach (var c in t.gameObject.components.ToArray()) if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
             }
         }
