@@ -14,6 +14,8 @@
 //                                                "active": false,             // child starts inactive
 //                                                "asset": true,               // a separate prefab, not a child
 //                                                "ancestor": true,            // the nearest ancestor's component of the field's type
+//                                                "children": { "name": { "components": [...], "children": {...} } },
+//                                                                             // children found by name, not through a field
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
 //                                                                             // component the child carries
 using System;
@@ -196,6 +198,21 @@ namespace UnityEngine
             return list;
         }
 
+        // Children a script finds by name (transform.Find) rather than through a field.
+        static void AddNamedChildren(GameObject parent, JObject children, HashSet<Type> path, int depth)
+        {
+            if (children == null) return;
+            foreach (var kv in children)
+            {
+                var spec = kv.Value as JObject;
+                var child = new GameObject(kv.Key, true, true);
+                child.transform.SetParent(parent.transform, false);
+                child.isAsset = false;
+                AddComponents(child, spec?["components"], null, path, depth, spec?["fields"] != null ? spec : null);
+                AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
+            }
+        }
+
         static bool IsEngineObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
 
         static object BuildChild(Transform parent, Type type, string name, JObject spec, HashSet<Type> path, int depth)
@@ -229,6 +246,7 @@ namespace UnityEngine
             }
             // The child's listed fields are set on whichever of its components holds them.
             AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
+            AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;
