@@ -16,6 +16,7 @@
 //                                                "ancestor": true,            // the nearest ancestor's component of the field's type
 //                                                "children": { "name": { "components": [...], "children": {...} } },
 //                                                                             // children found by name, not through a field
+//                                                "values": { "field": 1 },    // plain serialized values of the child's components
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
 //                                                                             // component the child carries
 using System;
@@ -209,8 +210,22 @@ namespace UnityEngine
                 child.transform.SetParent(parent.transform, false);
                 child.isAsset = false;
                 AddComponents(child, spec?["components"], null, path, depth, spec?["fields"] != null ? spec : null);
+                ApplyValues(child, spec?["values"] as JObject);
                 AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             }
+        }
+
+        // Plain serialized values the prefab sets (a cell's slot number), on whichever component holds them.
+        static void ApplyValues(GameObject go, JObject values)
+        {
+            if (values == null) return;
+            foreach (var c in go.GetComponents<Component>())
+                for (var t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                    foreach (var kv in values)
+                    {
+                        var f = t.GetField(kv.Key, FieldFlags);
+                        if (f != null && !f.IsLiteral && !f.IsInitOnly) f.SetValue(c, kv.Value.ToObject(f.FieldType));
+                    }
         }
 
         static bool IsEngineObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
@@ -246,6 +261,7 @@ namespace UnityEngine
             }
             // The child's listed fields are set on whichever of its components holds them.
             AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
+            ApplyValues(child, spec?["values"] as JObject);
             AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
