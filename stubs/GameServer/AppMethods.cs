@@ -44,6 +44,7 @@ namespace GameServer
             };
             AddPresentMethods();
             AddFriendMethods();
+            GuardianMethods.Register(state, table);
         }
 
         /// <summary>

@@ -13,8 +13,12 @@
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
 //                                                "asset": true,               // a separate prefab, not a child
-//                                                "children": { "Name": { ... } },  // named children found by transform.Find
-//                                                "fields": { ... } } } } }    // overrides one level down
+//                                                "ancestor": true,            // the nearest ancestor's component of the field's type
+//                                                "children": { "name": { "components": [...], "children": {...} } },
+//                                                                             // children found by name, not through a field
+//                                                "values": { "field": 1 },    // plain serialized values of the child's components
+//                                                "fields": { ... } } } } }    // overrides one level down, for each
+//                                                                             // component the child carries
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -100,14 +104,14 @@ namespace UnityEngine
             return c;
         }
 
-        static void AddComponents(GameObject go, JToken names, Type already, HashSet<Type> path, int depth)
+        static void AddComponents(GameObject go, JToken names, Type already, HashSet<Type> path, int depth, JObject entry = null)
         {
             if (!(names is JArray list)) return;
             foreach (var n in list.Select(x => (string)x))
             {
                 var t = FindComponentType(n);
                 if (t == null) { Debug.LogWarning($"views.json: no component type '{n}'"); continue; }
-                if (t != already && !t.IsAbstract) AddAndFill(go, t, null, path, depth);
+                if (t != already && !t.IsAbstract) AddAndFill(go, t, entry, path, depth);
             }
         }
 
@@ -149,7 +153,9 @@ namespace UnityEngine
         // with a child named after the outer field.
         static object BuildSerializable(Transform parent, Type type, object current, string name, JObject spec, HashSet<Type> path, int depth)
         {
-            var obj = current ?? Activator.CreateInstance(type, true);
+            // Made without a constructor call when the class has no parameterless one, as the engine's serializer does.
+            var obj = current ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(FieldFlags | BindingFlags.DeclaredOnly))
                 {
@@ -193,10 +199,49 @@ namespace UnityEngine
             return list;
         }
 
+        // Children a script finds by name (transform.Find) rather than through a field.
+        static void AddNamedChildren(GameObject parent, JObject children, HashSet<Type> path, int depth)
+        {
+            if (children == null) return;
+            foreach (var kv in children)
+            {
+                var spec = kv.Value as JObject;
+                var child = new GameObject(kv.Key, true, true);
+                child.transform.SetParent(parent.transform, false);
+                child.isAsset = false;
+                AddComponents(child, spec?["components"], null, path, depth, spec?["fields"] != null ? spec : null);
+                ApplyValues(child, spec?["values"] as JObject);
+                AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
+            }
+        }
+
+        // Plain serialized values the prefab sets (a cell's slot number), on whichever component holds them.
+        static void ApplyValues(GameObject go, JObject values)
+        {
+            if (values == null) return;
+            foreach (var c in go.GetComponents<Component>())
+                for (var t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                    foreach (var kv in values)
+                    {
+                        var f = t.GetField(kv.Key, FieldFlags);
+                        if (f != null && !f.IsLiteral && !f.IsInitOnly) f.SetValue(c, kv.Value.ToObject(f.FieldType));
+                    }
+        }
+
         static bool IsEngineObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
 
         static object BuildChild(Transform parent, Type type, string name, JObject spec, HashSet<Type> path, int depth)
         {
+            // A reference back up the prefab (a row pointing at the list holding it).
+            if ((bool?)spec?["ancestor"] == true)
+            {
+                for (var t = parent; t != null; t = t.parent)
+                {
+                    var c = t.gameObject.GetComponent(type);
+                    if (c != null) return c;
+                }
+                return null;
+            }
             _built++;
             var child = new GameObject(name, true, true);
             bool asset = (bool?)spec?["asset"] ?? (type == typeof(GameObject) && name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase));
@@ -214,11 +259,10 @@ namespace UnityEngine
                 var concrete = listed ?? (type.IsAbstract ? null : type);
                 if (concrete != null) main = AddAndFill(child, concrete, spec?["fields"] != null ? spec : null, path, depth + 1);
             }
-            AddComponents(child, extra, main?.GetType(), path, depth + 1);
-            // Children the scripts find by name (transform.Find) rather than through a field.
-            if (spec?["children"] is JObject named)
-                foreach (var c in named.Properties())
-                    BuildChild(child.transform, typeof(GameObject), c.Name, c.Value as JObject, path, depth + 1);
+            // The child's listed fields are set on whichever of its components holds them.
+            AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
+            ApplyValues(child, spec?["values"] as JObject);
+            AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;
