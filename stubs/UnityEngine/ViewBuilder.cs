@@ -13,6 +13,7 @@
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
 //                                                "asset": true,               // a separate prefab, not a child
+//                                                "path": "A/B",               // placed at that path (parts found or made)
 //                                                "fields": { ... } } } } }    // overrides one level down
 using System;
 using System.Collections;
@@ -148,6 +149,9 @@ namespace UnityEngine
         // with a child named after the outer field.
         static object BuildSerializable(Transform parent, Type type, object current, string name, JObject spec, HashSet<Type> path, int depth)
         {
+            // A class the serializer cannot make (no parameterless constructor) stays as it is.
+            if (current == null && !type.IsValueType && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                return null;
             var obj = current ?? Activator.CreateInstance(type, true);
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(FieldFlags | BindingFlags.DeclaredOnly))
@@ -197,9 +201,10 @@ namespace UnityEngine
         static object BuildChild(Transform parent, Type type, string name, JObject spec, HashSet<Type> path, int depth)
         {
             _built++;
-            var child = new GameObject(name, true, true);
+            var at = (string)spec?["path"];
+            GameObject child = at != null ? AtPath(parent, at) : new GameObject(name, true, true);
             bool asset = (bool?)spec?["asset"] ?? (type == typeof(GameObject) && name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase));
-            if (!asset)
+            if (!asset && at == null)
             {
                 child.transform.SetParent(parent, false);
                 child.isAsset = false;
@@ -217,6 +222,26 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;
+        }
+
+        // "path": "A/B" puts the field's object at that path below the view's object, each part
+        // found by name or made (so two fields can name the same object, as a prefab nests them).
+        static GameObject AtPath(Transform parent, string at)
+        {
+            var current = parent;
+            foreach (var part in at.Split('/'))
+            {
+                var next = current.Find(part);
+                if (next == null)
+                {
+                    var made = new GameObject(part, true, true);
+                    made.transform.SetParent(current, false);
+                    made.isAsset = false;
+                    next = made.transform;
+                }
+                current = next;
+            }
+            return current.gameObject;
         }
     }
 }
