@@ -41,6 +41,7 @@ namespace GameServer
                 ["present/enumerate"] = PresentEnumerate,
                 ["info/enumerate"] = InfoEnumerate,
                 ["trophy/enumerate"] = TrophyEnumerate,
+                ["helper/enumerate"] = HelperEnumerate,
             };
         }
 
@@ -321,6 +322,29 @@ namespace GameServer
             var defined = state.Table("Trophy");
             var mine = state.List("trophy").Where(t => defined[(string)t["trophy_id"]] != null);
             return new JObject { ["trophy"] = new JArray(mine) };
+        }
+
+        /// <summary>
+        /// params: none, or [1] to pull a fresh list. The helpers offered for a stage: each friend,
+        /// with the name, counters and guardian of the friend's cached player data.
+        /// </summary>
+        private JObject HelperEnumerate(RpcParams p)
+        {
+            var list = new JArray();
+            foreach (var f in state.List("friend"))
+            {
+                var ud = (JObject)f["cache_userdata"];
+                list.Add(new JObject
+                {
+                    ["uid"] = f["friend_uid"].DeepClone(),
+                    ["name"] = ud["name"].DeepClone(),
+                    ["is_friend"] = 1,
+                    ["is_used"] = 0,
+                    ["counter"] = ud["counter"].DeepClone(),
+                    ["gd"] = ud["gd"].DeepClone(),
+                });
+            }
+            return new JObject { ["helper"] = new JObject { ["helper_list"] = list } };
         }
     }
 }
