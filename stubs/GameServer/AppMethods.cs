@@ -42,6 +42,8 @@ namespace GameServer
                 ["info/enumerate"] = InfoEnumerate,
                 ["trophy/enumerate"] = TrophyEnumerate,
                 ["helper/enumerate"] = HelperEnumerate,
+                ["quest/order"] = QuestOrder,
+                ["quest/advfinish"] = QuestAdvFinish,
             };
         }
 
@@ -345,6 +347,43 @@ namespace GameServer
                 });
             }
             return new JObject { ["helper"] = new JObject { ["helper_list"] = list } };
+        }
+
+        /// <summary>
+        /// params: [quest_id]. Accepts a quest of the Questlist not yet received: it joins the
+        /// player's received quests with its first errand open; the reply carries that change.
+        /// </summary>
+        private JObject QuestOrder(RpcParams p)
+        {
+            int questId = p.Int(0);
+            var quest = state.Row("Questlist", questId);
+            if (quest == null) throw RpcError.BadParams();
+            var received = (JArray)(state.Player["quest_receive"] ?? (state.Player["quest_receive"] = new JArray()));
+            if (received.Any(q => (int)q["quest_id"] == questId)) throw RpcError.BadParams();
+            var otukai = new JArray();
+            foreach (var id in (JArray)quest["otukai_id"] ?? new JArray())
+                otukai.Add(new JObject { ["id"] = id.DeepClone(), ["is_open"] = otukai.Count == 0 ? 1 : 0, ["is_clear"] = 0, ["cnt"] = 0 });
+            var order = new JObject
+            {
+                ["quest_id"] = questId,
+                ["otukai"] = otukai,
+                ["start_stamp"] = state.Now,
+                ["limit_stamp"] = 0,
+                ["clear_stamp"] = 0,
+            };
+            received.Add(order);
+            return new JObject { ["userdata"] = state.Userdata(), ["quest_receive_change"] = new JArray(order.DeepClone()) };
+        }
+
+        /// <summary>
+        /// params: [scenario_id, quest_id]. The end of a story scene: a scene of an errand whose
+        /// clear needs no scene changes nothing, so the reply carries the player's data only.
+        /// </summary>
+        private JObject QuestAdvFinish(RpcParams p)
+        {
+            p.Int(0);
+            p.Int(1);
+            return new JObject { ["userdata"] = state.Userdata() };
         }
     }
 }
