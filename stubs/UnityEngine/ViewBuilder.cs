@@ -13,6 +13,7 @@
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
 //                                                "asset": true,               // a separate prefab, not a child
+//                                                "path": "A/B",               // placed at that path (parts found or made)
 //                                                "ancestor": true,            // the nearest ancestor's component of the field's type
 //                                                "children": { "name": { "components": [...], "children": {...} } },
 //                                                                             // children found by name, not through a field
@@ -243,9 +244,10 @@ namespace UnityEngine
                 return null;
             }
             _built++;
-            var child = new GameObject(name, true, true);
+            var at = (string)spec?["path"];
+            GameObject child = at != null ? AtPath(parent, at) : new GameObject(name, true, true);
             bool asset = (bool?)spec?["asset"] ?? (type == typeof(GameObject) && name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase));
-            if (!asset)
+            if (!asset && at == null)
             {
                 child.transform.SetParent(parent, false);
                 child.isAsset = false;
@@ -266,6 +268,26 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;
+        }
+
+        // "path": "A/B" puts the field's object at that path below the view's object, each part
+        // found by name or made (so two fields can name the same object, as a prefab nests them).
+        static GameObject AtPath(Transform parent, string at)
+        {
+            var current = parent;
+            foreach (var part in at.Split('/'))
+            {
+                var next = current.Find(part);
+                if (next == null)
+                {
+                    var made = new GameObject(part, true, true);
+                    made.transform.SetParent(current, false);
+                    made.isAsset = false;
+                    next = made.transform;
+                }
+                current = next;
+            }
+            return current.gameObject;
         }
     }
 }
