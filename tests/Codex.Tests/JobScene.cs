@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using GameServer;
+using UnityEngine;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// What every job test shares: the game-server stand-in in-process on a free port (reached through
+	/// the engine's proxy setting, as run.sh does with http_proxy), a new device's data folder, the
+	/// first scene of player/ and the typed commands. DATAPOOL.ROOT is put back afterwards.
+	/// </summary>
+	public abstract class JobScene : IDisposable
+	{
+		/// <summary>A new player's first start, up to the home screen (its notice dialog open).</summary>
+		static readonly string[] NewPlayerToHome =
+		{
+			"wait 2", "tap startButton", "tap buttonAccept", "wait 2",
+			"type inputField Alice", "tap decideButton", "wait 8",
+		};
+
+		static readonly PropertyInfo[] PoolMembers = typeof(DATAPOOL).GetProperties(BindingFlags.Public | BindingFlags.Instance)
+			.Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
+			.ToArray();
+
+		readonly GameServerHost host;
+		readonly object[] savedPool;
+
+		protected JobScene()
+		{
+			savedPool = PoolMembers.Select(p => p.GetValue(DATAPOOL.ROOT)).ToArray();
+			EngineLoop.Reset();
+			EngineLoop.Paced = false;
+			Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "codex-job-" + Guid.NewGuid().ToString("N")));
+			Resources.Folder = Path.Combine(RepoRoot(), "src", "Resources");
+			host = GameServerHost.Start(0, Path.Combine(RepoRoot(), "stubs", "GameServer", "data"));
+			HostProxy.Url = host.BaseUrl;
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+			HostProxy.Url = null;
+			EngineCommands.Output = null;
+			host.Dispose();
+			for (int i = 0; i < PoolMembers.Length; i++)
+			{
+				PoolMembers[i].SetValue(DATAPOOL.ROOT, savedPool[i]);
+			}
+		}
+
+		/// <summary>
+		/// Builds the first scene, brings a new player home and types the commands, one a line;
+		/// returns what each `screen` printed, in order, each starting with the current screen's class.
+		/// </summary>
+		protected static string[] PlayFromHome(params string[] commands)
+		{
+			Player.FirstScene.Build();
+			Player.FirstScene.AddScreenLine();
+			var output = new StringWriter();
+			EngineCommands.Output = output;
+			EngineCommands.RunCommands(new StringReader(string.Join("\n", NewPlayerToHome.Concat(commands))));
+			return output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+		}
+
+		static string RepoRoot([CallerFilePath] string self = "")
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", ".."));
+		}
+	}
+}
