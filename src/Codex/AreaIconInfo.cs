@@ -45,9 +45,8 @@ public class AreaIconInfo : MonoBehaviour
         button.enabled = true;
         IconImage.gameObject.GetComponent<UnityEngine.Animator>().enabled = true;
         // The last area id is saved before the screen change to 'I' for this area starts.
-        // The change destroys this icon with the map, so it is not tied to the icon's lifetime.
         button.OnClickAsObservable().Do(_ => { TemporarilySaved.SetLastAreaId(this.AreaId); })
-            .Subscribe(_ => SingletonBase<ScreenManager>.Instance.SetNextScreen('I', this.AreaId).Subscribe()).AddTo(gameObject);
+            .SelectMany(_ => SingletonBase<ScreenManager>.Instance.SetNextScreen('I', this.AreaId)).Subscribe().AddTo(gameObject);
 
         var rc = IconImage.GetComponent<RectTransform>();
         AreaText.text = areaName;

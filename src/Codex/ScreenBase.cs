@@ -249,17 +249,9 @@ namespace Codex
 			return OnClickMenuButton.AsObservable();
 		}
 
-		/// <summary>
-		/// Starts the change at once. The change destroys this screen, which disposes whatever the
-		/// screen tied to itself, so the caller's subscription only watches the change and never
-		/// stops it halfway.
-		/// </summary>
 		public IObservable<GameObject> SetNextScreen(int screenId, object arg = null)
 		{
-			var change = new ReplaySubject<GameObject>();
-			ScreenManager.Instance.SetNextScreen(screenId, arg)
-				.Subscribe(change.OnNext, e => { Debug.LogException(e); change.OnError(e); }, change.OnCompleted);
-			return change;
+			return ScreenManager.Instance.SetNextScreen(screenId, arg);
 		}
 
 		public IObservable<GameObject> ShowDialog(GameObject dialogRes, object arg = null, bool closeDialog = false)

@@ -967,7 +967,20 @@ namespace Codex
 				CodexUtil.ELog("ex = " + ex.ToString());
 			}
 
-			return Observable.FromCoroutine<GameObject>(observer => SetNextScreenCore(observer, arg,true,false));
+			return StartScreenChange(arg);
+		}
+
+		/// <summary>
+		/// Starts the change at once. The change destroys the screen that asked for it, whose
+		/// subscriptions end with it, so the caller's subscription only watches the change and never
+		/// stops it halfway.
+		/// </summary>
+		IObservable<GameObject> StartScreenChange(object arg)
+		{
+			var change = new ReplaySubject<GameObject>();
+			Observable.FromCoroutine<GameObject>(observer => SetNextScreenCore(observer, arg,true,false))
+				.Subscribe(change.OnNext, e => { Debug.LogException(e); change.OnError(e); }, change.OnCompleted);
+			return change;
 		}
 
 		/// <summary>
@@ -989,11 +1002,7 @@ namespace Codex
 
 			screenHistory.PopLast();
 			screenHistory.Add(setting);
-			// The change destroys the screen that asked, whose subscriptions end with it: start it at
-			// once so the caller's subscription only watches it (as ScreenBase.SetNextScreen does).
-			var change = new ReplaySubject<GameObject>();
-			Observable.FromCoroutine<GameObject>(observer => SetNextScreenCore(observer, arg,true,false)).Subscribe(change);
-			return change;
+			return StartScreenChange(arg);
 		}
 
 		public void FadeAction(float time = 0.1f, float wait = 0.0f)
