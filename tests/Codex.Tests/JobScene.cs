@@ -22,16 +22,11 @@ namespace Codex.Tests
 			"type inputField Alice", "tap decideButton", "wait 8",
 		};
 
-		static readonly PropertyInfo[] PoolMembers = typeof(DATAPOOL).GetProperties(BindingFlags.Public | BindingFlags.Instance)
-			.Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
-			.ToArray();
-
 		readonly GameServerHost host;
-		readonly object[] savedPool;
+		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
 
 		protected JobScene()
 		{
-			savedPool = PoolMembers.Select(p => p.GetValue(DATAPOOL.ROOT)).ToArray();
 			EngineLoop.Reset();
 			EngineLoop.Paced = false;
 			Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "codex-job-" + Guid.NewGuid().ToString("N")));
@@ -46,10 +41,7 @@ namespace Codex.Tests
 			HostProxy.Url = null;
 			EngineCommands.Output = null;
 			host.Dispose();
-			for (int i = 0; i < PoolMembers.Length; i++)
-			{
-				PoolMembers[i].SetValue(DATAPOOL.ROOT, savedPool[i]);
-			}
+			savedPool.Restore();
 		}
 
 		/// <summary>

@@ -22,16 +22,11 @@ namespace Codex.Tests
 	[Collection("DATAPOOL")]
 	public class JsonRpcClientTests : IDisposable
 	{
-		static readonly PropertyInfo[] PoolMembers = typeof(DATAPOOL).GetProperties(BindingFlags.Public | BindingFlags.Instance)
-			.Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
-			.ToArray();
-
 		readonly GameServerHost host;
-		readonly object[] savedPool;
+		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
 
 		public JsonRpcClientTests()
 		{
-			savedPool = PoolMembers.Select(p => p.GetValue(DATAPOOL.ROOT)).ToArray();
 			EngineLoop.Reset();
 			EngineLoop.Paced = false;
 			Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "codex-jsonrpc-" + Guid.NewGuid().ToString("N")));
@@ -47,10 +42,7 @@ namespace Codex.Tests
 			DatapoolApi.APP_GAME_SERVER_URL = string.Empty;
 			DatapoolApi.GAME_SERVER_URL = string.Empty;
 			EngineLoop.Reset();
-			for (int i = 0; i < PoolMembers.Length; i++)
-			{
-				PoolMembers[i].SetValue(DATAPOOL.ROOT, savedPool[i]);
-			}
+			savedPool.Restore();
 		}
 
 		[Fact]
