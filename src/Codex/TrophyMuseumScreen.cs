@@ -33,6 +33,15 @@ namespace  Codex
 			// Tabsリストのセットアップ
 			var tabs = SetUpTab ();
 
+			// Each room with a tab gets its trophy list and its lit list, as ChangeView shows them.
+			foreach (var tab in Tabs) {
+				int room = int.Parse(tab.gameObject.name.Replace("Room_",string.Empty));
+				trophyViewDic[room] = ViewContainer.Add (TrophyList);
+				lightViewDic[room] = LightViewContainer.Add (TrophyList);
+				yield return trophyViewDic[room].GetComponent<TrophyListController> ().CreateTrophyListAsObservable (room).StartAsCoroutine ();
+				yield return lightViewDic[room].GetComponent<TrophyListController> ().CreateTrophyListAsObservable (room, true).StartAsCoroutine ();
+			}
+
 			foreach (var t in tabs) {
 				// Skip(1) drops the current value emitted on subscription, so only real toggle
 				// changes switch the room.

@@ -47,6 +47,7 @@ namespace GameServer
             };
             AddPresentMethods();
             AddFriendMethods();
+            AddRankingMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -109,6 +110,14 @@ namespace GameServer
             else if (state.Sid == null) throw RpcError.Game("rc_session_error");
             long now = state.Now;
             var ud = (JObject)state.Player["userdata"];
+            // A login on a new day counts a login day (tot.lt), and a serial one (tot.lc) if the last was the day before.
+            long lastDay = (long)ud["login_stamp"] / 86400, today = now / 86400;
+            var tot = ud["counter"]["tot"];
+            if (lastDay != today)
+            {
+                tot["lt"] = (int)tot["lt"] + 1;
+                tot["lc"] = lastDay == today - 1 ? (int)tot["lc"] + 1 : 1;
+            }
             ud["login_stamp"] = now;
             var friendPoints = CollectHelperPoints(now);
             return new JObject
@@ -321,13 +330,8 @@ namespace GameServer
             };
         }
 
-        /// <summary>The player's trophies, for the trophies the Trophy table defines.</summary>
-        private JObject TrophyEnumerate(RpcParams p)
-        {
-            var defined = state.Table("Trophy");
-            var mine = state.List("trophy").Where(t => defined[(string)t["trophy_id"]] != null);
-            return new JObject { ["trophy"] = new JArray(mine) };
-        }
+        /// <summary>The trophies the Trophy table defines, each with the time the player earned it (0 = not yet).</summary>
+        private JObject TrophyEnumerate(RpcParams p) => new JObject { ["trophy"] = Trophies() };
 
         /// <summary>
         /// params: none, or [1] to pull a fresh list. The helpers offered for a stage: each friend,

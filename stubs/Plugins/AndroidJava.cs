@@ -2,7 +2,9 @@
 // the "device" behind the game's Android plug-ins. No Java runs; a call answers from the device's
 // answer table by method name, else with the type's plain value (0, false, an empty string): an
 // empty push token, a movie that ends as soon as it has started, no store products, and a purchase that is
-// never paid (the billing answer is "billing unavailable"). A test may change an answer.
+// never paid (the billing answer is "billing unavailable"), and the device's Play Games account
+// (achievements: signed in from the start, as the native activity signs in; an unlock is kept, and
+// ShowAchievements lists what this device was given). A test may change an answer.
 using System;
 using System.Collections.Generic;
 
@@ -28,10 +30,17 @@ namespace UnityEngine
         // A movie started with MediaPlay reports playing for one check, then has ended.
         static int movieChecksLeft;
 
+        public static bool AchievementsSignedIn = true;
+        public static readonly SortedSet<string> UnlockedAchievements = new SortedSet<string>();
+
         public void CallStatic(string methodName, params object[] args)
         {
             if (methodName == "MediaPlay") movieChecksLeft = 1;
             if (methodName == "MediaStop") movieChecksLeft = 0;
+            if (methodName == "SingIn") AchievementsSignedIn = true;
+            if (methodName == "UnlockAchievement" && AchievementsSignedIn && UnlockedAchievements.Add((string)args[0]))
+                Debug.Log("[Achievement] unlocked " + args[0]);
+            if (methodName == "ShowAchievements") Debug.Log("[Achievement] " + string.Join(", ", UnlockedAchievements));
         }
 
         public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName);
@@ -45,6 +54,7 @@ namespace UnityEngine
         static T Answer<T>(string name)
         {
             if (name == "IsMediaPlay") return (T)(object)(movieChecksLeft-- > 0);
+            if (name == "IsOKAchievement") return (T)(object)AchievementsSignedIn;
             if (Answers.TryGetValue(name, out var value)) return (T)Convert.ChangeType(value, typeof(T));
             return typeof(T) == typeof(string) ? (T)(object)string.Empty : default;
         }

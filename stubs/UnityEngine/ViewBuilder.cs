@@ -19,7 +19,8 @@
 //                                                                             // children found by name, not through a field
 //                                                "values": { "field": 1 },    // plain serialized values of the child's components
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
-//                                                                             // component the child carries
+//                                                                             // component the child carries (an engine
+//                                                                             // component: only the reference fields named)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -119,12 +120,15 @@ namespace UnityEngine
         static void FillFields(Component target, JObject entry, HashSet<Type> path, int depth)
         {
             var type = target.GetType();
-            if (type.Assembly == typeof(Object).Assembly || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
             var overrides = entry?["fields"] as JObject;
-            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            // An engine component (a ScrollRect's content) gets only the reference fields its entry lists.
+            bool engine = type.Assembly == typeof(Object).Assembly;
+            if ((engine && overrides == null) || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
+            for (var t = type; t != null && (engine || t.Assembly != typeof(Object).Assembly); t = t.BaseType)
             {
                 foreach (var f in t.GetFields(FieldFlags))
                 {
+                    if (engine && (!overrides.ContainsKey(f.Name) || !IsEngineObjectType(f.FieldType) || f.GetValue(target) != null)) continue;
                     if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;
