@@ -30,24 +30,20 @@ namespace Codex.Ranking
 			eventRankingButton.OnClickAsObservable().SelectMany(_ => Observable.FromCoroutine(() => ShowTable(RANKING_VIEW_TYPE.EVENT, tableType))).Subscribe().AddTo(this);
 			nearButton.OnClickAsObservable().SelectMany(_ => Observable.FromCoroutine(() => ShowTable(viewType, RANKING_TABLE_TYPE.NEAR))).Subscribe().AddTo(this);
 			topButton.OnClickAsObservable().SelectMany(_ => Observable.FromCoroutine(() => ShowTable(viewType, RANKING_TABLE_TYPE.TOP))).Subscribe().AddTo(this);
-			ruleButton.OnClickAsObservable().SelectMany(_ => SingletonBase<ScreenManager>.Instance.ShowDialog("RankingWebviewDialog", RuleUrl())).Subscribe().AddTo(this);
+			ruleButton.OnClickAsObservable().SelectMany(_ => SingletonBase<ScreenManager>.Instance.ShowDialog("RankingWebviewDialog", Shown().rule)).Subscribe().AddTo(this);
 			yield return ShowTable(viewType, tableType);
-		}
-
-		public override IEnumerator InitialRequestData()
-		{
-			yield break;
 		}
 
 		private IEnumerator ShowTable(RANKING_VIEW_TYPE view, RANKING_TABLE_TYPE table)
 		{
-			viewType = view;
-			tableType = table;
 			// Both caches start from the info of both rankings, which an event request is checked against.
 			if (DATAPOOL.ROOT.cacheTrophyRanking == null || DATAPOOL.ROOT.cacheEventRanking == null)
 			{
 				yield return ObservableJRpc.GetRankingTable(RANKING_REQUEST_TYPE.INFO).StartAsCoroutine();
 			}
+			// Without a running event only the trophy ranking is shown.
+			viewType = view = DATAPOOL.ROOT.cacheEventRanking.info.IsValidEvent() ? view : RANKING_VIEW_TYPE.TOTAL;
+			tableType = table;
 			var type = view == RANKING_VIEW_TYPE.TOTAL
 				? (table == RANKING_TABLE_TYPE.NEAR ? RANKING_REQUEST_TYPE.TROPHY_NEAR : RANKING_REQUEST_TYPE.TROPHY_TOP50)
 				: (table == RANKING_TABLE_TYPE.NEAR ? RANKING_REQUEST_TYPE.EVENT_NEAR : RANKING_REQUEST_TYPE.EVENT_TOP50);
@@ -57,32 +53,27 @@ namespace Codex.Ranking
 			{
 				yield return ObservableJRpc.GetRankingTable(type).StartAsCoroutine();
 			}
-			// After rc_ranking_changed both caches are gone: the list is empty and the next choice starts over.
+			// After rc_ranking_changed both caches are gone: the table keeps its rows and the next choice starts over.
 			var cache = view == RANKING_VIEW_TYPE.TOTAL ? DATAPOOL.ROOT.cacheTrophyRanking : DATAPOOL.ROOT.cacheEventRanking;
 			tableView.CreateTableData(cache.RankingTableList(table, view), true);
 			tableView.MoveScrollBarPos(table == RANKING_TABLE_TYPE.NEAR ? -1 : 0);
-			titleText.text = RankingName();
+			titleText.text = Shown().name;
 			updateText.text = cache != null ? cache.info.LastUpdateDateStr() : string.Empty;
 			eventRankingButton.gameObject.SetActive(DATAPOOL.ROOT.cacheEventRanking != null && DATAPOOL.ROOT.cacheEventRanking.info.IsValidEvent());
 		}
 
-		private string RankingName()
+		/// <summary>The shown ranking's name and rules page (without .html, as RankingWebviewDialog takes it).</summary>
+		private (string name, string rule) Shown()
 		{
 			var info = viewType == RANKING_VIEW_TYPE.TOTAL ? DATAPOOL.ROOT.cacheTrophyRanking?.info : DATAPOOL.ROOT.cacheEventRanking?.info;
-			if (info == null) return string.Empty;
-			return viewType == RANKING_VIEW_TYPE.TOTAL
-				? DATAPOOL.ROOT.Trophyranking.findById(info.current_rid)?.name ?? string.Empty
-				: info.CurrenEventSD()?.name ?? string.Empty;
-		}
-
-		/// <summary>The shown ranking's rules page (without .html, as RankingWebviewDialog takes it).</summary>
-		private string RuleUrl()
-		{
-			var info = viewType == RANKING_VIEW_TYPE.TOTAL ? DATAPOOL.ROOT.cacheTrophyRanking?.info : DATAPOOL.ROOT.cacheEventRanking?.info;
-			if (info == null) return string.Empty;
-			return viewType == RANKING_VIEW_TYPE.TOTAL
-				? DATAPOOL.ROOT.Trophyranking.findById(info.current_rid)?.link_rule
-				: info.CurrenEventSD()?.link_rule;
+			if (info == null) return (string.Empty, string.Empty);
+			if (viewType == RANKING_VIEW_TYPE.TOTAL)
+			{
+				var trophy = DATAPOOL.ROOT.Trophyranking.findById(info.current_rid);
+				return (trophy?.name ?? string.Empty, trophy?.link_rule);
+			}
+			var ev = info.CurrenEventSD();
+			return (ev?.name ?? string.Empty, ev?.link_rule);
 		}
 	}
 }
