@@ -50,6 +50,20 @@ namespace Codex {
 		public override IEnumerator InitialRequestData() {
 			yield break;
 		}
+
+		/// <summary>
+		/// The rewards the book request handed out play their effects once the screen shows, then
+		/// are listed in the reward dialog.
+		/// </summary>
+		public override void ViewDidAppear() {
+			base.ViewDidAppear();
+			var rewards = (DATAPOOL.ROOT.book_reward_complete ?? new book_reward_complete_t[0]).Select(r => new BookRewordComplete(r)).ToArray();
+			if (rewards.Length == 0) return;
+			Observable.FromCoroutine<Datapool.Staticdata.CodexRewardData[]>((observer, cancel) => rewardEffect(observer, cancel, rewards))
+				.SelectMany(rewardDatas => OpenRewardDialog(rewardDatas))
+				.Subscribe()
+				.AddTo(gameObject);
+		}
 		/// <summary>
 		/// The found and total counts come from the tapped cell as they are, not recounted here.
 		/// </summary>

@@ -48,6 +48,7 @@ namespace GameServer
             AddPresentMethods();
             AddFriendMethods();
             AddRankingMethods();
+            AddBookMethods();
             GuardianMethods.Register(state, table);
         }
 

@@ -25,7 +25,14 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => go.CompareTag(tag);
 
-        public T GetComponent<T>() => go.GetComponent<T>();
+        // A script's constructor that asks before the component is attached gets nothing, and the
+        // engine logs it, as it does for calls from a MonoBehaviour constructor.
+        public T GetComponent<T>()
+        {
+            if (go != null) return go.GetComponent<T>();
+            Debug.LogError("GetComponent is not allowed to be called from a MonoBehaviour constructor");
+            return default;
+        }
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public void GetComponents<T>(List<T> results) => go.GetComponents(results);
