@@ -472,7 +472,7 @@ namespace Codex
 
 			fadeScreen.enabled = true;
 			Codex.SingletonBase<TutorialController>.Instance.MenuTutorial(screenKey);
-			return Observable.FromCoroutine<GameObject>(observer => PushScreenCore(observer, setting, arg));
+			return StartScreenChange(observer => PushScreenCore(observer, setting, arg));
 		}
 
 		public void SetScreenTouchEnable(bool isEnable)
@@ -967,7 +967,7 @@ namespace Codex
 				CodexUtil.ELog("ex = " + ex.ToString());
 			}
 
-			return StartScreenChange(arg);
+			return StartScreenChange(observer => SetNextScreenCore(observer, arg,true,false));
 		}
 
 		/// <summary>
@@ -975,10 +975,10 @@ namespace Codex
 		/// subscriptions end with it, so the caller's subscription only watches the change and never
 		/// stops it halfway.
 		/// </summary>
-		IObservable<GameObject> StartScreenChange(object arg)
+		IObservable<GameObject> StartScreenChange(Func<IObserver<GameObject>, System.Collections.IEnumerator> core)
 		{
 			var change = new ReplaySubject<GameObject>();
-			Observable.FromCoroutine<GameObject>(observer => SetNextScreenCore(observer, arg,true,false))
+			Observable.FromCoroutine<GameObject>(core)
 				.Subscribe(change.OnNext, e => { Debug.LogException(e); change.OnError(e); }, change.OnCompleted);
 			return change;
 		}
@@ -1002,7 +1002,7 @@ namespace Codex
 
 			screenHistory.PopLast();
 			screenHistory.Add(setting);
-			return StartScreenChange(arg);
+			return StartScreenChange(observer => SetNextScreenCore(observer, arg,true,false));
 		}
 
 		public void FadeAction(float time = 0.1f, float wait = 0.0f)

@@ -10,8 +10,8 @@ namespace Codex.Tests
 	/// <summary>
 	/// The friends job: from home the friend screen; a search for the player's own id finds no one,
 	/// one for another player's id sends a request, which is then cancelled; one received request is
-	/// approved and the other rejected; a friend is made a favourite, another removed; the helper
-	/// history lists who borrowed the player's helper.
+	/// approved and the other rejected; a friend is made a favourite, its guardian shown (long press),
+	/// another friend removed; the helper history lists who borrowed the player's helper.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class FriendsJobTests : JobScene
@@ -29,10 +29,11 @@ namespace Codex.Tests
 					"tap receiveListButton", "wait 1", "tap Nova/detail", "wait 1", "tap OkButton", "wait 2",
 					"tap Pike/detail", "wait 1", "tap FriendApprovalDialog(Clone)/closeButton", "wait 2",
 					"tap friendListButton", "wait 1", "tap Rival/detail", "wait 1", "tap OKINIIRIButton", "wait 2",
+					"tap Rival/detail", "wait 1", "hold GuardianCell/longDown 1", "wait 2", "screen", "back", "wait 2",
 					"tap Sage/detail", "wait 1", "tap cancelButton", "wait 1", "tap buttonRight", "wait 2", "screen",
 					"tap helperHistoryButton", "wait 3", "screen" }).ToArray());
 
-			string friends = screens[0], ownId = screens[1], sent = screens[2], cancelled = screens[3], after = screens[4], history = screens[5];
+			string friends = screens[0], ownId = screens[1], sent = screens[2], cancelled = screens[3], guardian = screens[4], after = screens[5], history = screens[6];
 			Assert.StartsWith("FriendScreen", friends);
 			Assert.Contains("scrollContainer/Rival/FriendName: Rival", friends);
 			Assert.Contains("friendNumText: 2/20", friends);
@@ -41,6 +42,9 @@ namespace Codex.Tests
 			Assert.Contains("messageText: No player has this ID.", ownId);
 			Assert.Contains("scrollContainer/Wren/FriendName: Wren", sent);
 			Assert.DoesNotContain("Wren", cancelled);
+
+			Assert.StartsWith("GuardianDetailScreen", guardian);
+			Assert.Contains("GuardianDetailScreen(Clone)/name: Galeclaw", guardian);
 
 			Assert.Contains("friendNumText: 2/20", after);
 			Assert.Contains("scrollContainer/Nova/FriendName", after);

@@ -1,7 +1,8 @@
 // Stand-in for the player's finger on the engine's UI: the typed commands `tap NAME`,
-// `type NAME TEXT`, `set NAME VALUE`, and the UI part of `screen` (the active texts and the
-// tappable names). NAME matches an object's name or the end of its hierarchy path
-// ("Dialog/OkButton"); when several objects match, the one drawn last (on top) is used.
+// `hold NAME SECONDS` (a long press), `type NAME TEXT`, `set NAME VALUE`, and the UI part of
+// `screen` (the active texts and the tappable names). NAME matches an object's name or the end of
+// its hierarchy path ("Dialog/OkButton"); when several objects match, the one drawn last (on top)
+// is used.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,6 +18,13 @@ namespace UnityEngine.UI
         internal static void Install()
         {
             EngineCommands.Register("tap", rest => EngineCommands.Output.WriteLine(Tap(rest)));
+            EngineCommands.Register("hold", rest =>
+            {
+                var space = rest.LastIndexOf(' ');
+                if (space < 0 || !float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float s))
+                    throw new ArgumentException("usage: hold NAME SECONDS");
+                EngineCommands.Output.WriteLine(Hold(rest.Substring(0, space), s));
+            });
             EngineCommands.Register("type", rest =>
             {
                 var space = rest.IndexOf(' ');
@@ -44,6 +52,33 @@ namespace UnityEngine.UI
         {
             var target = Pick(name, IsTappable);
             if (target == null) throw new ArgumentException("no tappable '" + name + "'");
+            var data = Pointer(target);
+            ExecuteEvents.Execute<IPointerEnterHandler>(target, data, (h, d) => h.OnPointerEnter((PointerEventData)d));
+            ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
+            ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
+            ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick((PointerEventData)d));
+            ExecuteEvents.Execute<IPointerExitHandler>(target, data, (h, d) => h.OnPointerExit((PointerEventData)d));
+            return "tapped " + PathOf(target.transform);
+        }
+
+        // Presses the object and keeps the pointer down while the game runs that long, then lets go
+        // without a click: what a long-press handler waits for.
+        public static string Hold(string name, float seconds)
+        {
+            var target = Pick(name, IsTappable);
+            if (target == null) throw new ArgumentException("no tappable '" + name + "'");
+            var data = Pointer(target);
+            ExecuteEvents.Execute<IPointerEnterHandler>(target, data, (h, d) => h.OnPointerEnter((PointerEventData)d));
+            ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
+            EngineLoop.RunFor(seconds);
+            if (target == null) return "held " + name;
+            ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
+            ExecuteEvents.Execute<IPointerExitHandler>(target, data, (h, d) => h.OnPointerExit((PointerEventData)d));
+            return "held " + PathOf(target.transform);
+        }
+
+        static PointerEventData Pointer(GameObject target)
+        {
             var data = new PointerEventData(EventSystem.current)
             {
                 button = PointerEventData.InputButton.Left,
@@ -56,12 +91,7 @@ namespace UnityEngine.UI
             data.pointerEnter = target;
             data.pointerPress = target;
             data.rawPointerPress = target;
-            ExecuteEvents.Execute<IPointerEnterHandler>(target, data, (h, d) => h.OnPointerEnter((PointerEventData)d));
-            ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
-            ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
-            ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick((PointerEventData)d));
-            ExecuteEvents.Execute<IPointerExitHandler>(target, data, (h, d) => h.OnPointerExit((PointerEventData)d));
-            return "tapped " + PathOf(target.transform);
+            return data;
         }
 
         // Types into an input field: its text changes (onValueChanged), then the edit ends (onEndEdit).
