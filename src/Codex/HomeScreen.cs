@@ -281,7 +281,7 @@ namespace Codex
             TapButton.OnClickAsObservable().Subscribe(_ =>
             {
 
-                HC_Controller.UpdateView();
+                HC_Controller.UpdateView(true);
 
             }).AddTo(gameObject);
 

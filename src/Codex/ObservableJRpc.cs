@@ -817,8 +817,9 @@ namespace Codex
     }
 
     /// <summary>
-    /// Calls session/login with no session id, unlike Login, and keeps only the friend-point and
-    /// friend-request notices, returning the login bonuses.
+    /// Calls session/login with no session id, unlike Login, and keeps the friend-point and
+    /// friend-request notices and the login bonuses (its callers read them from the pool), returning
+    /// the login bonuses.
     /// </summary>
     public static IObservable<loginbonus_get_t[]> GetLoginData()
     {
@@ -826,6 +827,7 @@ namespace Codex
       {
         DATAPOOL.ROOT.helper_friendpoint_get = dp.helper_friendpoint_get;
         DATAPOOL.ROOT.notice_friend_request = dp.notice_friend_request;
+        DATAPOOL.ROOT.loginbonus_get = dp.loginbonus_get;
         return dp.loginbonus_get;
       }));
     }

@@ -20,9 +20,23 @@ namespace Codex
 			return new DateTimeOffset(date).ToUnixTimeSeconds();
 		}
 
+		static DateTime clockStart;
+		static float clockSeen = float.MaxValue;
+
+		/// <summary>
+		/// The device's date: the date at start plus the engine's real time since, which runs on
+		/// while the app is paused in the background.
+		/// </summary>
 		public static DateTime GetLocalDate()
 		{
-			return DateTime.Now;
+			float since = UnityEngine.Time.realtimeSinceStartup;
+			// First use, or the engine started over.
+			if (since < clockSeen)
+			{
+				clockStart = DateTime.Now.AddSeconds(-since);
+			}
+			clockSeen = since;
+			return clockStart.AddSeconds(since);
 		}
 
 		/// <summary>Time left from the unix time 'from' until the unix time 'to' (negative once passed).</summary>

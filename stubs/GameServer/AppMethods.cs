@@ -47,6 +47,7 @@ namespace GameServer
             };
             AddPresentMethods();
             AddFriendMethods();
+            AddHomeMethods();
             GuardianMethods.Register(state, table);
         }
 

@@ -61,6 +61,14 @@ namespace GameServer
                 await Write(ctx, 200, body);
                 return;
             }
+            if (HttpMethods.IsGet(ctx.Request.Method) && path.EndsWith(".png", StringComparison.Ordinal))
+            {
+                // Art is not in this tree: an image the game downloads (a notice's banner) is a blank one.
+                Console.WriteLine("GET " + path + " -> blank image");
+                ctx.Response.ContentType = "image/png";
+                await ctx.Response.Body.WriteAsync(BlankPng);
+                return;
+            }
             if (HttpMethods.IsPost(ctx.Request.Method) && (path == AppPath || path == AppPath + "/"))
             {
                 await Write(ctx, 200, appRpc.Handle(await ReadBody(ctx)));
@@ -74,6 +82,10 @@ namespace GameServer
             Console.WriteLine(ctx.Request.Method + " " + path + " -> 404");
             await Write(ctx, 404, "{\"error\":\"not found\"}");
         }
+
+        // A 1x1 transparent PNG.
+        private static readonly byte[] BlankPng = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
         private static async Task<string> ReadBody(HttpContext ctx)
         {

@@ -1,5 +1,5 @@
 // Stand-in engine internals, host-facing: the typed commands, one a line ("verb rest-of-line").
-// Built in: wait SECONDS, quit, back, screen. Other stand-ins and the host add verbs (Register) and
+// Built in: wait SECONDS, pause SECONDS, quit, back, screen. Other stand-ins and the host add verbs (Register) and
 // parts of the `screen` listing (AddScreenPart). RunCommands reads lines from a TextReader and runs
 // frames between them: about a second after each command, longer while outside work is in flight,
 // and (when paced) on while waiting for the next line.
@@ -33,6 +33,12 @@ namespace UnityEngine
                 if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s))
                     throw new ArgumentException("usage: wait SECONDS");
                 EngineLoop.RunFor(s);
+            });
+            Register("pause", rest =>
+            {
+                if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float s) || s < 0)
+                    throw new ArgumentException("usage: pause SECONDS");
+                EngineLoop.PauseFor(s);
             });
             Register("quit", _ => Application.Quit());
             Register("back", _ => Input.PressKey(KeyCode.Escape));

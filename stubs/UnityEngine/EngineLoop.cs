@@ -115,6 +115,16 @@ namespace UnityEngine
         // Sends OnApplicationPause(paused) to the scripts, as the device does when the app goes to the background.
         public static void SendApplicationPause(bool paused) => EngineWorld.Broadcast("OnApplicationPause", paused);
 
+        // The app in the background for that many seconds, as on the device: OnApplicationPause(true),
+        // no frames while the real-time clock (Time.realtimeSinceStartup) moves on by that time, then
+        // OnApplicationPause(false).
+        public static void PauseFor(float seconds)
+        {
+            SendApplicationPause(true);
+            Time.realtimeSinceStartup += seconds;
+            SendApplicationPause(false);
+        }
+
         // Destroys every object and clears the clock, timers and queues (for tests starting over in one process).
         public static void Reset()
         {

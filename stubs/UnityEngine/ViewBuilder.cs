@@ -119,9 +119,11 @@ namespace UnityEngine
         static void FillFields(Component target, JObject entry, HashSet<Type> path, int depth)
         {
             var type = target.GetType();
-            if (type.Assembly == typeof(Object).Assembly || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
             var overrides = entry?["fields"] as JObject;
-            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            // An engine component's fields are set only where views.json names them (a toggle's m_Group).
+            bool engine = type.Assembly == typeof(Object).Assembly;
+            if ((engine && overrides == null) || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
+            for (var t = type; t != null && (engine || t.Assembly != typeof(Object).Assembly); t = t.BaseType)
             {
                 foreach (var f in t.GetFields(FieldFlags))
                 {
@@ -129,6 +131,7 @@ namespace UnityEngine
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;
                     if (overrides != null && overrides.TryGetValue(f.Name, out spec) && spec.Type == JTokenType.Null) continue;
+                    if (engine && spec == null) continue;
                     if (IsSerializablePlain(f.FieldType))
                     {
                         f.SetValue(target, BuildSerializable(target.transform, f.FieldType, f.GetValue(target), f.Name, spec as JObject, path, depth));

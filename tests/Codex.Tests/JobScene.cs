@@ -15,15 +15,21 @@ namespace Codex.Tests
 	/// </summary>
 	public abstract class JobScene : IDisposable
 	{
-		/// <summary>A new player's first start, up to the home screen (its notice dialog open).</summary>
+		/// <summary>
+		/// A new player's first start, up to the home screen: the day's login bonus, then its notice
+		/// dialog open.
+		/// </summary>
 		static readonly string[] NewPlayerToHome =
 		{
 			"wait 2", "tap startButton", "tap buttonAccept", "wait 2",
-			"type inputField Alice", "tap decideButton", "wait 8",
+			"type inputField Alice", "tap decideButton", "wait 8", "tap nextButton", "wait 2",
 		};
 
 		readonly GameServerHost host;
 		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
+
+		/// <summary>The server stand-in's state (its tables and the one player).</summary>
+		protected GameState Server => host.State;
 
 		protected JobScene()
 		{

@@ -1,6 +1,9 @@
 namespace Codex.Operation
 {
-	/// <summary>Screen ids of the start flow (boot, title, download, login bonus).</summary>
+	/// <summary>
+	/// Screen ids of the start flow (boot, title, download) and of the login bonus after a long
+	/// pause: ApplicationManager.ToHomeScreen goes home, where the fetched bonus plays.
+	/// </summary>
 	public static class ASSET_NAMES
 	{
 		public static class Screen
@@ -10,7 +13,7 @@ namespace Codex.Operation
 				PREPARE = 61,
 				BOOT = 75,
 				TOP = 76,
-				ASSESS = 114,
+				ASSESS = 49,
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in for the engine's UnityEngine.UI.Toggle: a click flips isOn; a change of isOn tells
-// the toggle's group and invokes onValueChanged.
+// the toggle's group and invokes onValueChanged. The group a prefab sets (m_Group) is joined when
+// the toggle is enabled.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -11,6 +12,7 @@ namespace UnityEngine.UI
 
         private bool on;
         private ToggleGroup toggleGroup;
+        [SerializeField] private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
@@ -20,13 +22,19 @@ namespace UnityEngine.UI
             set
             {
                 if (toggleGroup != null) toggleGroup.UnregisterToggle(this);
-                toggleGroup = value;
+                toggleGroup = m_Group = value;
                 if (toggleGroup != null)
                 {
                     toggleGroup.RegisterToggle(this);
                     if (on) toggleGroup.NotifyToggleOn(this);
                 }
             }
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (m_Group != null && toggleGroup != m_Group) group = m_Group;
         }
 
         public bool isOn

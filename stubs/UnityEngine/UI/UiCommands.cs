@@ -1,7 +1,8 @@
 // Stand-in for the player's finger on the engine's UI: the typed commands `tap NAME`,
 // `type NAME TEXT`, `set NAME VALUE`, and the UI part of `screen` (the active texts and the
 // tappable names). NAME matches an object's name or the end of its hierarchy path
-// ("Dialog/OkButton"); when several objects match, the one drawn last (on top) is used.
+// ("Dialog/OkButton"); when several objects match, the one drawn last (on top) is used, and NAME#N
+// takes the Nth match in drawing order (objects of one path are listed so).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -115,10 +116,18 @@ namespace UnityEngine.UI
         {
             var paths = DrawOrder().Where(IsTappable).Select(go => PathOf(go.transform)).ToList();
             var names = new List<string>();
-            foreach (var path in paths)
+            for (var i = 0; i < paths.Count; i++)
             {
+                var path = paths[i];
                 var parts = path.Split('/');
                 var name = path;
+                // Objects of one path (a list's clones) are told apart by their place: NAME#N.
+                if (paths.Count(p => p == path) > 1)
+                {
+                    var leaf = parts[parts.Length - 1];
+                    names.Add(leaf + "#" + paths.Take(i + 1).Count(p => p == leaf || p.EndsWith("/" + leaf, StringComparison.Ordinal)));
+                    continue;
+                }
                 for (var take = 1; take <= parts.Length; take++)
                 {
                     var suffix = string.Join("/", parts.Skip(parts.Length - take));
@@ -193,7 +202,12 @@ namespace UnityEngine.UI
         {
             if (string.IsNullOrEmpty(name)) return null;
             var wanted = name.Trim().Trim('/');
-            return DrawOrder().Where(go => Matches(go, wanted) && usable(go)).LastOrDefault();
+            var hash = wanted.LastIndexOf('#');
+            int nth;
+            if (hash <= 0 || !int.TryParse(wanted.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth) || nth < 1) nth = 0;
+            else wanted = wanted.Substring(0, hash);
+            var matches = DrawOrder().Where(go => Matches(go, wanted) && usable(go));
+            return nth == 0 ? matches.LastOrDefault() : matches.ElementAtOrDefault(nth - 1);
         }
 
         private static bool Matches(GameObject go, string wanted)

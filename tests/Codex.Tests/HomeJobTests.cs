@@ -1,0 +1,107 @@
+using System.IO;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The home hub: notice tabs and a notice's detail, the home character's talk, a banner's screen;
+	/// the day's login bonus and what a pause of the app does to it and to the session.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class HomeJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerSwitchesNoticeTabsOpensADetailTalksToTheCharacterAndTapsABanner()
+		{
+			string[] heard = null;
+			EngineCommands.Register("listen", _ => heard = Object.FindObjectsOfType<AudioSource>()
+				.Where(s => s.isPlaying && s.clip != null).Select(s => s.clip.name).ToArray());
+			var screens = PlayFromHome(
+				"tap maintenanceToggle",
+				"screen",
+				"tap NoticeCell(Clone)/detailButton",
+				"screen",
+				"tap backButton",
+				"tap allToggle",
+				"screen",
+				"tap closeButton",
+				"tap TapButton",
+				"listen",
+				"screen",
+				"tap BannerObject(Clone)#1",
+				"wait 2",
+				"screen");
+
+			string maintenance = screens[0], detail = screens[1], all = screens[2], talk = screens[3], banner = screens[4];
+			Assert.Contains("NoticeCell(Clone)/message: Maintenance on 4/1", maintenance);
+			Assert.DoesNotContain("NoticeCell(Clone)/message: Welcome", maintenance);
+			Assert.Contains("notice(Clone)/detailtime: 2016/03/20 00:00", detail);
+			Assert.Contains("Servers are down", DATAPOOL.ROOT.information_detail_get.responseBody.infoBody);
+			Assert.Contains("NoticeCell(Clone)/message: Welcome", all);
+			Assert.Contains("NoticeCell(Clone)/message: Version 1.1", all);
+
+			// The tap's message is typed out and its voice plays.
+			Assert.Contains("HC_Controller/Name: Elder", talk);
+			Assert.Contains(heard, name => name.StartsWith("adv_voice_10"));
+
+			// The banner of the highest priority is the gacha's.
+			Assert.StartsWith("GachaScreen", banner);
+		}
+
+		[Fact]
+		public void APauseOfFourHoursAwayFromHomeFetchesTheLoginAndShowsANewDaysBonusAtHome()
+		{
+			EngineCommands.Register("yesterday", _ => Bonus()["day"] = (long)Bonus()["day"] - 1);
+			var screens = PlayFromHome("tap closeButton", "tap PresentButton", "wait 2", "yesterday", "pause 14400", "wait 8", "screen");
+
+			string home = screens[0];
+			Assert.StartsWith("HomeScreen", home);
+			Assert.Contains("LoginBonus(Clone)/dailyLogin/totalLoginDayText: 2", home);
+			Assert.Equal(2, (int)Bonus()["days"]);
+		}
+
+		[Fact]
+		public void APauseUnderThreeHoursChangesNothingAndOneOverTheSessionAgeGoesBackToTheTitle()
+		{
+			var screens = PlayFromHome("tap closeButton", "tap PresentButton", "wait 2", "pause 7200", "screen", "pause 46800", "wait 5", "screen");
+
+			Assert.StartsWith("PresentScreen", screens[0]);
+			Assert.StartsWith("TitleScreen", screens[1]);
+		}
+
+		JObject Bonus() => (JObject)Server.Player["loginbonus"]["1"];
+
+		[Fact]
+		public void LoginGivesEachDaysBonusOnceAndTheNoticeDetailOnlyForAShownNotice()
+		{
+			var state = new GameState(Path.Combine(RepoRootDir(), "stubs", "GameServer", "data"));
+			var app = new AppMethods(state).Table;
+			string sid = (string)app["session/bridge/bridgelogin"](Params("ns", 0))["sid"];
+
+			var first = (JArray)app["session/login"](Params(sid))["loginbonus_get"];
+			Assert.Equal(1, (int)first.Single()["days"]);
+			Assert.Equal(10, (int)first.Single()["rewards"][0]["item_num"]);
+			Assert.Empty((JArray)app["session/login"](Params())["loginbonus_get"]);
+
+			// Last bonus yesterday, on the catalog's last day: the looping bonus starts again at day 1.
+			var mine = (JObject)state.Player["loginbonus"]["1"];
+			mine["day"] = (long)mine["day"] - 1;
+			mine["days"] = 15;
+			Assert.Equal(1, (int)((JArray)app["session/login"](Params(sid))["loginbonus_get"]).Single()["days"]);
+			Assert.Equal(2, state.List("presentbox").Count(b => (int)b["cause_type"] == 1));
+
+			Assert.Equal("Maintenance on 4/1", (string)app["info/detail"](Params(3))["information_detail_get"]["responseBody"]["infoTitle"]);
+			var refused = Assert.Throws<RpcError>(() => app["info/detail"](Params(99)));
+			Assert.Equal("rc_param_error", refused.Message);
+		}
+
+		static RpcParams Params(params object[] items) => new RpcParams(new JArray(items));
+
+		static string RepoRootDir([System.Runtime.CompilerServices.CallerFilePath] string self = "") =>
+			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", ".."));
+	}
+}
