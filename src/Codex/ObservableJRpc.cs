@@ -847,6 +847,8 @@ namespace Codex
       {
         DATAPOOL.ROOT.presentbox_enum = dp.presentbox_enum;
         DATAPOOL.ROOT.presentbox_open = dp.presentbox_open;
+        if (dp.userdata != null)
+          DATAPOOL.ROOT.userdata = dp.userdata;
         if (DATAPOOL.ROOT.presentbox_open.success.Length != 0)
           return ObservableJRpc.PRESENT_RESULLT.SUCCESS;
         if (DATAPOOL.ROOT.presentbox_open.fail_capacity.Length != 0)
@@ -861,6 +863,8 @@ namespace Codex
       {
         DATAPOOL.ROOT.presentbox_enum = dp.presentbox_enum;
         DATAPOOL.ROOT.presentbox_open = dp.presentbox_open;
+        if (dp.userdata != null)
+          DATAPOOL.ROOT.userdata = dp.userdata;
         if (DATAPOOL.ROOT.presentbox_open.success.Length != 0)
           return ObservableJRpc.PRESENT_RESULLT.SUCCESS;
         if (DATAPOOL.ROOT.presentbox_open.fail_capacity.Length != 0)

@@ -264,6 +264,13 @@ namespace Codex {
             NextStaminaTime.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.BATTLE_C, recoveryDateTime.ToString("mm:ss"));
             AllStaminaTime.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.SHOP_A_09, remainingHour.ToString("D2") + ":" + remainingMinutes.ToString("D2"));
 
+            // The coins follow every change of the player's data, except while a battle's coin
+            // reward waits for its count-up.
+            if (TemporarilySaved.battleResultGetCoin == 0)
+            {
+                HaveCoinNum.text = UserData.Coin().ToString();
+            }
+
             //スキルポイントが使用可能かどうか
             int rank_val = DATAPOOL.ROOT.userdata.rank;
             {

@@ -2,7 +2,8 @@
 // the "device" behind the game's Android plug-ins. No Java runs; a call answers from the device's
 // answer table by method name, else with the type's plain value (0, false, an empty string): an
 // empty push token, a movie that ends as soon as it has started, no store products, and a purchase that is
-// never paid (the billing answer is "billing unavailable"). A test may change an answer.
+// never paid (the billing answer is "billing unavailable"). A test may change an answer. Local
+// notifications the app schedules are held by key until it clears them.
 using System;
 using System.Collections.Generic;
 
@@ -28,10 +29,20 @@ namespace UnityEngine
         // A movie started with MediaPlay reports playing for one check, then has ended.
         static int movieChecksLeft;
 
+        // The device's scheduled local notifications: key -> the message.
+        public static readonly Dictionary<int, string> Notifications = new Dictionary<int, string>();
+
         public void CallStatic(string methodName, params object[] args)
         {
             if (methodName == "MediaPlay") movieChecksLeft = 1;
             if (methodName == "MediaStop") movieChecksLeft = 0;
+            if (methodName == "daltalorLocalNotificationSend")
+            {
+                Notifications[(int)args[2]] = (string)args[0];
+                Debug.Log($"[device] notification {args[2]} at {DateTimeOffset.FromUnixTimeSeconds((long)args[1]):u}: {args[0]}");
+            }
+            if (methodName == "daltalorLocalNotificationClear" && Notifications.Remove((int)args[0]))
+                Debug.Log($"[device] notification {args[0]} cleared");
         }
 
         public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName);

@@ -65,12 +65,48 @@ namespace Codex.Tests
 		}
 
 		[Fact]
-		public void APauseUnderThreeHoursChangesNothingAndOneOverTheSessionAgeGoesBackToTheTitle()
+		public void APauseSchedulesTheStaminaNoticeTillResumeAndOneOverTheSessionAgeGoesBackToTheTitle()
 		{
-			var screens = PlayFromHome("tap closeButton", "tap PresentButton", "wait 2", "pause 7200", "screen", "pause 46800", "wait 5", "screen");
+			var device = new System.Collections.Generic.List<string>();
+			Application.LogCallback log = (message, trace, type) => { if (message.StartsWith("[device]")) device.Add(message); };
+			Application.logMessageReceived += log;
+			EngineCommands.Register("tire", _ => DATAPOOL.ROOT.userdata.ap.current = 12);
+			try
+			{
+				var screens = PlayFromHome("tap closeButton", "tap PresentButton", "wait 2", "tire", "pause 7200", "screen", "pause 46800", "wait 5", "screen");
 
-			Assert.StartsWith("PresentScreen", screens[0]);
-			Assert.StartsWith("TitleScreen", screens[1]);
+				// Under three hours nothing is fetched: the screen stays.
+				Assert.StartsWith("PresentScreen", screens[0]);
+				Assert.StartsWith("TitleScreen", screens[1]);
+				Assert.Contains(device, m => m.StartsWith("[device] notification 1 at ") && m.EndsWith(": スタミナが全回復しました。"));
+				Assert.Contains("[device] notification 1 cleared", device);
+			}
+			finally
+			{
+				Application.logMessageReceived -= log;
+			}
+		}
+
+		[Fact]
+		public void TheHeaderFollowsCoinsFromPresentsAndSwapsTheStaminaTimesWhileStaminaIsLow()
+		{
+			EngineCommands.Register("tire", _ =>
+			{
+				Server.Player["userdata"]["ap"]["current"] = 12;
+				Server.Player["ap_stamp"] = Server.Now;
+			});
+			var screens = PlayFromHome("tap closeButton", "tap PresentButton", "wait 2", "screen", "tire", "tap allItemGetButton", "wait 2",
+				"screen", "tap StaminaTimeSwap", "screen", "tap StaminaTimeSwap", "screen");
+
+			string before = screens[0], after = screens[1], next = screens[2], full = screens[3];
+			Assert.Contains("status/HaveCoinNum: 100", before);
+			// Coin x100, x50 and the day's x10 are in the box.
+			Assert.Contains("status/HaveCoinNum: 260", after);
+			Assert.Contains("status/CurrentStamina: 12", after);
+			Assert.Contains("status/AtFull/NextStaminaTime: ", next);
+			Assert.DoesNotContain("status/AtNext/AllStaminaTime", next);
+			Assert.Contains("status/AtNext/AllStaminaTime: ", full);
+			Assert.DoesNotContain("status/AtFull/NextStaminaTime", full);
 		}
 
 		JObject Bonus() => (JObject)Server.Player["loginbonus"]["1"];
