@@ -20,7 +20,11 @@ namespace Codex.Tests
 			string[] heard = null;
 			EngineCommands.Register("listen", _ => heard = Object.FindObjectsOfType<AudioSource>()
 				.Where(s => s.isPlaying && s.clip != null).Select(s => s.clip.name).ToArray());
+			string[] banners = null;
+			EngineCommands.Register("look", _ => banners = Object.FindObjectsOfType<UnityEngine.UI.Image>()
+				.Where(i => i.name == "banner" && i.sprite != null).Select(i => i.sprite.name).ToArray());
 			var screens = PlayFromHome(
+				"look",
 				"tap maintenanceToggle",
 				"screen",
 				"tap NoticeCell(Clone)/detailButton",
@@ -37,6 +41,8 @@ namespace Codex.Tests
 				"screen");
 
 			string maintenance = screens[0], detail = screens[1], all = screens[2], talk = screens[3], banner = screens[4];
+			// The event notice's image came through the engine's request stand-in.
+			Assert.Equal(new[] { "event_spring.png" }, banners);
 			Assert.Contains("NoticeCell(Clone)/message: Maintenance on 4/1", maintenance);
 			Assert.DoesNotContain("NoticeCell(Clone)/message: Welcome", maintenance);
 			Assert.Contains("notice(Clone)/detailtime: 2016/03/20 00:00", detail);
@@ -56,9 +62,13 @@ namespace Codex.Tests
 		public void APauseOfFourHoursAwayFromHomeFetchesTheLoginAndShowsANewDaysBonusAtHome()
 		{
 			EngineCommands.Register("yesterday", _ => Bonus()["day"] = (long)Bonus()["day"] - 1);
-			var screens = PlayFromHome("tap closeButton", "tap PresentButton", "wait 2", "yesterday", "pause 14400", "wait 8", "screen");
+			var screens = PlayFromHome("tap closeButton", "tap PresentButton", "wait 2", "tap homeButton", "wait 3", "screen",
+				"tap PresentButton", "wait 2", "yesterday", "pause 14400", "wait 8", "screen");
 
-			string home = screens[0];
+			// Home again the same day: no bonus.
+			Assert.StartsWith("HomeScreen", screens[0]);
+			Assert.DoesNotContain("LoginBonus(Clone)", screens[0]);
+			string home = screens[1];
 			Assert.StartsWith("HomeScreen", home);
 			Assert.Contains("LoginBonus(Clone)/dailyLogin/totalLoginDayText: 2", home);
 			Assert.Equal(2, (int)Bonus()["days"]);
