@@ -48,6 +48,7 @@ namespace GameServer
             AddPresentMethods();
             AddFriendMethods();
             AddRankingMethods();
+            AddHomeMethods();
             GuardianMethods.Register(state, table);
         }
 

@@ -121,7 +121,7 @@ namespace UnityEngine
         {
             var type = target.GetType();
             var overrides = entry?["fields"] as JObject;
-            // An engine component (a ScrollRect's content) gets only the reference fields its entry lists.
+            // An engine component (a ScrollRect's content, a toggle's m_Group) gets only the reference fields its entry lists.
             bool engine = type.Assembly == typeof(Object).Assembly;
             if ((engine && overrides == null) || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
             for (var t = type; t != null && (engine || t.Assembly != typeof(Object).Assembly); t = t.BaseType)
@@ -133,6 +133,7 @@ namespace UnityEngine
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;
                     if (overrides != null && overrides.TryGetValue(f.Name, out spec) && spec.Type == JTokenType.Null) continue;
+                    if (engine && spec == null) continue;
                     if (IsSerializablePlain(f.FieldType))
                     {
                         f.SetValue(target, BuildSerializable(target.transform, f.FieldType, f.GetValue(target), f.Name, spec as JObject, path, depth));
