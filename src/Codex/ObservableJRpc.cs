@@ -154,6 +154,8 @@ namespace Codex
         throw new Exception();
       }), (System.Action) null, true), (Action<DATAPOOL>) (dp => {
         DATAPOOL.ROOT.name = dp.name;
+        // The screens read the player's name from userdata (absent before the first login).
+        if (DATAPOOL.ROOT.userdata != null) DATAPOOL.ROOT.userdata.name = dp.name;
 
       }));
     }

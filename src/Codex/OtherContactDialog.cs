@@ -62,6 +62,8 @@ namespace Codex
 
 				// Only the Android form path is used at start. Its coroutine must finish before
 				// initialization can go on.
+				// The form posts the tags of session/bridge/goodbye.
+				yield return ObservableJRpc.GetBridgeEndUserInfo().StartAsCoroutine();
 				yield return Observable.FromCoroutine (StartWebViewForAndroid).StartAsCoroutine ();
 		}
 

@@ -47,6 +47,7 @@ namespace GameServer
             };
             AddPresentMethods();
             AddFriendMethods();
+            AddOtherMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -97,6 +98,7 @@ namespace GameServer
         private JObject CreateUserData(RpcParams p)
         {
             CheckSession(p.Str(0));
+            state.Player["unnamed"] = true;
             return new JObject { ["uid"] = state.Uid };
         }
 
@@ -230,14 +232,25 @@ namespace GameServer
             return new JObject();
         }
 
-        /// <summary>params: the new name; it becomes the player's name and name_stamp the time it was set.</summary>
+        /// <summary>
+        /// params: the new name; it becomes the player's name. A new account's first name (after
+        /// session/createuserdata) starts no wait; a rename sets name_stamp, and the next one is
+        /// refused (rc_changename_wait) until Sd_define 1's player_name_cooltime_min (else a day) has passed.
+        /// </summary>
         private JObject SetName(RpcParams p)
         {
             string name = p.Str(0);
             if (string.IsNullOrEmpty(name)) throw RpcError.BadParams();
             var ud = (JObject)state.Player["userdata"];
+            long now = state.Now;
+            bool first = state.Player.Remove("unnamed");
+            if (!first)
+            {
+                int minutes = (int?)state.Row("Sd_define", 1)?["player_name_cooltime_min"] ?? 1440;
+                if (now < (long)ud["name_stamp"] + minutes * 60L) throw RpcError.Game("rc_changename_wait");
+                ud["name_stamp"] = now;
+            }
             ud["name"] = name;
-            ud["name_stamp"] = state.Now;
             return new JObject { ["name"] = name, ["userdata"] = state.Userdata() };
         }
 

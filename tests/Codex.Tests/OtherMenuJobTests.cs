@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The other menu: from home the player renames themself on the records screen (the new name on
+	/// home), reads a help topic and the glossary, opens the contact page (its tags from
+	/// session/bridge/goodbye), the copyright and credits, and returns to the title.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class OtherMenuJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerRenamesReadsHelpAndReturnsToTheTitle()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton", "tap OtherButton", "wait 2",
+				"tap KosButton", "wait 1", "tap playerRenameBtn", "wait 1",
+				"type newNameInput Bob", "tap decideButton", "wait 2", "screen",
+				"tap close", "tap homeButton", "wait 3", "screen",
+				"tap OtherButton", "wait 2", "tap helpButton", "wait 1",
+				"tap otherHelpCell(Clone)/helpButton", "wait 1", "tap smallHelpCell(Clone)/helpButton", "screen",
+				"back", "wait 1", "tap Term", "wait 1", "screen",
+				"back", "wait 1", "tap Contact", "wait 2", "screen",
+				"tap OtherContactDialog(Clone)/closeButton", "back", "wait 1",
+				"tap creditButton", "wait 1", "screen",
+				"back", "wait 1", "tap ReturnTitleButton", "wait 4", "screen");
+
+			Assert.StartsWith("OtherResultsScreen\ndialogs: OtherPlayerRenameCompleteDialog", screens[0]);
+			Assert.Contains("renameCompleteRes(Clone)/nameText: Bob", screens[0]);
+			Assert.Contains("OtherResultsScreen(Clone)/battleCount: 0回", screens[0]);
+			Assert.Contains("HomeScreen(Clone)/PlayerName: Bob", screens[1]);
+			Assert.StartsWith("OtherHelpDetailScreen", screens[2]);
+			Assert.Contains("OtherHelpDetailScreen(Clone)/helpTitle: Options", screens[2]);
+			Assert.Contains("smallHelpCell(Clone)/OpenObject/message: Volumes are set in the options.", screens[2]);
+			Assert.StartsWith("OtherTermDialog", screens[3]);
+			Assert.Contains("smallHelpCell(Clone)/helpTitle: Stamina", screens[3]);
+			Assert.DoesNotContain("OpenObject/message", screens[3]);
+			Assert.Contains("dialogs: OtherContactDialog", screens[4]);
+			Assert.Equal("STANDIN01", DATAPOOL.ROOT.goodbye.nativeTagName);
+			Assert.Contains("OtherCreditsScreen(Clone)/textAddArea/viewtext(Clone): Credits", screens[5]);
+			Assert.StartsWith("TitleScreen", screens[6]);
+		}
+
+		/// <summary>
+		/// An empty name is never sent; a rename before the wait after the last one is refused by the
+		/// server with its result code, and the name stays.
+		/// </summary>
+		[Fact]
+		public void EmptyNameIsNotSentAndASecondRenameWaits()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton", "tap OtherButton", "wait 2",
+				"tap KosButton", "wait 1", "tap playerRenameBtn", "wait 1",
+				"tap decideButton", "wait 1", "screen",
+				"type newNameInput Bob", "tap decideButton", "wait 2", "tap close",
+				"tap playerRenameBtn", "wait 1", "type newNameInput Carol", "tap decideButton", "wait 2", "screen");
+
+			Assert.StartsWith("OtherResultsScreen\ndialogs: OtherPlayerRenameDialog\n", screens[0]);
+			Assert.Contains("ConnectionErrorDialog(Clone)/messageText: The name cannot be changed again yet.", screens[1]);
+			Assert.Equal("Bob", DATAPOOL.ROOT.userdata.name);
+		}
+
+		/// <summary>A new account's first name starts no wait; a rename does, for Sd_define's cool time (else a day).</summary>
+		[Fact]
+		public void RenameWaitRunsFromTheLastRename()
+		{
+			var state = new GameState(DataDir());
+			var methods = new AppMethods(state).Table;
+			state.Sid = "s";
+			methods["session/createuserdata"](new RpcParams(new JArray("s")));
+			methods["player/setname"](new RpcParams(new JArray("Alice")));
+			methods["player/setname"](new RpcParams(new JArray("Bob")));
+			var refused = Assert.Throws<RpcError>(() => methods["player/setname"](new RpcParams(new JArray("Carol"))));
+			Assert.Equal("rc_changename_wait", refused.Message);
+			Assert.Equal("rc_param_error", Assert.Throws<RpcError>(() => methods["player/setname"](new RpcParams(new JArray("")))).Message);
+
+			state.Player["userdata"]["name_stamp"] = state.Now - 86400;
+			Assert.Equal("Carol", (string)methods["player/setname"](new RpcParams(new JArray("Carol")))["name"]);
+		}
+
+		static string DataDir([CallerFilePath] string self = "")
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
+		}
+	}
+}
