@@ -14,13 +14,18 @@ namespace Codex
     /// terms are accepted (TermsDialog) and a UUID is made; then a session is opened through the
     /// bridge (native token, bridge login, and the user data while the account has none yet), a new
     /// account picks its first name (PlayerNameInputDialog), and the tips/download screen takes over.
-    /// When the boot could not fetch the server list, a tap boots again instead. The screen changes
+    /// When the boot could not fetch the server list, a tap boots again instead. Two buttons open the
+    /// account transfer (InheritingCodeDialog) and the cache reset (ReplaceDataDialog). The screen changes
     /// are not tied to this screen's lifetime: the change destroys this screen on its way.
     /// </summary>
     public class TitleScreen : ScreenBase
     {
         [SerializeField]
         private Button startButton;
+        [SerializeField]
+        private Button inheritingCodeButton;
+        [SerializeField]
+        private Button replaceDataButton;
 
         private bool starting;
 
@@ -30,6 +35,18 @@ namespace Codex
             startButton.OnClickAsObservable()
                 .Where(_ => !starting)
                 .Subscribe(_ => StartCoroutine(StartGame()))
+                .AddTo(this);
+            // Account transfer (its page marks hikitugistatus, which the bridge login sends) and the
+            // download cache reset, both dialogs over the title.
+            inheritingCodeButton.OnClickAsObservable()
+                .Where(_ => !starting)
+                .SelectMany(_ => SingletonBase<ScreenManager>.Instance.ShowDialog("InheritingCodeDialog"))
+                .Subscribe()
+                .AddTo(this);
+            replaceDataButton.OnClickAsObservable()
+                .Where(_ => !starting)
+                .SelectMany(_ => SingletonBase<ScreenManager>.Instance.ShowDialog("ReplaceDataDialog"))
+                .Subscribe()
                 .AddTo(this);
         }
 
