@@ -40,13 +40,12 @@ namespace GameServer
 
         /// <summary>
         /// params: [nativeSessionId, 0]. The tags the support page takes for this player: its native
-        /// tag name and a key issued now (kept, so the page can check it), and the paid coins held.
+        /// tag name and a key issued now, and the paid coins held.
         /// </summary>
         private JObject Goodbye(RpcParams p)
         {
             if (string.IsNullOrEmpty(p.Str(0)) || p.Str(0) != state.NativeToken) throw RpcError.Game("rc_session_error");
             string key = state.NewId("k");
-            state.Player["support_key"] = key;
             return new JObject
             {
                 ["goodbye"] = new JObject

@@ -71,6 +71,7 @@ namespace Codex.Tests
 			Assert.StartsWith("OtherResultsScreen\ndialogs: OtherPlayerRenameDialog\n", screens[0]);
 			Assert.Contains("ConnectionErrorDialog(Clone)/messageText: The name cannot be changed again yet.", screens[1]);
 			Assert.Equal("Bob", DATAPOOL.ROOT.userdata.name);
+			Assert.NotEqual(0, PlayerPrefsData.lastChangeNameTime);
 		}
 
 		/// <summary>A new account's first name starts no wait; a rename does, for Sd_define's cool time (else a day).</summary>
@@ -89,6 +90,19 @@ namespace Codex.Tests
 
 			state.Player["userdata"]["name_stamp"] = state.Now - 86400;
 			Assert.Equal("Carol", (string)methods["player/setname"](new RpcParams(new JArray("Carol")))["name"]);
+		}
+
+		/// <summary>The contact page's tags go only to the session's native token.</summary>
+		[Fact]
+		public void GoodbyeAnswersTheNativeTokensSession()
+		{
+			var state = new GameState(DataDir());
+			var methods = new AppMethods(state).Table;
+			Assert.Equal("rc_session_error", Assert.Throws<RpcError>(() => methods["session/bridge/goodbye"](new RpcParams(new JArray("x", 0)))).Message);
+			string token = (string)methods["session/bridge/nativetoken"](new RpcParams(new JArray()))["nativetoken"]["responseBody"]["nativeToken"];
+			var goodbye = methods["session/bridge/goodbye"](new RpcParams(new JArray(token, 0)))["goodbye"];
+			Assert.Equal("STANDIN01", (string)goodbye["nativeTagName"]);
+			Assert.False(string.IsNullOrEmpty((string)goodbye["keyTagName"]));
 		}
 
 		static string DataDir([CallerFilePath] string self = "")
