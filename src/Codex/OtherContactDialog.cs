@@ -60,10 +60,10 @@ namespace Codex
 						}).AddTo(gameObject);
 				}
 
-				// Only the Android form path is used at start. Its coroutine must finish before
-				// initialization can go on.
 				// The form posts the tags of session/bridge/goodbye.
 				yield return ObservableJRpc.GetBridgeEndUserInfo().StartAsCoroutine();
+				// Only the Android form path is used at start. Its coroutine must finish before
+				// initialization can go on.
 				yield return Observable.FromCoroutine (StartWebViewForAndroid).StartAsCoroutine ();
 		}
 
