@@ -154,6 +154,8 @@ namespace Codex
         throw new Exception();
       }), (System.Action) null, true), (Action<DATAPOOL>) (dp => {
         DATAPOOL.ROOT.name = dp.name;
+        // The screens read the player's name from userdata (absent before the first login).
+        if (DATAPOOL.ROOT.userdata != null) DATAPOOL.ROOT.userdata.name = dp.name;
 
       }));
     }
@@ -817,8 +819,9 @@ namespace Codex
     }
 
     /// <summary>
-    /// Calls session/login with no session id, unlike Login, and keeps only the friend-point and
-    /// friend-request notices, returning the login bonuses.
+    /// Calls session/login with no session id, unlike Login, and keeps the friend-point and
+    /// friend-request notices and the login bonuses (its callers read them from the pool), returning
+    /// the login bonuses.
     /// </summary>
     public static IObservable<loginbonus_get_t[]> GetLoginData()
     {
@@ -826,6 +829,7 @@ namespace Codex
       {
         DATAPOOL.ROOT.helper_friendpoint_get = dp.helper_friendpoint_get;
         DATAPOOL.ROOT.notice_friend_request = dp.notice_friend_request;
+        DATAPOOL.ROOT.loginbonus_get = dp.loginbonus_get;
         return dp.loginbonus_get;
       }));
     }
@@ -845,6 +849,8 @@ namespace Codex
       {
         DATAPOOL.ROOT.presentbox_enum = dp.presentbox_enum;
         DATAPOOL.ROOT.presentbox_open = dp.presentbox_open;
+        if (dp.userdata != null)
+          DATAPOOL.ROOT.userdata = dp.userdata;
         if (DATAPOOL.ROOT.presentbox_open.success.Length != 0)
           return ObservableJRpc.PRESENT_RESULLT.SUCCESS;
         if (DATAPOOL.ROOT.presentbox_open.fail_capacity.Length != 0)
@@ -859,6 +865,8 @@ namespace Codex
       {
         DATAPOOL.ROOT.presentbox_enum = dp.presentbox_enum;
         DATAPOOL.ROOT.presentbox_open = dp.presentbox_open;
+        if (dp.userdata != null)
+          DATAPOOL.ROOT.userdata = dp.userdata;
         if (DATAPOOL.ROOT.presentbox_open.success.Length != 0)
           return ObservableJRpc.PRESENT_RESULLT.SUCCESS;
         if (DATAPOOL.ROOT.presentbox_open.fail_capacity.Length != 0)

@@ -4,7 +4,8 @@
 // empty push token, a movie that ends as soon as it has started, no store products, and a purchase that is
 // never paid (the billing answer is "billing unavailable"), and the device's Play Games account
 // (achievements: signed in from the start, as the native activity signs in; an unlock is kept, and
-// ShowAchievements lists what this device was given). A test may change an answer.
+// ShowAchievements lists what this device was given). Local notifications the app schedules are
+// held by key until it clears them. A test may change an answer.
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +33,8 @@ namespace UnityEngine
 
         public static bool AchievementsSignedIn = true;
         public static readonly SortedSet<string> UnlockedAchievements = new SortedSet<string>();
+        // The device's scheduled local notifications: key -> the message.
+        public static readonly Dictionary<int, string> Notifications = new Dictionary<int, string>();
 
         public void CallStatic(string methodName, params object[] args)
         {
@@ -41,6 +44,13 @@ namespace UnityEngine
             if (methodName == "UnlockAchievement" && AchievementsSignedIn && UnlockedAchievements.Add((string)args[0]))
                 Debug.Log("[Achievement] unlocked " + args[0]);
             if (methodName == "ShowAchievements") Debug.Log("[Achievement] " + string.Join(", ", UnlockedAchievements));
+            if (methodName == "daltalorLocalNotificationSend")
+            {
+                Notifications[(int)args[2]] = (string)args[0];
+                Debug.Log($"[device] notification {args[2]} at {DateTimeOffset.FromUnixTimeSeconds((long)args[1]):u}: {args[0]}");
+            }
+            if (methodName == "daltalorLocalNotificationClear" && Notifications.Remove((int)args[0]))
+                Debug.Log($"[device] notification {args[0]} cleared");
         }
 
         public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName);

@@ -8,6 +8,7 @@
 // prefab reference) instead of a child. views.json in the Resources folder
 // overrides the rule per view or component type name:
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
+//                         "values": { "field": "x" },                       // plain serialized values of a view's components
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
@@ -55,6 +56,7 @@ namespace UnityEngine
             var path = new HashSet<Type>();
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
+            ApplyValues(root, entry?["values"] as JObject);
             return root;
         }
 
@@ -121,7 +123,7 @@ namespace UnityEngine
         {
             var type = target.GetType();
             var overrides = entry?["fields"] as JObject;
-            // An engine component (a ScrollRect's content) gets only the reference fields its entry lists.
+            // An engine component (a ScrollRect's content, a toggle's m_Group) gets only the reference fields its entry lists.
             bool engine = type.Assembly == typeof(Object).Assembly;
             if ((engine && overrides == null) || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
             for (var t = type; t != null && (engine || t.Assembly != typeof(Object).Assembly); t = t.BaseType)
@@ -133,6 +135,7 @@ namespace UnityEngine
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;
                     if (overrides != null && overrides.TryGetValue(f.Name, out spec) && spec.Type == JTokenType.Null) continue;
+                    if (engine && spec == null) continue;
                     if (IsSerializablePlain(f.FieldType))
                     {
                         f.SetValue(target, BuildSerializable(target.transform, f.FieldType, f.GetValue(target), f.Name, spec as JObject, path, depth));
