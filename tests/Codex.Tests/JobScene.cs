@@ -38,7 +38,7 @@ namespace Codex.Tests
 			EngineLoop.Paced = false;
 			Application.SetDataFolder(Path.Combine(Path.GetTempPath(), "codex-job-" + Guid.NewGuid().ToString("N")));
 			Resources.Folder = Path.Combine(RepoRoot(), "src", "Resources");
-			host = GameServerHost.Start(0, Path.Combine(RepoRoot(), "stubs", "GameServer", "data"));
+			host = GameServerHost.Start(0, ServerData());
 			HostProxy.Url = host.BaseUrl;
 		}
 
@@ -64,6 +64,9 @@ namespace Codex.Tests
 			EngineCommands.RunCommands(new StringReader(string.Join("\n", NewPlayerToHome.Concat(commands))));
 			return output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
 		}
+
+		/// <summary>The server stand-in's data folder (its tables and the seeded player).</summary>
+		internal static string ServerData() => Path.Combine(RepoRoot(), "stubs", "GameServer", "data");
 
 		static string RepoRoot([CallerFilePath] string self = "")
 		{
