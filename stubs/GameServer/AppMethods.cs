@@ -48,6 +48,7 @@ namespace GameServer
             AddPresentMethods();
             AddFriendMethods();
             AddRankingMethods();
+            AddBookMethods();
             AddHomeMethods();
             AddOtherMethods();
             GuardianMethods.Register(state, table);
