@@ -1,3 +1,4 @@
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,20 +17,32 @@ namespace Codex
 		[SerializeField] private Text luckText;
 		[SerializeField] private GameObject newAbilityBadge;
 
+		private readonly CompositeDisposable statSubscriptions = new CompositeDisposable();
+
 		/// <summary>isNew marks the abilities just learned; any of them shows the "new" badge.</summary>
 		public void SetData(PlayerGuardianInfo data, bool[] isNew)
 		{
 			SetText(nameText, data.Name);
 			SetText(levelText, data.Level + "/" + data.LevelCap);
-			SetText(hpText, data.MaxHp.ToString());
-			SetText(atkText, data.MaxAtk.ToString());
-			SetText(defText, data.MaxDef.ToString());
-			SetText(magAtkText, data.MaxMagAtk.ToString());
-			SetText(magDefText, data.MaxMagdef.ToString());
-			SetText(luckText, data.MaxLuck.ToString());
+			// The stats follow the guardian's values, which change with its gear.
+			statSubscriptions.Clear();
+			Follow(hpText, data.MaxHpRP);
+			Follow(atkText, data.MaxAtkRP);
+			Follow(defText, data.MaxDefRP);
+			Follow(magAtkText, data.MaxMagAtkRP);
+			Follow(magDefText, data.MaxMagDefRP);
+			Follow(luckText, data.MaxLuckRP);
 			if (newAbilityBadge != null)
 			{
 				newAbilityBadge.SetActive(isNew != null && System.Array.IndexOf(isNew, true) >= 0);
+			}
+		}
+
+		private void Follow(Text text, IntReactiveProperty value)
+		{
+			if (text != null)
+			{
+				statSubscriptions.Add(value.SubscribeToText(text).AddTo(this));
 			}
 		}
 

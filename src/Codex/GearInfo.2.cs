@@ -41,7 +41,7 @@ namespace Codex
 					gearMainProcs.Add (new MainSlot (mainslot, gt.gear_id));
 				}
 
-				gearSubProc = gt.subslot.CreateSubSlotData (Rare, gt.gear_id);
+				gearSubProc = gt.subslot.CreateSubSlotData (Rare, gearMain.series);
 				TotalRank = CalcGearTotalRank ();
 			}
 		}
@@ -68,7 +68,7 @@ namespace Codex
 					gearMainProcs.Add (new MainSlot (mainslot, gdt.G));
 				}
 
-				gearSubProc = gdt.S.CreateSubSlotData (Rare, gdt.G);
+				gearSubProc = gdt.S.CreateSubSlotData (Rare, gearMain.series);
 				TotalRank = CalcGearTotalRank ();
 			}
 		}

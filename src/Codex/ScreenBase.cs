@@ -176,8 +176,13 @@ namespace Codex
 		{
 		}
 
+		/// <summary>
+		/// Called when a pushed screen above this one is gone: the screen is shown again at full
+		/// alpha, which its hide animation took (a screen whose own show animation sets none keeps it).
+		/// </summary>
 		public virtual void ViewWillAppear()
 		{
+			canvasGroup.alpha = 1f;
 		}
 
 		public virtual void ViewDidAppear()

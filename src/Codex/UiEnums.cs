@@ -71,9 +71,13 @@ namespace Codex
 		FLICK_RIGHT,
 	}
 
+	/// <summary>
+	/// Gear list screen types (GearScreenCommon.ScreenType) whose cells mask locked or worn gear: the
+	/// material pick (8) and the sale list (9), the two that use gear up.
+	/// </summary>
 	public enum SCREEN_TYPE
 	{
-		GEAR_SETTING,
-		GEAR_SALE,
+		GEAR_SETTING = 8,
+		GEAR_SALE = 9,
 	}
 }

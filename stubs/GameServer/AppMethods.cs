@@ -47,6 +47,7 @@ namespace GameServer
             };
             AddPresentMethods();
             AddFriendMethods();
+            AddGearMethods();
             GuardianMethods.Register(state, table);
         }
 

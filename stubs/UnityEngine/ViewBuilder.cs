@@ -18,6 +18,7 @@
 //                                                "children": { "name": { "components": [...], "children": {...} } },
 //                                                                             // children found by name, not through a field
 //                                                "values": { "field": 1 },    // plain serialized values of the child's components
+//                                                "items": [ { "values": {...} }, ... ], // per array element, over the rest
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
 //                                                                             // component the child carries
 using System;
@@ -187,7 +188,7 @@ namespace UnityEngine
             int length = (int?)spec?["length"] ?? defaultLength;
             var items = new List<object>();
             for (int i = 0; i < length; i++)
-                items.Add(IsEngineObjectType(element) ? BuildChild(parent, element, $"{name}[{i}]", spec, path, depth)
+                items.Add(IsEngineObjectType(element) ? BuildChild(parent, element, $"{name}[{i}]", ItemSpec(spec, i), path, depth)
                     : Resources.Placeholder(element, $"{name}[{i}]"));
             if (fieldType.IsArray)
             {
@@ -198,6 +199,15 @@ namespace UnityEngine
             var list = (IList)Activator.CreateInstance(fieldType);
             foreach (var item in items) list.Add(item);
             return list;
+        }
+
+        // One element's spec: the list's, with that element's own entry of "items" (e.g. its values) over it.
+        static JObject ItemSpec(JObject spec, int i)
+        {
+            if (!(spec?["items"] is JArray items) || i >= items.Count || !(items[i] is JObject own)) return spec;
+            var merged = (JObject)spec.DeepClone();
+            merged.Merge(own);
+            return merged;
         }
 
         // Children a script finds by name (transform.Find) rather than through a field.
