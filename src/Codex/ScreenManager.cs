@@ -343,6 +343,13 @@ namespace Codex
 			dialogBackgroud.enabled = true;
 
 			var stream = Observable.FromCoroutine<GameObject>(observer => ShowDialogCore(observer,dialogRes, arg, isScaleTween));
+			if (closeDialog) {
+				// The close destroys the dialog that asked, whose subscriptions end with it: the new
+				// dialog is shown at once, and the caller's subscription only watches it.
+				var shown = new ReplaySubject<GameObject>();
+				stream.Subscribe(shown);
+				stream = shown;
+			}
 
 			return stream.CatchIgnore((System.Exception ex) =>
 			{

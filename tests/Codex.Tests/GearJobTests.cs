@@ -54,6 +54,36 @@ namespace Codex.Tests
 	}
 
 	/// <summary>
+	/// The gear sale from the guardian hub: the list sorted by when each gear came (newest first),
+	/// the worn gear not offered, one gear sold for its exchange stones.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class GearSaleJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerSortsTheGearListAndSellsAGear()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton", "tap guardianButton", "wait 2", "tap gearSaleButton", "wait 3",
+				"tap SortButton", "wait 1", "tap GetButton", "wait 1", "screen",
+				"tap Old Charm/SelfButton", "tap DecideButton", "wait 2", "tap SaleButton", "wait 3", "screen");
+
+			string sorted = screens[0], sold = screens[1];
+			Assert.StartsWith("GearSaleScreen", sorted);
+			var names = sorted.Split('\n').Where(l => l.Contains("/NameText: ")).Select(l => l.Split(": ").Last());
+			Assert.Equal(new[] { "Old Charm", "Swift Boots", "Iron Greaves", "Bronze Sword", "Leather Cap" }, names);
+			Assert.Contains("Old Charm/SelfButton", sorted);
+			Assert.DoesNotContain("Bronze Sword/SelfButton", sorted);
+
+			Assert.StartsWith("GearSaleScreen\ndialogs: GuardianSaleResultDialog", sold);
+			Assert.Contains("cellRes(Clone)/rewardText: Fire Stone", sold);
+			Assert.Contains("cellRes(Clone)/rewardNum: 2", sold);
+			Assert.DoesNotContain(DATAPOOL.ROOT.gear, g => g.unique_id == "ge0005");
+			Assert.Equal(3 + 2, DATAPOOL.ROOT.item_stone.Single(i => i.id == 1).num);
+		}
+	}
+
+	/// <summary>
 	/// What the gear methods refuse (rc_param_error, nothing changed): a slot the guardian has not
 	/// opened, a gear it already wears, an empty slot to take off, the sale of locked or worn gear,
 	/// an inheritance from a gear of another series or into a locked slot.
