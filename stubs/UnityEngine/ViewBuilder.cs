@@ -12,6 +12,7 @@
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
+//                                                "enabled": false,            // the field's component starts disabled
 //                                                "asset": true,               // a separate prefab, not a child
 //                                                "path": "A/B",               // placed at that path (parts found or made)
 //                                                "ancestor": true,            // the nearest ancestor's component of the field's type
@@ -19,6 +20,8 @@
 //                                                                             // children found by name, not through a field
 //                                                "values": { "field": 1 },    // plain serialized values of the child's components
 //                                                "items": [ { "values": {...} }, ... ], // per array element, over the rest
+//                                                "animation": { "clip": "c", "length": 1.5, "events": { "Fn": 1.5 } },
+//                                                                             // the clip the child's Animator plays
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
 //                                                                             // component the child carries
 using System;
@@ -201,6 +204,18 @@ namespace UnityEngine
             return list;
         }
 
+        // The clip the object's Animator plays (its controller's one state): its length and the
+        // functions its events call at their times.
+        static void ApplyAnimation(GameObject go, JObject animation)
+        {
+            var animator = go.GetComponent<Animator>();
+            if (animation == null || animator == null) return;
+            var clip = new AnimationClip { name = (string)animation["clip"] ?? go.name, length = (float?)animation["length"] ?? 0f };
+            foreach (var e in (animation["events"] as JObject ?? new JObject()).Properties())
+                clip.AddEvent(new AnimationEvent { functionName = e.Name, time = (float)e.Value });
+            animator.runtimeAnimatorController = new RuntimeAnimatorController(clip.name, clip);
+        }
+
         // One element's spec: the list's, with that element's own entry of "items" (e.g. its values) over it.
         static JObject ItemSpec(JObject spec, int i)
         {
@@ -274,6 +289,8 @@ namespace UnityEngine
             // The child's listed fields are set on whichever of its components holds them.
             AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
             ApplyValues(child, spec?["values"] as JObject);
+            ApplyAnimation(child, spec?["animation"] as JObject);
+            if ((bool?)spec?["enabled"] == false && main is Behaviour behaviour) behaviour.enabled = false;
             AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;

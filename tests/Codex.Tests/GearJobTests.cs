@@ -84,6 +84,38 @@ namespace Codex.Tests
 	}
 
 	/// <summary>
+	/// Gear inheritance from the guardian hub: a base gear and its open slot, a material of the same
+	/// series (the worn one not offered) and its filled slot; the base shows the effect taken over
+	/// and the material is used up.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class GearInheritanceJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerInheritsOneGearsEffectIntoAnother()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton", "tap guardianButton", "wait 2", "tap gearInheritanceButton", "wait 3",
+				"tap Iron Greaves/SelfButton", "wait 2", "tap SubSlots[1]/SelectButton", "wait 3", "screen",
+				"tap Swift Boots/SelfButton", "wait 2", "tap SubSlots[0]/SelectButton", "wait 3", "screen",
+				"tap DecideButton", "wait 4", "screen");
+
+			string materials = screens[0], check = screens[1], done = screens[2];
+			Assert.Contains("Swift Boots/SelfButton", materials);
+			Assert.DoesNotContain("Bronze Sword/SelfButton", materials);
+			Assert.DoesNotContain("Old Charm", materials);
+
+			Assert.StartsWith("GearInheritanceScreen", check);
+			Assert.Contains("MaterialSet/SubSlots[0]/Explain: ATK +3", check);
+
+			Assert.StartsWith("GearInheritanceScreen\ndialogs: GearInheritanceDialog", done);
+			Assert.Contains("InheritanceDialog(Clone)/GearSet/SubSlots[1]/Explain: ATK +3", done);
+			Assert.DoesNotContain(DATAPOOL.ROOT.gear, g => g.unique_id == "ge0004");
+			Assert.Equal(102, DATAPOOL.ROOT.gear.Single(g => g.unique_id == "ge0003").subslot[1].P);
+		}
+	}
+
+	/// <summary>
 	/// What the gear methods refuse (rc_param_error, nothing changed): a slot the guardian has not
 	/// opened, a gear it already wears, an empty slot to take off, the sale of locked or worn gear,
 	/// an inheritance from a gear of another series or into a locked slot.

@@ -1,7 +1,8 @@
 // Stand-in for the engine's UnityEngine.Animator. There is no state machine: the current state
 // is the one last played (at first the controller's first clip), it runs on the loop's clock at
 // `speed`, and its normalized time is the time played over its clip's length (a state with no
-// clip of its name has length 0 and counts as finished). Parameters are kept as set.
+// clip of its name has length 0 and counts as finished); the clip's events are sent as its time
+// passes them. Parameters are kept as set.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -81,6 +82,18 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorCullingMode cullingMode { get; set; }
+
+        public Animator()
+        {
+            EngineLoop.LateFrame += Tick;
+        }
+
+        // Each frame the state plays on, so its clip's events fire on time.
+        private void Tick()
+        {
+            if (destroyed) EngineLoop.LateFrame -= Tick;
+            else if (controller != null) Advance();
+        }
         public bool applyRootMotion { get; set; }
 
         public RuntimeAnimatorController runtimeAnimatorController
@@ -187,12 +200,18 @@ namespace UnityEngine
             }
         }
 
-        // Adds the loop time passed since the last look, at the current speed, while enabled.
+        // Adds the loop time passed since the last look, at the current speed, while enabled; the
+        // current clip's events passed on the way are sent to the object's scripts, as the engine does.
         private void Advance()
         {
             var now = Time.time;
+            var before = played;
             if (lastClock >= 0f && isActiveAndEnabled) played += (now - lastClock) * speed;
             lastClock = now;
+            var clip = CurrentClip;
+            if (clip == null || played <= before) return;
+            foreach (var e in clip.events)
+                if (e.time > before && e.time <= played) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
         }
     }
 }
