@@ -99,7 +99,7 @@ namespace Codex
 
             // Drops gear the guardian already wears, so it cannot be offered again.
             if (setting.gdInfo != null)
-                gearPartsList = gearPartsList.Where(x => !setting.gdInfo.EquipGears().Select(d => d.uniqueId).Contains(x.uniqueId)).ToList();
+                gearPartsList = gearPartsList.Where(x => !(setting.gdInfo.EquipGears() ?? new GearInfo[0]).Select(d => d.uniqueId).Contains(x.uniqueId)).ToList();
             
             // For material picking, this removes the base gear itself and keeps only gear of the
             // same SeriesType.

@@ -9,8 +9,8 @@ using Xunit;
 namespace Codex.Tests
 {
 	/// <summary>
-	/// The gear job, from a guardian's gear page: equip a gear in the leg slot (the guardian's ATK
-	/// goes up by its main effect), lock it in its detail dialog, take it off again.
+	/// The gear job, from the gear page of a guardian that wears none: equip a gear in the leg slot
+	/// (the guardian's ATK goes up by its main effect), lock it in its detail dialog, take it off again.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class GearJobTests : JobScene
@@ -18,7 +18,7 @@ namespace Codex.Tests
 		static readonly string[] ToGearPage =
 		{
 			"tap closeButton", "tap guardianButton", "wait 2", "tap listButton", "wait 2",
-			"tap Flamewing/selfButton", "wait 3",
+			"tap Aquafin/selfButton", "wait 3",
 		};
 
 		[Fact]
@@ -34,7 +34,7 @@ namespace Codex.Tests
 			}).ToArray());
 
 			string list = screens[1], equipped = screens[2], status = screens[3], removed = screens[4];
-			Assert.Contains("resStatusView(Clone)/atkText: 48", screens[0]);
+			Assert.Contains("resStatusView(Clone)/atkText: 36", screens[0]);
 			Assert.StartsWith("GuardianGearScreen", list);
 			Assert.Contains("Iron Greaves/NameText: Iron Greaves", list);
 			Assert.Contains("Swift Boots/NameText: Swift Boots", list);
@@ -42,14 +42,14 @@ namespace Codex.Tests
 
 			Assert.StartsWith("GuardianDetailScreen", equipped);
 			Assert.Contains("Container/Leg/NameText: Iron Greaves", equipped);
-			Assert.Contains("resStatusView(Clone)/atkText: 56", status);
+			Assert.Contains("resStatusView(Clone)/atkText: 44", status);
 
 			Assert.StartsWith("GuardianDetailScreen", removed);
 			Assert.Contains("Container/Leg/NameText: 装備なし", removed);
 			var gear = DATAPOOL.ROOT.gear.Single(g => g.unique_id == "ge0003");
 			Assert.Equal("", gear.gd_uid);
 			Assert.Equal(1, gear.lock_flg);
-			Assert.DoesNotContain(DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0001").gears, w => w.U == "ge0003");
+			Assert.DoesNotContain(DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0002").gears, w => w.U == "ge0003");
 		}
 	}
 
