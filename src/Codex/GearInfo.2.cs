@@ -131,7 +131,7 @@ namespace Codex
 		}
 
 		public int FillSlotNum {
-			get { return gearSubProc.Count (g => g != null); }
+			get { return gearSubProc.Count (g => g.SlotState () == SLOT_STATE.FILL); }
 		}
 
 		public int Stamp {

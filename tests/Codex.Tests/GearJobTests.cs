@@ -54,7 +54,7 @@ namespace Codex.Tests
 	}
 
 	/// <summary>
-	/// The gear sale from the guardian hub: the list sorted by when each gear came (newest first),
+	/// The gear sale from the guardian hub: the list (by rarity) sorted by filled sub slots, most first,
 	/// the worn gear not offered, one gear sold for its exchange stones.
 	/// </summary>
 	[Collection("DATAPOOL")]
@@ -65,13 +65,13 @@ namespace Codex.Tests
 		{
 			var screens = PlayFromHome(
 				"tap closeButton", "tap guardianButton", "wait 2", "tap gearSaleButton", "wait 3",
-				"tap SortButton", "wait 1", "tap GetButton", "wait 1", "screen",
+				"tap SortButton", "wait 1", "tap EffectNumButton", "wait 1", "screen",
 				"tap Old Charm/SelfButton", "tap DecideButton", "wait 2", "tap SaleButton", "wait 3", "screen");
 
 			string sorted = screens[0], sold = screens[1];
 			Assert.StartsWith("GearSaleScreen", sorted);
 			var names = sorted.Split('\n').Where(l => l.Contains("/NameText: ")).Select(l => l.Split(": ").Last());
-			Assert.Equal(new[] { "Old Charm", "Swift Boots", "Iron Greaves", "Bronze Sword", "Leather Cap" }, names);
+			Assert.Equal(new[] { "Swift Boots", "Iron Greaves", "Bronze Sword", "Leather Cap", "Old Charm" }, names);
 			Assert.Contains("Old Charm/SelfButton", sorted);
 			Assert.DoesNotContain("Bronze Sword/SelfButton", sorted);
 
