@@ -51,6 +51,7 @@ namespace GameServer
             AddBookMethods();
             AddHomeMethods();
             AddOtherMethods();
+            AddGearMethods();
             GuardianMethods.Register(state, table);
         }
 
