@@ -33,7 +33,7 @@ namespace Player
             ("StaminaManager", new[] { "StaminaManager" }),
             ("DebugInfo", new[] { "DebugInfo" }),
             ("ErrorLogView", new[] { "ErrorLogView" }),
-            ("PhotonManager", new[] { "PhotonManager", "PunObservableTrigger" }),
+            ("PhotonManager", new[] { "PhotonManager", "PunObservableTrigger", "PhotonView", "ChatRpcObject" }),
             ("AssetBundleDownloader", new[] { "AssetBundleDownloader" }),
             ("FoxSDKManager", new[] { "FoxSDKManager" }),
             ("FoxAnalyticsSession", new[] { "FoxAnalyticsSession" }),

@@ -13,7 +13,7 @@ namespace CONSTPARAM
 	public enum ENUM_screen
 	{
 		QUEST = 90,
-		MATCHING = 110,
+		MATCHING = 109,
 		BATTLE_READY = 94,
 	}
 

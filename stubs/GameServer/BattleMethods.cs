@@ -1,14 +1,22 @@
-// Stand-in for the game server: the battle server's JSON-RPC methods (RequestBattle). None is needed
-// by boot, login and the first home yet, so every method answers rc_method_not_found until the
-// multiplayer jobs add theirs here.
+// Stand-in for the game server: the battle server's JSON-RPC methods (RequestBattle). The table is
+// filled by the partial files beside this one (rooms: BattleMethods.Rooms.cs).
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    public sealed class BattleMethods
+    public sealed partial class BattleMethods
     {
-        public IReadOnlyDictionary<string, Func<RpcParams, JObject>> Table { get; } = new Dictionary<string, Func<RpcParams, JObject>>();
+        private readonly GameState state;
+        private readonly Dictionary<string, Func<RpcParams, JObject>> table = new Dictionary<string, Func<RpcParams, JObject>>();
+
+        public IReadOnlyDictionary<string, Func<RpcParams, JObject>> Table => table;
+
+        public BattleMethods(GameState state)
+        {
+            this.state = state;
+            AddRoomMethods();
+        }
     }
 }

@@ -37,7 +37,7 @@ namespace GameServer
         {
             var state = new GameState(dataDir);
             var appRpc = new JsonRpcEndpoint("app", new AppMethods(state).Table, state);
-            var battleRpc = new JsonRpcEndpoint("battle", new BattleMethods().Table, state);
+            var battleRpc = new JsonRpcEndpoint("battle", new BattleMethods(state).Table, state);
 
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();

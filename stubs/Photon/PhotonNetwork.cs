@@ -3,7 +3,8 @@
 // (offline mode keeps its one room apart); the answers to each request — state changes and the
 // callbacks PUN sends by name to every active script (OnJoinedLobby, OnJoinedRoom,
 // OnPhotonJoinRoomFailed...) — come on the next frame of the engine loop, as a server's answer
-// would. Only this process's player is a client, so an RPC reaches the local view and no other.
+// would. Only this process's player is a client, so an RPC reaches the local view and no other; a
+// joined room that this process did not make is another device's, whose player is its master.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,6 +176,8 @@ public static class PhotonNetwork
         {
             if (state != ClientState.Joining) return;
             rooms.TryGetValue(roomName ?? string.Empty, out var existing);
+            if (existing == null && canJoin && !canCreate && !string.IsNullOrEmpty(roomName))
+                existing = rooms[roomName] = RemoteRoom(roomName);
             if (existing == null && canCreate)
             {
                 var created = new Room(roomName ?? Guid.NewGuid().ToString(), options);
@@ -188,6 +191,15 @@ public static class PhotonNetwork
             else Fail("OnPhotonJoinRoomFailed", 32765, "Game full");
         });
         return true;
+    }
+
+    // A room named by the game server but not made in this process is one that a player outside this
+    // process opened (another device): that player is its master client, and the room awaits members.
+    static Room RemoteRoom(string roomName)
+    {
+        var room = new Room(roomName, new RoomOptions { maxPlayers = 4 });
+        room.players.Add(new PhotonPlayer(false, room.nextActorId++, string.Empty));
+        return room;
     }
 
     static bool ReadyForRoom(string operation)

@@ -1,0 +1,84 @@
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The multiplayer job: from the story map the room list (111) finds the seeded open room of
+	/// another player, a tap joins it as a member (44, RoomJoin, the Photon room of the other
+	/// device), a chat line is sent over the Photon RPC and shown over the player's own cell, and the
+	/// cancel button leaves the room (RoomLeave) back to the list.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class MultiplayerJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerFindsJoinsChatsInAndLeavesARoom()
+		{
+			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 4", "tap JoinMultiButton", "wait 4", "screen",
+				"tap cellBase(Clone)/selfButton", "wait 4", "screen", "tap chatButton", "tap chatButtonRes(Clone)#1", "screen",
+				"tap cancelButton", "wait 2", "screen");
+			string list = screens[0], room = screens[1], chat = screens[2], left = screens[3];
+
+			Assert.StartsWith("MatchingRoomListScreen", list);
+			Assert.Contains("cellBase(Clone)/playerNameText: Rival", list);
+			Assert.Contains("cellBase(Clone)/stageNameText: Plains 2", list);
+			Assert.DoesNotContain("Doran", list);
+
+			Assert.StartsWith("MatchingReceptionScreen", room);
+			Assert.Contains("Cell1/partyInfomations/playerNameText: Rival", room);
+			Assert.Contains("Cell2/partyInfomations/guardianStatus/guardianNameText: Flamewing", room);
+			Assert.Contains("Cell3/partyInfomations/guardianStatus/guardianNameText: Aquafin", room);
+			Assert.Contains("Cell2/chatMessagePosition/chatWindowRes(Clone)/chatText: Hello!", chat);
+
+			Assert.StartsWith("MatchingRoomListScreen", left);
+			Assert.Contains("memberNowText: 1", left);
+		}
+	}
+
+	/// <summary>
+	/// What RoomJoin refuses (an error message, the player stays out): a wrong password for a
+	/// room, a password no room has; the right password joins (leaving the room the player was in),
+	/// and RoomSearch lists only other players' rooms of the asked style without a key.
+	/// </summary>
+	public class MultiplayerServerRulesTests
+	{
+		readonly GameState state = new GameState(JobScene.ServerData());
+		readonly BattleMethods battle;
+
+		public MultiplayerServerRulesTests()
+		{
+			battle = new BattleMethods(state);
+		}
+
+		JObject Call(string method, params object[] args) => battle.Table[method](new RpcParams(JArray.FromObject(args)));
+
+		static string Refusal(JObject reply) => (string)reply["error"]?["message"];
+
+		[Fact]
+		public void JoinNeedsTheRoomsPasswordAndAFreePlace()
+		{
+			Assert.Equal("The password is wrong.", Refusal(Call("RoomJoin", "room-1000003", 0, "11111")));
+			Assert.Equal("No room has that password.", Refusal(Call("RoomJoin", "0", 0, "11111")));
+			Call("RoomJoin", "room-1000004", 0, "");
+			Assert.Equal(3, Call("RoomInfo", "room-1000004")["my_roominfo"]["guardians"].Select(g => (string)g["owner"]).Distinct().Count());
+
+			var joined = Call("RoomJoin", "0", 0, "24680")["my_roominfo"];
+			Assert.Equal("room-1000003", (string)joined["room_id"]);
+			Assert.Equal(new[] { "1000003", "1000001", "1000001" }, joined["guardians"].Select(g => (string)g["owner"]));
+			Assert.Equal(2, Call("RoomInfo", "room-1000004")["my_roominfo"]["guardians"].Select(g => (string)g["owner"]).Distinct().Count());
+		}
+
+		[Fact]
+		public void SearchListsOpenRoomsOfTheStyleWithoutAKey()
+		{
+			Assert.Equal(new[] { "room-1000002" }, Call("RoomSearch", 1, 3, 7)["roomsearch_result"].Select(r => (string)r["photon_room_id"]));
+			Assert.Equal(new[] { "room-1000004" }, Call("RoomSearch", 1, 4, 8)["roomsearch_result"].Select(r => (string)r["photon_room_id"]));
+			Call("RoomCreate", "mine", 100101, 0, 0, 1);
+			Call("RoomSetStyle", "mine", 3, 7);
+			Assert.Single(Call("RoomSearch", 1, 3, 7)["roomsearch_result"]);
+		}
+	}
+}
