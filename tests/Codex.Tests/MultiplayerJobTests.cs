@@ -41,7 +41,8 @@ namespace Codex.Tests
 	/// <summary>
 	/// What RoomJoin refuses (an error message, the player stays out): a wrong password for a
 	/// room, a password no room has; the right password joins (leaving the room the player was in),
-	/// and RoomSearch lists only other players' rooms of the asked style without a key.
+	/// RoomSearch lists only other players' rooms of the asked style without a key;
+	/// only the host unlocks or restyles a room, and the host's leaving closes it.
 	/// </summary>
 	public class MultiplayerServerRulesTests
 	{
@@ -69,6 +70,20 @@ namespace Codex.Tests
 			Assert.Equal("room-1000003", (string)joined["room_id"]);
 			Assert.Equal(new[] { "1000003", "1000001", "1000001" }, joined["guardians"].Select(g => (string)g["owner"]));
 			Assert.Equal(2, Call("RoomInfo", "room-1000004")["my_roominfo"]["guardians"].Select(g => (string)g["owner"]).Distinct().Count());
+		}
+
+		[Fact]
+		public void OnlyTheHostChangesItsRoomAndItsLeavingClosesIt()
+		{
+			var created = Call("RoomCreate", "mine", 100101, 0, 1, 1)["my_roominfo"];
+			Assert.Matches("^[0-9]{5}$", (string)created["roomkey"]);
+			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn" }, created["guardians"].Select(g => (string)g["name"]));
+			Assert.Equal(0, (int)Call("RoomUnlock", "mine")["my_roominfo"]["use_key"]);
+			Assert.Throws<RpcError>(() => Call("RoomUnlock", "room-1000002"));
+			Assert.Throws<RpcError>(() => Call("RoomSetStyle", "room-1000002", 4, 8));
+
+			Call("RoomLeave", "mine");
+			Assert.Throws<RpcError>(() => Call("RoomInfo", "mine"));
 		}
 
 		[Fact]
