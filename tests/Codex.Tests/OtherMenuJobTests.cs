@@ -11,7 +11,8 @@ namespace Codex.Tests
 	/// The other menu: from home the player renames themself on the records screen (the new name on
 	/// home), reads a help topic and the glossary, opens the contact page (its tags from
 	/// session/bridge/goodbye) and the credits, asks again for the account-link reward (taken at the
-	/// first login), replays the day's login bonus and returns to the title, which opens the account transfer and resets the cache.
+	/// first login), replays the day's login bonus and returns to the title, which opens the account
+	/// transfer and resets the cache.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class OtherMenuJobTests : JobScene
