@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -62,7 +60,7 @@ namespace Codex.Tests
 	/// <summary>The server's friend rules: requests to friends or pending players, and a full friend list, are refused.</summary>
 	public class FriendRulesTests
 	{
-		readonly GameState state = new GameState(Path.Combine(RepoRoot(), "stubs", "GameServer", "data"));
+		readonly GameState state = new GameState(JobScene.ServerData());
 		AppMethods App => new AppMethods(state);
 
 		string Refusal(string method, params object[] args) =>
@@ -86,8 +84,5 @@ namespace Codex.Tests
 			Assert.Equal("rc_friend_limit", Refusal("friend/order", "1000006"));
 			Assert.Equal("rc_friend_limit", Refusal("friend/approval", "1000004"));
 		}
-
-		static string RepoRoot([CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", ".."));
 	}
 }

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -124,7 +123,7 @@ namespace Codex.Tests
 		[Fact]
 		public void LoginGivesEachDaysBonusOnceAndTheNoticeDetailOnlyForAShownNotice()
 		{
-			var state = new GameState(Path.Combine(RepoRootDir(), "stubs", "GameServer", "data"));
+			var state = new GameState(JobScene.ServerData());
 			var app = new AppMethods(state).Table;
 			string sid = (string)app["session/bridge/bridgelogin"](Params("ns", 0))["sid"];
 
@@ -146,8 +145,5 @@ namespace Codex.Tests
 		}
 
 		static RpcParams Params(params object[] items) => new RpcParams(new JArray(items));
-
-		static string RepoRootDir([System.Runtime.CompilerServices.CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", ".."));
 	}
 }

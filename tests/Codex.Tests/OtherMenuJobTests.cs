@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -82,7 +80,7 @@ namespace Codex.Tests
 		[Fact]
 		public void RenameWaitRunsFromTheLastRename()
 		{
-			var state = new GameState(DataDir());
+			var state = new GameState(JobScene.ServerData());
 			var methods = new AppMethods(state).Table;
 			state.Sid = "s";
 			methods["session/createuserdata"](new RpcParams(new JArray("s")));
@@ -100,18 +98,13 @@ namespace Codex.Tests
 		[Fact]
 		public void GoodbyeAnswersTheNativeTokensSession()
 		{
-			var state = new GameState(DataDir());
+			var state = new GameState(JobScene.ServerData());
 			var methods = new AppMethods(state).Table;
 			Assert.Equal("rc_session_error", Assert.Throws<RpcError>(() => methods["session/bridge/goodbye"](new RpcParams(new JArray("x", 0)))).Message);
 			string token = (string)methods["session/bridge/nativetoken"](new RpcParams(new JArray()))["nativetoken"]["responseBody"]["nativeToken"];
 			var goodbye = methods["session/bridge/goodbye"](new RpcParams(new JArray(token, 0)))["goodbye"];
 			Assert.Equal("STANDIN01", (string)goodbye["nativeTagName"]);
 			Assert.False(string.IsNullOrEmpty((string)goodbye["keyTagName"]));
-		}
-
-		static string DataDir([CallerFilePath] string self = "")
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 		}
 	}
 }

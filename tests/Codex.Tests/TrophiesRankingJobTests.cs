@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -81,7 +80,7 @@ namespace Codex.Tests
 	/// <summary>The server's trophy and ranking rules: goals reached from counters, ranks by points, slices, refusals.</summary>
 	public class TrophiesRankingServerTests
 	{
-		readonly GameState state = new GameState(ServerData());
+		readonly GameState state = new GameState(JobScene.ServerData());
 		readonly AppMethods app;
 
 		public TrophiesRankingServerTests()
@@ -131,8 +130,5 @@ namespace Codex.Tests
 			var error = Assert.Throws<RpcError>(() => Call("ranking/trophy", args));
 			Assert.Equal("rc_param_error", error.Message);
 		}
-
-		static string ServerData([CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 	}
 }
