@@ -1,12 +1,11 @@
 /// <summary>
-/// Functionitem row ids the client asks for by name. Rows follow CONSTPARAM.ENUM_function order
-/// (recovery: stamina 1, personal 2; extension: guardian 3, stamina 4, gear 5); the guardian
-/// storage row 3 is what BoxExtensionsDialog asks for.
+/// Functionitem row ids the client asks for by name: the shop's own constants
+/// (ShopExtensions.FUNCTION_ITEM_ADD_GEAR_BOX is the gear box extension, 10).
 /// </summary>
 public static class FunctionItem
 {
 	public enum ID
 	{
-		GEAR_STORAGE = 5,
+		GEAR_STORAGE = Codex.shop.ShopExtensions.FUNCTION_ITEM_ADD_GEAR_BOX,
 	}
 }

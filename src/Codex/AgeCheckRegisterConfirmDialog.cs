@@ -39,10 +39,11 @@ namespace Codex
             // screen beneath it.
             yield return ObservableJRpc.SetBirthInfo(yearMonthStr).StartAsCoroutine();
             ScreenManager.Instance.CloseDialog();
-            // The coin shop opens only when people_get is present after the request.
+            // The coin shop opens only when people_get is present after the request. This dialog
+            // is closing, so what follows is tied to the screen beneath it.
             if (DATAPOOL.ROOT.people_get != null)
             {
-                gameObject.OpenCoinShopScreen(ScreenManager.Instance.CurrentScreen.setting.screen_key);
+                ScreenManager.Instance.CurrentScreen.gameObject.OpenCoinShopScreen(ScreenManager.Instance.CurrentScreen.setting.screen_key);
             }
         }
 

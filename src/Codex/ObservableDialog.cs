@@ -37,7 +37,8 @@ namespace Codex
 					.Subscribe(go =>
 					{
 						var dialog = go.GetComponent<CommonDialog>();
-						dialog.OnClickAsObservable().Subscribe(observer).AddTo(disposables);
+						// A dialog gives one answer: the stream ends with it.
+						dialog.OnClickAsObservable().Take(1).Subscribe(observer).AddTo(disposables);
 					}, observer.OnError)
 					.AddTo(disposables);
 				return disposables;

@@ -140,6 +140,10 @@ namespace Codex {
 
                 }).AddTo(gameObject);
 
+            PurchaseButton.OnClickAsObservable()
+                .Subscribe(_ => ShopExtensions.OpenShopScreen(gameObject))
+                .AddTo(gameObject);
+
             // Swapping is ignored at full stamina, because UpdateStamina hides both time panels
             // then.
             StaminaTimeSwap.OnClickAsObservable()

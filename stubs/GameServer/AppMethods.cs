@@ -48,6 +48,7 @@ namespace GameServer
             AddPresentMethods();
             AddFriendMethods();
             AddRankingMethods();
+            AddShopMethods();
             GuardianMethods.Register(state, table);
         }
 

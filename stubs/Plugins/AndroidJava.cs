@@ -1,8 +1,10 @@
 // Stand-in for the engine's Android Java bridge (UnityEngine.AndroidJavaObject/AndroidJavaClass):
 // the "device" behind the game's Android plug-ins. No Java runs; a call answers from the device's
 // answer table by method name, else with the type's plain value (0, false, an empty string): an
-// empty push token, a movie that ends as soon as it has started, no store products, and a purchase that is
-// never paid (the billing answer is "billing unavailable"), and the device's Play Games account
+// empty push token, a movie that ends as soon as it has started, a store that lists the products the
+// game asks for (CreateSkuValueList; no price known) and answers every purchase unpaid (the billing
+// answer is "billing unavailable", "item unavailable" for a product it does not list; only a test's
+// own change of the answers makes one paid), and the device's Play Games account
 // (achievements: signed in from the start, as the native activity signs in; an unlock is kept, and
 // ShowAchievements lists what this device was given). A test may change an answer.
 using System;
@@ -27,6 +29,10 @@ namespace UnityEngine
 
         public T Call<T>(string methodName, params object[] args) => Answer<T>(methodName);
 
+        // The store: the products last listed, and the one being bought.
+        public static HashSet<string> StoreProducts = new HashSet<string>();
+        static string purchasing;
+
         // A movie started with MediaPlay reports playing for one check, then has ended.
         static int movieChecksLeft;
 
@@ -35,6 +41,8 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
+            if (methodName == "CreateSkuValueList") StoreProducts = new HashSet<string>(((string)args[0]).Split(','));
+            if (methodName == "StartPurchase") purchasing = (string)args[0];
             if (methodName == "MediaPlay") movieChecksLeft = 1;
             if (methodName == "MediaStop") movieChecksLeft = 0;
             if (methodName == "SingIn") AchievementsSignedIn = true;
@@ -55,6 +63,8 @@ namespace UnityEngine
         {
             if (name == "IsMediaPlay") return (T)(object)(movieChecksLeft-- > 0);
             if (name == "IsOKAchievement") return (T)(object)AchievementsSignedIn;
+            if (name == "GetPurchaseProductId" && purchasing != null) return (T)(object)purchasing;
+            if (name == "GetRequestCode" && purchasing != null && !StoreProducts.Contains(purchasing)) return (T)(object)4;
             if (Answers.TryGetValue(name, out var value)) return (T)Convert.ChangeType(value, typeof(T));
             return typeof(T) == typeof(string) ? (T)(object)string.Empty : default;
         }
