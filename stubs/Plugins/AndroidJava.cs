@@ -43,6 +43,8 @@ namespace UnityEngine
         {
             if (methodName == "CreateSkuValueList") StoreProducts = new HashSet<string>(((string)args[0]).Split(','));
             if (methodName == "StartPurchase") purchasing = (string)args[0];
+            // A consumed purchase is no longer owned.
+            if (methodName == "CounmeAsync") { purchasing = null; Answers.Remove("AlreadyOwnedInfo"); }
             if (methodName == "MediaPlay") movieChecksLeft = 1;
             if (methodName == "MediaStop") movieChecksLeft = 0;
             if (methodName == "SingIn") AchievementsSignedIn = true;
@@ -63,9 +65,9 @@ namespace UnityEngine
         {
             if (name == "IsMediaPlay") return (T)(object)(movieChecksLeft-- > 0);
             if (name == "IsOKAchievement") return (T)(object)AchievementsSignedIn;
-            if (name == "GetPurchaseProductId" && purchasing != null) return (T)(object)purchasing;
             if (name == "GetRequestCode" && purchasing != null && !StoreProducts.Contains(purchasing)) return (T)(object)4;
             if (Answers.TryGetValue(name, out var value)) return (T)Convert.ChangeType(value, typeof(T));
+            if (name == "GetPurchaseProductId" && purchasing != null) return (T)(object)purchasing;
             return typeof(T) == typeof(string) ? (T)(object)string.Empty : default;
         }
     }

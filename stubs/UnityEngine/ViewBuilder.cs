@@ -18,6 +18,8 @@
 //                                                "children": { "name": { "components": [...], "children": {...} } },
 //                                                                             // children found by name, not through a field
 //                                                "values": { "field": 1 },    // plain serialized values of the child's components
+//                                                "calls": { "onValueChanged": "OnSelect" },   // the child's event calls
+//                                                                             // that method of the field's owner
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
 //                                                                             // component the child carries (an engine
 //                                                                             // component: only the reference fields named)
@@ -144,6 +146,7 @@ namespace UnityEngine
                     if (current != null && !HoldsEngineObjects(f.FieldType)) continue;
                     var value = BuildFieldValue(target.transform, f.FieldType, f.Name, spec as JObject, path, depth, Math.Max(1, current?.Count ?? 1));
                     if (value != null) f.SetValue(target, value);
+                    AddCalls(value as Component, (spec as JObject)?["calls"] as JObject, target);
                 }
             }
             path.Remove(type);
@@ -217,6 +220,18 @@ namespace UnityEngine
                 AddComponents(child, spec?["components"], null, path, depth, spec?["fields"] != null ? spec : null);
                 ApplyValues(child, spec?["values"] as JObject);
                 AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
+            }
+        }
+
+        // The persistent calls the prefab wires from the child's events to its owner's methods.
+        static void AddCalls(Component child, JObject calls, Component owner)
+        {
+            if (child == null || calls == null) return;
+            foreach (var kv in calls)
+            {
+                var member = (MemberInfo)child.GetType().GetProperty(kv.Key) ?? child.GetType().GetField(kv.Key);
+                var unityEvent = (member as PropertyInfo)?.GetValue(child) ?? (member as FieldInfo)?.GetValue(child);
+                ((Events.UnityEventBase)unityEvent).AddPersistentCall(owner, (string)kv.Value);
             }
         }
 

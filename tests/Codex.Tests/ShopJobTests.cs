@@ -9,9 +9,9 @@ using Xunit;
 namespace Codex.Tests
 {
 	/// <summary>
-	/// The shop job: a new player opens the coin shop, registers a birth month (this year's January,
-	/// the dialog's first choice: a minor, so the guardian's consent is asked and the cap shown), tries
-	/// a purchase that the store leaves unpaid, then refills stamina and extends both boxes with coins.
+	/// The shop job: a new player opens the coin shop, registers a birth month (January fifteen years
+	/// ago: a minor, so the guardian's consent is asked and the cap shown), tries a purchase that the
+	/// store leaves unpaid, then refills stamina and extends both boxes with coins.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class ShopJobTests : JobScene
@@ -21,7 +21,8 @@ namespace Codex.Tests
 		{
 			var screens = PlayFromHome(
 				"tap closeButton", "tap shopButton", "wait 3",
-				"tap CoinButton", "wait 2", "tap registerButton", "wait 1", "tap okButton", "wait 3",
+				"tap CoinButton", "wait 2", "set yearSelect " + (DateTime.Now.Year - 15),
+				"tap registerButton", "wait 1", "tap okButton", "wait 3",
 				"screen",
 				"tap buttonRight", "wait 4",
 				"screen",
@@ -35,7 +36,7 @@ namespace Codex.Tests
 				"screen");
 
 			string consent = screens[0], coinShop = screens[1], unpaid = screens[2], refilled = screens[3], boxes = screens[4];
-			Assert.Equal(DateTime.Now.Year + "-01", DATAPOOL.ROOT.people_get.birthYearMonth);
+			Assert.Equal((DateTime.Now.Year - 15) + "-01", DATAPOOL.ROOT.people_get.birthYearMonth);
 			Assert.Contains("messageText: Players under 20 need a guardian's consent", consent);
 
 			Assert.StartsWith("CoinSaleScreen", coinShop);
@@ -55,6 +56,58 @@ namespace Codex.Tests
 			Assert.Contains("ShopScreen(Clone)/CoinNumText: 10", boxes);
 			Assert.Equal(5, DATAPOOL.ROOT.userdata.ext_guardian);
 			Assert.Equal(5, DATAPOOL.ROOT.userdata.ext_gear);
+		}
+
+		[Fact]
+		public void APurchaseTheStoreAnswersPaidIsCommittedAndShowsThePack()
+		{
+			var answers = UnityEngine.AndroidJavaObject.Answers;
+			answers["GetRequestCode"] = 0;
+			answers["GetPurchase"] = "{\"productId\":\"pack_starter\",\"purchaseState\":0}";
+			answers["GetSignature"] = "signed by the test";
+			try
+			{
+				var screens = PlayFromHome(
+					"tap closeButton", "tap shopButton", "wait 3",
+					"tap CoinButton", "wait 2", "set yearSelect " + (DateTime.Now.Year - 30),
+					"tap registerButton", "wait 1", "tap okButton", "wait 4",
+					"tap Starter pack/PurchaseButton", "wait 5",
+					"screen");
+
+				Assert.StartsWith("CoinSaleScreen\ndialogs: PackPurchaseResultDialog", screens[0]);
+				Assert.Contains("PackPurchaseResultDialog(Clone)/Message: You got the starter pack.", screens[0]);
+				Assert.DoesNotContain("Starter pack/NameText", screens[0]);
+				Assert.Equal(480, DATAPOOL.ROOT.people_get.chargeMoneyThisMonth);
+			}
+			finally
+			{
+				answers["GetRequestCode"] = 3;
+				answers.Remove("GetPurchase");
+				answers.Remove("GetSignature");
+			}
+		}
+
+		[Fact]
+		public void HomeRetriesAPurchaseTheDeviceStillOwnsAndCommitsIt()
+		{
+			var answers = UnityEngine.AndroidJavaObject.Answers;
+			answers["AlreadyOwnedInfo"] = true;
+			answers["GetPurchaseProductId"] = "coin_100";
+			answers["GetRequestCode"] = 0;
+			answers["GetPurchase"] = "{\"productId\":\"coin_100\",\"purchaseState\":0}";
+			answers["GetSignature"] = "signed by the test";
+			try
+			{
+				var screens = PlayFromHome("tap closeButton", "tap guardianButton", "wait 3", "screen");
+
+				Assert.Contains("header/status/HaveCoinNum: 200", screens[0]);
+				Assert.False(answers.ContainsKey("AlreadyOwnedInfo"));
+			}
+			finally
+			{
+				answers["GetRequestCode"] = 3;
+				foreach (var name in new[] { "AlreadyOwnedInfo", "GetPurchaseProductId", "GetPurchase", "GetSignature" }) answers.Remove(name);
+			}
 		}
 
 		[Fact]

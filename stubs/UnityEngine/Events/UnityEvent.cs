@@ -1,7 +1,8 @@
 // Stand-in for the engine's UnityEngine.Events: UnityAction delegates and UnityEvent with 0-2
-// arguments. Listeners added in code are called in order; there are no persistent (inspector)
-// listeners, so GetPersistentEventCount is always 0.
+// arguments. The persistent (inspector) calls a prefab wires up, a component's method by name, are
+// called first (they follow the component through Instantiate), then the listeners added in code, in order.
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -11,9 +12,29 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        public class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+        }
+
+        private List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
         public int GetPersistentEventCount()
         {
-            return 0;
+            return persistentCalls.Count;
+        }
+
+        public void AddPersistentCall(Object target, string methodName)
+        {
+            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        }
+
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (var call in persistentCalls.ToArray())
+                call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Invoke(call.target, args);
         }
     }
 
@@ -47,6 +68,7 @@ namespace UnityEngine.Events
     {
         public void Invoke()
         {
+            InvokePersistent();
             foreach (var call in Snapshot()) call();
         }
     }
@@ -55,6 +77,7 @@ namespace UnityEngine.Events
     {
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (var call in Snapshot()) call(arg0);
         }
     }
@@ -63,6 +86,7 @@ namespace UnityEngine.Events
     {
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent(arg0, arg1);
             foreach (var call in Snapshot()) call(arg0, arg1);
         }
     }

@@ -73,9 +73,18 @@ namespace UnityEngine.UI
             return "typed into " + PathOf(target.transform);
         }
 
-        // Sets a slider's value or a toggle's state (true/false, on/off, 1/0).
+        // Sets a slider's value, a toggle's state (true/false, on/off, 1/0) or a dropdown's choice (an
+        // option's text).
         public static string Set(string name, string value)
         {
+            var dropdown = Pick(name, go => Usable(go.GetComponent<Dropdown>()))?.GetComponent<Dropdown>();
+            if (dropdown != null)
+            {
+                int index = dropdown.options.FindIndex(o => o.text == value);
+                if (index < 0) throw new ArgumentException("no option '" + value + "'");
+                dropdown.value = index;
+                return "set " + PathOf(dropdown.transform) + " to " + value;
+            }
             var target = Pick(name, go => Usable(go.GetComponent<Slider>()) || Usable(go.GetComponent<Toggle>()));
             if (target == null) throw new ArgumentException("no slider or toggle '" + name + "'");
             var slider = target.GetComponent<Slider>();
