@@ -52,6 +52,7 @@ namespace GameServer
             AddHomeMethods();
             AddOtherMethods();
             AddGearMethods();
+            AddShopMethods();
             GuardianMethods.Register(state, table);
         }
 
