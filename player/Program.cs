@@ -1,6 +1,7 @@
 // The start: does the engine's part and no more. It sets the data folder (PlayerPrefs and caches) and
 // the Resources folder (src/Resources), builds the first scene and runs the frame loop with the typed
-// commands read from standard input. Usage: Player [--data DIR] [--resources DIR]
+// commands read from standard input. Usage: Player [--debug] [--data DIR] [--resources DIR]; --debug starts
+// a debug client (CodexFlags.IS_DEBUG_MENU_USE: the debug menu and canvas, DebugPanel's commands).
 using System;
 using System.IO;
 using UnityEngine;
@@ -13,13 +14,18 @@ namespace Player
         {
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "codex-player");
             string resources = FindResources();
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            for (int i = 0; i < args.Length; i += 2)
             {
-                if (args[i] == "--data") data = args[i + 1];
+                if (args[i] == "--debug")
+                {
+                    Codex.Operation.CodexFlags.IS_DEBUG_MENU_USE = true;
+                    i--;
+                }
+                else if (i + 1 == args.Length) return Usage();
+                else if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--resources") resources = args[i + 1];
                 else return Usage();
             }
-            if (args.Length % 2 != 0) return Usage();
             if (resources == null || !Directory.Exists(resources))
             {
                 Console.Error.WriteLine("no Resources folder (src/Resources); give --resources DIR");
@@ -36,7 +42,7 @@ namespace Player
 
         static int Usage()
         {
-            Console.Error.WriteLine("usage: Player [--data DIR] [--resources DIR]");
+            Console.Error.WriteLine("usage: Player [--debug] [--data DIR] [--resources DIR]");
             return 2;
         }
 

@@ -49,6 +49,23 @@ namespace Player
             ("DebugInfo", "DependedABLoadTimeLog", "Text"),
         };
 
+        // A debug client's scene adds the debug tools, last: the aging test the debug menu switches,
+        // the debug canvas (no code opens it) and the test battle start, both worked from the inspector.
+        static readonly (string name, string[] scripts)[] DebugRoots =
+        {
+            ("AisingTestController", new[] { "AisingTestController" }),
+            ("DebugCanvas", new[] { "DebugCanvas" }),
+            ("TestBattleStartProtocol", new[] { "TestBattleStartProtocol" }),
+        };
+
+        // The debug canvas's test buttons carry their request's arguments (the gear button its
+        // string ones) beside the Button.
+        static readonly (string root, string path, string component)[] DebugChildren =
+            new[] { "testCoinButotn", "testSetRank", "testAp", "testItemGuardian", "testItemStone", "testItemTicket",
+                "testFriendPoint", "testStageClear", "testQuestHunt", "testQuestItem" }
+            .Select(b => ("DebugCanvas", b, "TestProtocolParam"))
+            .Append(("DebugCanvas", "equipButton", "TestProtocolParam2")).ToArray();
+
         static bool screenLineAdded;
 
         // The scripts the scene names that the build lacks (each such object is still created, as the
@@ -62,7 +79,9 @@ namespace Player
             Assembly.Load("Codex");
             MissingScripts.Clear();
             var objects = new List<GameObject>();
-            foreach (var (name, scripts) in Roots)
+            bool debug = Codex.Operation.CodexFlags.IS_DEBUG_MENU_USE;
+            if (debug) DebugPanel.Install();
+            foreach (var (name, scripts) in debug ? Roots.Concat(DebugRoots) : Roots)
             {
                 var go = new GameObject(name);
                 go.SetActive(false);
@@ -79,7 +98,7 @@ namespace Player
                 }
                 objects.Add(go);
             }
-            foreach (var (root, path, component) in Children)
+            foreach (var (root, path, component) in debug ? Children.Concat(DebugChildren) : Children)
                 AddChild(objects.Find(g => g.name == root).transform, path, ViewBuilder.FindComponentType(component));
             if (MissingScripts.Count > 0)
                 Debug.LogWarning("first scene: scripts missing from the build: " + string.Join(", ", MissingScripts));

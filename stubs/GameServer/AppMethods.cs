@@ -50,6 +50,7 @@ namespace GameServer
             AddRankingMethods();
             AddHomeMethods();
             AddOtherMethods();
+            AddTestMethods();
             GuardianMethods.Register(state, table);
         }
 
