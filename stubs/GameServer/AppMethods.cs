@@ -52,6 +52,8 @@ namespace GameServer
             AddHomeMethods();
             AddOtherMethods();
             AddGearMethods();
+            AddShopMethods();
+            AddTestMethods();
             GuardianMethods.Register(state, table);
         }
 

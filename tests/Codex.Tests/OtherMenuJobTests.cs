@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -11,7 +9,8 @@ namespace Codex.Tests
 	/// The other menu: from home the player renames themself on the records screen (the new name on
 	/// home), reads a help topic and the glossary, opens the contact page (its tags from
 	/// session/bridge/goodbye) and the credits, asks again for the account-link reward (taken at the
-	/// first login) and returns to the title, which opens the account transfer and resets the cache.
+	/// first login), replays the day's login bonus and returns to the title, which opens the account
+	/// transfer and resets the cache.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class OtherMenuJobTests : JobScene
@@ -30,7 +29,8 @@ namespace Codex.Tests
 				"back", "wait 1", "tap Contact", "wait 2", "screen",
 				"tap OtherContactDialog(Clone)/closeButton", "back", "wait 1",
 				"tap creditButton", "wait 1", "screen",
-				"back", "wait 1", "tap backUpButton", "wait 1", "tap okButton", "tap closeButton", "wait 1", "screen",
+				"back", "wait 1", "tap loginButton", "wait 2", "tap dailyButton", "wait 2", "screen",
+				"tap BackButton", "wait 1", "back", "wait 1", "tap backUpButton", "wait 1", "tap okButton", "tap closeButton", "wait 1", "screen",
 				"tap cancelButton", "wait 1", "tap ReturnTitleButton", "wait 4", "screen",
 				"tap inheritingCodeButton", "wait 1", "screen", "tap closeButton", "wait 1",
 				"tap replaceDataButton", "wait 1", "tap okButton", "wait 4", "screen");
@@ -48,10 +48,12 @@ namespace Codex.Tests
 			Assert.Contains("dialogs: OtherContactDialog", screens[4]);
 			Assert.Equal("STANDIN01", DATAPOOL.ROOT.goodbye.nativeTagName);
 			Assert.Contains("OtherCreditsScreen(Clone)/textAddArea/viewtext(Clone): Credits", screens[5]);
-			Assert.Contains("ConnectionErrorDialog(Clone)/messageText: Already received.", screens[6]);
-			Assert.StartsWith("TitleScreen", screens[7]);
-			Assert.StartsWith("TitleScreen\ndialogs: InheritingCodeDialog", screens[8]);
-			Assert.StartsWith("TitleScreen\ntexts:", screens[9]);
+			Assert.StartsWith("OtherLoginScreen", screens[6]);
+			Assert.Contains("LoginBonus(Clone)/dailyLogin/toDayText: 本日の報酬 Coin x10", screens[6]);
+			Assert.Contains("ConnectionErrorDialog(Clone)/messageText: Already received.", screens[7]);
+			Assert.StartsWith("TitleScreen", screens[8]);
+			Assert.StartsWith("TitleScreen\ndialogs: InheritingCodeDialog", screens[9]);
+			Assert.StartsWith("TitleScreen\ntexts:", screens[10]);
 		}
 
 		/// <summary>
@@ -78,7 +80,7 @@ namespace Codex.Tests
 		[Fact]
 		public void RenameWaitRunsFromTheLastRename()
 		{
-			var state = new GameState(DataDir());
+			var state = new GameState(JobScene.ServerData());
 			var methods = new AppMethods(state).Table;
 			state.Sid = "s";
 			methods["session/createuserdata"](new RpcParams(new JArray("s")));
@@ -96,18 +98,13 @@ namespace Codex.Tests
 		[Fact]
 		public void GoodbyeAnswersTheNativeTokensSession()
 		{
-			var state = new GameState(DataDir());
+			var state = new GameState(JobScene.ServerData());
 			var methods = new AppMethods(state).Table;
 			Assert.Equal("rc_session_error", Assert.Throws<RpcError>(() => methods["session/bridge/goodbye"](new RpcParams(new JArray("x", 0)))).Message);
 			string token = (string)methods["session/bridge/nativetoken"](new RpcParams(new JArray()))["nativetoken"]["responseBody"]["nativeToken"];
 			var goodbye = methods["session/bridge/goodbye"](new RpcParams(new JArray(token, 0)))["goodbye"];
 			Assert.Equal("STANDIN01", (string)goodbye["nativeTagName"]);
 			Assert.False(string.IsNullOrEmpty((string)goodbye["keyTagName"]));
-		}
-
-		static string DataDir([CallerFilePath] string self = "")
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 		}
 	}
 }
