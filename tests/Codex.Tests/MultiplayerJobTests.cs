@@ -6,7 +6,8 @@ using Xunit;
 namespace Codex.Tests
 {
 	/// <summary>
-	/// The multiplayer job: from the story map the room list (111) finds the seeded open room of
+	/// The multiplayer job: the home's multiplayer entry (40) takes new room conditions from its
+	/// dialog (Roomrule); from the story map the room list (111) finds the seeded open room of
 	/// another player, a tap joins it as a member (44, RoomJoin, the Photon room of the other
 	/// device), a chat line is sent over the Photon RPC and shown over the player's own cell, and the
 	/// cancel button leaves the room (RoomLeave) back to the list.
@@ -17,10 +18,14 @@ namespace Codex.Tests
 		[Fact]
 		public void PlayerFindsJoinsChatsInAndLeavesARoom()
 		{
-			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 4", "tap JoinMultiButton", "wait 4", "screen",
+			var screens = PlayFromHome("tap closeButton", "tap MultiButton", "wait 2", "tap conditionChangeButton", "wait 1",
+				"tap 4", "tap 8", "tap okButton", "screen", "back", "wait 2", "tap StoryButton", "wait 4", "tap JoinMultiButton", "wait 4", "screen",
 				"tap cellBase(Clone)/selfButton", "wait 4", "screen", "tap chatButton", "tap chatButtonRes(Clone)#1", "screen",
 				"tap cancelButton", "wait 2", "screen");
-			string list = screens[0], room = screens[1], chat = screens[2], left = screens[3];
+			string entry = screens[0], list = screens[1], room = screens[2], chat = screens[3], left = screens[4];
+			Assert.StartsWith("MatchingSearchSettingSccreen", entry);
+			Assert.Contains("conditionText2: Beginners", entry);
+			Assert.Contains("conditionText3: Clear it", entry);
 
 			Assert.StartsWith("MatchingRoomListScreen", list);
 			Assert.Contains("cellBase(Clone)/playerNameText: Rival", list);
