@@ -353,19 +353,23 @@ namespace GameServer
 
         /// <summary>
         /// params: none, or [1] to pull a fresh list. The helpers offered for a stage: each friend,
-        /// with the name, counters and guardian of the friend's cached player data.
+        /// then each other player (is_friend 0), with the name, counters and guardian of the cached
+        /// player data.
         /// </summary>
         private JObject HelperEnumerate(RpcParams p)
         {
             var list = new JArray();
-            foreach (var f in state.List("friend"))
+            var friends = state.List("friend");
+            var strangers = state.List("others").Where(o => !friends.Any(f => (string)f["friend_uid"] == (string)o["uid"]))
+                .Select(o => new JObject { ["friend_uid"] = o["uid"], ["cache_userdata"] = o["cache_userdata"], ["is_friend"] = 0 });
+            foreach (var f in friends.Concat(strangers))
             {
                 var ud = (JObject)f["cache_userdata"];
                 list.Add(new JObject
                 {
                     ["uid"] = f["friend_uid"].DeepClone(),
                     ["name"] = ud["name"].DeepClone(),
-                    ["is_friend"] = 1,
+                    ["is_friend"] = (int?)f["is_friend"] ?? 1,
                     ["is_used"] = 0,
                     ["counter"] = ud["counter"].DeepClone(),
                     ["gd"] = ud["gd"].DeepClone(),

@@ -47,7 +47,8 @@ namespace Codex.Tests
 	/// What RoomJoin refuses (an error message, the player stays out): a wrong password for a
 	/// room, a password no room has; the right password joins (leaving the room the player was in),
 	/// RoomSearch lists only other players' rooms of the asked style without a key;
-	/// only the host unlocks or restyles a room, and the host's leaving closes it.
+	/// only the host unlocks or restyles a room, and the host's leaving closes it; the helpers a host's
+	/// room takes in (is_friend 0) are offered.
 	/// </summary>
 	public class MultiplayerServerRulesTests
 	{
@@ -89,6 +90,15 @@ namespace Codex.Tests
 
 			Call("RoomLeave", "mine");
 			Assert.Throws<RpcError>(() => Call("RoomInfo", "mine"));
+		}
+
+		[Fact]
+		public void HelpersForARoomIncludeOtherPlayersThanFriends()
+		{
+			var helpers = new AppMethods(state).Table["helper/enumerate"](new RpcParams(new JArray(1)))["helper"]["helper_list"];
+			var friends = state.Player["friend"].Select(f => (string)f["friend_uid"]).ToList();
+			Assert.All(helpers, h => Assert.Equal(friends.Contains((string)h["uid"]) ? 1 : 0, (int)h["is_friend"]));
+			Assert.Contains(helpers, h => (int)h["is_friend"] == 0 && h["counter"]["trp"] != null);
 		}
 
 		[Fact]
