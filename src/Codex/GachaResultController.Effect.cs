@@ -10,9 +10,10 @@ namespace Codex
 	{
 		/// <summary>
 		/// Opens the drawn items one after another in result order. A guardian drawn for the first
-		/// time then plays its get effect (GuardianNewGetController, which closes itself at its
-		/// end; after a single draw it also moves on to that guardian's page) before the next item
-		/// opens. When all are open, the guardian cells take taps for their details.
+		/// time, or the guardian of a single draw (whose get area SetupCore made beforehand), then
+		/// plays its get effect (GuardianNewGetController, which closes itself at its end; after a
+		/// single draw it also moves on to that guardian's page) before the next item opens. When
+		/// all are open, the guardian cells take taps for their details.
 		/// </summary>
 		private IEnumerator EffectStart(int gacha_group_id)
 		{
@@ -25,7 +26,7 @@ namespace Codex
 				cell.Action(this.nowAnimationCellIndex == count - 1);
 				yield return opened.StartAsCoroutine();
 
-				if (data.isNew && data.rewardType == ENUM_reward_type.REWARD_GUARDIAN_REAL)
+				if ((data.isNew || this.isSingle) && data.rewardType == ENUM_reward_type.REWARD_GUARDIAN_REAL)
 				{
 					yield return this.NewGuardianEffect(data, gacha_group_id);
 				}

@@ -6,8 +6,9 @@ namespace Codex
 {
 	/// <summary>
 	/// Plays the Animator's states and reports each end with the clip that ended: when the playing
-	/// state has run through its clip (normalized time 1, for a state that does not loop) or when an
-	/// animation event calls OnEndAnimation.
+	/// state (played here or entered by the animator, e.g. on a trigger) has run through its clip
+	/// (normalized time 1, for a state that does not loop) or when an animation event calls
+	/// OnEndAnimation.
 	/// </summary>
 	public class UnityAnimationBase : MonoBehaviour
 	{
@@ -17,6 +18,8 @@ namespace Codex
 		private readonly Subject<AnimationClip> endAnimation = new Subject<AnimationClip>();
 		private bool playing;
 		private string playingState;
+		private int lastState;
+		private float lastTime;
 
 		public Animator animator
 		{
@@ -30,12 +33,19 @@ namespace Codex
 
 		private void Update()
 		{
-			if (!playing || animator == null || !animator.enabled)
+			if (animator == null || !animator.enabled)
 			{
 				return;
 			}
 			var state = animator.GetCurrentAnimatorStateInfo(0);
-			if (!state.loop && state.normalizedTime >= 1f)
+			// A state the animator moved to (a trigger's) or started again plays to its end anew.
+			if (state.fullPathHash != lastState || state.normalizedTime < lastTime)
+			{
+				playing = true;
+			}
+			lastState = state.fullPathHash;
+			lastTime = state.normalizedTime;
+			if (playing && !state.loop && state.normalizedTime >= 1f)
 			{
 				OnEndAnimation();
 			}

@@ -47,6 +47,7 @@ namespace GameServer
             };
             AddPresentMethods();
             AddFriendMethods();
+            AddGachaMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -67,7 +68,7 @@ namespace GameServer
             {
                 if (name == null) throw RpcError.BadParams();
                 if (state.TableNames.Contains(name))
-                    result[GameState.ReplyMember(name)] = state.Table(name).DeepClone();
+                    result[GameState.ReplyMember(name)] = state.TableReply(name);
             }
             return result;
         }

@@ -24,6 +24,9 @@ namespace GameServer
             ["Model3dbgcolorcurrection"] = "BgColorCurrection", ["Model3dguardianaction"] = "GuardianAction",
         };
 
+        /// <summary>Tables DATAPOOL keeps as a list, not keyed by ID: the reply carries their rows as an array.</summary>
+        private static readonly HashSet<string> ListTables = new HashSet<string> { "gacha_title_info_v2" };
+
         private readonly Dictionary<string, JObject> tables = new Dictionary<string, JObject>();
         private int serial;
 
@@ -48,6 +51,10 @@ namespace GameServer
 
         /// <summary>The whole table, or an empty one when the server has no rows for that name.</summary>
         public JObject Table(string name) => tables.TryGetValue(name, out var t) ? t : new JObject();
+
+        /// <summary>A table as staticdata/enumerate hands it out.</summary>
+        public JToken TableReply(string name) =>
+            ListTables.Contains(name) ? new JArray(Table(name).Properties().Select(p => p.Value.DeepClone())) : Table(name).DeepClone();
 
         public JObject Row(string table, int id) => Table(table)[id.ToString()] as JObject;
 

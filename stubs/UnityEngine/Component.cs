@@ -25,8 +25,9 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => go.CompareTag(tag);
 
-        public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
+        // A component still in its constructor is on no object yet and finds nothing.
+        public T GetComponent<T>() => go == null ? default : go.GetComponent<T>();
+        public Component GetComponent(Type type) => go?.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public void GetComponents<T>(List<T> results) => go.GetComponents(results);
         public Component[] GetComponents(Type type) => go.GetComponents(type);

@@ -1,6 +1,6 @@
 // Stand-in engine internals: the coroutine runner. A coroutine runs to its first yield at once, then
 // resumes by what it yielded: null (next frame, after Update), WaitForSeconds (scaled time),
-// WaitForEndOfFrame, WaitForFixedUpdate, a Coroutine (when it ends), an AsyncOperation (when done),
+// WaitForEndOfFrame, WaitForFixedUpdate, a Coroutine (when it ends; at once if it has), an AsyncOperation (when done),
 // or a nested IEnumerator (run in place; CustomYieldInstruction is one).
 using System;
 using System.Collections;
@@ -69,6 +69,8 @@ namespace UnityEngine
                         c.target = other;
                         other.waiters.Add(c);
                         return;
+                    case Coroutine _:
+                        continue;
                     case AsyncOperation op:
                         c.wait = Coroutine.Wait.Async;
                         c.operation = op;

@@ -1,7 +1,9 @@
 // Stand-in for the engine's UnityEngine.Animator. There is no state machine: the current state
-// is the one last played (at first the controller's first clip), it runs on the loop's clock at
-// `speed`, and its normalized time is the time played over its clip's length (a state with no
-// clip of its name has length 0 and counts as finished). Parameters are kept as set.
+// is the one last played (at first the controller's first clip), or the one a trigger names; it
+// runs on the loop's clock at `speed`, its clip's animation events are sent to the object's
+// scripts as its time passes them, and its normalized time is the time played over its clip's
+// length (a state with no clip of its name plays a blank placeholder clip of length 0 and counts as
+// finished). Other parameters are kept as set.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -74,6 +76,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        private readonly Dictionary<string, AnimationClip> placeholders = new Dictionary<string, AnimationClip>();
         private RuntimeAnimatorController controller;
         private string stateName;
         private float played;
@@ -120,7 +123,8 @@ namespace UnityEngine
             played += deltaTime * speed;
         }
 
-        public void SetTrigger(string name) { parameters[name] = true; }
+        // With no transitions to take, a trigger plays the state of its name from its start.
+        public void SetTrigger(string name) { Play(name, 0, 0f); }
         public void ResetTrigger(string name) { parameters.Remove(name); }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return Get(name, false); }
@@ -183,16 +187,30 @@ namespace UnityEngine
             {
                 foreach (var clip in Clips())
                     if (clip != null && clip.name == CurrentState) return clip;
-                return null;
+                AnimationClip blank;
+                if (!placeholders.TryGetValue(CurrentState, out blank))
+                    placeholders[CurrentState] = blank = new AnimationClip { name = CurrentState };
+                return blank;
             }
+        }
+
+        // Sends the current clip's events whose time lies in the span just played (from its start on)
+        // to the scripts of this object, each with the event.
+        private void SendEvents(float from, float to)
+        {
+            foreach (var e in CurrentClip.events)
+                if ((e.time > from || (from == 0f && e.time == 0f)) && e.time <= to)
+                    gameObject.SendMessage(e.functionName, e, SendMessageOptions.DontRequireReceiver);
         }
 
         // Adds the loop time passed since the last look, at the current speed, while enabled.
         private void Advance()
         {
             var now = Time.time;
+            var before = played;
             if (lastClock >= 0f && isActiveAndEnabled) played += (now - lastClock) * speed;
             lastClock = now;
+            if (played > before) SendEvents(before, played);
         }
     }
 }
