@@ -12,6 +12,7 @@ namespace Codex
 	{
 		public const string CommonDialogPrefab = "CommonDialog";
 		public const string WebViewDialogPrefab = "WebViewDialog";
+		public const string ShortageItemDialogPrefab = "ShortageItemDialog";
 
 		public static IObservable<DialogButton> Create(CONSTPARAM.Dialogcommon.ENUM_ID id, params object[] args)
 		{
@@ -28,6 +29,14 @@ namespace Codex
 
 		public static IObservable<DialogButton> Create(this Datapool.Staticdata.Dialogcommon row, params object[] args)
 		{
+			// A shortage of coins has a dialog of its own (ShortageItemDialog): its message (the
+			// prefab's) takes the text given, Yes leads to the shop and No closes it.
+			if (row.ID == CONSTPARAM.Dialogcommon.DEF_ID.COIN_SHORTAGE)
+			{
+				return ScreenManager.Instance.ShowDialog(ShortageItemDialogPrefab)
+					.Do(go => go.GetComponent<ShortageItemDialog>().SetText(null, args.Length > 0 ? args[0] as string : string.Empty))
+					.Where(_ => false).Select(_ => DialogButton.OK);
+			}
 			return Observable.Create<DialogButton>(observer =>
 			{
 				// The ShowDialog stream runs the dialog's lifecycle until it is shown, so it is kept

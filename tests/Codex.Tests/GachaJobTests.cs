@@ -5,14 +5,14 @@ namespace Codex.Tests
 {
 	/// <summary>
 	/// The gacha job: from home through the menu's gacha button, a draw paid with the player's one
-	/// ticket runs through the production and the result to the drawn guardian's page, and the
-	/// guardian list then holds it.
+	/// ticket runs through the production and the result to the drawn guardian's page, the guardian
+	/// list then holds it, the draw history shows it and the rates dialog the group's rates.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class GachaJobTests : JobScene
 	{
 		[Fact]
-		public void PlayerDrawsWithATicketAndFindsTheGuardianInTheList()
+		public void PlayerDrawsWithATicketAndSeesTheGuardianTheHistoryAndTheRates()
 		{
 			var screens = PlayFromHome(
 				"tap closeButton",
@@ -29,20 +29,53 @@ namespace Codex.Tests
 				"wait 2",
 				"tap listButton",
 				"wait 2",
+				"screen",
+				"tap gachaButton",
+				"wait 3",
+				"tap GachaHistoryButton",
+				"wait 2",
+				"screen",
+				"tap OkButton",
+				"tap RatioButton",
+				"wait 2",
 				"screen");
 
-			Assert.StartsWith("GachaScreen", screens[screens.Length - 4]);
-			Assert.Contains("GachaButtons[0]/Count: 1", screens[screens.Length - 4]);
-			Assert.Contains("gachaComfirmDialog(Clone)/HaveNum: 1", screens[screens.Length - 3]);
+			Assert.StartsWith("GachaScreen", screens[0]);
+			Assert.Contains("GachaButtons[0]/Count: 1", screens[0]);
+			Assert.Contains("gachaComfirmDialog(Clone)/HaveNum: 1", screens[1]);
 			var drawn = DATAPOOL.ROOT.gacha_lottery.main.Single();
 			var name = DATAPOOL.ROOT.Player_guardian[drawn.item_id.ToString()].name;
-			string detail = screens[screens.Length - 2];
-			Assert.StartsWith("GuardianDetailScreen", detail);
-			Assert.Contains("GuardianDetailScreen(Clone)/name: " + name, detail);
-			Assert.Contains("levelText: 1/", detail);
-			Assert.Contains("GuardianNum: 4", screens[screens.Length - 1]);
+			Assert.StartsWith("GuardianDetailScreen", screens[2]);
+			Assert.Contains("GuardianDetailScreen(Clone)/name: " + name, screens[2]);
+			Assert.Contains("levelText: 1/", screens[2]);
+			Assert.Contains("GuardianNum: 4", screens[3]);
+			Assert.Contains("GachaItemCell(Clone)/name: " + name, screens[4]);
+			Assert.Contains("GachaItemCell(Clone)/type: Ticket Summon", screens[4]);
+			Assert.Contains("rarityBoxText: レアリティ別排出率 / ★5：0% / ★4：20% / ★3：80%", screens[5]);
 			Assert.Contains(DATAPOOL.ROOT.guardian, g => g.unique_id == drawn.unique_id);
 			Assert.Equal(0, DATAPOOL.ROOT.item_ticket.Single(t => t.id == 1).num);
+		}
+
+		/// <summary>
+		/// After the ticket and two coin draws (50 each of the player's 100 coins) a coin draw is
+		/// short: the confirm dialog warns, OK opens the shortage dialog instead of drawing, and its
+		/// Yes leads to the shop; the server is not asked and the coins stay at 0.
+		/// </summary>
+		[Fact]
+		public void ACoinDrawWithTooFewCoinsLeadsToTheShop()
+		{
+			var draw = new[] { "tap gachaButton", "wait 3", "tap GachaButtons[0]/SelfButton", "wait 2", "tap OkButton", "wait 10" };
+			var screens = PlayFromHome(new[] { "tap closeButton" }
+				.Concat(draw).Concat(draw).Concat(draw)
+				.Concat(new[] { "tap gachaButton", "wait 3", "tap GachaButtons[0]/SelfButton", "wait 2", "screen",
+					"tap OkButton", "wait 2", "screen", "tap YesButton", "wait 3", "screen" }).ToArray());
+
+			Assert.Contains("gachaComfirmDialog(Clone)/WarningText: コインが足りません", screens[0]);
+			Assert.Contains("gachaComfirmDialog(Clone)/HaveNum: 0", screens[0]);
+			Assert.Contains("YesButton", screens[1]);
+			Assert.StartsWith("ShopScreen", screens[2]);
+			Assert.Equal(3, DATAPOOL.ROOT.gacha_backlog.Length);
+			Assert.Equal(0, UserData.Coin());
 		}
 	}
 }

@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// What a draw costs on the server (gacha/lottery): a ticket, coins (free ones first), or the
+	/// day's free draw; a draw the player cannot pay for, a second free draw on a day and a draw into
+	/// a full guardian box are refused and change nothing.
+	/// </summary>
+	public class GachaRulesTests
+	{
+		readonly GameState state = new GameState(DataDir());
+		readonly AppMethods app;
+
+		public GachaRulesTests()
+		{
+			app = new AppMethods(state);
+		}
+
+		JObject Call(string method, params object[] args) => app.Table[method](new RpcParams(new JArray(args)));
+
+		string Refusal(string method, params object[] args) => Assert.Throws<RpcError>(() => Call(method, args)).Message;
+
+		int Coins => (int)state.Player["userdata"]["coin_free"] + (int)state.Player["userdata"]["coin_paid"];
+
+		[Fact]
+		public void ADrawTakesItsTicketOrCoinsAndIsRefusedWhenShort()
+		{
+			var reply = Call("gacha/lottery", 2);
+			var item = (JObject)reply["gacha_lottery"]["main"].Single();
+			Assert.Equal(4, (int)item["item_type"]);
+			Assert.Contains(state.List("guardian"), g => (string)g["unique_id"] == (string)item["unique_id"]);
+			Assert.Equal(0, (int)reply["item_ticket"].Single(t => (int)t["id"] == 1)["num"]);
+			Assert.Equal("rc_not_enough_point", Refusal("gacha/lottery", 2));
+
+			state.Player["userdata"]["coin_free"] = 30;
+			state.Player["userdata"]["coin_paid"] = 40;
+			Call("gacha/lottery", 1);
+			Assert.Equal(0, (int)state.Player["userdata"]["coin_free"]);
+			Assert.Equal(20, (int)state.Player["userdata"]["coin_paid"]);
+			Assert.Equal("rc_not_enough_point", Refusal("gacha/lottery", 1));
+			Assert.Equal(20, Coins);
+			Assert.Equal(5, state.List("guardian").Count);
+			Assert.Equal(2, ((JArray)Call("gacha/backlog")["gacha_backlog"]).Count);
+		}
+
+		[Fact]
+		public void TheFreeDrawIsOnceADayAndAFullBoxTakesNoDraw()
+		{
+			var daily = (JObject)state.Row("Gacha_title", 1).DeepClone();
+			daily["ID"] = 9;
+			daily["consume_type"] = 2;
+			state.Table("Gacha_title")["9"] = daily;
+			Assert.Equal(1, (int)Call("gacha/allowtoday")["allow_today_gacha"]);
+			Call("gacha/lottery", 9);
+			Assert.Equal(0, (int)Call("gacha/allowtoday")["allow_today_gacha"]);
+			Assert.Equal("rc_already_received", Refusal("gacha/lottery", 9));
+			Assert.Equal(100, Coins);
+
+			state.Player["userdata"]["ext_guardian"] = -46;
+			Assert.Equal("rc_guardian_box_full", Refusal("gacha/lottery", 1));
+			Assert.Equal(100, Coins);
+		}
+
+		static string DataDir([CallerFilePath] string self = "")
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
+		}
+	}
+}
