@@ -30,7 +30,8 @@ namespace GameServer
         /// <summary>
         /// params: [gacha title ID]. A title outside its group's period or unknown is a bad call; too
         /// few points, coins or tickets is rc_not_enough_point, a second free draw on a day
-        /// rc_already_received, a full guardian box rc_guardian_box_full. The result carries
+        /// rc_already_received, a guardian box already over its size rc_guardian_box_full (as the
+        /// client checks before it asks). The result carries
         /// gacha_lottery (main: the items drawn, omake: none), the userdata and the tickets.
         /// </summary>
         private JObject GachaLottery(RpcParams p)
@@ -42,7 +43,7 @@ namespace GameServer
             var ud = (JObject)state.Player["userdata"];
             int guardians = state.List("guardian").Count;
             int boxMax = ((int?)state.Row("Playerrank", (int)ud["rank"])?["gd_max"] ?? 0) + (int)ud["ext_guardian"];
-            if (guardians >= boxMax) throw RpcError.Game("rc_guardian_box_full");
+            if (guardians > boxMax) throw RpcError.Game("rc_guardian_box_full");
             Pay(title, ud, now);
 
             var known = new HashSet<int>(state.List("guardian").Select(g => (int)g["guardian_id"]));

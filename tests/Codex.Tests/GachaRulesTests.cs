@@ -10,7 +10,7 @@ namespace Codex.Tests
 	/// <summary>
 	/// What a draw costs on the server (gacha/lottery): a ticket, coins (free ones first), or the
 	/// day's free draw; a draw the player cannot pay for, a second free draw on a day and a draw into
-	/// a full guardian box are refused and change nothing.
+	/// a guardian box already over its size are refused and change nothing.
 	/// </summary>
 	public class GachaRulesTests
 	{
@@ -50,7 +50,7 @@ namespace Codex.Tests
 		}
 
 		[Fact]
-		public void TheFreeDrawIsOnceADayAndAFullBoxTakesNoDraw()
+		public void TheFreeDrawIsOnceADayAndABoxOverItsSizeTakesNoDraw()
 		{
 			var daily = (JObject)state.Row("Gacha_title", 1).DeepClone();
 			daily["ID"] = 9;
@@ -62,7 +62,7 @@ namespace Codex.Tests
 			Assert.Equal("rc_already_received", Refusal("gacha/lottery", 9));
 			Assert.Equal(100, Coins);
 
-			state.Player["userdata"]["ext_guardian"] = -46;
+			state.Player["userdata"]["ext_guardian"] = -47;
 			Assert.Equal("rc_guardian_box_full", Refusal("gacha/lottery", 1));
 			Assert.Equal(100, Coins);
 		}
