@@ -57,24 +57,45 @@ namespace Codex.Tests
 		}
 
 		/// <summary>
-		/// After the ticket and two coin draws (50 each of the player's 100 coins) a coin draw is
-		/// short: the confirm dialog warns, OK opens the shortage dialog instead of drawing, and its
-		/// Yes leads to the shop; the server is not asked and the coins stay at 0.
+		/// The ten-draw takes the player's 100 coins: its result shows ten cells and its close button
+		/// plays the way back to the top (the animator's second trigger), which shows 0 coins. A
+		/// ten-draw then is short: the confirm dialog warns, OK opens the shortage dialog instead of
+		/// drawing, and its Yes leads to the shop; the server is not asked again.
 		/// </summary>
 		[Fact]
-		public void ACoinDrawWithTooFewCoinsLeadsToTheShop()
+		public void TheTenDrawReturnsToTheTopAndAnotherIsShortOfCoins()
 		{
-			var draw = new[] { "tap gachaButton", "wait 3", "tap GachaButtons[0]/SelfButton", "wait 2", "tap OkButton", "wait 10" };
-			var screens = PlayFromHome(new[] { "tap closeButton" }
-				.Concat(draw).Concat(draw).Concat(draw)
-				.Concat(new[] { "tap gachaButton", "wait 3", "tap GachaButtons[0]/SelfButton", "wait 2", "screen",
-					"tap OkButton", "wait 2", "screen", "tap YesButton", "wait 3", "screen" }).ToArray());
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap gachaButton",
+				"wait 3",
+				"tap GachaButtons[1]/SelfButton",
+				"wait 2",
+				"tap OkButton",
+				"wait 20",
+				"screen",
+				"tap GachaResult/closeButton",
+				"wait 5",
+				"screen",
+				"tap GachaButtons[1]/SelfButton",
+				"wait 2",
+				"screen",
+				"tap OkButton",
+				"wait 2",
+				"screen",
+				"tap YesButton",
+				"wait 3",
+				"screen");
 
-			Assert.Contains("gachaComfirmDialog(Clone)/WarningText: コインが足りません", screens[0]);
-			Assert.Contains("gachaComfirmDialog(Clone)/HaveNum: 0", screens[0]);
-			Assert.Contains("YesButton", screens[1]);
-			Assert.StartsWith("ShopScreen", screens[2]);
-			Assert.Equal(3, DATAPOOL.ROOT.gacha_backlog.Length);
+			Assert.Equal(10, screens[0].Split("getGuardianCellPrefab(Clone)/detailButton").Length - 1);
+			Assert.StartsWith("GachaScreen", screens[1]);
+			Assert.Contains("GachaScreen(Clone)/HaveCoin: 0", screens[1]);
+			Assert.Contains("gachaComfirmDialog(Clone)/WarningText: コインが足りません", screens[2]);
+			Assert.Contains("gachaComfirmDialog(Clone)/ConsumeNum: 100", screens[2]);
+			Assert.Contains("YesButton", screens[3]);
+			Assert.StartsWith("ShopScreen", screens[4]);
+			Assert.Equal(10, DATAPOOL.ROOT.gacha_backlog.Length);
+			Assert.Equal(13, DATAPOOL.ROOT.guardian.Count);
 			Assert.Equal(0, UserData.Coin());
 		}
 	}
