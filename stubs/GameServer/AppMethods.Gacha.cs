@@ -12,8 +12,11 @@ namespace GameServer
 {
     public sealed partial class AppMethods
     {
-        /// <summary>Gacha_title.consume_type (CONSTPARAM.Gacha_title.DEF_consume_type).</summary>
-        private const int ConsumeFriendPoint = 1, ConsumeDaily = 2, ConsumeMoney = 4, ConsumeTicket = 5;
+        /// <summary>
+        /// Gacha_title.consume_type (CONSTPARAM.Gacha_title.DEF_consume_type); any other type is paid
+        /// with friend points, as the confirm dialog counts it.
+        /// </summary>
+        private const int ConsumeDaily = 2, ConsumeMoney = 4, ConsumeTicket = 5;
 
         private readonly Random gachaRandom = new Random();
 
@@ -76,10 +79,6 @@ namespace GameServer
             int price = (int)title["consume_num"];
             switch ((int)title["consume_type"])
             {
-                case ConsumeFriendPoint:
-                    if ((int)ud["friend_point"] < price) throw RpcError.Game("rc_not_enough_point");
-                    ud["friend_point"] = (int)ud["friend_point"] - price;
-                    break;
                 case ConsumeDaily:
                     if (DailyDrawn()) throw RpcError.Game("rc_already_received");
                     state.Player["gacha_daily_day"] = now / 86400;
@@ -98,7 +97,9 @@ namespace GameServer
                     ticket["num"] = (int)ticket["num"] - price;
                     break;
                 default:
-                    throw RpcError.BadParams();
+                    if ((int)ud["friend_point"] < price) throw RpcError.Game("rc_not_enough_point");
+                    ud["friend_point"] = (int)ud["friend_point"] - price;
+                    break;
             }
         }
 

@@ -8,9 +8,9 @@ using Xunit;
 namespace Codex.Tests
 {
 	/// <summary>
-	/// What a draw costs on the server (gacha/lottery): a ticket, coins (free ones first), or the
-	/// day's free draw; a draw the player cannot pay for, a second free draw on a day and a draw into
-	/// a guardian box already over its size are refused and change nothing.
+	/// What a draw costs on the server (gacha/lottery): a ticket, coins (free ones first), friend
+	/// points or the day's free draw; a draw the player cannot pay for, a second free draw on a day
+	/// and a draw into a guardian box already over its size are refused and change nothing.
 	/// </summary>
 	public class GachaRulesTests
 	{
@@ -29,7 +29,7 @@ namespace Codex.Tests
 		int Coins => (int)state.Player["userdata"]["coin_free"] + (int)state.Player["userdata"]["coin_paid"];
 
 		[Fact]
-		public void ADrawTakesItsTicketOrCoinsAndIsRefusedWhenShort()
+		public void ADrawTakesItsTicketCoinsOrFriendPointsAndIsRefusedWhenShort()
 		{
 			var reply = Call("gacha/lottery", 2);
 			var item = (JObject)reply["gacha_lottery"]["main"].Single();
@@ -45,8 +45,17 @@ namespace Codex.Tests
 			Assert.Equal(20, (int)state.Player["userdata"]["coin_paid"]);
 			Assert.Equal("rc_not_enough_point", Refusal("gacha/lottery", 1));
 			Assert.Equal(20, Coins);
-			Assert.Equal(5, state.List("guardian").Count);
-			Assert.Equal(2, ((JArray)Call("gacha/backlog")["gacha_backlog"]).Count);
+
+			var friendDraw = (JObject)state.Row("Gacha_title", 1).DeepClone();
+			friendDraw["ID"] = 8;
+			friendDraw["consume_type"] = 1;
+			state.Table("Gacha_title")["8"] = friendDraw;
+			state.Player["userdata"]["friend_point"] = 60;
+			Call("gacha/lottery", 8);
+			Assert.Equal(10, (int)state.Player["userdata"]["friend_point"]);
+			Assert.Equal("rc_not_enough_point", Refusal("gacha/lottery", 8));
+			Assert.Equal(6, state.List("guardian").Count);
+			Assert.Equal(3, ((JArray)Call("gacha/backlog")["gacha_backlog"]).Count);
 		}
 
 		[Fact]
