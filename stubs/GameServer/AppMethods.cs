@@ -54,6 +54,7 @@ namespace GameServer
             AddGearMethods();
             AddShopMethods();
             AddTestMethods();
+            AddGachaMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -74,7 +75,7 @@ namespace GameServer
             {
                 if (name == null) throw RpcError.BadParams();
                 if (state.TableNames.Contains(name))
-                    result[GameState.ReplyMember(name)] = state.Table(name).DeepClone();
+                    result[GameState.ReplyMember(name)] = state.TableReply(name);
             }
             return result;
         }

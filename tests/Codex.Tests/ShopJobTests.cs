@@ -121,7 +121,7 @@ namespace Codex.Tests
 				"tap StaminaButton", "wait 1", "tap DecideButton", "wait 2",
 				"screen");
 
-			Assert.Contains("messageText: Not enough coins. ショップでコインを購入できます。", screens[0]);
+			Assert.Contains("dialogs: ShortageItemDialog", screens[0]);
 			Assert.Contains("ShopScreen(Clone)/CoinNumText: 40", screens[0]);
 			Assert.Equal(8, DATAPOOL.ROOT.userdata.ap.current);
 		}
