@@ -33,7 +33,7 @@ namespace UnityEngine
             Debug.LogError("GetComponent is not allowed to be called from a MonoBehaviour constructor");
             return default;
         }
-        public Component GetComponent(Type type) => go.GetComponent(type);
+        public Component GetComponent(Type type) => go?.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public void GetComponents<T>(List<T> results) => go.GetComponents(results);
         public Component[] GetComponents(Type type) => go.GetComponents(type);
