@@ -34,6 +34,8 @@ namespace Player
             ("DebugInfo", new[] { "DebugInfo" }),
             ("ErrorLogView", new[] { "ErrorLogView" }),
             ("PhotonManager", new[] { "PhotonManager", "PunObservableTrigger" }),
+            ("BattleMasterClient", new[] { "PhotonView" }),
+            ("AisingTestController", new[] { "AisingTestController" }),
             ("AssetBundleDownloader", new[] { "AssetBundleDownloader" }),
             ("FoxSDKManager", new[] { "FoxSDKManager" }),
             ("FoxAnalyticsSession", new[] { "FoxAnalyticsSession" }),

@@ -47,6 +47,7 @@ namespace GameServer
             };
             AddPresentMethods();
             AddFriendMethods();
+            AddBattleMethods();
             GuardianMethods.Register(state, table);
         }
 

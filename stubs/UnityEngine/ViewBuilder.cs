@@ -8,6 +8,7 @@
 // prefab reference) instead of a child. views.json in the Resources folder
 // overrides the rule per view or component type name:
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
+//                         "children": { "name": { ... } },            // the view's own children found by name
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
@@ -54,6 +55,7 @@ namespace UnityEngine
             var path = new HashSet<Type>();
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
+            AddNamedChildren(root, entry?["children"] as JObject, path, 0);
             return root;
         }
 
