@@ -23,6 +23,10 @@ namespace GameServer
         {
             table["map/stagestart"] = StageStart;
             table["map/stageretire"] = StageRetire;
+            table["map/stagefinish"] = StageFinish;
+            table["map/singlecontinue"] = SingleContinue;
+            table["map/stagerestart"] = _ => new JObject { ["battleinit"] = OpenBattle()["battleinit"].DeepClone() };
+            table["map/singleresume"] = _ => { OpenBattle(); return new JObject { ["battle_resume"] = state.Player["battle_resume"].DeepClone() }; };
         }
 
         /// <summary>
@@ -120,6 +124,267 @@ namespace GameServer
             state.Player.Remove("battle");
             state.Player["battle_resume"] = new JObject { ["state"] = 0 };
             return new JObject();
+        }
+
+        /// <summary>Coins a continue costs (ContinueWindowController offers it for 100).</summary>
+        private const int ContinueCost = 100;
+
+        private JObject OpenBattle() => state.Player["battle"] as JObject ?? throw RpcError.Game("rc_battle_not_open");
+
+        /// <summary>
+        /// A continue after a loss: 100 coins, free ones first; the open battle counts it (cc).
+        /// </summary>
+        private JObject SingleContinue(RpcParams p)
+        {
+            var battle = OpenBattle();
+            var ud = (JObject)state.Player["userdata"];
+            int free = (int)ud["coin_free"], paid = (int)ud["coin_paid"];
+            if (free + paid < ContinueCost) throw RpcError.Game("rc_coin_shortage");
+            int fromFree = Math.Min(free, ContinueCost);
+            ud["coin_free"] = free - fromFree;
+            ud["coin_paid"] = paid - (ContinueCost - fromFree);
+            battle["battleinit"]["cc"] = (int)battle["battleinit"]["cc"] + 1;
+            return new JObject { ["userdata"] = state.Userdata() };
+        }
+
+        /// <summary>
+        /// params: [stage_id, rewardgetcode] of the open battle, won: code[0] = [exp, gold, no
+        /// continue, speed clear, level checksum ^ stage id], code[1] the caught drops, code[2] the
+        /// defeated enemies. Checks the code against the battle the server built, then pays: exp to
+        /// the party's guardians and the player, the clear rewards the battle drew, the caught
+        /// drops (the defeated enemies' drop rows in order, gold apart), and counts the clear on
+        /// the map (opening the stages it opens) and in the received quests.
+        /// </summary>
+        private JObject StageFinish(RpcParams p)
+        {
+            int stageId = p.Int(0);
+            var code = p[1] as JArray;
+            var battle = OpenBattle();
+            var init = (JObject)battle["battleinit"];
+            if ((int)battle["stage_id"] != stageId || code == null || code.Count < 3 || !(code[0] is JArray head) || head.Count < 5)
+                throw RpcError.BadParams();
+            int exp = (int)head[0], gold = (int)head[1];
+            bool noContinue = (int)head[2] == 1, speed = (int)head[3] == 1;
+            var waves = init["waves_meta"].ToList();
+            var defeated = (code[2] as JArray ?? new JArray()).Select(e => (int)e).ToList();
+            var enemies = waves.SelectMany(w => w["en"].Select(e => (int)e)).ToList();
+            var drops = DropRows(waves).ToList();
+            int caught = (code[1] as JArray ?? new JArray()).Distinct().Count();
+            if (((int)head[4] ^ stageId) != LevelChecksum(init["guardian"].Select(g => (int)g["_params"]["level"]))
+                || exp > waves.Sum(w => w["ex"].Sum(e => (int)e)) || defeated.Any(e => !enemies.Contains(e))
+                || gold > drops.Where(d => d.money).Sum(d => d.num) || caught > drops.Count(d => !d.money))
+                throw RpcError.BadParams();
+
+            var stage = state.Row("Stagelist", stageId);
+            var record = StageRecord(stage, false);
+            bool first = (int)record["clr_num"] == 0;
+            long now = state.Now;
+            record["clr_num"] = (int)record["clr_num"] + 1;
+            record["clr_tm"] = now;
+            if (speed) record["speed_num"] = (int)record["speed_num"] + 1;
+            var changedMaps = new List<JObject> { MapOf(stage) };
+            foreach (var opened in OpenedBy(stage))
+            {
+                StageRecord(opened, true);
+                OpenTiles(stage, opened);
+                if (!changedMaps.Contains(MapOf(opened))) changedMaps.Add(MapOf(opened));
+            }
+            var area = AreaOf(stage);
+            area["tid_clear"] = new JArray(area["tid_clear"].Union(new JArray(TileOf(stage))));
+
+            var rewards = (JObject)init["clear_rewards"][state.Uid];
+            var result = new JObject { ["getgold"] = (int?)state.Row("Areainfo", stageId)?["gold"] ?? 0, ["dropgold"] = gold };
+            var stones = new JArray();
+            foreach (var (list, pays) in new[] { ("reward", true), ("first_reward", first), ("nc_reward", noContinue), ("sp_reward", speed), ("first_sp_reward", speed && first) })
+            {
+                var paid = new JArray();
+                if (pays)
+                    foreach (JArray row in rewards[list]?.SelectMany(r => r["x"]) ?? Enumerable.Empty<JToken>())
+                        paid.Add(Grant((int)row[0], (int)row[1], (int)row[2], stones));
+                result[list] = paid;
+            }
+            result["dropped"] = new JArray(drops.Where(d => !d.money).Take(caught).Select(d => Grant(d.type, d.id, d.num, stones)));
+            result["guardian_get_exp"] = new JArray(GuardianExp(init, exp * GdexpMag(stage) / 100));
+            result["gdexp_mag"] = GdexpMag(stage);
+            result["player_get_exp"] = (int)stage["use_stamina"];
+            result["userdata_changes"] = PlayerExp((int)stage["use_stamina"]);
+            result["hst_reward"] = new JArray();
+            result["luck_reward"] = new JArray();
+            result["partners"] = new JArray();
+
+            state.Player.Remove("battle");
+            state.Player["battle_resume"] = new JObject { ["state"] = 0 };
+            return new JObject
+            {
+                ["battlefinish"] = result,
+                ["stage_result"] = new JObject { ["new_encount"] = new JArray(defeated.Distinct()) },
+                ["map_change"] = new JArray(changedMaps.Select(m => m.DeepClone())),
+                ["item_stone_change"] = stones,
+                ["guardian_change"] = new JArray(state.List("guardian").Where(g => result["guardian_get_exp"].Any(x => (string)x["unique_id"] == (string)g["unique_id"]))),
+                ["quest_receive_change"] = CountQuestClears(stageId),
+                ["userdata"] = state.Userdata(),
+            };
+        }
+
+        /// <summary>The drop rows of each wave's enemies, wave by wave and slot by slot (by0 for slot 0 …).</summary>
+        private IEnumerable<(int type, int id, int num, bool money)> DropRows(IEnumerable<JToken> waves)
+        {
+            foreach (var wave in waves)
+            {
+                var group = state.Row("Enemygroup", (int)wave["_g"]);
+                for (int slot = 0; slot < wave["en"].Count(); slot++)
+                    foreach (var row in group?["by" + slot] ?? new JArray())
+                    {
+                        int type = (int)row["type"], id = (int)row["itemid"], num = (int)row["num"];
+                        bool money = type == 8 && (int?)state.Row("Item", id)?["method"] == 1;
+                        yield return (type, id, money ? num * (int)state.Row("Item", id)["money_volume"] : num, money);
+                    }
+            }
+        }
+
+        /// <summary>The battle core's guardiandata_checksum: each level rotated left by its index, xor-ed.</summary>
+        private static int LevelChecksum(IEnumerable<int> levels)
+        {
+            int sum = 0, i = 0;
+            foreach (int level in levels)
+            {
+                int rop = i++ % 32;
+                sum ^= (level << rop) | (level >> (32 - rop));
+            }
+            return sum;
+        }
+
+        private static int GdexpMag(JObject stage) => (int?)stage["gdexp"]?.FirstOrDefault()?["mag"] ?? 100;
+
+        /// <summary>
+        /// A reward into the player's state: type 1 a Normalitem (1 friend points, 2 coins), type 2
+        /// magic stones; any other type goes to the present box.
+        /// </summary>
+        private JObject Grant(int type, int id, int num, JArray stones)
+        {
+            var ud = (JObject)state.Player["userdata"];
+            if (type == 1 && id == 1) ud["friend_point"] = (int)ud["friend_point"] + num;
+            else if (type == 1 && id == 2) ud["coin_free"] = (int)ud["coin_free"] + num;
+            else if (type == 2)
+            {
+                var list = (JArray)(state.Player["item_stone"] ??= new JArray());
+                var item = list.FirstOrDefault(s => (int)s["id"] == id) as JObject;
+                if (item == null) list.Add(item = new JObject { ["id"] = id, ["num"] = 0 });
+                item["num"] = (int)item["num"] + num;
+                stones.Add(item.DeepClone());
+            }
+            else AddPresent(new JObject { ["item_type"] = type, ["item_id"] = id, ["item_num"] = num }, new JObject { ["id"] = -1, ["t"] = 0, ["opt"] = "" }, state.Now);
+            return new JObject { ["item_t"] = type, ["item_id"] = id, ["item_num"] = num };
+        }
+
+        /// <summary>
+        /// The exp to each of the player's own guardians in the battle (not the helper): its level
+        /// is the last Player_guardian_growth level its exp reaches, up to its levelcap.
+        /// </summary>
+        private IEnumerable<JObject> GuardianExp(JObject init, int exp)
+        {
+            var owned = (JArray)state.Player["guardian"];
+            foreach (var bg in init["guardian"])
+            {
+                var gd = owned.FirstOrDefault(g => (string)g["unique_id"] == (string)bg["_params"]["unique_id"]) as JObject;
+                if (gd == null) continue;
+                var sd = state.Row("Player_guardian", (int)gd["guardian_id"]);
+                int growth = (int?)sd?["growth"] ?? 0, cap = (int?)sd?["levelcap"] ?? (int)gd["level"];
+                int before = (int)gd["exp"], levelBefore = (int)gd["level"];
+                int after = before + exp;
+                int reached = state.Table("Player_guardian_growth").Properties().Select(r => r.Value)
+                    .Where(r => (int)r["exp"][growth] <= after).Select(r => (int)r["ID"]).DefaultIfEmpty(1).Max();
+                gd["exp"] = after;
+                gd["level"] = Math.Min(cap, Math.Max(levelBefore, reached));
+                yield return new JObject
+                {
+                    ["unique_id"] = gd["unique_id"], ["data_id"] = gd["guardian_id"], ["nameplate"] = bg["oname"],
+                    ["getexp"] = exp, ["exp_before"] = before, ["exp_after"] = after,
+                    ["level_before"] = levelBefore, ["level_after"] = gd["level"], ["xexp_bonus"] = new JArray(),
+                };
+            }
+        }
+
+        /// <summary>The player's exp (the stage's stamina); the rank rises while Playerrank's next total_exp is reached. Returns [before, after].</summary>
+        private JArray PlayerExp(int gain)
+        {
+            var ud = (JObject)state.Player["userdata"];
+            var before = new JObject { ["rank"] = ud["rank"], ["exp"] = ud["exp"] };
+            int exp = (int)ud["exp"] + gain, rank = (int)ud["rank"];
+            while (state.Row("Playerrank", rank + 1) is JObject next && (int)next["total_exp"] <= exp)
+            {
+                rank++;
+                ud["skill_point"] = (int)ud["skill_point"] + (int)next["ps_point"];
+            }
+            ud["exp"] = exp;
+            ud["rank"] = rank;
+            return new JArray(before, new JObject { ["rank"] = rank, ["exp"] = exp });
+        }
+
+        /// <summary>The stages a clear of this one opens: Stagelist rows whose open_type 1 (stage cleared) names it.</summary>
+        private IEnumerable<JObject> OpenedBy(JObject stage)
+        {
+            int id = (int)stage["ID"];
+            return state.Table("Stagelist").Properties().Select(r => (JObject)r.Value)
+                .Where(r => r["open_type"].Any(t => (int)t == 1) && r["open_id"].Any(o => (int)o == id) && StageRecord(r, false) == null)
+                .ToList();
+        }
+
+        private JObject MapOf(JObject stage) => (JObject)state.Player["map"].First(m => (int)m["map_id"] == (int)stage["map_id"]);
+
+        private JObject AreaOf(JObject stage) => (JObject)MapOf(stage)["area"].First(a => (int)a["id"] == (int)stage["area_id"]);
+
+        /// <summary>The area's route objects (stageroute_js "a" + area id, its floors' objects in order).</summary>
+        private List<JToken> RouteObjects(int areaId)
+        {
+            var json = (string)state.Table("stageroute_js")["a" + areaId];
+            if (json == null) return new List<JToken>();
+            return JObject.Parse(json)["layers"].SelectMany(l => l["objects"] ?? new JArray()).ToList();
+        }
+
+        private int TileOf(JObject stage) =>
+            (int?)RouteObjects((int)stage["area_id"]).FirstOrDefault(o => (int)o["properties"]["value"] == (int)stage["ID"])?["properties"]["TileId"] ?? 0;
+
+        /// <summary>Opens the new stage's tile and the road tiles between it and the cleared stage's; they are the area's new tiles.</summary>
+        private void OpenTiles(JObject cleared, JObject opened)
+        {
+            var route = RouteObjects((int)opened["area_id"]);
+            int from = route.FindIndex(o => (int)o["properties"]["value"] == (int)cleared["ID"]);
+            int to = route.FindIndex(o => (int)o["properties"]["value"] == (int)opened["ID"]);
+            var tiles = route.Where((o, i) => i == to || (from >= 0 && i > Math.Min(from, to) && i < Math.Max(from, to) && (int)o["properties"]["value"] == 0))
+                .Select(o => (int)o["properties"]["TileId"]).ToList();
+            var area = AreaOf(opened);
+            area["tid_open"] = new JArray(area["tid_open"].Select(t => (int)t).Union(tiles));
+            area["tid_new"] = new JArray(tiles);
+        }
+
+        /// <summary>
+        /// Each received quest's open, uncleared errand of clear type 1 (stages cleared) naming this
+        /// stage counts the clear; at its prog_goal it is cleared and the next errand opens. The
+        /// quests changed are returned.
+        /// </summary>
+        private JArray CountQuestClears(int stageId)
+        {
+            var changed = new JArray();
+            foreach (JObject quest in (JArray)state.Player["quest_receive"] ?? new JArray())
+            {
+                var errands = quest["otukai"].ToList();
+                bool hit = false;
+                for (int i = 0; i < errands.Count; i++)
+                {
+                    var e = errands[i];
+                    var sd = state.Row("Otukailist", (int)e["id"]);
+                    if (sd == null || (int)e["is_open"] != 1 || (int)e["is_clear"] == 1 || (int)sd["clear_type"] != 1 || !sd["clear_id"].Any(c => (int)c == stageId))
+                        continue;
+                    e["cnt"] = (int)e["cnt"] + 1;
+                    hit = true;
+                    if ((int)e["cnt"] < (int)sd["prog_goal"]) continue;
+                    e["is_clear"] = 1;
+                    if (i + 1 < errands.Count) errands[i + 1]["is_open"] = 1;
+                }
+                if (hit) changed.Add(quest.DeepClone());
+            }
+            return changed;
         }
 
         /// <summary>The unique ids of the current deck: formation[0] is its index, then 3 ids a deck, and formation_4 each deck's fourth.</summary>

@@ -46,9 +46,14 @@ namespace Codex.Tests
 		}
 	}
 
-	/// <summary>The server's side of a single battle: what it refuses and what it keeps open.</summary>
-	public class StageServerTests
+	/// <summary>
+	/// The server's side of a single battle: what it refuses, what it keeps open, and what it pays
+	/// for the battle core's result of the scenario it built.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class StageServerTests : System.IDisposable
 	{
+		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
 		readonly GameState state;
 		readonly AppMethods methods;
 
@@ -63,6 +68,8 @@ namespace Codex.Tests
 		{
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 		}
+
+		public void Dispose() => savedPool.Restore();
 
 		JObject Call(string method, params object[] args) => methods.Table[method](new RpcParams(JArray.FromObject(args)));
 
@@ -85,6 +92,76 @@ namespace Codex.Tests
 			Assert.Equal(1, (int)Call("session/login")["battle_resume"]["state"]);
 			Call("map/stageretire");
 			Assert.Equal(0, (int)Call("session/login")["battle_resume"]["state"]);
+		}
+
+		/// <summary>
+		/// Plays the server's battleinit through BattleCorePP as SingleBattlePlayer does (the
+		/// tables from staticdata/enumerate), each guardian's attack on the first living enemy
+		/// each turn and every drop caught, and returns the core's reward code of the win.
+		/// </summary>
+		int[][] WinStageOne()
+		{
+			DATAPOOL.ROOT.safeupdateDP(Call("staticdata/enumerate").ToObject<DATAPOOL>());
+			var init = Call("map/stagestart", 100101, "1000002")["battleinit"].ToObject<battlesysteminit_t>();
+			var core = new jalraren.battle.v20150427.BattleCorePP();
+			core.SingleBattleInit(init.stage_id, init, null, "single", false);
+			core.loadNextWave(false, "0");
+			for (int turn = 0; core.gamedata.gamestates != jalraren.battle.v20150427.gamephasing.PLAYER_WIN; turn++) {
+				Assert.True(turn < 40, "stage 1 is won in a few turns " + core.gamedata.gamestates + " " + string.Join(",", core.gamedata.enemy.g.Select(e => e.hp)) + " p " + string.Join(",", core.gamedata.player.g.Select(e => e.hp + "/" + e.mp)));
+				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.NEED_NEXTWAVE) {
+					core.loadNextWave(false, "0");
+					continue;
+				}
+				var target = System.Array.FindIndex(core.gamedata.enemy.g, e => e.hp > 0);
+				jalraren.battle.v20150427.battlesequenceimpl.actionPlayerHalf(core, 1, target, 0);
+				var drops = core.currentTurnResult.timeline.Where(t => t.does == jalraren.battle.v20150427.CDXstorytype.ITEM_DROP).Select(t => (object)t.what).ToArray();
+				if (drops.Length > 0) core.catchDroppedItems(drops, "1000001");
+				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.HALF_2_ENEMY)
+					jalraren.battle.v20150427.battlesequenceimpl.actionEnemyHalf(core);
+			}
+			return core.getResult("1000001").rewardgetcode;
+		}
+
+		[Fact]
+		public void StageFinishPaysTheCoresWinAndOpensTheNextStage()
+		{
+			var code = WinStageOne();
+			var reply = Call("map/stagefinish", 100101, code);
+
+			var finish = reply["battlefinish"];
+			Assert.Equal(20, (int)finish["dropgold"]);                           // the Slime's coins
+			Assert.Equal(new[] { 2 }, finish["dropped"].Select(d => (int)d["item_id"]));  // a Growth Stone
+			Assert.Equal(10 + 10 + 20, (int)finish["guardian_get_exp"][0]["getexp"]);
+			Assert.Equal(3, finish["guardian_get_exp"].Count());                  // not the helper
+			Assert.Equal(new[] { 1, 2 }, finish["reward"].Concat(finish["first_reward"]).Select(r => (int)r["item_t"]).OrderBy(t => t));
+			Assert.Equal(110, (int)reply["userdata"]["coin_free"]);                // the first clear's 10 coins
+			var area = reply["map_change"][0]["area"][0];
+			Assert.Contains(100102, area["stage"].Select(s => (int)s["id"]));
+			Assert.Equal(new[] { 9, 15 }, area["tid_new"].Select(t => (int)t));
+			Assert.Equal(0, (int)Call("session/login")["battle_resume"]["state"]);
+
+			Assert.Equal("rc_battle_not_open", Refusal(() => Call("map/stagefinish", 100101, code)));
+		}
+
+		[Fact]
+		public void StageFinishRefusesACodeThatIsNotTheBattles()
+		{
+			var code = WinStageOne();
+			code[0][4] ^= 1;
+			Assert.Equal("rc_param_error", Refusal(() => Call("map/stagefinish", 100101, code)));
+			code[0][4] ^= 1;
+			code[0][0] = 1000;
+			Assert.Equal("rc_param_error", Refusal(() => Call("map/stagefinish", 100101, code)));
+		}
+
+		[Fact]
+		public void ContinueCostsAHundredCoinsAndNeedsThem()
+		{
+			Call("map/stagestart", 100101, "1000002");
+			Assert.Equal(0, (int)Call("map/singlecontinue")["userdata"]["coin_free"]);
+			Assert.Equal("rc_coin_shortage", Refusal(() => Call("map/singlecontinue")));
+			Call("map/stageretire");
+			Assert.Equal("rc_battle_not_open", Refusal(() => Call("map/singleresume")));
 		}
 	}
 }
