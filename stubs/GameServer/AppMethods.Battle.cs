@@ -17,6 +17,9 @@ namespace GameServer
         /// <summary>battle_resume.state of an open single battle (EnumDefine.BattlePauseState.SINGLE_RESUME).</summary>
         private const int SingleResume = 1;
 
+        /// <summary>matchSetting.playStyle of a single battle (Matching.PlayStyle.Style_Single).</summary>
+        private const int SinglePlay = 1;
+
         private readonly Random battleRandom = new Random();
 
         private void AddBattleMethods()
@@ -30,7 +33,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// params: [stage_id, helper uid]. Spends the stage's stamina, counts a try, and builds the
+        /// params: [stage_id, helper uid]. Spends the stage's stamina, counts a try, keeps the match
+        /// setting as a single battle of the stage (login hands it back for a resume), and builds the
         /// battle: the current deck's guardians and the helper's guardian, and one wave per
         /// Areawave entry, its enemy group drawn from the entry's Enemypattern by per.
         /// </summary>
@@ -112,6 +116,8 @@ namespace GameServer
             };
             state.Player["battle"] = new JObject { ["stage_id"] = stageId, ["battleinit"] = battleinit.DeepClone() };
             state.Player["battle_resume"] = new JObject { ["state"] = SingleResume };
+            state.Player["matchSetting"]["playStyle"] = SinglePlay;
+            state.Player["matchSetting"]["stageId"] = stageId;
             return new JObject { ["battleinit"] = battleinit, ["userdata"] = state.Userdata() };
         }
 

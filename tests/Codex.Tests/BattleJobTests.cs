@@ -15,7 +15,7 @@ namespace Codex.Tests
 	[Collection("DATAPOOL")]
 	public class BattleJobTests : JobScene
 	{
-		static readonly string[] ToBattle =
+		internal static readonly string[] ToBattle =
 		{
 			"tap closeButton", "tap StoryButton", "wait 5", "tap 1001Green Plains/button", "wait 5",
 			"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3",
@@ -43,6 +43,45 @@ namespace Codex.Tests
 
 			Assert.StartsWith("MapScreen", map);
 			Assert.Contains("CurrentStamina: 15", map);
+		}
+	}
+
+	/// <summary>
+	/// A battle left open when the game ends (no retire, no finish) is offered again at the next
+	/// start of the same device and server: session/login's battle_resume, map/singleresume and
+	/// the resume dialog; resuming opens the battle from the saved state, declining retires it.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class BattleResumeJobTests : JobScene
+	{
+		static string[] StartAgain(params string[] commands)
+		{
+			UnityEngine.EngineLoop.Reset();
+			var output = new StringWriter();
+			Player.FirstScene.Build();
+			UnityEngine.EngineCommands.Output = output;
+			UnityEngine.EngineCommands.RunCommands(new StringReader(string.Join("\n", new[] { "wait 2", "tap startButton", "wait 8" }.Concat(commands))));
+			return output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+		}
+
+		[Fact]
+		public void AnOpenBattleIsOfferedAtTheNextStartAndResumed()
+		{
+			PlayFromHome(BattleJobTests.ToBattle);
+			var screens = StartAgain("screen", "tap buttonRight", "wait 8", "screen");
+			Assert.StartsWith("TipsDownloadScreen", screens[0]);
+			Assert.Contains("messageText: A battle was interrupted. Resume it?", screens[0]);
+			Assert.StartsWith("Battle2DController", screens[1]);
+			Assert.Contains("areaLayer/maxWaveText: 2", screens[1]);
+		}
+
+		[Fact]
+		public void DecliningTheResumeRetiresTheBattleAndGoesHome()
+		{
+			PlayFromHome(BattleJobTests.ToBattle);
+			var screens = StartAgain("tap buttonLeft", "wait 8", "screen");
+			Assert.StartsWith("HomeScreen", screens[0]);
+			Assert.All(BattleResumeData.LoadBattleData(), Assert.Empty);
 		}
 	}
 
