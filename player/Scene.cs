@@ -36,6 +36,7 @@ namespace Player
             ("PhotonManager", new[] { "PhotonManager", "PunObservableTrigger" }),
             ("BattleMasterClient", new[] { "PhotonView" }),
             ("AisingTestController", new[] { "AisingTestController" }),
+            ("BattleResourceCache", new[] { "BattleResourceCache" }),
             ("AssetBundleDownloader", new[] { "AssetBundleDownloader" }),
             ("FoxSDKManager", new[] { "FoxSDKManager" }),
             ("FoxAnalyticsSession", new[] { "FoxAnalyticsSession" }),
@@ -68,6 +69,8 @@ namespace Player
             {
                 var go = new GameObject(name);
                 go.SetActive(false);
+                // The battle finds its resource cache by the tag the scene gives it.
+                if (name == "BattleResourceCache") go.tag = name;
                 foreach (var script in scripts)
                 {
                     var type = ViewBuilder.FindComponentType(script);
