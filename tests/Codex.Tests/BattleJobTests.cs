@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -21,6 +22,56 @@ namespace Codex.Tests
 			"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3",
 			"tap helperSelectItem(Clone)", "wait 3", "tap startButton", "wait 8",
 		};
+
+		/// <summary>
+		/// Plays a battleinit through BattleCorePP as SingleBattlePlayer does (on the static tables
+		/// in DATAPOOL.ROOT): each guardian's attack on the first living enemy each turn, every drop
+		/// caught; returns the core's result of the win.
+		/// </summary>
+		internal static jalraren.battle.v20150427.ResultInfo Win(battlesysteminit_t init, string uid)
+		{
+			var core = new jalraren.battle.v20150427.BattleCorePP();
+			core.SingleBattleInit(init.stage_id, init, null, "single", false);
+			core.loadNextWave(false, "0");
+			for (int turn = 0; core.gamedata.gamestates != jalraren.battle.v20150427.gamephasing.PLAYER_WIN; turn++) {
+				Assert.True(turn < 40, "stage 1 is won in a few turns");
+				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.NEED_NEXTWAVE) {
+					core.loadNextWave(false, "0");
+					continue;
+				}
+				var target = System.Array.FindIndex(core.gamedata.enemy.g, e => e.hp > 0);
+				jalraren.battle.v20150427.battlesequenceimpl.actionPlayerHalf(core, 1, target, 0);
+				var drops = core.currentTurnResult.timeline.Where(t => t.does == jalraren.battle.v20150427.CDXstorytype.ITEM_DROP).Select(t => (object)t.what).ToArray();
+				if (drops.Length > 0) core.catchDroppedItems(drops, uid);
+				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.HALF_2_ENEMY)
+					jalraren.battle.v20150427.battlesequenceimpl.actionEnemyHalf(core);
+			}
+			return core.getResult(uid);
+		}
+
+		/// <summary>
+		/// The battle's end as StageCleared sends it: the core's win of the screen's battle goes to
+		/// map/stagefinish through the game's client, whose reply fills the result (battlefinish)
+		/// and opens the next stage's tiles on the map.
+		/// </summary>
+		[Fact]
+		public void TheWinOfTheScreensBattleIsFinishedThroughTheClient()
+		{
+			PlayFromHome(ToBattle);
+			var result = Win(DATAPOOL.ROOT.battleinit, DATAPOOL.ROOT.uid);
+			bool ended = false;
+			Exception error = null;
+			using (ObservableJRpc.StageFinishRequest(100101, "single", result).Subscribe(_ => { }, e => { error = e; ended = true; }, () => ended = true))
+				Assert.True(UnityEngine.EngineLoop.RunUntil(() => ended, 30f));
+
+			Assert.Null(error);
+			var finish = DATAPOOL.ROOT.battlefinish;
+			Assert.True(finish.isSinglePlay);
+			Assert.Equal(new[] { 2 }, finish.dropped.Select(d => d.item_id));
+			Assert.Equal(3, finish.guardian_get_exp.Length);
+			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
+			Assert.Equal(new[] { 9, 15 }, TemporarilySaved.newOpenTileID);
+		}
 
 		[Fact]
 		public void PlayerStartsStageOneAndRetiresFromTheBattle()
@@ -133,32 +184,11 @@ namespace Codex.Tests
 			Assert.Equal(0, (int)Call("session/login")["battle_resume"]["state"]);
 		}
 
-		/// <summary>
-		/// Plays the server's battleinit through BattleCorePP as SingleBattlePlayer does (the
-		/// tables from staticdata/enumerate), each guardian's attack on the first living enemy
-		/// each turn and every drop caught, and returns the core's reward code of the win.
-		/// </summary>
 		int[][] WinStageOne()
 		{
 			DATAPOOL.ROOT.safeupdateDP(Call("staticdata/enumerate").ToObject<DATAPOOL>());
 			var init = Call("map/stagestart", 100101, "1000002")["battleinit"].ToObject<battlesysteminit_t>();
-			var core = new jalraren.battle.v20150427.BattleCorePP();
-			core.SingleBattleInit(init.stage_id, init, null, "single", false);
-			core.loadNextWave(false, "0");
-			for (int turn = 0; core.gamedata.gamestates != jalraren.battle.v20150427.gamephasing.PLAYER_WIN; turn++) {
-				Assert.True(turn < 40, "stage 1 is won in a few turns " + core.gamedata.gamestates + " " + string.Join(",", core.gamedata.enemy.g.Select(e => e.hp)) + " p " + string.Join(",", core.gamedata.player.g.Select(e => e.hp + "/" + e.mp)));
-				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.NEED_NEXTWAVE) {
-					core.loadNextWave(false, "0");
-					continue;
-				}
-				var target = System.Array.FindIndex(core.gamedata.enemy.g, e => e.hp > 0);
-				jalraren.battle.v20150427.battlesequenceimpl.actionPlayerHalf(core, 1, target, 0);
-				var drops = core.currentTurnResult.timeline.Where(t => t.does == jalraren.battle.v20150427.CDXstorytype.ITEM_DROP).Select(t => (object)t.what).ToArray();
-				if (drops.Length > 0) core.catchDroppedItems(drops, "1000001");
-				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.HALF_2_ENEMY)
-					jalraren.battle.v20150427.battlesequenceimpl.actionEnemyHalf(core);
-			}
-			return core.getResult("1000001").rewardgetcode;
+			return BattleJobTests.Win(init, "1000001").rewardgetcode;
 		}
 
 		[Fact]
