@@ -923,6 +923,7 @@ namespace Codex
         ObservableJRpc.map_change(dp.map_change);
         ObservableJRpc.gear_change(dp.gear_change);
         DATAPOOL.ROOT.stage_result = dp.stage_result;
+        DATAPOOL.ROOT.quest_otukai_progress = dp.quest_otukai_progress;
         DATAPOOL.ROOT.battlefinish = dp.battlefinish;
         // battlefinish is taken from this reply just above, so the quest change, room id and stage
         // id are written onto the new object, not onto an older one.

@@ -220,14 +220,16 @@ namespace GameServer
 
             state.Player.Remove("battle");
             state.Player["battle_resume"] = new JObject { ["state"] = 0 };
+            var progress = new JArray();
             return new JObject
             {
+                ["quest_otukai_progress"] = progress,
                 ["battlefinish"] = result,
                 ["stage_result"] = new JObject { ["new_encount"] = new JArray(defeated.Distinct()) },
                 ["map_change"] = new JArray(changedMaps.Select(m => m.DeepClone())),
                 ["item_stone_change"] = stones,
                 ["guardian_change"] = new JArray(state.List("guardian").Where(g => result["guardian_get_exp"].Any(x => (string)x["unique_id"] == (string)g["unique_id"]))),
-                ["quest_receive_change"] = CountQuestClears(stageId),
+                ["quest_receive_change"] = CountQuestClears(stageId, progress),
                 ["userdata"] = state.Userdata(),
             };
         }
@@ -304,7 +306,7 @@ namespace GameServer
                 gd["level"] = Math.Min(cap, Math.Max(levelBefore, reached));
                 yield return new JObject
                 {
-                    ["unique_id"] = gd["unique_id"], ["data_id"] = gd["guardian_id"], ["nameplate"] = bg["oname"],
+                    ["unique_id"] = gd["unique_id"], ["data_id"] = gd["guardian_id"], ["nameplate"] = gd["name"],
                     ["getexp"] = exp, ["exp_before"] = before, ["exp_after"] = after,
                     ["level_before"] = levelBefore, ["level_after"] = gd["level"], ["xexp_bonus"] = new JArray(),
                 };
@@ -367,9 +369,9 @@ namespace GameServer
         /// <summary>
         /// Each received quest's open, uncleared errand of clear type 1 (stages cleared) naming this
         /// stage counts the clear; at its prog_goal it is cleared and the next errand opens. The
-        /// quests changed are returned.
+        /// quests changed are returned, each errand's count before and after goes to progress.
         /// </summary>
-        private JArray CountQuestClears(int stageId)
+        private JArray CountQuestClears(int stageId, JArray progress)
         {
             var changed = new JArray();
             foreach (JObject quest in (JArray)state.Player["quest_receive"] ?? new JArray())
@@ -383,6 +385,7 @@ namespace GameServer
                     if (sd == null || (int)e["is_open"] != 1 || (int)e["is_clear"] == 1 || (int)sd["clear_type"] != 1 || !sd["clear_id"].Any(c => (int)c == stageId))
                         continue;
                     e["cnt"] = (int)e["cnt"] + 1;
+                    progress.Add(new JObject { ["qid"] = quest["quest_id"], ["oid"] = e["id"], ["bef"] = (int)e["cnt"] - 1, ["aft"] = e["cnt"] });
                     hit = true;
                     if ((int)e["cnt"] < (int)sd["prog_goal"]) continue;
                     e["is_clear"] = 1;

@@ -52,7 +52,8 @@ namespace Codex.Tests
 		/// <summary>
 		/// The battle's end as StageCleared sends it: the core's win of the screen's battle goes to
 		/// map/stagefinish through the game's client, whose reply fills the result (battlefinish)
-		/// and opens the next stage's tiles on the map.
+		/// and opens the next stage's tiles on the map; the result screen (35) shows the party's
+		/// exp and its taps lead back to the stage board.
 		/// </summary>
 		[Fact]
 		public void TheWinOfTheScreensBattleIsFinishedThroughTheClient()
@@ -71,6 +72,20 @@ namespace Codex.Tests
 			Assert.Equal(3, finish.guardian_get_exp.Length);
 			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
 			Assert.Equal(new[] { 9, 15 }, TemporarilySaved.newOpenTileID);
+
+			// The result screen as StageCleared opens it, then its taps to the stage board.
+			ScreenManager.Instance.PushScreen(35, finish, UnityEngine.ScreenManagement.LoadSceneMode.Single)
+				.Subscribe(go => go.GetComponent<ResultController>().stageId = 100101);
+			var output = new StringWriter();
+			UnityEngine.EngineCommands.Output = output;
+			UnityEngine.EngineCommands.RunCommands(new StringReader(string.Join("\n",
+				"wait 8", "tap nextButton", "wait 3", "screen", "tap levelupLayer", "wait 3", "tap okButton", "wait 5", "screen")));
+			var screens = output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+			Assert.StartsWith("ResultController", screens[0]);
+			Assert.Contains("guardian0/guardianNameText: Flamewing", screens[0]);
+			Assert.Contains("guardian0/getexpText: +40", screens[0]);
+			Assert.Contains("guardian2/nowLvText: 3", screens[0]);
+			Assert.StartsWith("StageSelectScreen", screens[1]);
 		}
 
 		[Fact]
