@@ -11,7 +11,8 @@ namespace Codex.Tests
 	/// <summary>
 	/// The single battle job: a stage tile, the helper and the deck select start the stage
 	/// (map/stagestart spends its stamina and builds the battle), the battle screen opens with the
-	/// battle core on the server's scenario, and the in-battle options retire it back to the map.
+	/// battle core on the server's scenario, its treasure box lists the drops caught so far, and
+	/// the in-battle options retire it back to the map.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class BattleJobTests : JobScene
@@ -93,19 +94,22 @@ namespace Codex.Tests
 		{
 			var screens = PlayFromHome(ToBattle.Concat(new[] {
 				"screen",
+				"tap parentTreasureBoxes", "wait 1", "screen", "tap _Close", "wait 1",
 				"tap Option", "wait 1",
 				"tap retireButton", "wait 1",
 				"tap RetaireConfirmationDialog(Clone)/retireButton", "wait 5",
 				"screen",
 			}).ToArray());
 
-			string battle = screens[0], map = screens[1];
+			string battle = screens[0], treasure = screens[1], map = screens[2];
 			Assert.StartsWith("Battle2DController", battle);
 			Assert.Contains("areaLayer/maxWaveText: 2", battle);
 			var init = DATAPOOL.ROOT.battleinit;
 			Assert.Equal(100101, init.stage_id);
 			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn", "Galeclaw" }, init.guardian.Select(g => g._params.name));
 			Assert.Equal(new[] { 501, 501, 502 }, init.waves_meta.SelectMany(w => w.en));
+
+			Assert.Contains("dialogs: TreasureController", treasure);
 
 			Assert.StartsWith("MapScreen", map);
 			Assert.Contains("CurrentStamina: 15", map);
