@@ -55,6 +55,7 @@ namespace GameServer
             AddShopMethods();
             AddTestMethods();
             AddGachaMethods();
+            AddBattleMethods();
             GuardianMethods.Register(state, table);
         }
 

@@ -9,6 +9,7 @@
 // overrides the rule per view or component type name:
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
 //                         "values": { "field": "x" },                       // plain serialized values of a view's components
+//                         "children": { "name": { ... } },            // the view's own children found by name
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
@@ -63,6 +64,7 @@ namespace UnityEngine
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
             ApplyValues(root, entry?["values"] as JObject);
+            AddNamedChildren(root, entry?["children"] as JObject, path, 0);
             return root;
         }
 
