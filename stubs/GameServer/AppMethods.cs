@@ -56,6 +56,7 @@ namespace GameServer
             AddTestMethods();
             AddGachaMethods();
             AddBattleMethods();
+            AddMultiplayerMethods();
             GuardianMethods.Register(state, table);
         }
 

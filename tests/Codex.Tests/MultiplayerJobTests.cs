@@ -48,7 +48,8 @@ namespace Codex.Tests
 	/// room, a password no room has; the right password joins (leaving the room the player was in),
 	/// RoomSearch lists only other players' rooms of the asked style without a key;
 	/// only the host unlocks or restyles a room, and the host's leaving closes it; the helpers a host's
-	/// room takes in (is_friend 0) are offered.
+	/// room takes in (is_friend 0) are offered, and fakeroom/quickstart starts the host's battle with up
+	/// to three of them at half the stamina.
 	/// </summary>
 	public class MultiplayerServerRulesTests
 	{
@@ -99,6 +100,18 @@ namespace Codex.Tests
 			var friends = state.Player["friend"].Select(f => (string)f["friend_uid"]).ToList();
 			Assert.All(helpers, h => Assert.Equal(friends.Contains((string)h["uid"]) ? 1 : 0, (int)h["is_friend"]));
 			Assert.Contains(helpers, h => (int)h["is_friend"] == 0 && h["counter"]["trp"] != null);
+		}
+
+		[Fact]
+		public void HelpersStartTheHostsBattleAtHalfTheStamina()
+		{
+			var app = new AppMethods(state);
+			int before = (int)state.Userdata()["ap"]["current"];
+			var init = app.Table["fakeroom/quickstart"](new RpcParams(new JArray(100101, "1000004", "1000005", "1000006")))["battleinit"];
+			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn", "Stonehorn", "Flamewing", "Galeclaw" },
+				init["guardian"].Select(g => (string)g["_params"]["name"]));
+			Assert.Equal(before - 5 / 2, (int)state.Userdata()["ap"]["current"]);
+			Assert.Throws<RpcError>(() => app.Table["fakeroom/quickstart"](new RpcParams(new JArray(100101, "1000004", "1000005", "1000006", "1000002"))));
 		}
 
 		[Fact]

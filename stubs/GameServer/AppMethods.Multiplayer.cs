@@ -1,0 +1,42 @@
+// Stand-in for the game server: the multiplayer job's app method. fakeroom/quickstart starts a host's
+// battle with helpers in place of other players (the room left on the battle server first), built as
+// map/stagestart builds a single battle, at the half stamina a multiplayer stage costs.
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public sealed partial class AppMethods
+    {
+        private void AddMultiplayerMethods()
+        {
+            table["fakeroom/quickstart"] = FakeroomQuickstart;
+        }
+
+        /// <summary>
+        /// params: [stage_id, helper uid, ...] (up to three). The battle of map/stagestart with the first
+        /// helper, each further helper's guardian after it; the stamina spent is half the stage's.
+        /// </summary>
+        private JObject FakeroomQuickstart(RpcParams p)
+        {
+            var helpers = Enumerable.Range(1, p.Count - 1).Select(p.Str).ToList();
+            if (helpers.Count > 3) throw RpcError.BadParams();
+            var others = state.List("others").Cast<JObject>().ToList();
+            var extra = helpers.Skip(1).Select(uid => others.FirstOrDefault(o => (string)o["uid"] == uid) ?? throw RpcError.BadParams()).ToList();
+            var stage = state.Row("Stagelist", p.Int(0)) ?? throw RpcError.BadParams();
+            var ap = state.Player["userdata"]["ap"];
+            int refund = (int)stage["use_stamina"] - (int)stage["use_stamina"] / 2;
+            ap["current"] = (int)ap["current"] + refund;
+            JObject reply;
+            try { reply = StageStart(new RpcParams(new JArray(p.Int(0), helpers.FirstOrDefault()))); }
+            catch (RpcError) { ap["current"] = (int)ap["current"] - refund; throw; }
+
+            var battleinit = (JObject)reply["battleinit"];
+            foreach (var o in extra)
+                ((JArray)battleinit["guardian"]).Add(BattleGuardian(state.Uid, (string)o["cache_userdata"]["name"], (JObject)o["cache_userdata"]["gd"]));
+            state.Player["battle"]["battleinit"] = battleinit.DeepClone();
+            reply["userdata"] = state.Userdata();
+            return reply;
+        }
+    }
+}
