@@ -53,8 +53,10 @@ namespace Codex
 					saledEvent.OnCompleted ();
 				})
 				.Select(response => response.Item1)
+				// Not tied to this dialog: showing the result closes it, and its end must not stop
+				// the result dialog's showing.
 				.SelectMany (showItem => ScreenManager.Instance.ShowDialog (saleResultDialogRes, showItem, true))
-				.Subscribe ().AddTo (this);
+				.Subscribe ();
 			yield break;
 		}
 

@@ -6,6 +6,7 @@ namespace Codex
 		public const int NONE_SCREEN = 0;
 		public const int GUARDIAN_DISPLAY_SCREEN = 97;
 		public const int GUARDIAN_PARTY_SCREEN = 96;
+		public const int GUARDIAN_DECK_LIST_SCREEN = 112;
 		public const int GUARDIAN_SALE_SCREEN = 98;
 		public const int GUARDIAN_GEAR_SALE_SCREEN = 99;
 		public const int GUARDIAN_GEAR_INVENTORY_SCREEN = 85;

@@ -110,17 +110,8 @@ namespace GameServer
 
         private void AddGuardian(int guardianId, long now)
         {
-            var row = state.Row("Player_guardian", guardianId) ?? throw RpcError.Game("rc_param_error");
             var list = (JArray)(state.Player["guardian"] ??= new JArray());
-            list.Add(new JObject
-            {
-                ["uid"] = state.Uid, ["unique_id"] = state.NewId("gd"), ["guardian_id"] = guardianId,
-                ["name"] = row["name"], ["level"] = 1, ["exp"] = 0, ["reincarnation"] = 0,
-                ["luck"] = row["minluck"] ?? 0,
-                ["boost_hp"] = 0, ["boost_atk"] = 0, ["boost_def"] = 0, ["boost_int"] = 0, ["boost_mgr"] = 0, ["boost_luck"] = 0,
-                ["selection_flg"] = 0, ["lock_flg"] = 0, ["personal_id"] = 1, ["personal_cnt"] = 0,
-                ["gears"] = new JArray(), ["born_stamp"] = now, ["reborn_stamp"] = 0,
-            });
+            list.Add(GuardianMethods.NewGuardian(state, guardianId, now));
         }
 
         private void AddGear(int gearId, long now)

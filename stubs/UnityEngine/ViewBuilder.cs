@@ -19,7 +19,8 @@
 //                                                                             // children found by name, not through a field
 //                                                "values": { "field": 1 },    // plain serialized values of the child's components
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
-//                                                                             // component the child carries
+//                                                                             // component the child carries (an engine
+//                                                                             // component's fields only where named)
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -121,10 +122,13 @@ namespace UnityEngine
             var type = target.GetType();
             if (type.Assembly == typeof(Object).Assembly || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
             var overrides = entry?["fields"] as JObject;
-            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
             {
+                // An engine component's own fields (a ScrollRect's content) only where views.json names them.
+                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(FieldFlags))
                 {
+                    if (engine && (overrides == null || !overrides.ContainsKey(f.Name))) continue;
                     if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;

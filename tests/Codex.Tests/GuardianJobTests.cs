@@ -1,11 +1,14 @@
 using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Codex.Tests
 {
 	/// <summary>
-	/// The guardians job: from home through the menu's guardian button and the list to a guardian's
-	/// detail, which shows its name and level; locking it there reaches the server and the data pool.
+	/// The guardians job: from home through the menu's guardian button to the list, a guardian's
+	/// detail and the guardian menu's other screens (party, sale, …); each change reaches the server
+	/// and shows in the data pool and on the screens after it.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class GuardianJobTests : JobScene
@@ -30,6 +33,43 @@ namespace Codex.Tests
 			Assert.Contains("GuardianDetailScreen(Clone)/name: Flamewing", detail);
 			Assert.Contains("resStatusView(Clone)/levelText: 5/30", detail);
 			Assert.Equal(1, DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0001").lock_flg);
+		}
+
+		[Fact]
+		public void PlayerPutsAGuardianInThePartyThenSellsTwoOthers()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap guardianButton",
+				"wait 2",
+				"tap partyButton",
+				"wait 2",
+				"tap deckSet/Column4/button",
+				"wait 2",
+				"tap Galeclaw/selfButton",
+				"wait 2",
+				"screen",
+				"back",
+				"wait 2",
+				"tap sellButton",
+				"wait 2",
+				"tap Aquafin/selfButton",
+				"tap Ember/selfButton",
+				"tap decideButton",
+				"wait 2",
+				"tap decisionButton",
+				"wait 3",
+				"screen");
+
+			Assert.Contains("deckSet/Column4/nameText: Galeclaw", screens[0]);
+			Assert.Equal("gd0004", UserData.formation[3]);
+			// Aquafin (in the party) is kept out; Ember (a Flamewing, rarity 3) pays 2 + 1 stones.
+			string sale = screens[1];
+			Assert.Contains("dialogs: GuardianSaleResultDialog", sale);
+			Assert.Contains("rewardText: Fire Stone", sale);
+			Assert.Contains("GuardianNum: 4", sale);
+			Assert.DoesNotContain(DATAPOOL.ROOT.guardian, g => g.unique_id == "gd0005");
+			Assert.Equal(5, DATAPOOL.ROOT.item_stone.Single(s => s.id == 1).num);
 		}
 	}
 }

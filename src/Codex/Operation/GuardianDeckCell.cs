@@ -32,11 +32,11 @@ namespace Codex.Operation
 		public IObservable<GuardianDeckListScreen> onClickDeckList()
 		{
 			return button.OnClickAsObservable()
-				.SelectMany(_ => ScreenManager.Instance.PushScreen(ScreenKey.GUARDIAN_PARTY_SCREEN))
+				.SelectMany(_ => ScreenManager.Instance.PushScreen(ScreenKey.GUARDIAN_DECK_LIST_SCREEN))
 				.Select(go =>
 				{
 					var list = go.GetComponent<GuardianDeckListScreen>();
-					list.columnIndex = cellIndex % 4;
+					list.columnIndex = cellIndex % 4 + 1;
 					list.SetInfo(guardian);
 					return list;
 				});
