@@ -148,10 +148,6 @@ namespace Codex
             else
                 ShowGuardian(controller, guardian);
 
-            // The lights are attached after ShowGuardian may already have started; on single draws
-            // the model can appear for a moment before they load.
-            yield return Observable.StartAsCoroutine(SetGuardianLight(lightName1));
-            yield return Observable.StartAsCoroutine(SetGuardianLight(lightName2));
             OnEffectComplited(() => {
 
                 // After a single draw, the owned-guardian detail screen is queued for the unique
@@ -165,6 +161,11 @@ namespace Codex
                 }
                 Close();
                      });
+            // The end of the effect is watched before the lights load: a motion shorter than their
+            // load would otherwise end unseen. The lights are attached after ShowGuardian may already
+            // have started; on single draws the model can appear for a moment before they load.
+            yield return Observable.StartAsCoroutine(SetGuardianLight(lightName1));
+            yield return Observable.StartAsCoroutine(SetGuardianLight(lightName2));
         }
 
         void OnEffectComplited(Action closeAction)

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -63,6 +65,18 @@ namespace UnityEngine
             }
         }
 
+        // As the engine does, an exception in a component's constructor is logged and the component
+        // is kept as far as its constructor got.
+        static Component Construct(Type type)
+        {
+            var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (ctor == null) return (Component)Activator.CreateInstance(type, true);
+            var c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+            try { ctor.Invoke(c, null); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            return c;
+        }
+
         internal static Component AddComponent(GameObject go, Type type)
         {
             if (go.destroyed) throw new UnityException("The object of type 'GameObject' has been destroyed");
@@ -77,7 +91,7 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && go.GetComponent(t) == null) go.AddComponent(t);
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = Construct(type);
             c.go = go;
             go.components.Add(c);
             if (c is MonoBehaviour mb)
@@ -91,7 +105,7 @@ namespace UnityEngine
         // Attaches a component without requirements or lifecycle messages (used when copying a hierarchy).
         internal static Component AttachCopy(GameObject go, Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = Construct(type);
             c.go = go;
             go.components.Add(c);
             if (c is MonoBehaviour mb) Track(mb);

@@ -71,5 +71,38 @@ namespace Codex.Tests
 			Assert.DoesNotContain(DATAPOOL.ROOT.guardian, g => g.unique_id == "gd0005");
 			Assert.Equal(5, DATAPOOL.ROOT.item_stone.Single(s => s.id == 1).num);
 		}
+	
+
+		[Fact]
+		public void PlayerEvolvesAGuardianAndRenamesIt()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap guardianButton",
+				"wait 2",
+				"tap evolButton",
+				"wait 2",
+				"tap Galeclaw/selfButton",
+				"wait 3",
+				"screen",
+				"tap EvolveButton",
+				"wait 6",
+				"screen",
+				"tap renameButton",
+				"wait 2",
+				"type inputField Gale",
+				"tap decideButton",
+				"wait 2",
+				"screen");
+
+			Assert.Contains("Cells/orb1/NeedNum: 2/", screens[0]);
+			// The two Galeclaw orbs are used up; the detail that follows shows the evolved form.
+			Assert.StartsWith("GuardianDetailScreen", screens[1]);
+			Assert.Contains("GuardianDetailScreen(Clone)/name: Galeclaw II", screens[1]);
+			Assert.Equal(0, DATAPOOL.ROOT.item_guardian.Single(o => o.id == 4).num);
+			Assert.Contains("messageText: The guardian's name is now Gale.", screens[2]);
+			Assert.Contains("GuardianDetailScreen(Clone)/name: Gale\n", screens[2]);
+			Assert.Equal("Gale", DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0004").name);
+		}
 	}
 }
