@@ -124,6 +124,7 @@ namespace GameServer
         /// params: [unique_id, stone id, count]. An experience stone (effect_type 7) adds
         /// effect_point × count experience up to the level cap's; the others raise their boost by as
         /// much, which may not pass the species' *_mgs limit times the magic-stone skill's rating.
+        /// Only a boost is answered in guardian_change.
         /// </summary>
         static JObject UseStone(GameState state, RpcParams p)
         {
@@ -149,11 +150,11 @@ namespace GameServer
                 guardian["exp"] = exp;
                 guardian["level"] = Level(state, exp, (int)species["growth"], levelCap);
             }
-            return new JObject
-            {
-                ["item_stone_change"] = new JArray(AddCount(state, "item_stone", stoneId, -num)),
-                ["guardian_change"] = new JArray(guardian.DeepClone()),
-            };
+            var result = new JObject { ["item_stone_change"] = new JArray(AddCount(state, "item_stone", stoneId, -num)) };
+            // The client adds an experience stone's experience to its copy itself (the item
+            // screen's level-up effect), so only a boost comes back as a change.
+            if (StoneBoost.ContainsKey(type)) result["guardian_change"] = new JArray(guardian.DeepClone());
+            return result;
         }
 
         /// <summary>

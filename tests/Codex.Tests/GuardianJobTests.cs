@@ -104,5 +104,34 @@ namespace Codex.Tests
 			Assert.Contains("GuardianDetailScreen(Clone)/name: Gale\n", screens[2]);
 			Assert.Equal("Gale", DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0004").name);
 		}
+	
+
+		[Fact]
+		public void PlayerFeedsGrowthStonesToAGuardian()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap guardianButton",
+				"wait 2",
+				"tap itemButton",
+				"wait 2",
+				"tap Galeclaw/selfButton",
+				"wait 3",
+				"tap selfButton",
+				"wait 2",
+				"tap rightButton",
+				"tap rightButton",
+				"screen",
+				"tap decideButton",
+				"wait 5",
+				"screen");
+
+			Assert.Contains("UseNumSelectDialog(Clone)/texItemName: Growth Stone", screens[0]);
+			Assert.Contains("UseNumSelectDialog(Clone)/selectNum: 2", screens[0]);
+			// 20 + 2 × 100 exp: level 2 becomes 5 (200 exp); three growth stones are left.
+			Assert.Contains("guardianParam/currentLevel: 5", screens[1]);
+			Assert.Equal(3, DATAPOOL.ROOT.item_stone.Single(s => s.id == 2).num);
+			Assert.Equal(220, DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0004").exp);
+		}
 	}
 }

@@ -61,9 +61,11 @@ namespace Codex.Tests
 			// Fire stones (HP +1 each) stop at maxhp_mgs (100) times the learned rating (100%).
 			Refused("guardian/usestone", "gd0001", 1, 101);
 			// 3 growth stones: 200 + 300 exp reaches level 7 (420 exp), not 8 (560).
-			var gd = Call("guardian/usestone", "gd0001", 2, 3)["guardian_change"][0];
+			Assert.Null(Call("guardian/usestone", "gd0001", 2, 3)["guardian_change"]);
+			var gd = Call("guardian/usestone", "gd0001", 1, 1)["guardian_change"][0];
 			Assert.Equal(7, (int)gd["level"]);
-			Assert.Equal(1, (int)Call("guardian/usestone", "gd0001", 1, 2)["item_stone_change"][0]["num"]);
+			Assert.Equal(1, (int)gd["boost_hp"]);
+			Assert.Equal(0, (int)Call("guardian/usestone", "gd0001", 1, 2)["item_stone_change"][0]["num"]);
 			// Wise needs one reincarnation.
 			Refused("guardian/personal", "gd0001", 3);
 			Assert.Equal(2, (int)Call("guardian/personal", "gd0001", 2)["guardian_change"][0]["personal_id"]);
