@@ -133,5 +133,32 @@ namespace Codex.Tests
 			Assert.Equal(3, DATAPOOL.ROOT.item_stone.Single(s => s.id == 2).num);
 			Assert.Equal(220, DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0004").exp);
 		}
+	
+
+		[Fact]
+		public void PlayerMaterializesAGuardianFromOrbs()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap guardianButton",
+				"wait 2",
+				"tap materializeButton",
+				"wait 3",
+				"screen",
+				"tap Flamewing Orb/selfButton",
+				"wait 3",
+				"screen",
+				"tap okButton",
+				"wait 6",
+				"screen");
+
+			Assert.Contains("Flamewing Orb/stackText: 10", screens[0]);
+			Assert.Contains("systemText: Orbs: 10 / 10", screens[1]);
+			// Ten orbs become a new Flamewing, whose detail follows its reveal.
+			Assert.StartsWith("GuardianDetailScreen", screens[2]);
+			Assert.Contains("GuardianDetailScreen(Clone)/name: Flamewing", screens[2]);
+			Assert.Equal(0, DATAPOOL.ROOT.item_guardian.Single(o => o.id == 1).num);
+			Assert.Equal(3, DATAPOOL.ROOT.guardian.Count(g => g.guardian_id == 1));
+		}
 	}
 }

@@ -7,13 +7,16 @@ using Codex.Gacha;
 namespace Codex
 {
 	/// <summary>
-	/// The evolve execution (screen 42), opened by the evolve screen with the guardian to evolve:
-	/// the server evolves it (guardian/upgrade), then its new form is revealed as a single get
-	/// (GuardianNewGetController, as the gacha result hosts it), which opens the evolved
-	/// guardian's detail.
+	/// A new guardian revealed full-screen as a single get (GuardianNewGetController, as the gacha
+	/// result hosts it), which then opens the guardian's detail: screen 42, opened by the evolve
+	/// screen with the guardian to evolve (the server evolves it first, guardian/upgrade), and
+	/// screen 107, opened after a materialization with the guardian it made.
 	/// </summary>
-	public class GuardianEvolveExecutionScreen : ScreenBase
+	public class GuardianNewGetScreen : ScreenBase
 	{
+		/// <summary>The evolve screen's execution (GuardianEvolScreen opens it).</summary>
+		private const int EvolveScreenKey = 42;
+
 		[SerializeField]
 		private GameObject guardianNewGetArea;
 
@@ -21,9 +24,11 @@ namespace Codex
 
 		protected override IEnumerator BeforeInitializeScreen(IObservable<Unit> initialRequestDataAsObservable)
 		{
-			var evolving = Argument as PlayerGuardianInfo;
-			PlayerGuardianInfo result = null;
-			yield return ObservableJRpc.GuardianUpgrade(evolving.uniqueId).StartAsCoroutine(g => result = g);
+			var result = Argument as PlayerGuardianInfo;
+			if (setting.screen_key == EvolveScreenKey)
+			{
+				yield return ObservableJRpc.GuardianUpgrade(result.uniqueId).StartAsCoroutine(g => result = g);
+			}
 			var got = new gacha_extract_items_t { item_type = 4, item_id = result.ID, num = 1, unique_id = result.uniqueId };
 			evolved = new GachaExtraData(got.item_id, got.item_type, got);
 		}
