@@ -180,8 +180,7 @@ namespace GameServer
         /// <summary>
         /// params: [base unique_id, material unique_id, personal_id]. The material (another guardian of
         /// the same origin, not in a party) is used up: the base's reincarnation count becomes
-        /// base + material + 1 (at most 6), it starts again from level 1 and keeps the personality
-        /// given. A base already at 6 is refused. The material's gear is taken off.
+        /// base + material + 1 (at most 6) and it keeps the personality given. A base already at 6 is refused. The material's gear is taken off.
         /// </summary>
         static JObject Reincarnation(GameState state, RpcParams p)
         {
@@ -194,8 +193,6 @@ namespace GameServer
                 || state.Row("Personalitybonus", personalId) == null)
                 throw RpcError.BadParams();
             baseGd["reincarnation"] = Math.Min(MaxReincarnation, (int)baseGd["reincarnation"] + (int)material["reincarnation"] + 1);
-            baseGd["level"] = 1;
-            baseGd["exp"] = 0;
             baseGd["personal_id"] = personalId;
             baseGd["reborn_stamp"] = state.Now;
             ((JArray)state.Player["guardian"]).Remove(material);

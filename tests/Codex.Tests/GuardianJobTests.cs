@@ -160,5 +160,48 @@ namespace Codex.Tests
 			Assert.Equal(0, DATAPOOL.ROOT.item_guardian.Single(o => o.id == 1).num);
 			Assert.Equal(3, DATAPOOL.ROOT.guardian.Count(g => g.guardian_id == 1));
 		}
+	
+
+		[Fact]
+		public void PlayerChangesAPersonalityAndRebornsAGuardian()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap guardianButton",
+				"wait 2",
+				"tap listButton",
+				"wait 2",
+				"tap Galeclaw/selfButton",
+				"wait 3",
+				"tap typeTab",
+				"wait 1",
+				"tap SelectButton",
+				"wait 2",
+				"tap decideButton",
+				"wait 2",
+				"screen",
+				"tap guardianButton",
+				"wait 2",
+				"tap rebornButton",
+				"wait 2",
+				"tap Flamewing/selfButton",
+				"wait 3",
+				"tap selfButton",
+				"tap ApplyButton",
+				"wait 2",
+				"screen",
+				"tap DecideButton",
+				"wait 4",
+				"screen");
+
+			// Calm (the first other personality) replaces Brave; Wise waits for one rebirth.
+			Assert.Contains("resTypeView(Clone)/DetailText: Defence up", screens[0]);
+			Assert.Equal(2, DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0004").personal_id);
+			// Ember, of Flamewing's origin and in no party, is the material offered.
+			Assert.Contains("dialogs: PersonalCheckDialog", screens[1]);
+			Assert.Contains("resReborncell(Clone)/Name: Ember", screens[1]);
+			Assert.Contains("guardianParam/reinCount: 1", screens[2]);
+			Assert.DoesNotContain(DATAPOOL.ROOT.guardian, g => g.unique_id == "gd0005");
+		}
 	}
 }
