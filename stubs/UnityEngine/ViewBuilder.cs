@@ -7,7 +7,7 @@
 // after the field. A GameObject field whose name ends in "Prefab" gets a separate asset object (like a
 // prefab reference) instead of a child. views.json in the Resources folder
 // overrides the rule per view or component type name:
-//   { "ViewOrTypeName": { "components": ["ExtraType", ...],
+//   { "ViewOrTypeName": { "components": ["ExtraType", ...], "children": { ... },
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
@@ -55,6 +55,7 @@ namespace UnityEngine
             var path = new HashSet<Type>();
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
+            AddNamedChildren(root, entry?["children"] as JObject, path, 0);
             return root;
         }
 

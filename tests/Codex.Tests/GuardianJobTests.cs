@@ -203,5 +203,46 @@ namespace Codex.Tests
 			Assert.Contains("guardianParam/reinCount: 1", screens[2]);
 			Assert.DoesNotContain(DATAPOOL.ROOT.guardian, g => g.unique_id == "gd0005");
 		}
+	
+
+		[Fact]
+		public void PlayerSortsTheListByLevelAndHidesFireGuardians()
+		{
+			// The chosen order and filter are kept for the session (TemporarilySaved): put back after.
+			int sortKey = TemporarilySaved.SortKey;
+			int[] visibleId = TemporarilySaved.VisibleId;
+			string[] screens;
+			try
+			{
+				screens = PlayFromHome(
+					"tap closeButton",
+					"tap guardianButton",
+					"wait 2",
+					"tap listButton",
+					"wait 2",
+					"tap SortButton",
+					"wait 2",
+					"tap LevelCell",
+					"wait 2",
+					"screen",
+					"tap FilterButton",
+					"wait 2",
+					"set FireToggle off",
+					"tap changeButton",
+					"wait 2",
+					"screen");
+			}
+			finally
+			{
+				TemporarilySaved.SortKey = sortKey;
+				TemporarilySaved.VisibleId = visibleId;
+			}
+
+			string[] Names(string screen) =>
+				screen.Split('\n').Where(l => l.Contains("/Level: ")).Select(l => l.Split('/')[^2]).ToArray();
+			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn", "Galeclaw", "Ember" }, Names(screens[0]));
+			// Every element but fire stays shown (with the favourites): Flamewing and Ember go.
+			Assert.Equal(new[] { "Aquafin", "Stonehorn", "Galeclaw" }, Names(screens[1]));
+		}
 	}
 }
