@@ -244,5 +244,34 @@ namespace Codex.Tests
 			// Every element but fire stays shown (with the favourites): Flamewing and Ember go.
 			Assert.Equal(new[] { "Aquafin", "Stonehorn", "Galeclaw" }, Names(screens[1]));
 		}
+	
+
+		[Fact]
+		public void PlayerGoesThroughTheDetailsTabsAndMarksAFavourite()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap guardianButton",
+				"wait 2",
+				"tap listButton",
+				"wait 2",
+				"tap Galeclaw/selfButton",
+				"wait 3",
+				"tap abilityTab",
+				"wait 1",
+				"screen",
+				"tap gearTab",
+				"wait 1",
+				"screen",
+				"tap selectIcon",
+				"wait 2");
+
+			// Galeclaw learns Gale Slash at level 5; it wears no gear.
+			Assert.Contains("resAbilityCell(Clone)/nameText: Gale Slash", screens[0]);
+			Assert.Contains("resAbilityCell(Clone)/learnLevelText: Lv5", screens[0]);
+			Assert.Contains("resGearView(Clone)/Container/Head/NameText", screens[1]);
+			Assert.DoesNotContain("resAbilityCell", screens[1]);
+			Assert.Equal(1, DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0004").selection_flg);
+		}
 	}
 }
