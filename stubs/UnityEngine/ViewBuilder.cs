@@ -7,7 +7,7 @@
 // after the field. A GameObject field whose name ends in "Prefab" gets a separate asset object (like a
 // prefab reference) instead of a child. views.json in the Resources folder
 // overrides the rule per view or component type name:
-//   { "ViewOrTypeName": { "components": ["ExtraType", ...], "children": { ... },
+//   { "ViewOrTypeName": { "components": ["ExtraType", ...], "children": { ... }, "clips": [ ... ] (ApplyClips),
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
@@ -53,10 +53,30 @@ namespace UnityEngine
             var entry = Entry(name);
             var mainType = FindComponentType(name);
             var path = new HashSet<Type>();
+            // Engine components the view lists are there before its fields are filled (a field may
+            // name one as its ancestor's).
+            foreach (var t in (entry?["components"] as JArray ?? new JArray()).Select(n => FindComponentType((string)n)))
+                if (t != null && t.Assembly == typeof(Object).Assembly && root.GetComponent(t) == null) root.AddComponent(t);
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
             AddNamedChildren(root, entry?["children"] as JObject, path, 0);
+            ApplyClips(root, entry?["clips"]);
             return root;
+        }
+
+        // The clips of the object's animator controller, as the prefab's controller holds them:
+        // [{ "name": "play", "length": 1.5, "events": { "FunctionName": timeInSeconds } }].
+        static void ApplyClips(GameObject go, JToken clips)
+        {
+            var animator = go.GetComponent<Animator>();
+            if (!(clips is JArray list) || animator == null) return;
+            animator.runtimeAnimatorController = new RuntimeAnimatorController(go.name, list.Select(c =>
+            {
+                var clip = new AnimationClip { name = (string)c["name"], length = (float)c["length"] };
+                foreach (var e in (c["events"] as JObject) ?? new JObject())
+                    clip.AddEvent(new AnimationEvent { functionName = e.Key, time = (float)e.Value });
+                return clip;
+            }).ToArray());
         }
 
         // Fills the serialized engine-object fields of an existing component by the same rule.

@@ -191,7 +191,7 @@ namespace Codex.Tests
 				"wait 2",
 				"screen",
 				"tap DecideButton",
-				"wait 4",
+				"wait 6",
 				"screen");
 
 			// Calm (the first other personality) replaces Brave; Wise waits for one rebirth.
@@ -200,7 +200,10 @@ namespace Codex.Tests
 			// Ember, of Flamewing's origin and in no party, is the material offered.
 			Assert.Contains("dialogs: PersonalCheckDialog", screens[1]);
 			Assert.Contains("resReborncell(Clone)/Name: Ember", screens[1]);
+			// After the gear-inheritance effect, the personality its one rebirth unlocks is shown.
 			Assert.Contains("guardianParam/reinCount: 1", screens[2]);
+			Assert.Contains("dialogs: PersonalSelectDialog", screens[2]);
+			Assert.Contains("resSelectDialog(Clone)/TypeName: Wise", screens[2]);
 			Assert.DoesNotContain(DATAPOOL.ROOT.guardian, g => g.unique_id == "gd0005");
 		}
 	

@@ -1,8 +1,11 @@
 // Stand-in for the engine's UnityEngine.Animator. There is no state machine: the current state
 // is the one last played (at first the controller's first clip), it runs on the loop's clock at
 // `speed`, and its normalized time is the time played over its clip's length (a state with no
-// clip of its name has length 0 and counts as finished). Parameters are kept as set.
+// clip of its name has length 0 and counts as finished). Parameters are kept as set. A clip's
+// events are sent to the animator's object as its played time passes them, while it is active and
+// enabled (checked each frame).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -91,6 +94,34 @@ namespace UnityEngine
                 controller = value;
                 stateName = null;
                 played = 0f;
+                eventsDoneAt = -1f;
+                if (value != null && value.animationClips.Any(c => c.events.Length > 0)) WatchEvents();
+            }
+        }
+
+        private float eventsDoneAt = -1f;
+        private static bool watching;
+
+        // Once a controller with clip events exists, every live animator (copies included) is
+        // looked at each frame.
+        private static void WatchEvents()
+        {
+            if (!watching) EngineLoop.FrameStarted += FireEvents;
+            watching = true;
+        }
+
+        private static void FireEvents()
+        {
+            foreach (var animator in FindObjectsOfType<Animator>())
+            {
+                if (!animator.isActiveAndEnabled || animator.controller == null) continue;
+                animator.Advance();
+                var clip = animator.CurrentClip;
+                if (clip == null) continue;
+                foreach (var e in clip.events)
+                    if (e.time > animator.eventsDoneAt && e.time <= animator.played)
+                        animator.gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
+                animator.eventsDoneAt = animator.played;
             }
         }
 
@@ -105,6 +136,7 @@ namespace UnityEngine
             this.stateName = stateName;
             var length = CurrentClip == null ? 0f : CurrentClip.length;
             played = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * length;
+            eventsDoneAt = played - 1e-4f;
         }
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
