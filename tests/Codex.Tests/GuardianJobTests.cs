@@ -276,5 +276,26 @@ namespace Codex.Tests
 			Assert.DoesNotContain("resAbilityCell", screens[1]);
 			Assert.Equal(1, DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0004").selection_flg);
 		}
+	
+
+		[Fact]
+		public void TheFirstPartysLeaderCannotLeaveItsSlotEmpty()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton",
+				"tap guardianButton",
+				"wait 2",
+				"tap partyButton",
+				"wait 2",
+				"tap deckSet/Column4/button",
+				"wait 2",
+				"tap Flamewing/selfButton",
+				"wait 2",
+				"screen");
+
+			Assert.Contains("messageText: The leader cannot leave its slot in the first party empty.", screens[0]);
+			Assert.Equal("gd0001", UserData.formation[0]);
+			Assert.Equal("", UserData.formation[3]);
+		}
 	}
 }
