@@ -33,7 +33,7 @@ namespace Codex.Tests
 				Assert.Contains("TimeScale = 0.5 (0.25..4)", screens[0]);
 				Assert.Equal(0.5f, PlayerPrefsData.BattleTimeScale);
 				Assert.Contains("AdventureScreen(Clone)/MessageText: A scene for the debug menu.", screens[1]);
-				Assert.Equal(3 + Server.Table("Player_guardian").Count, Server.List("guardian").Count);
+				Assert.Equal(5 + Server.Table("Player_guardian").Count, Server.List("guardian").Count);
 				Assert.StartsWith("Battle2DController", screens[2]);
 				Assert.Equal(100101, DATAPOOL.ROOT.battleinit.stage_id);
 				Assert.Equal(100101, (int)Server.Player["battle"]["stage_id"]);
@@ -71,7 +71,7 @@ namespace Codex.Tests
 			Assert.NotNull(Call("session/login", "debug_autosession")["userdata"]);
 
 			var made = (JArray)methods["test/mkdummy"](new RpcParams(new JArray()))["guardian"];
-			Assert.Equal(new[] { 1, 2, 3, 4 }, made.Skip(3).Select(g => (int)g["guardian_id"]));
+			Assert.Equal(new[] { 1, 2, 3, 4, 5 }, made.Skip(5).Select(g => (int)g["guardian_id"]));
 		}
 	}
 }
