@@ -48,7 +48,7 @@ namespace Codex.Tests
 			Assert.StartsWith("GuardianDetailScreen", screens[2]);
 			Assert.Contains("GuardianDetailScreen(Clone)/name: " + name, screens[2]);
 			Assert.Contains("levelText: 1/", screens[2]);
-			Assert.Contains("GuardianNum: 4", screens[3]);
+			Assert.Contains("GuardianNum: 6", screens[3]);
 			Assert.Contains("GachaItemCell(Clone)/name: " + name, screens[4]);
 			Assert.Contains("GachaItemCell(Clone)/type: Ticket Summon", screens[4]);
 			Assert.Contains("rarityBoxText: レアリティ別排出率 / ★5：0% / ★4：20% / ★3：80%", screens[5]);
@@ -95,7 +95,7 @@ namespace Codex.Tests
 			Assert.Contains("YesButton", screens[3]);
 			Assert.StartsWith("ShopScreen", screens[4]);
 			Assert.Equal(10, DATAPOOL.ROOT.gacha_backlog.Length);
-			Assert.Equal(13, DATAPOOL.ROOT.guardian.Count);
+			Assert.Equal(15, DATAPOOL.ROOT.guardian.Count);
 			Assert.Equal(0, UserData.Coin());
 		}
 	}

@@ -38,18 +38,18 @@ namespace Codex.Tests
 			string index = screens[0], area = screens[1], page = screens[2], again = screens[3];
 			Assert.StartsWith("GuardianPictureBookIndexScreen", index);
 			Assert.Contains("GuardianBookRewardDialog(Clone)/rewardText: Fire Stone x2", index);
-			Assert.Contains("pictureBookCellRes(Clone)/currentText: 3", index);
-			Assert.Contains("pictureBookCellRes(Clone)/maxText: 4", index);
+			Assert.Contains("pictureBookCellRes(Clone)/currentText: 4", index);
+			Assert.Contains("pictureBookCellRes(Clone)/maxText: 5", index);
 			Assert.Equal(5, (int)Server.Player["item_stone"].Single(s => (int)s["id"] == 1)["num"]);
 
-			// Galeclaw, not yet met, is listed but only the met ones count.
+			// Galeclaw II, not yet met, is listed but only the met ones count.
 			Assert.StartsWith("GuardianPictureBookScreen", area);
-			Assert.Contains("pbGuardianCellRes(Clone)/guardianName: Galeclaw", area);
-			Assert.Contains("nowText: 3", area);
+			Assert.Contains("pbGuardianCellRes(Clone)/guardianName: Galeclaw II", area);
+			Assert.Contains("nowText: 4", area);
 			Assert.Contains("pbGuardianCellRes(Clone)/huntClearMark/NoticeText: 10体討伐", area);
 
 			Assert.StartsWith("GuardianPictureBookDetailScreen", page);
-			Assert.Contains("GuardianPictureBookDetailScreen(Clone)/guardianName: Stonehorn", page);
+			Assert.Contains("GuardianPictureBookDetailScreen(Clone)/guardianName: Galeclaw", page);
 
 			// Back on the index the reward is not handed out again.
 			Assert.StartsWith("GuardianPictureBookIndexScreen", again);
@@ -60,6 +60,7 @@ namespace Codex.Tests
 		[Fact]
 		public void PlayerLearnsASkillThatOpensTheItemButtonAndCannotLearnTheNextWithoutPoints()
 		{
+			Server.Player["playerskill"]["step"].Single(s => (int)s["sid"] == 3)["step"] = 0;
 			var screens = PlayFromHome(
 				"tap closeButton",
 				"tap guardianButton",
@@ -67,11 +68,11 @@ namespace Codex.Tests
 				"screen",
 				"tap skillPointButton",
 				"wait 3",
-				"tap stepView[0]/button",
+				"tap stepView[0]/button#3",
 				"tap okButton",
 				"wait 4",
 				"screen",
-				"tap stepView[1]/button",
+				"tap stepView[1]/button#3",
 				"wait 1",
 				"screen",
 				"tap guardianButton",
@@ -118,12 +119,15 @@ namespace Codex.Tests
 		[Fact]
 		public void ASkillStepNeedsTheStepBeforeItTheRankAndThePoints()
 		{
-			Assert.Throws<RpcError>(() => Call("player/skill_learning", 4));
-			state.Player["userdata"]["rank"] = 1;
-			Assert.Throws<RpcError>(() => Call("player/skill_learning", 3));
-			state.Player["userdata"]["rank"] = 2;
+			state.Player["playerskill"]["step"].Single(s => (int)s["sid"] == 3)["step"] = 0;
+			Assert.Throws<RpcError>(() => Call("player/skill_learning", 6));
 			Assert.Equal(0, (int)Call("player/skill_learning", 3)["userdata"]["skill_point"]);
-			Assert.Throws<RpcError>(() => Call("player/skill_learning", 4));
+			state.Player["userdata"]["rank"] = 1;
+			state.Player["userdata"]["skill_point"] = 1;
+			Assert.Throws<RpcError>(() => Call("player/skill_learning", 6));
+			state.Player["userdata"]["rank"] = 2;
+			state.Player["userdata"]["skill_point"] = 0;
+			Assert.Throws<RpcError>(() => Call("player/skill_learning", 6));
 		}
 	}
 }
