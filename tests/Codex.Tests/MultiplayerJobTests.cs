@@ -41,6 +41,29 @@ namespace Codex.Tests
 			Assert.StartsWith("MatchingRoomListScreen", left);
 			Assert.Contains("memberNowText: 1", left);
 		}
+
+		/// <summary>
+		/// A password join (40 → 24 → 72 → 43): a password no room has is refused with the server's
+		/// message and the player is sent back to the password screen as having left; the right one
+		/// joins the keyed room, its key shown.
+		/// </summary>
+		[Fact]
+		public void AWrongPasswordIsRefusedAndTheRightOneJoins()
+		{
+			string[] Digits(string d) => d.Select(c => "tap button" + c).ToArray();
+			var screens = PlayFromHome(new[] { "tap closeButton", "tap MultiButton", "wait 2", "tap passowrdButton", "wait 4", "tap sortieButton", "wait 2" }
+				.Concat(Digits("11111")).Concat(new[] { "tap okButton", "wait 4", "screen", "tap buttonCenter", "wait 3", "screen", "tap buttonCenter", "tap clearButton" })
+				.Concat(Digits("24680")).Concat(new[] { "tap okButton", "wait 4", "screen" }).ToArray());
+			string refused = screens[0], back = screens[1], joined = screens[2];
+
+			Assert.Contains("CommonDialog(Clone)/messageText: No room has that password.", refused);
+			Assert.StartsWith("MatchingPasswordScreen", back);
+			Assert.Contains("messageText: You have left the room.", back);
+			Assert.StartsWith("MatchingReceptionScreen", joined);
+			Assert.Contains("passwordText: 24680", joined);
+			Assert.Contains("Cell1/partyInfomations/playerNameText: Sage", joined);
+			Assert.Contains("Cell2/partyInfomations/playerNameText: Alice", joined);
+		}
 	}
 
 	/// <summary>
