@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using GameServer;
 using Newtonsoft.Json.Linq;
+using UniRx;
 using Xunit;
 
 namespace Codex.Tests
@@ -63,6 +65,33 @@ namespace Codex.Tests
 			Assert.Contains("passwordText: 24680", joined);
 			Assert.Contains("Cell1/partyInfomations/playerNameText: Sage", joined);
 			Assert.Contains("Cell2/partyInfomations/playerNameText: Alice", joined);
+		}
+
+		/// <summary>
+		/// Hosting, as a multiplayer stage opens it (StageSelectScreen.OpenStage: the recruit dialog,
+		/// 109, with the play style MultiReq; no open stage of the seed is one): no password, the
+		/// party (24, MatchingDeckScreen), the room (44) made on Photon and the server (RoomCreate,
+		/// RoomSetStyle) in the chosen style, the host's chat line.
+		/// </summary>
+		[Fact]
+		public void AHostOpensARoomInTheChosenStyle()
+		{
+			PlayFromHome("tap closeButton");
+			DATAPOOL.ROOT.matchSetting.stageId = 100101;
+			ScreenManager.Instance.PushScreen((int)CONSTPARAM.ENUM_screen.MATCHING, null, UnityEngine.ScreenManagement.LoadSceneMode.Additive)
+				.Subscribe(_ => DATAPOOL.ROOT.matchSetting.playStyle = Codex.Matching.PlayStyle.Style_MultiReq);
+			var output = new System.IO.StringWriter();
+			UnityEngine.EngineCommands.Output = output;
+			UnityEngine.EngineCommands.RunCommands(new System.IO.StringReader(string.Join("\n",
+				"wait 2", "screen", "tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
+				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen")));
+			var screens = output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+			Assert.Contains("MatchingRecruitSelectDialog", screens[0]);
+			Assert.StartsWith("MatchingReceptionScreen", screens[1]);
+			Assert.Contains("roomTargetText: Veterans", screens[1]);
+			Assert.Contains("roomPurposeText: Hunt items", screens[1]);
+			Assert.Contains("Cell1/partyInfomations/playerNameText: Alice", screens[1]);
+			Assert.Contains("Cell1/chatMessagePosition/chatWindowRes(Clone)/chatText: Let's go!", screens[2]);
 		}
 	}
 
