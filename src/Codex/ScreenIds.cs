@@ -26,7 +26,7 @@ namespace Codex
 
 	public static class ScreenID
 	{
-		public const int Map = 15;
+		public const int Map = 10;
 		public const int GUARDIAN_DETAIL = 25;
 		public const int GuardianDetail = 25;
 		public const int Quest = 90;

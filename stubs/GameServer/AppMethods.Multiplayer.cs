@@ -15,7 +15,9 @@ namespace GameServer
 
         /// <summary>
         /// params: [stage_id, helper uid, ...] (up to three). The battle of map/stagestart with the first
-        /// helper, each further helper's guardian after it; the stamina spent is half the stage's.
+        /// helper, each further helper's guardian after it; the four places are shared as a room's
+        /// (RoomInfo): the host keeps two of its deck with one or two helpers, one with three. The
+        /// stamina spent is half the stage's.
         /// </summary>
         private JObject FakeroomQuickstart(RpcParams p)
         {
@@ -32,6 +34,9 @@ namespace GameServer
             catch (RpcError) { ap["current"] = (int)ap["current"] - refund; throw; }
 
             var battleinit = (JObject)reply["battleinit"];
+            var party = (JArray)battleinit["guardian"];
+            int own = party.Count - (helpers.Count > 0 ? 1 : 0), keep = helpers.Count == 0 ? own : helpers.Count == 3 ? 1 : 2;
+            for (int i = own - 1; i >= keep; i--) party.RemoveAt(i);
             foreach (var o in extra)
                 ((JArray)battleinit["guardian"]).Add(BattleGuardian(state.Uid, (string)o["cache_userdata"]["name"], (JObject)o["cache_userdata"]["gd"]));
             state.Player["battle"]["battleinit"] = battleinit.DeepClone();

@@ -86,10 +86,10 @@ namespace GameServer
 
         private bool InRoom(JObject room) => Members(room).Any(m => (string)m["uid"] == state.Uid);
 
-        /// <summary>params: [roomid]. The host's leaving closes the room.</summary>
+        /// <summary>params: [roomid]. The host's leaving closes the room; a room already gone is left.</summary>
         private JObject RoomLeave(RpcParams p)
         {
-            var room = Find(p.Str(0));
+            if (p.Str(0) == null || !Rooms.TryGetValue(p.Str(0), out var room)) return new JObject();
             if ((string)room["owner"] == state.Uid) Rooms.Remove((string)room["room_id"]);
             else Members(room).Where(m => (string)m["uid"] == state.Uid).ToList().ForEach(m => m.Remove());
             return new JObject();

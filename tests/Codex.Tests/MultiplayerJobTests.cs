@@ -71,7 +71,9 @@ namespace Codex.Tests
 		/// Hosting, as a multiplayer stage opens it (StageSelectScreen.OpenStage: the recruit dialog,
 		/// 109, with the play style MultiReq; no open stage of the seed is one): no password, the
 		/// party (24, MatchingDeckScreen), the room (44) made on Photon and the server (RoomCreate,
-		/// RoomSetStyle) in the chosen style, the host's chat line.
+		/// RoomSetStyle) in the chosen style, the host's chat line; alone for 20 seconds, the room
+		/// takes in three helpers (helper/enumerate), and the start saves the party
+		/// (guardian/setformation4) and opens the battle (fakeroom/quickstart, screen 10).
 		/// </summary>
 		[Fact]
 		public void AHostOpensARoomInTheChosenStyle()
@@ -84,7 +86,7 @@ namespace Codex.Tests
 			UnityEngine.EngineCommands.Output = output;
 			UnityEngine.EngineCommands.RunCommands(new System.IO.StringReader(string.Join("\n",
 				"wait 2", "screen", "tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
-				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen")));
+				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen")));
 			var screens = output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
 			Assert.Contains("MatchingRecruitSelectDialog", screens[0]);
 			Assert.StartsWith("MatchingReceptionScreen", screens[1]);
@@ -92,6 +94,10 @@ namespace Codex.Tests
 			Assert.Contains("roomPurposeText: Hunt items", screens[1]);
 			Assert.Contains("Cell1/partyInfomations/playerNameText: Alice", screens[1]);
 			Assert.Contains("Cell1/chatMessagePosition/chatWindowRes(Clone)/chatText: Let's go!", screens[2]);
+			Assert.Contains("Cell2/partyInfomations/playerNameText: Nova", screens[3]);
+			Assert.Contains("Cell4/partyInfomations/playerNameText: Wren", screens[3]);
+			Assert.StartsWith("Battle2DController", screens[4]);
+			Assert.Equal(4, DATAPOOL.ROOT.battleinit.guardian.Length);
 		}
 	}
 
@@ -143,6 +149,7 @@ namespace Codex.Tests
 
 			Call("RoomLeave", "mine");
 			Assert.Throws<RpcError>(() => Call("RoomInfo", "mine"));
+			Assert.Empty(Call("RoomLeave", "mine"));
 		}
 
 		[Fact]
@@ -160,7 +167,7 @@ namespace Codex.Tests
 			var app = new AppMethods(state);
 			int before = (int)state.Userdata()["ap"]["current"];
 			var init = app.Table["fakeroom/quickstart"](new RpcParams(new JArray(100101, "1000004", "1000005", "1000006")))["battleinit"];
-			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn", "Stonehorn", "Flamewing", "Galeclaw" },
+			Assert.Equal(new[] { "Flamewing", "Stonehorn", "Flamewing", "Galeclaw" },
 				init["guardian"].Select(g => (string)g["_params"]["name"]));
 			Assert.Equal(before - 5 / 2, (int)state.Userdata()["ap"]["current"]);
 			Assert.Throws<RpcError>(() => app.Table["fakeroom/quickstart"](new RpcParams(new JArray(100101, "1000004", "1000005", "1000006", "1000002"))));
