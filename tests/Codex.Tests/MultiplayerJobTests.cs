@@ -68,26 +68,20 @@ namespace Codex.Tests
 		}
 
 		/// <summary>
-		/// Hosting, as a multiplayer stage opens it (StageSelectScreen.OpenStage: the recruit dialog,
-		/// 109, with the play style MultiReq; no open stage of the seed is one): no password, the
-		/// party (24, MatchingDeckScreen), the room (44) made on Photon and the server (RoomCreate,
-		/// RoomSetStyle) in the chosen style, the host's chat line; alone for 20 seconds, the room
-		/// takes in three helpers (helper/enumerate), and the start saves the party
-		/// (guardian/setformation4) and opens the battle (fakeroom/quickstart, screen 10).
+		/// Hosting from a stage of a multiplayer area (Twin Ruins: StageSelectScreen.OpenStage opens
+		/// the recruit dialog, 109): new conditions, no password, the party (24, MatchingDeckScreen),
+		/// the room (44) made on Photon and the server (RoomCreate, RoomSetStyle) in the chosen style,
+		/// the host's chat line; alone for 20 seconds, the room takes in three helpers
+		/// (helper/enumerate), and the start saves the party (guardian/setformation4) and opens the
+		/// battle (fakeroom/quickstart, screen 10).
 		/// </summary>
 		[Fact]
 		public void AHostOpensARoomInTheChosenStyle()
 		{
-			PlayFromHome("tap closeButton");
-			DATAPOOL.ROOT.matchSetting.stageId = 100101;
-			ScreenManager.Instance.PushScreen((int)CONSTPARAM.ENUM_screen.MATCHING, null, UnityEngine.ScreenManagement.LoadSceneMode.Additive)
-				.Subscribe(_ => DATAPOOL.ROOT.matchSetting.playStyle = Codex.Matching.PlayStyle.Style_MultiReq);
-			var output = new System.IO.StringWriter();
-			UnityEngine.EngineCommands.Output = output;
-			UnityEngine.EngineCommands.RunCommands(new System.IO.StringReader(string.Join("\n",
-				"wait 2", "screen", "tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
-				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen")));
-			var screens = output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1002Twin Ruins/button", "wait 5",
+				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "screen",
+				"tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
+				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen");
 			Assert.Contains("MatchingRecruitSelectDialog", screens[0]);
 			Assert.StartsWith("MatchingReceptionScreen", screens[1]);
 			Assert.Contains("roomTargetText: Veterans", screens[1]);
@@ -97,7 +91,9 @@ namespace Codex.Tests
 			Assert.Contains("Cell2/partyInfomations/playerNameText: Nova", screens[3]);
 			Assert.Contains("Cell4/partyInfomations/playerNameText: Wren", screens[3]);
 			Assert.StartsWith("Battle2DController", screens[4]);
+			Assert.Equal(100201, DATAPOOL.ROOT.battleinit.stage_id);
 			Assert.Equal(4, DATAPOOL.ROOT.battleinit.guardian.Length);
+			Assert.Equal((int)new GameState(ServerData()).Userdata()["ap"]["current"] - 6 / 2, (int)Server.Userdata()["ap"]["current"]);
 		}
 	}
 
