@@ -95,6 +95,19 @@ namespace Codex.Tests
 			Assert.Equal(4, DATAPOOL.ROOT.battleinit.guardian.Length);
 			Assert.Equal((int)new GameState(ServerData()).Userdata()["ap"]["current"] - 6 / 2, (int)Server.Userdata()["ap"]["current"]);
 		}
+
+		/// <summary>A host's room with a password shows its key; the release button opens it to all (RoomUnlock).</summary>
+		[Fact]
+		public void AHostReleasesTheRoomsPassword()
+		{
+			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1002Twin Ruins/button", "wait 5",
+				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "tap passowrdButton", "wait 4", "tap sortieButton", "wait 5", "screen",
+				"tap releaseButton", "wait 3", "screen");
+			Assert.Matches("passwordText: [0-9]{5}", screens[0]);
+			Assert.Contains("releaseButton", screens[0]);
+			Assert.DoesNotContain("passwordText", screens[1]);
+			Assert.DoesNotContain("releaseButton", screens[1]);
+		}
 	}
 
 	/// <summary>
