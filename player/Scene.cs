@@ -105,9 +105,11 @@ namespace Player
         // What the view rule cannot know because it belongs to the scene: the screen manager draws with
         // the scene's camera; the scripts that show and hide their parent (the background images as
         // the screen settings say, the connecting circle) sit in holders of their own, the circle's
-        // hidden until a request shows it; the background starts with a blank sprite.
+        // hidden until a request shows it; the background starts with a blank sprite. The screens sit
+        // under the screen manager, a UI object with a RectTransform (a screen may size itself from it).
         static void SetSceneReferences(GameObject screenManager, GameObject camera)
         {
+            screenManager.AddComponent<RectTransform>();
             var manager = screenManager.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == "ScreenManager");
             if (manager == null) return;
             manager.GetType().GetField("DefaultCamera")?.SetValue(manager, camera.GetComponent<Camera>());

@@ -70,7 +70,7 @@ namespace GameServer
             {
                 if (name == null) throw RpcError.BadParams();
                 if (state.TableNames.Contains(name))
-                    result[GameState.ReplyMember(name)] = state.Table(name).DeepClone();
+                    result[GameState.ReplyMember(name)] = name == "Timemanagement" ? TimemanagementTable() : state.Table(name).DeepClone();
             }
             return result;
         }
@@ -208,7 +208,7 @@ namespace GameServer
         private bool TimeActive(int tmId, long now)
         {
             if (tmId == 0) return true;
-            var tm = state.Row("Timemanagement", tmId);
+            var tm = TimemanagementNow(state.Row("Timemanagement", tmId));
             if (tm == null) return false;
             var begins = tm["tm_begin"].Select(t => (long)t).ToList();
             var ends = tm["tm_end"].Select(t => (long)t).ToList();

@@ -223,15 +223,17 @@ namespace UnityEngine
             }
         }
 
-        // Plain serialized values the prefab sets (a cell's slot number), on whichever component holds them.
+        // Plain serialized values the prefab sets (a cell's slot number, a toggle's m_IsOn), on whichever
+        // component holds them (an engine component: only its [SerializeField] fields).
         static void ApplyValues(GameObject go, JObject values)
         {
             if (values == null) return;
             foreach (var c in go.GetComponents<Component>())
-                for (var t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                for (var t = c.GetType(); t != null; t = t.BaseType)
                     foreach (var kv in values)
                     {
                         var f = t.GetField(kv.Key, FieldFlags);
+                        if (f != null && t.Assembly == typeof(Object).Assembly && !f.IsDefined(typeof(SerializeField), false)) continue;
                         if (f != null && !f.IsLiteral && !f.IsInitOnly) f.SetValue(c, kv.Value.ToObject(f.FieldType));
                     }
         }

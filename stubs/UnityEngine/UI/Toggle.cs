@@ -1,6 +1,6 @@
 // Stand-in for the engine's UnityEngine.UI.Toggle: a click flips isOn; a change of isOn tells
 // the toggle's group and invokes onValueChanged. The group a prefab sets (m_Group) is joined when
-// the toggle is enabled.
+// the toggle is enabled; a prefab's toggle may start on (m_IsOn).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -10,7 +10,7 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
 
-        private bool on;
+        [SerializeField] private bool m_IsOn;
         private ToggleGroup toggleGroup;
         [SerializeField] private ToggleGroup m_Group;
 
@@ -26,7 +26,7 @@ namespace UnityEngine.UI
                 if (toggleGroup != null)
                 {
                     toggleGroup.RegisterToggle(this);
-                    if (on) toggleGroup.NotifyToggleOn(this);
+                    if (m_IsOn) toggleGroup.NotifyToggleOn(this);
                 }
             }
         }
@@ -39,16 +39,16 @@ namespace UnityEngine.UI
 
         public bool isOn
         {
-            get { return on; }
+            get { return m_IsOn; }
             set { Set(value, true); }
         }
 
         internal void Set(bool value, bool sendCallback)
         {
-            if (on == value) return;
-            on = value;
-            if (on && toggleGroup != null && toggleGroup.isActiveAndEnabled) toggleGroup.NotifyToggleOn(this);
-            if (sendCallback) onValueChanged.Invoke(on);
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (m_IsOn && toggleGroup != null && toggleGroup.isActiveAndEnabled) toggleGroup.NotifyToggleOn(this);
+            if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -66,8 +66,8 @@ namespace UnityEngine.UI
         private void Flip()
         {
             if (!IsActive() || !IsInteractable()) return;
-            if (on && toggleGroup != null && toggleGroup.isActiveAndEnabled && !toggleGroup.allowSwitchOff) return;
-            isOn = !on;
+            if (m_IsOn && toggleGroup != null && toggleGroup.isActiveAndEnabled && !toggleGroup.allowSwitchOff) return;
+            isOn = !m_IsOn;
         }
     }
 }

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The events job: from home to the event list (only the event open now, with the event ranking),
+	/// its schedule (a reminder for the event that starts within the hour), its stage board and its
+	/// detail page.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class EventsJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerSeesTheOpenEventSetsAReminderAndReachesItsStageBoard()
+		{
+			// Moonlit Trial's one window starts in an hour, whatever the time of day.
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			Server.Table("Timemanagement")["3"] = new JObject { ["ID"] = 3, ["tm_begin"] = new JArray(now + 3600), ["tm_end"] = new JArray(now + 7200), ["week_cycle"] = 0 };
+
+			var screens = PlayFromHome(
+				"tap closeButton", "tap EventButton", "wait 3", "screen",
+				"tap scaduleButton", "wait 3", "screen", "tap checkButton",
+				"back", "wait 3", "tap SelfButton", "wait 3", "screen",
+				"back", "wait 3", "tap EventDetailButton", "wait 2", "screen");
+
+			string list = screens[0], schedule = screens[1], board = screens[2], detail = screens[3];
+			Assert.StartsWith("EventSelectScreen", list);
+			Assert.Contains("EventSelectItem(Clone)/EventName: Plains Festival", list);
+			Assert.DoesNotContain("Spring Festival", list);
+			Assert.DoesNotContain("Moonlit Trial", list);
+			Assert.Equal(1, DATAPOOL.ROOT.cacheEventRanking.info.current_rid);
+
+			Assert.StartsWith("EventscheduleScreen", schedule);
+			Assert.Contains("ToDay/ToDayContainer/EventTimeCell(Clone)/eventName: Plains Festival", schedule);
+			Assert.Contains("ToDay/ToDayContainer/EventTimeCell(Clone)/eventName: Moonlit Trial", schedule);
+			// The reminder is kept and, once the game ends, handed to the device.
+			Assert.Equal("Moonlit TrialStart!!", ApplicationManager.localNotificationList.Single(n => n.key == 200301).message);
+			Assert.Equal("Moonlit TrialStart!!", AndroidJavaObject.Notifications[200301]);
+
+			Assert.StartsWith("StageSelectScreen", board);
+			Assert.Contains("AreaName: Plains Festival", board);
+			Assert.Contains("MapName: Festival Grounds", board);
+			Assert.Contains("/Number: 1-2", board);
+			Assert.Contains("/Stamina: 8", board);
+
+			// EVENT_DETAIL_URL is never set, so the page named by ev_html cannot be fetched.
+			Assert.Contains("dialogs: EventDetailWebviewDialog, ConnectionErrorDialog", detail);
+		}
+	}
+
+	/// <summary>The server's event windows: a week-cycled window is handed out as this week's.</summary>
+	public class EventsServerTests
+	{
+		readonly GameState state = new GameState(ServerData());
+		readonly AppMethods app;
+
+		public EventsServerTests()
+		{
+			app = new AppMethods(state);
+		}
+
+		JObject Call(string method, params object[] args) => app.Table[method](new RpcParams(new JArray(args)));
+
+		[Fact]
+		public void WeekCycledWindowsMoveOnByWholeWeeksUntilTheyEndAfterNowOthersStay()
+		{
+			var tm = (JObject)Call("staticdata/enumerate", "Timemanagement")["Timemanagement"];
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			var seed = state.Table("Timemanagement");
+
+			var begins = tm["3"]["tm_begin"].Select(t => (long)t).ToList();
+			var ends = tm["3"]["tm_end"].Select(t => (long)t).ToList();
+			Assert.All(ends, end => Assert.InRange(end, now, now + 7 * 86400));
+			for (int i = 0; i < begins.Count; i++)
+			{
+				Assert.Equal(0, (begins[i] - (long)seed["3"]["tm_begin"][i]) % (7 * 86400));
+				Assert.Equal(7200, ends[i] - begins[i]);
+			}
+			Assert.Equal(seed["2"].ToString(), tm["2"].ToString());
+		}
+
+		static string ServerData([CallerFilePath] string self = "") =>
+			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
+	}
+}
