@@ -53,6 +53,21 @@ namespace Codex.Tests
 			// EVENT_DETAIL_URL is never set, so the page named by ev_html cannot be fetched.
 			Assert.Contains("dialogs: EventDetailWebviewDialog, ConnectionErrorDialog", detail);
 		}
+
+		[Fact]
+		public void AnEventWhoseEndTheServerTimeHasPassedOpensNoStageBoard()
+		{
+			PlayFromHome("tap closeButton", "tap EventButton", "wait 3");
+			// The server's last reply came after Plains Festival's end.
+			DATAPOOL.ROOT.userdata.ap.nowtime = 1893510000;
+			var output = new StringWriter();
+			EngineCommands.Output = output;
+			EngineCommands.RunCommands(new StringReader("tap SelfButton\nwait 2\nscreen"));
+
+			string screen = output.ToString().Split("screen: ")[1];
+			Assert.StartsWith("EventSelectScreen", screen);
+			Assert.Contains("This event has ended.", screen);
+		}
 	}
 
 	/// <summary>The server's event windows: a week-cycled window is handed out as this week's.</summary>
