@@ -54,6 +54,10 @@ namespace UnityEngine
             var entry = Entry(name);
             var mainType = FindComponentType(name);
             var path = new HashSet<Type>();
+            // The engine components the entry lists are there before the script's fields are built, as
+            // in a prefab (a tab's toggle joins the root's ToggleGroup).
+            foreach (var t in (entry?["components"] as JArray ?? new JArray()).Select(n => FindComponentType((string)n)))
+                if (t != null && t.Assembly == typeof(Object).Assembly && !t.IsAbstract && root.GetComponent(t) == null) root.AddComponent(t);
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
             ApplyValues(root, entry?["values"] as JObject);

@@ -26,11 +26,11 @@ namespace Codex.Tests
 
 			var screens = PlayFromHome(
 				"tap closeButton", "tap EventButton", "wait 3", "screen",
-				"tap scaduleButton", "wait 3", "screen", "tap checkButton",
+				"tap scaduleButton", "wait 3", "screen", "tap checkButton", "tap tomorrowTab", "screen",
 				"back", "wait 3", "tap SelfButton", "wait 3", "screen",
 				"back", "wait 3", "tap EventDetailButton", "wait 2", "screen");
 
-			string list = screens[0], schedule = screens[1], board = screens[2], detail = screens[3];
+			string list = screens[0], schedule = screens[1], tomorrow = screens[2], board = screens[3], detail = screens[4];
 			Assert.StartsWith("EventSelectScreen", list);
 			Assert.Contains("EventSelectItem(Clone)/EventName: Plains Festival", list);
 			Assert.DoesNotContain("Spring Festival", list);
@@ -40,6 +40,8 @@ namespace Codex.Tests
 			Assert.StartsWith("EventscheduleScreen", schedule);
 			Assert.Contains("ToDay/ToDayContainer/EventTimeCell(Clone)/eventName: Plains Festival", schedule);
 			Assert.Contains("ToDay/ToDayContainer/EventTimeCell(Clone)/eventName: Moonlit Trial", schedule);
+			Assert.Contains("Tomorrow/TomorrowContainer/EventTimeCell(Clone)/eventName: Plains Festival", tomorrow);
+			Assert.DoesNotContain("ToDayContainer", tomorrow);
 			// The reminder is kept and, once the game ends, handed to the device.
 			Assert.Equal("Moonlit TrialStart!!", ApplicationManager.localNotificationList.Single(n => n.key == 200301).message);
 			Assert.Equal("Moonlit TrialStart!!", AndroidJavaObject.Notifications[200301]);
