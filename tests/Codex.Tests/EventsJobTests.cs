@@ -57,6 +57,14 @@ namespace Codex.Tests
 		}
 
 		[Fact]
+		public void TheMenusMultiplayerButtonOnTheEventListOpensTheMultiplayerEntry()
+		{
+			var screens = PlayFromHome("tap closeButton", "tap EventButton", "wait 3", "tap multiButton", "wait 3", "screen");
+
+			Assert.StartsWith("MatchingSearchSettingSccreen", screens[0]);
+		}
+
+		[Fact]
 		public void AnEventWhoseEndTheServerTimeHasPassedOpensNoStageBoard()
 		{
 			PlayFromHome("tap closeButton", "tap EventButton", "wait 3");
