@@ -62,10 +62,10 @@ namespace UnityEngine
             var entry = Entry(name);
             var mainType = FindComponentType(name);
             var path = new HashSet<Type>();
-            // Engine components the view lists are there before its fields are filled (a field may
-            // name one as its ancestor's).
+            // The engine components the entry lists are there before the script's fields are built, as
+            // in a prefab (a tab's toggle joins the root's ToggleGroup).
             foreach (var t in (entry?["components"] as JArray ?? new JArray()).Select(n => FindComponentType((string)n)))
-                if (t != null && t.Assembly == typeof(Object).Assembly && root.GetComponent(t) == null) root.AddComponent(t);
+                if (t != null && t.Assembly == typeof(Object).Assembly && !t.IsAbstract && root.GetComponent(t) == null) root.AddComponent(t);
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
             ApplyValues(root, entry?["values"] as JObject);
@@ -287,15 +287,17 @@ namespace UnityEngine
             }
         }
 
-        // Plain serialized values the prefab sets (a cell's slot number), on whichever component holds them.
+        // Plain serialized values the prefab sets (a cell's slot number, a toggle's m_IsOn), on whichever
+        // component holds them (an engine component: only its [SerializeField] fields).
         static void ApplyValues(GameObject go, JObject values)
         {
             if (values == null) return;
             foreach (var c in go.GetComponents<Component>())
-                for (var t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                for (var t = c.GetType(); t != null; t = t.BaseType)
                     foreach (var kv in values)
                     {
                         var f = t.GetField(kv.Key, FieldFlags);
+                        if (f != null && t.Assembly == typeof(Object).Assembly && !f.IsDefined(typeof(SerializeField), false)) continue;
                         if (f != null && !f.IsLiteral && !f.IsInitOnly) f.SetValue(c, kv.Value.ToObject(f.FieldType));
                     }
         }
