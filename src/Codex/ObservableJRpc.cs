@@ -959,6 +959,7 @@ namespace Codex
         DATAPOOL.ROOT.questReceives.Change(dp.quest_receive_change);
         DATAPOOL.ROOT.questReceives.Remove(dp.quest_receive_delete);
         DATAPOOL.ROOT.reward = dp.reward;
+        DATAPOOL.ROOT.userdata_changes = dp.userdata_changes;
         if (dp.quest_clear == null)
           return;
         DATAPOOL.ROOT.questClearInfo = new QuestClearedInfo(dp.quest_clear);

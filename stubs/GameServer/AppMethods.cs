@@ -48,6 +48,7 @@ namespace GameServer
             AddPresentMethods();
             AddFriendMethods();
             AddRankingMethods();
+            AddStoryMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -383,14 +384,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// params: [scenario_id, quest_id]. The end of a story scene: a scene of an errand whose
-        /// clear needs no scene changes nothing, so the reply carries the player's data only.
+        /// params: [scenario_id, quest_id]. The end of a story scene (an unknown scene is
+        /// rc_param_error): a scene of an errand whose clear needs no scene changes nothing, so the
+        /// reply carries the player's data only; see AdvFinishProgress for the rest.
         /// </summary>
         private JObject QuestAdvFinish(RpcParams p)
         {
-            p.Int(0);
-            p.Int(1);
-            return new JObject { ["userdata"] = state.Userdata() };
+            int scenarioId = p.Int(0);
+            if (state.Table("adventuretalk_js")["M" + scenarioId] == null) throw RpcError.BadParams();
+            return AdvFinishProgress(scenarioId, p.Int(1));
         }
     }
 }

@@ -12,6 +12,7 @@
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
+//                                                "enabled": false,            // its behaviours start disabled
 //                                                "asset": true,               // a separate prefab, not a child
 //                                                "path": "A/B",               // placed at that path (parts found or made)
 //                                                "ancestor": true,            // the nearest ancestor's component of the field's type
@@ -53,6 +54,10 @@ namespace UnityEngine
             var entry = Entry(name);
             var mainType = FindComponentType(name);
             var path = new HashSet<Type>();
+            // The root's other components exist before the main one's fields are filled, so a field
+            // that names one of them ("ancestor") finds it, as a prefab's reference to its own root does.
+            foreach (var t in (entry?["components"] as JArray ?? new JArray()).Select(n => FindComponentType((string)n)))
+                if (t != null && !t.IsAbstract && t != mainType && root.GetComponent(t) == null) root.AddComponent(t);
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
             return root;
@@ -269,6 +274,7 @@ namespace UnityEngine
             AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
             ApplyValues(child, spec?["values"] as JObject);
             AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
+            if ((bool?)spec?["enabled"] == false) foreach (var b in child.GetComponents<Behaviour>()) b.enabled = false;
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;
