@@ -22,7 +22,7 @@ namespace Player
         {
             ("DefaultCamera", new[] { "Camera" }),
             ("EventSystem", new[] { "EventSystem" }),
-            ("ScreenManager", new[] { "ScreenManager" }),
+            ("ScreenManager", new[] { "RectTransform", "ScreenManager" }),
             ("SoundLoader", new[] { "SoundLoader" }),
             ("SePlayer", new[] { "SePlayer" }),
             ("BGMPlayer", new[] { "BGMPlayer" }),

@@ -95,7 +95,8 @@ namespace GameServer
 
         /// <summary>
         /// Is the map open by its open conditions (all must hold): 1 quest open_id cleared, 2 stage
-        /// open_id (or open_id2) of the map cleared, 3 rank at least open_id.
+        /// open_id (or open_id2) of the map cleared, 3 rank at least open_id, 4 errand open_id (or
+        /// open_id2) cleared in a received quest, or open_id among the cleared quests' errands.
         /// </summary>
         private bool MapOpen(JObject map)
         {
@@ -108,6 +109,8 @@ namespace GameServer
                     1 => ((JArray)state.Player["quest_clear"]["clear"]).Any(c => (int)c == id),
                     2 => PlayerMap((int)map["ID"])?["area"].SelectMany(a => a["stage"]).Any(s => ((int)s["id"] == id || (int)s["id"] == (int?)map["open_id2"]?[i]) && (int)s["clr_num"] > 0) == true,
                     3 => (int)state.Player["userdata"]["rank"] >= id,
+                    4 => QuestReceive().SelectMany(q => q["otukai"]).Any(o => (int)o["is_clear"] == 1 && ((int)o["id"] == id || (int)o["id"] == (int?)map["open_id2"]?[i]))
+                        || ((JArray)state.Player["quest_clear"]["otukai"]).Any(o => (int)o == id),
                     _ => true,
                 };
                 if (!open) return false;

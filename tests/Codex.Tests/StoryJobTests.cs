@@ -1,0 +1,120 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The story job: on the first map the player opens the map's treasure and the stage route's
+	/// treasure, gives up a side quest, plays the wanderer's scene and picks a choice (the quest is
+	/// accepted and its first errand cleared, which opens the second map), goes there from the world
+	/// map, where the quest's last scene completes it with its rewards and a rank-up.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class StoryJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerOpensTreasuresGivesUpAQuestAndFollowsAStoryToTheSecondMap()
+		{
+			var screens = PlayFromHome(
+				"tap closeButton", "tap StoryButton", "wait 5",
+				"tap Old Chest", "wait 8", "screen",
+				"tap 1001Green Plains/button", "wait 5",
+				"tap ButtonContainer/resTileLine2(Clone)/Tiles[3]/SelfEventButton", "wait 6", "back", "wait 5",
+				"tap QuestListButton", "wait 4",
+				"tap sideQuestScrollView/questReceiveCell(Clone)/questDetailButton", "wait 3",
+				"tap destroyButton", "wait 3", "screen",
+				"tap buttonOk", "wait 3", "screen",
+				"tap ScreenManager/CommonDialog(Clone)/buttonCenter", "wait 2", "tap backButton", "wait 3",
+				"tap 2quest_order1_main/button", "wait 3", "tap TapEvent", "wait 3", "screen",
+				"tap _select1", "wait 2", "tap TapEvent", "wait 10", "screen",
+				"tap _selfButton", "wait 8", "screen",
+				"tap TapEvent", "wait 8", "screen");
+
+			string chest = screens[0], destroy = screens[1], givenUp = screens[2], choice = screens[3],
+				world = screens[4], coast = screens[5], complete = screens[6];
+			Assert.Contains("header/status/CurrentStamina: 18", chest);
+			var map = DATAPOOL.ROOT.map.Single(m => m.map_id == 101);
+			Assert.Equal(1, map.treasure.Single(t => t.id == 1).try_num);
+			Assert.Contains(10, map.area.Single(a => a.id == 1001).tid_clear);
+
+			Assert.Contains("QuestDestroyDialog(Clone)/questTitle: Lost Satchel", destroy);
+			Assert.Contains("CommonDialog(Clone)/messageText: You gave up the quest.", givenUp);
+
+			Assert.Contains("_select1/JalrarenText: Walk along", choice);
+			Assert.Contains("_select2/JalrarenText: Not today", choice);
+			Assert.StartsWith("WorldMapView", world);
+			Assert.StartsWith("MapScreen", coast);
+			Assert.Contains("MapNameText: Misty Coast", coast);
+			Assert.Contains("MessageText: You came back. The fog is lifting.", coast);
+
+			Assert.Contains("Complete(Clone)/questNamed: The Crossroads", complete);
+			Assert.Contains("RankUpEffect(Clone)/currRankText", complete);
+			Assert.Equal("101,102", DATAPOOL.ROOT.userdata.view_map);
+			Assert.Empty(DATAPOOL.ROOT.questReceives.quests);
+			Assert.Contains(DATAPOOL.ROOT.questClearInfo.ClearQuestList(), q => q.ID == 2);
+		}
+	}
+
+	/// <summary>The server's story rules: quest progress by scenes, map opening, treasures and give-up.</summary>
+	public class StoryRulesTests
+	{
+		readonly GameState state = new GameState(Path.Combine(RepoRoot(), "stubs", "GameServer", "data"));
+		AppMethods App => new AppMethods(state);
+
+		JObject Call(string method, params object[] args) => App.Table[method](new RpcParams(new JArray(args)));
+
+		string Refusal(string method, params object[] args) =>
+			Assert.Throws<RpcError>(() => Call(method, args)).Message;
+
+		[Fact]
+		public void ScenesClearTheirErrandsAndTheLastCompletesTheQuestWithItsRewardAndRank()
+		{
+			Assert.Equal("rc_param_error", Refusal("quest/advfinish", 99, 2));
+			Assert.Equal("rc_param_error", Refusal("quest/advfinish", 2, 2));
+			Call("quest/order", 2);
+			Assert.Null(Call("quest/advfinish", 3, 2)["quest_receive_change"]);
+
+			var first = Call("quest/advfinish", 2, 2);
+			Assert.Equal(new[] { 1, 1 }, first["quest_receive_change"][0]["otukai"].Select(o => (int)o["is_open"]));
+			int exp = (int)state.Player["userdata"]["exp"], coin = (int)state.Player["userdata"]["coin_free"];
+
+			var last = Call("quest/advfinish", 3, 2);
+			Assert.Equal(new[] { 2 }, last["quest_receive_delete"].Select(q => (int)q));
+			Assert.Contains(2, last["quest_clear"]["clear"].Select(q => (int)q));
+			Assert.Equal(coin + 50, (int)last["userdata"]["coin_free"]);
+			Assert.Equal(exp + 150, (int)last["userdata_changes"][1]["exp"]);
+			Assert.True((int)last["userdata_changes"][1]["rank"] > (int)last["userdata_changes"][0]["rank"]);
+		}
+
+		[Fact]
+		public void AMapNotYetOpenAndAQuestNotReceivedAreRefused()
+		{
+			Assert.Equal("rc_param_error", Refusal("map/setviewmap", "101,102"));
+			Assert.Equal("rc_param_error", Refusal("quest/destruct", 2));
+			Call("quest/destruct", 3);
+			Assert.Equal("rc_param_error", Refusal("quest/destruct", 3));
+		}
+
+		[Fact]
+		public void TreasuresOpenOnceUntilTheyRespawnAndCostStamina()
+		{
+			var opened = Call("map/treasurestart", 1);
+			Assert.Equal(18, (int)opened["userdata"]["ap"]["current"]);
+			Assert.Equal("rc_param_error", Refusal("map/treasurestart", 1));
+
+			state.Player["userdata"]["ap"]["current"] = 1;
+			((JArray)state.Player["map"][0]["treasure"]).Clear();
+			Assert.Equal("rc_param_error", Refusal("map/treasurestart", 1));
+
+			Assert.Equal(30, (int)Call("map/stageroutetreasure", 1)["reward"][0]["num"]);
+			Assert.Equal("rc_param_error", Refusal("map/stageroutetreasure", 1));
+		}
+
+		static string RepoRoot([CallerFilePath] string self = "") =>
+			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", ".."));
+	}
+}
