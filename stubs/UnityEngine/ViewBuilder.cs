@@ -13,6 +13,8 @@
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
 //                                                "enabled": false,            // its behaviours start disabled
+//                                                "clips": { "state": { "length": 1, "events": { "Method": 0.5 } } },
+//                                                                             // its Animator's clips and their events
 //                                                "asset": true,               // a separate prefab, not a child
 //                                                "path": "A/B",               // placed at that path (parts found or made)
 //                                                "ancestor": true,            // the nearest ancestor's component of the field's type
@@ -60,6 +62,7 @@ namespace UnityEngine
                 if (t != null && !t.IsAbstract && t != mainType && root.GetComponent(t) == null) root.AddComponent(t);
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
+            SetClips(root, entry?["clips"] as JObject);
             return root;
         }
 
@@ -238,6 +241,20 @@ namespace UnityEngine
                     }
         }
 
+        // The object's Animator gets a controller of the named clips (length in seconds, events by time).
+        static void SetClips(GameObject go, JObject clips)
+        {
+            var animator = clips == null ? null : go.GetComponent<Animator>();
+            if (animator == null) return;
+            animator.runtimeAnimatorController = new RuntimeAnimatorController(go.name, clips.Properties().Select(p =>
+            {
+                var clip = new AnimationClip { name = p.Name, length = (float?)p.Value["length"] ?? 0f };
+                foreach (var e in (p.Value["events"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+                    clip.AddEvent(new AnimationEvent { functionName = e.Name, time = (float)e.Value });
+                return clip;
+            }).ToArray());
+        }
+
         static bool IsEngineObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
 
         static object BuildChild(Transform parent, Type type, string name, JObject spec, HashSet<Type> path, int depth)
@@ -275,6 +292,7 @@ namespace UnityEngine
             ApplyValues(child, spec?["values"] as JObject);
             AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             if ((bool?)spec?["enabled"] == false) foreach (var b in child.GetComponents<Behaviour>()) b.enabled = false;
+            SetClips(child, spec?["clips"] as JObject);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;

@@ -11,7 +11,7 @@ namespace Codex.Tests
 	/// The story job: on the first map the player opens the map's treasure and the stage route's
 	/// treasure, gives up a side quest, plays the wanderer's scene and picks a choice (the quest is
 	/// accepted and its first errand cleared, which opens the second map), goes there from the world
-	/// map, where the quest's last scene completes it with its rewards and a rank-up.
+	/// map, where the quest's last scene completes it with its rewards and a rank-up, which a tap closes.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class StoryJobTests : JobScene
@@ -32,10 +32,11 @@ namespace Codex.Tests
 				"tap 2quest_order1_main/button", "wait 3", "tap TapEvent", "wait 3", "screen",
 				"tap _select1", "wait 2", "tap TapEvent", "wait 10", "screen",
 				"tap _selfButton", "wait 8", "screen",
-				"tap TapEvent", "wait 8", "screen");
+				"tap TapEvent", "wait 8", "screen",
+				"tap RankUpEffect(Clone)", "wait 3", "screen");
 
 			string chest = screens[0], destroy = screens[1], givenUp = screens[2], choice = screens[3],
-				world = screens[4], coast = screens[5], complete = screens[6];
+				world = screens[4], coast = screens[5], complete = screens[6], after = screens[7];
 			Assert.Contains("header/status/CurrentStamina: 18", chest);
 			var map = DATAPOOL.ROOT.map.Single(m => m.map_id == 101);
 			Assert.Equal(1, map.treasure.Single(t => t.id == 1).try_num);
@@ -53,6 +54,8 @@ namespace Codex.Tests
 
 			Assert.Contains("Complete(Clone)/questNamed: The Crossroads", complete);
 			Assert.Contains("RankUpEffect(Clone)/currRankText", complete);
+			Assert.Contains("rankUpParamRes(Clone)/firstText: スキルポイント +1", complete);
+			Assert.DoesNotContain("RankUpEffect(Clone)", after);
 			Assert.Equal("101,102", DATAPOOL.ROOT.userdata.view_map);
 			Assert.Empty(DATAPOOL.ROOT.questReceives.quests);
 			Assert.Contains(DATAPOOL.ROOT.questClearInfo.ClearQuestList(), q => q.ID == 2);

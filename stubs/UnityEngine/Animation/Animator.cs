@@ -1,7 +1,9 @@
 // Stand-in for the engine's UnityEngine.Animator. There is no state machine: the current state
 // is the one last played (at first the controller's first clip), it runs on the loop's clock at
 // `speed`, and its normalized time is the time played over its clip's length (a state with no
-// clip of its name has length 0 and counts as finished). Parameters are kept as set.
+// clip of its name has length 0 and counts as finished). Parameters are kept as set. Each frame an
+// enabled animator sends its clip's events that the played time has reached to its GameObject, as
+// the engine's animation events do.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -105,6 +107,29 @@ namespace UnityEngine
             this.stateName = stateName;
             var length = CurrentClip == null ? 0f : CurrentClip.length;
             played = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * length;
+            sent = played - 1e-4f;
+            if (!ticking && CurrentClip != null && CurrentClip.events.Length > 0)
+            {
+                ticking = true;
+                EngineLoop.FrameStarted += SendEvents;
+            }
+        }
+
+        private float sent = -1f;
+        private bool ticking;
+
+        // Sends the events of the playing clip whose time the played time has passed since the last frame.
+        private void SendEvents()
+        {
+            if (this == null) { EngineLoop.FrameStarted -= SendEvents; ticking = false; return; }
+            if (!isActiveAndEnabled) return;
+            Advance();
+            var clip = CurrentClip;
+            if (clip == null) return;
+            float from = sent, to = Mathf.Min(played, clip.length);
+            sent = to;
+            foreach (var e in clip.events)
+                if (e.time > from && e.time <= to) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
         }
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
