@@ -57,6 +57,7 @@ namespace GameServer
             AddGachaMethods();
             AddBattleMethods();
             AddMultiplayerMethods();
+            AddStoryMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -77,7 +78,7 @@ namespace GameServer
             {
                 if (name == null) throw RpcError.BadParams();
                 if (state.TableNames.Contains(name))
-                    result[GameState.ReplyMember(name)] = state.TableReply(name);
+                    result[GameState.ReplyMember(name)] = name == "Timemanagement" ? TimemanagementTable() : state.TableReply(name);
             }
             return result;
         }
@@ -215,7 +216,7 @@ namespace GameServer
         private bool TimeActive(int tmId, long now)
         {
             if (tmId == 0) return true;
-            var tm = state.Row("Timemanagement", tmId);
+            var tm = TimemanagementNow(state.Row("Timemanagement", tmId));
             if (tm == null) return false;
             var begins = tm["tm_begin"].Select(t => (long)t).ToList();
             var ends = tm["tm_end"].Select(t => (long)t).ToList();
@@ -408,14 +409,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// params: [scenario_id, quest_id]. The end of a story scene: a scene of an errand whose
-        /// clear needs no scene changes nothing, so the reply carries the player's data only.
+        /// params: [scenario_id, quest_id]. The end of a story scene (an unknown scene is
+        /// rc_param_error): a scene of an errand whose clear needs no scene changes nothing, so the
+        /// reply carries the player's data only; see AdvFinishProgress for the rest.
         /// </summary>
         private JObject QuestAdvFinish(RpcParams p)
         {
-            p.Int(0);
-            p.Int(1);
-            return new JObject { ["userdata"] = state.Userdata() };
+            int scenarioId = p.Int(0);
+            if (state.Table("adventuretalk_js")["M" + scenarioId] == null) throw RpcError.BadParams();
+            return AdvFinishProgress(scenarioId, p.Int(1));
         }
     }
 }

@@ -15,7 +15,9 @@
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
 //                                                "active": false,             // child starts inactive
-//                                                "enabled": false,            // the field's component starts disabled
+//                                                "enabled": false,            // its behaviours start disabled
+//                                                "clips": { "state": { "length": 1, "events": { "Method": 0.5 } } },
+//                                                                             // its Animator's clips and their events
 //                                                "asset": true,               // a separate prefab, not a child
 //                                                "path": "A/B",               // placed at that path (parts found or made)
 //                                                "ancestor": true,            // the nearest ancestor's component of the field's type
@@ -62,15 +64,17 @@ namespace UnityEngine
             var entry = Entry(name);
             var mainType = FindComponentType(name);
             var path = new HashSet<Type>();
-            // Engine components the view lists are there before its fields are filled (a field may
-            // name one as its ancestor's).
+            // The root's other components exist before the main one's fields are filled, so a field
+            // that names one of them ("ancestor") finds it, as a prefab's reference to its own root does,
+            // and a tab's toggle joins the root's ToggleGroup.
             foreach (var t in (entry?["components"] as JArray ?? new JArray()).Select(n => FindComponentType((string)n)))
-                if (t != null && t.Assembly == typeof(Object).Assembly && root.GetComponent(t) == null) root.AddComponent(t);
+                if (t != null && !t.IsAbstract && t != mainType && root.GetComponent(t) == null) root.AddComponent(t);
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
             ApplyValues(root, entry?["values"] as JObject);
             AddNamedChildren(root, entry?["children"] as JObject, path, 0);
             ApplyClips(root, entry?["clips"]);
+            SetClips(root, entry?["clips"] as JObject);
             return root;
         }
 
@@ -287,17 +291,33 @@ namespace UnityEngine
             }
         }
 
-        // Plain serialized values the prefab sets (a cell's slot number), on whichever component holds them.
+        // Plain serialized values the prefab sets (a cell's slot number, a toggle's m_IsOn), on whichever
+        // component holds them (an engine component: only its [SerializeField] fields).
         static void ApplyValues(GameObject go, JObject values)
         {
             if (values == null) return;
             foreach (var c in go.GetComponents<Component>())
-                for (var t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                for (var t = c.GetType(); t != null; t = t.BaseType)
                     foreach (var kv in values)
                     {
                         var f = t.GetField(kv.Key, FieldFlags);
+                        if (f != null && t.Assembly == typeof(Object).Assembly && !f.IsDefined(typeof(SerializeField), false)) continue;
                         if (f != null && !f.IsLiteral && !f.IsInitOnly) f.SetValue(c, kv.Value.ToObject(f.FieldType));
                     }
+        }
+
+        // The object's Animator gets a controller of the named clips (length in seconds, events by time).
+        static void SetClips(GameObject go, JObject clips)
+        {
+            var animator = clips == null ? null : go.GetComponent<Animator>();
+            if (animator == null) return;
+            animator.runtimeAnimatorController = new RuntimeAnimatorController(go.name, clips.Properties().Select(p =>
+            {
+                var clip = new AnimationClip { name = p.Name, length = (float?)p.Value["length"] ?? 0f };
+                foreach (var e in (p.Value["events"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+                    clip.AddEvent(new AnimationEvent { functionName = e.Name, time = (float)e.Value });
+                return clip;
+            }).ToArray());
         }
 
         static bool IsEngineObjectType(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
@@ -338,6 +358,8 @@ namespace UnityEngine
             ApplyAnimation(child, spec?["animation"] as JObject);
             if ((bool?)spec?["enabled"] == false && main is Behaviour behaviour) behaviour.enabled = false;
             AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
+            if ((bool?)spec?["enabled"] == false) foreach (var b in child.GetComponents<Behaviour>()) b.enabled = false;
+            SetClips(child, spec?["clips"] as JObject);
             if (type == typeof(GameObject)) return child;
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             return main;

@@ -20,7 +20,7 @@ namespace Codex.Tests
 		internal static readonly string[] ToBattle =
 		{
 			"tap closeButton", "tap StoryButton", "wait 5", "tap 1001Green Plains/button", "wait 5",
-			"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3",
+			"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton#1", "wait 3",
 			"tap helperSelectItem(Clone)#2", "wait 3", "tap startButton", "wait 8",
 		};
 

@@ -78,7 +78,7 @@ namespace Codex.Tests
 		[Fact]
 		public void AHostOpensARoomInTheChosenStyle()
 		{
-			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1002Twin Ruins/button", "wait 5",
+			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
 				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "screen",
 				"tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
 				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen");
@@ -91,7 +91,7 @@ namespace Codex.Tests
 			Assert.Contains("Cell2/partyInfomations/playerNameText: Nova", screens[3]);
 			Assert.Contains("Cell4/partyInfomations/playerNameText: Wren", screens[3]);
 			Assert.StartsWith("Battle2DController", screens[4]);
-			Assert.Equal(100201, DATAPOOL.ROOT.battleinit.stage_id);
+			Assert.Equal(100301, DATAPOOL.ROOT.battleinit.stage_id);
 			Assert.Equal(4, DATAPOOL.ROOT.battleinit.guardian.Length);
 			Assert.Equal((int)new GameState(ServerData()).Userdata()["ap"]["current"] - 6 / 2, (int)Server.Userdata()["ap"]["current"]);
 		}
@@ -100,7 +100,7 @@ namespace Codex.Tests
 		[Fact]
 		public void AHostReleasesTheRoomsPassword()
 		{
-			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1002Twin Ruins/button", "wait 5",
+			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
 				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "tap passowrdButton", "wait 4", "tap sortieButton", "wait 5", "screen",
 				"tap releaseButton", "wait 3", "screen");
 			Assert.Matches("passwordText: [0-9]{5}", screens[0]);
