@@ -12,8 +12,8 @@ namespace Codex
     /// <summary>
     /// Title screen (screen 76, after BootScreen). A tap starts the game: on the first start the
     /// terms are accepted (TermsDialog) and a UUID is made; then a session is opened through the
-    /// bridge (native token, bridge login, and the user data while the account has none yet), a new
-    /// account picks its first name (PlayerNameInputDialog), and the tips/download screen takes over.
+    /// bridge (native token, bridge login, and the user data while the account has none yet), and the
+    /// tips/download screen takes over (a new account's tutorial asks its name).
     /// When the boot could not fetch the server list, a tap boots again instead. Two buttons open the
     /// account transfer (InheritingCodeDialog) and the cache reset (ReplaceDataDialog). The screen changes
     /// are not tied to this screen's lifetime: the change destroys this screen on its way.
@@ -83,10 +83,7 @@ namespace Codex
             }
 
             if (newAccount)
-            {
                 PlayerPrefsData.CreatedUID = true;
-                yield return ShowDialogUntilClosed("PlayerNameInputDialog");
-            }
             SetNextScreen((int)ASSET_NAMES.Screen.No.PREPARE).Subscribe();
         }
 

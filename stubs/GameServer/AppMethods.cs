@@ -53,6 +53,7 @@ namespace GameServer
             AddOtherMethods();
             AddGearMethods();
             AddShopMethods();
+            AddTutorialMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -100,10 +101,12 @@ namespace GameServer
             return new JObject { ["uid"] = state.Uid, ["sid"] = state.Sid };
         }
 
+        /// <summary>params: [sid]. A new account: its first name comes with no wait, and it starts the tutorial.</summary>
         private JObject CreateUserData(RpcParams p)
         {
             CheckSession(p.Str(0));
             state.Player["unnamed"] = true;
+            state.Player["userdata"]["tutorial_step"] = FirstTutorialStep;
             return new JObject { ["uid"] = state.Uid };
         }
 

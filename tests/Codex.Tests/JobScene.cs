@@ -16,13 +16,13 @@ namespace Codex.Tests
 	public abstract class JobScene : IDisposable
 	{
 		/// <summary>
-		/// A new player's first start, up to the home screen: the day's login bonus, the helpers' and
-		/// friend requests' dialogs, then its notice dialog open.
+		/// The start of a device that holds the seeded account (past the tutorial; a new account plays
+		/// the tutorial first), up to the home screen: the day's login bonus, the helpers' and friend
+		/// requests' dialogs, then its notice dialog open.
 		/// </summary>
-		static readonly string[] NewPlayerToHome =
+		static readonly string[] AccountToHome =
 		{
-			"wait 2", "tap startButton", "tap buttonAccept", "wait 2",
-			"type inputField Alice", "tap decideButton", "wait 8", "tap nextButton", "wait 2",
+			"wait 2", "tap startButton", "wait 8", "tap nextButton", "wait 2",
 			"tap buttonCenter", "tap buttonCenter", "wait 1",
 		};
 
@@ -40,6 +40,7 @@ namespace Codex.Tests
 			Resources.Folder = Path.Combine(RepoRoot(), "src", "Resources");
 			host = GameServerHost.Start(0, ServerData());
 			HostProxy.Url = host.BaseUrl;
+			host.State.Player["userdata"]["name"] = "Alice";
 		}
 
 		public void Dispose()
@@ -52,16 +53,28 @@ namespace Codex.Tests
 		}
 
 		/// <summary>
-		/// Builds the first scene, brings a new player home and types the commands, one a line;
-		/// returns what each `screen` printed, in order, each starting with the current screen's class.
+		/// Builds the first scene on a device that holds the seeded account (named Alice) and has seen the
+		/// menus' tutorials, brings it home
+		/// and types the commands, one a line; returns what each `screen` printed, in order, each
+		/// starting with the current screen's class.
 		/// </summary>
 		protected static string[] PlayFromHome(params string[] commands)
+		{
+			PlayerPrefsData.CreateUUID();
+			PlayerPrefsData.CreatedUID = true;
+			// The device has seen every menu's tutorial unless the test set otherwise.
+			if (!PlayerPrefs.HasKey("tutorial_menu")) PlayerPrefsData.TutorialMenu = -1;
+			return Play(AccountToHome.Concat(commands).ToArray());
+		}
+
+		/// <summary>Builds the first scene on this test's device and types the commands, one a line; returns what each `screen` printed.</summary>
+		protected static string[] Play(params string[] commands)
 		{
 			Player.FirstScene.Build();
 			Player.FirstScene.AddScreenLine();
 			var output = new StringWriter();
 			EngineCommands.Output = output;
-			EngineCommands.RunCommands(new StringReader(string.Join("\n", NewPlayerToHome.Concat(commands))));
+			EngineCommands.RunCommands(new StringReader(string.Join("\n", commands)));
 			return output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
 		}
 

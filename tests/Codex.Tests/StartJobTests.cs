@@ -2,12 +2,12 @@ using Xunit;
 
 namespace Codex.Tests
 {
-	/// <summary>The start job: a new player types through boot, title, terms and name to the home screen.</summary>
+	/// <summary>The start job: a device that holds the account taps through boot and title to the home screen.</summary>
 	[Collection("DATAPOOL")]
 	public class StartJobTests : JobScene
 	{
 		[Fact]
-		public void NewPlayerTapsThroughTheTitleAndSeesHomeWithTheirName()
+		public void AccountTapsThroughTheTitleAndSeesHomeWithItsName()
 		{
 			var screens = PlayFromHome("screen");
 			string home = screens[screens.Length - 1];

@@ -1,0 +1,79 @@
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The tutorial: a new account starts at its first step; a tutorial left after its battle resumes
+	/// there at the next start and goes on through the walkthrough, the name and the story scenes,
+	/// each step kept by the server; a menu's tutorial shows on its first visit only.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class TutorialJobTests : JobScene
+	{
+		int ServerStep => (int)Server.Player["userdata"]["tutorial_step"];
+
+		[Fact]
+		public void NewDeviceMakesAnAccountAtTheTutorialsFirstStep()
+		{
+			var screens = Play("wait 2", "tap startButton", "tap buttonAccept", "wait 5", "screen");
+
+			Assert.Equal(1, ServerStep);
+			Assert.DoesNotContain("HomeScreen", screens[0]);
+		}
+
+		[Fact]
+		public void TutorialLeftAfterItsBattleResumesThereAndGoesOnAfterTheNextStart()
+		{
+			Server.Player["userdata"]["tutorial_step"] = 2;
+			PlayerPrefsData.CreateUUID();
+			PlayerPrefsData.CreatedUID = true;
+			var screens = Play(
+				"wait 2", "tap startButton", "wait 8", "screen",
+				"tap tapEvent", "tap tapEvent", "wait 2", "screen",
+				"type inputField Robin", "tap decideButton", "wait 5", "screen",
+				"tap TapEvent", "wait 5", "tap TapEvent", "wait 5", "screen");
+
+			Assert.Contains("_guideWindow/message: You won your first battle!", screens[0]);
+			Assert.Contains("dialogs: PlayerNameInputDialog", screens[1]);
+			Assert.Contains("MessageText: You fought well.", screens[2]);
+			Assert.Contains("MessageText: To grow stronger", screens[3]);
+			Assert.Equal("Robin", (string)Server.Player["userdata"]["name"]);
+			Assert.Equal(6, ServerStep);
+
+			EngineLoop.Reset();
+			var again = Play("wait 2", "tap startButton", "wait 8", "screen");
+			Assert.Contains("MessageText: To grow stronger", again[0]);
+			Assert.Equal(6, ServerStep);
+		}
+
+		[Fact]
+		public void MenuTutorialShowsOnTheFirstVisitOnly()
+		{
+			PlayerPrefsData.TutorialMenu = 0;
+			var screens = PlayFromHome(
+				"tap closeButton", "tap guardianButton", "wait 2", "tap listButton", "wait 2",
+				"tap Flamewing/selfButton", "wait 3", "screen", "tap tapEvent", "back", "wait 2",
+				"tap Flamewing/selfButton", "wait 3", "screen");
+
+			Assert.Contains("message: Here are a guardian's stats", screens[0]);
+			Assert.DoesNotContain("_guideWindow", screens[1]);
+			Assert.StartsWith("GuardianDetailScreen", screens[1]);
+			Assert.Equal((int)TutorialMenu.menu_scene19, PlayerPrefsData.TutorialMenu & (int)TutorialMenu.menu_scene19);
+		}
+
+		[Fact]
+		public void ServerKeepsTheReportedStepAndRefusesNone()
+		{
+			var state = new GameState(JobScene.ServerData());
+			var methods = new AppMethods(state).Table;
+			var reply = methods["player/settutorialstep"](new RpcParams(new JArray(7)));
+			Assert.Equal(7, (int)reply["userdata"]["tutorial_step"]);
+			Assert.Equal(7, (int)state.Player["userdata"]["tutorial_step"]);
+			Assert.Equal("rc_param_error", Assert.Throws<RpcError>(() => methods["player/settutorialstep"](new RpcParams(new JArray()))).Message);
+		}
+	}
+}
