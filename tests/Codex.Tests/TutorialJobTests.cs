@@ -51,6 +51,24 @@ namespace Codex.Tests
 		}
 
 		[Fact]
+		public void AfterTheGachaTheStoryAndTheMapStepsEndTheTutorialAtHome()
+		{
+			Server.Player["userdata"]["tutorial_step"] = 8;
+			PlayerPrefsData.CreateUUID();
+			PlayerPrefsData.CreatedUID = true;
+			var screens = Play(
+				"wait 2", "tap startButton", "wait 10", "screen", "tap TapEvent", "wait 5", "tap TapEvent", "wait 5",
+				"screen", "tap tapEvent", "wait 3", "screen", "tap center", "wait 5", "screen");
+
+			Assert.StartsWith("MapScreen", screens[0]);
+			Assert.Contains("MessageText: A new guardian answered your call.", screens[0]);
+			Assert.Contains("message: This is the map.", screens[1]);
+			Assert.Contains("message: That is all. Now head home.", screens[2]);
+			Assert.StartsWith("HomeScreen", screens[3]);
+			Assert.Equal(100, ServerStep);
+		}
+
+		[Fact]
 		public void MenuTutorialShowsOnTheFirstVisitOnly()
 		{
 			PlayerPrefsData.TutorialMenu = 0;
