@@ -53,6 +53,7 @@ namespace GameServer
             AddOtherMethods();
             AddGearMethods();
             AddShopMethods();
+            AddTestMethods();
             AddTutorialMethods();
             GuardianMethods.Register(state, table);
         }
