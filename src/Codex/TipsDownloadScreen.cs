@@ -229,9 +229,11 @@ namespace Codex
 
             yield return StartCoroutine(ScreenManager.Instance.LoadHighUseAssets());
 
-            // A tutorial in progress takes over here, and the common requests are never sent.
+            // A tutorial in progress takes over here, after the common requests: a tutorial resumed
+            // past its battle (which requests them too) needs the player's lists.
             if(TutorialController.Instance.isTutorial())
             {
+                yield return commonRequestStream.StartAsCoroutine();
                 TutorialController.Instance.StartTutorial();
                 yield break;
             }

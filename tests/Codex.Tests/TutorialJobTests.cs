@@ -51,20 +51,26 @@ namespace Codex.Tests
 		}
 
 		[Fact]
-		public void AfterTheGachaTheStoryAndTheMapStepsEndTheTutorialAtHome()
+		public void TheTutorialGachaTheStoryAndTheMapStepsEndAtHome()
 		{
-			Server.Player["userdata"]["tutorial_step"] = 8;
+			Server.Player["userdata"]["tutorial_step"] = 7;
+			int guardians = Server.Player["guardian"].Count();
 			PlayerPrefsData.CreateUUID();
 			PlayerPrefsData.CreatedUID = true;
 			var screens = Play(
-				"wait 2", "tap startButton", "wait 10", "screen", "tap TapEvent", "wait 5", "tap TapEvent", "wait 5",
-				"screen", "tap tapEvent", "wait 3", "screen", "tap center", "wait 5", "screen");
+				"wait 2", "tap startButton", "wait 10", "screen", "tap menuButton", "wait 2", "tap gachaButton", "wait 4",
+				"tap GachaButtons[0]/SelfButton", "wait 3", "screen", "tap OkButton", "wait 12", "screen",
+				"tap TapEvent", "wait 5", "tap TapEvent", "wait 5", "screen", "tap tapEvent", "wait 3", "screen",
+				"tap center", "wait 5", "screen");
 
 			Assert.StartsWith("MapScreen", screens[0]);
-			Assert.Contains("MessageText: A new guardian answered your call.", screens[0]);
-			Assert.Contains("message: This is the map.", screens[1]);
-			Assert.Contains("message: That is all. Now head home.", screens[2]);
-			Assert.StartsWith("HomeScreen", screens[3]);
+			Assert.Contains("message: Open the menu.", screens[0]);
+			Assert.Contains("message: Tap OK.", screens[1]);
+			Assert.Contains("MessageText: A new guardian answered your call.", screens[2]);
+			Assert.Equal(guardians + 1, Server.Player["guardian"].Count());
+			Assert.Contains("message: This is the map.", screens[3]);
+			Assert.Contains("message: That is all. Now head home.", screens[4]);
+			Assert.StartsWith("HomeScreen", screens[5]);
 			Assert.Equal(100, ServerStep);
 		}
 
