@@ -34,6 +34,9 @@ namespace Player
             ("DebugInfo", new[] { "DebugInfo" }),
             ("ErrorLogView", new[] { "ErrorLogView" }),
             ("PhotonManager", new[] { "PhotonManager", "PunObservableTrigger" }),
+            ("BattleMasterClient", new[] { "PhotonView" }),
+            ("AisingTestController", new[] { "AisingTestController" }),
+            ("BattleResourceCache", new[] { "BattleResourceCache" }),
             ("AssetBundleDownloader", new[] { "AssetBundleDownloader" }),
             ("FoxSDKManager", new[] { "FoxSDKManager" }),
             ("FoxAnalyticsSession", new[] { "FoxAnalyticsSession" }),
@@ -85,6 +88,8 @@ namespace Player
             {
                 var go = new GameObject(name);
                 go.SetActive(false);
+                // The battle finds its resource cache by the tag the scene gives it.
+                if (name == "BattleResourceCache") go.tag = name;
                 foreach (var script in scripts)
                 {
                     var type = ViewBuilder.FindComponentType(script);

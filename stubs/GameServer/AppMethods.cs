@@ -55,6 +55,7 @@ namespace GameServer
             AddShopMethods();
             AddTestMethods();
             AddGachaMethods();
+            AddBattleMethods();
             AddTutorialMethods();
             GuardianMethods.Register(state, table);
         }

@@ -9,6 +9,8 @@
 // overrides the rule per view or component type name:
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
 //                         "values": { "field": "x" },                       // plain serialized values of a view's components
+//                         "children": { "name": { ... } },            // the view's own children found by name
+//                         "clips": [ ... ],                            // the view's Animator clips (ApplyClips)
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
@@ -60,10 +62,31 @@ namespace UnityEngine
             var entry = Entry(name);
             var mainType = FindComponentType(name);
             var path = new HashSet<Type>();
+            // Engine components the view lists are there before its fields are filled (a field may
+            // name one as its ancestor's).
+            foreach (var t in (entry?["components"] as JArray ?? new JArray()).Select(n => FindComponentType((string)n)))
+                if (t != null && t.Assembly == typeof(Object).Assembly && root.GetComponent(t) == null) root.AddComponent(t);
             if (mainType != null && !mainType.IsAbstract) AddAndFill(root, mainType, entry, path, 0);
             AddComponents(root, entry?["components"], null, path, 0);
             ApplyValues(root, entry?["values"] as JObject);
+            AddNamedChildren(root, entry?["children"] as JObject, path, 0);
+            ApplyClips(root, entry?["clips"]);
             return root;
+        }
+
+        // The clips of the object's animator controller, as the prefab's controller holds them:
+        // [{ "name": "play", "length": 1.5, "events": { "FunctionName": timeInSeconds } }].
+        static void ApplyClips(GameObject go, JToken clips)
+        {
+            var animator = go.GetComponent<Animator>();
+            if (!(clips is JArray list) || animator == null) return;
+            animator.runtimeAnimatorController = new RuntimeAnimatorController(go.name, list.Select(c =>
+            {
+                var clip = new AnimationClip { name = (string)c["name"], length = (float)c["length"] };
+                foreach (var e in (c["events"] as JObject) ?? new JObject())
+                    clip.AddEvent(new AnimationEvent { functionName = e.Key, time = (float)e.Value });
+                return clip;
+            }).ToArray());
         }
 
         // Fills the serialized engine-object fields of an existing component by the same rule.
@@ -129,14 +152,15 @@ namespace UnityEngine
         {
             var type = target.GetType();
             var overrides = entry?["fields"] as JObject;
-            // An engine component (a ScrollRect's content, a toggle's m_Group) gets only the reference fields its entry lists.
-            bool engine = type.Assembly == typeof(Object).Assembly;
-            if ((engine && overrides == null) || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
-            for (var t = type; t != null && (engine || t.Assembly != typeof(Object).Assembly); t = t.BaseType)
+            // An engine component, or a script's engine base class, gets only the reference fields its
+            // entry lists (a ScrollRect's content, a toggle's m_Group).
+            if ((type.Assembly == typeof(Object).Assembly && overrides == null) || depth >= MaxDepth || _built >= MaxObjects || !path.Add(type)) return;
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
             {
+                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(FieldFlags))
                 {
-                    if (engine && (!overrides.ContainsKey(f.Name) || !IsEngineObjectType(f.FieldType) || f.GetValue(target) != null)) continue;
+                    if (engine && (overrides == null || !overrides.ContainsKey(f.Name) || !IsEngineObjectType(f.FieldType) || f.GetValue(target) != null)) continue;
                     if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     JToken spec = null;

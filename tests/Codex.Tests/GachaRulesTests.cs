@@ -54,7 +54,7 @@ namespace Codex.Tests
 			Call("gacha/lottery", 8);
 			Assert.Equal(10, (int)state.Player["userdata"]["friend_point"]);
 			Assert.Equal("rc_not_enough_point", Refusal("gacha/lottery", 8));
-			Assert.Equal(6, state.List("guardian").Count);
+			Assert.Equal(8, state.List("guardian").Count);
 			Assert.Equal(3, ((JArray)Call("gacha/backlog")["gacha_backlog"]).Count);
 		}
 

@@ -1,0 +1,277 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The single battle job: a stage tile, the helper and the deck select start the stage
+	/// (map/stagestart spends its stamina and builds the battle), the battle screen opens with the
+	/// battle core on the server's scenario, its treasure box lists the drops caught so far, and
+	/// the in-battle options retire it back to the map.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class BattleJobTests : JobScene
+	{
+		internal static readonly string[] ToBattle =
+		{
+			"tap closeButton", "tap StoryButton", "wait 5", "tap 1001Green Plains/button", "wait 5",
+			"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3",
+			"tap helperSelectItem(Clone)", "wait 3", "tap startButton", "wait 8",
+		};
+
+		/// <summary>
+		/// After a lost wave the battle offers a continue for 100 coins (BattlePlayer.WaveLose opens
+		/// ContinueWindow); with fewer coins its OK button stays off and only giving up is left.
+		/// </summary>
+		[Fact]
+		public void TheContinueWindowTurnsOffItsOkButtonWithTooFewCoins()
+		{
+			PlayFromHome(ToBattle);
+			DATAPOOL.ROOT.userdata.coin_free = 50;
+			ScreenManager.Instance.ShowDialog("ContinueWindow", null).Subscribe();
+			var output = new StringWriter();
+			UnityEngine.EngineCommands.Output = output;
+			UnityEngine.EngineCommands.RunCommands(new StringReader("wait 1\nscreen"));
+
+			string window = output.ToString();
+			Assert.Contains("dialogs: ContinueWindowController", window);
+			Assert.Contains("/HaveNum: 50", window);
+			Assert.Contains("/ConsumeNum: 100", window);
+			Assert.Contains("NoButton", window);
+			Assert.DoesNotContain("OkButton", window);
+		}
+
+		/// <summary>
+		/// Plays a battleinit through BattleCorePP as SingleBattlePlayer does (on the static tables
+		/// in DATAPOOL.ROOT): each guardian's attack on the first living enemy each turn, every drop
+		/// caught; returns the core's result of the win.
+		/// </summary>
+		internal static jalraren.battle.v20150427.ResultInfo Win(battlesysteminit_t init, string uid)
+		{
+			var core = new jalraren.battle.v20150427.BattleCorePP();
+			core.SingleBattleInit(init.stage_id, init, null, "single", false);
+			core.loadNextWave(false, "0");
+			for (int turn = 0; core.gamedata.gamestates != jalraren.battle.v20150427.gamephasing.PLAYER_WIN; turn++) {
+				Assert.True(turn < 40, "stage 1 is won in a few turns");
+				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.NEED_NEXTWAVE) {
+					core.loadNextWave(false, "0");
+					continue;
+				}
+				var target = System.Array.FindIndex(core.gamedata.enemy.g, e => e.hp > 0);
+				jalraren.battle.v20150427.battlesequenceimpl.actionPlayerHalf(core, 1, target, 0);
+				var drops = core.currentTurnResult.timeline.Where(t => t.does == jalraren.battle.v20150427.CDXstorytype.ITEM_DROP).Select(t => (object)t.what).ToArray();
+				if (drops.Length > 0) core.catchDroppedItems(drops, uid);
+				if (core.gamedata.gamestates == jalraren.battle.v20150427.gamephasing.HALF_2_ENEMY)
+					jalraren.battle.v20150427.battlesequenceimpl.actionEnemyHalf(core);
+			}
+			return core.getResult(uid);
+		}
+
+		/// <summary>
+		/// The battle's end as StageCleared sends it: the core's win of the screen's battle goes to
+		/// map/stagefinish through the game's client, whose reply fills the result (battlefinish)
+		/// and opens the next stage's tiles on the map; the result screen (35) shows the party's
+		/// exp and its taps lead back to the stage board.
+		/// </summary>
+		[Fact]
+		public void TheWinOfTheScreensBattleIsFinishedThroughTheClient()
+		{
+			PlayFromHome(ToBattle);
+			var result = Win(DATAPOOL.ROOT.battleinit, DATAPOOL.ROOT.uid);
+			bool ended = false;
+			Exception error = null;
+			using (ObservableJRpc.StageFinishRequest(100101, "single", result).Subscribe(_ => { }, e => { error = e; ended = true; }, () => ended = true))
+				Assert.True(UnityEngine.EngineLoop.RunUntil(() => ended, 30f));
+
+			Assert.Null(error);
+			var finish = DATAPOOL.ROOT.battlefinish;
+			Assert.True(finish.isSinglePlay);
+			Assert.Equal(new[] { 2 }, finish.dropped.Select(d => d.item_id));
+			Assert.Equal(3, finish.guardian_get_exp.Length);
+			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
+			Assert.Equal(new[] { 9, 15 }, TemporarilySaved.newOpenTileID);
+
+			// The result screen as StageCleared opens it, then its taps to the stage board.
+			ScreenManager.Instance.PushScreen(35, finish, UnityEngine.ScreenManagement.LoadSceneMode.Single)
+				.Subscribe(go => go.GetComponent<ResultController>().stageId = 100101);
+			var output = new StringWriter();
+			UnityEngine.EngineCommands.Output = output;
+			UnityEngine.EngineCommands.RunCommands(new StringReader(string.Join("\n",
+				"wait 8", "tap nextButton", "wait 3", "screen", "tap levelupLayer", "wait 3", "tap okButton", "wait 5", "screen")));
+			var screens = output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+			Assert.StartsWith("ResultController", screens[0]);
+			Assert.Contains("guardian0/guardianNameText: Flamewing", screens[0]);
+			Assert.Contains("guardian0/getexpText: +40", screens[0]);
+			Assert.Contains("guardian2/nowLvText: 3", screens[0]);
+			Assert.StartsWith("StageSelectScreen", screens[1]);
+		}
+
+		[Fact]
+		public void PlayerStartsStageOneAndRetiresFromTheBattle()
+		{
+			var screens = PlayFromHome(ToBattle.Concat(new[] {
+				"screen",
+				"tap parentTreasureBoxes", "wait 1", "screen", "tap _Close", "wait 1",
+				"tap Option", "wait 1",
+				"tap retireButton", "wait 1",
+				"tap RetaireConfirmationDialog(Clone)/retireButton", "wait 5",
+				"screen",
+			}).ToArray());
+
+			string battle = screens[0], treasure = screens[1], map = screens[2];
+			Assert.StartsWith("Battle2DController", battle);
+			Assert.Contains("areaLayer/maxWaveText: 2", battle);
+			var init = DATAPOOL.ROOT.battleinit;
+			Assert.Equal(100101, init.stage_id);
+			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn", "Aquafin" }, init.guardian.Select(g => g._params.name));
+			Assert.Equal(new[] { 501, 501, 502 }, init.waves_meta.SelectMany(w => w.en));
+
+			Assert.Contains("dialogs: TreasureController", treasure);
+
+			Assert.StartsWith("MapScreen", map);
+			Assert.Contains("CurrentStamina: 3", map);
+		}
+	}
+
+	/// <summary>
+	/// A battle left open when the game ends (no retire, no finish) is offered again at the next
+	/// start of the same device and server: session/login's battle_resume, map/singleresume and
+	/// the resume dialog; resuming opens the battle from the saved state, declining retires it.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class BattleResumeJobTests : JobScene
+	{
+		static string[] StartAgain(params string[] commands)
+		{
+			UnityEngine.EngineLoop.Reset();
+			var output = new StringWriter();
+			Player.FirstScene.Build();
+			UnityEngine.EngineCommands.Output = output;
+			UnityEngine.EngineCommands.RunCommands(new StringReader(string.Join("\n", new[] { "wait 2", "tap startButton", "wait 8" }.Concat(commands))));
+			return output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+		}
+
+		[Fact]
+		public void AnOpenBattleIsOfferedAtTheNextStartAndResumed()
+		{
+			PlayFromHome(BattleJobTests.ToBattle);
+			var screens = StartAgain("screen", "tap buttonRight", "wait 8", "screen");
+			Assert.StartsWith("TipsDownloadScreen", screens[0]);
+			Assert.Contains("messageText: A battle was interrupted. Resume it?", screens[0]);
+			Assert.StartsWith("Battle2DController", screens[1]);
+			Assert.Contains("areaLayer/maxWaveText: 2", screens[1]);
+		}
+
+		[Fact]
+		public void DecliningTheResumeRetiresTheBattleAndGoesHome()
+		{
+			PlayFromHome(BattleJobTests.ToBattle);
+			var screens = StartAgain("tap buttonLeft", "wait 8", "screen");
+			Assert.StartsWith("HomeScreen", screens[0]);
+			Assert.All(BattleResumeData.LoadBattleData(), Assert.Empty);
+		}
+	}
+
+	/// <summary>
+	/// The server's side of a single battle: what it refuses, what it keeps open, and what it pays
+	/// for the battle core's result of the scenario it built.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class StageServerTests : System.IDisposable
+	{
+		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
+		readonly GameState state;
+		readonly AppMethods methods;
+
+		public StageServerTests()
+		{
+			state = new GameState(DataDir());
+			methods = new AppMethods(state);
+			state.Sid = "sid";
+		}
+
+		static string DataDir([CallerFilePath] string self = "")
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
+		}
+
+		public void Dispose() => savedPool.Restore();
+
+		JObject Call(string method, params object[] args) => methods.Table[method](new RpcParams(JArray.FromObject(args)));
+
+		static string Refusal(System.Action call) => Assert.Throws<RpcError>(call).Message;
+
+		[Fact]
+		public void StageStartRefusesAClosedStageAnUnknownHelperAndTooLittleStamina()
+		{
+			Assert.Equal("rc_stage_closed", Refusal(() => Call("map/stagestart", 100102, "1000002")));
+			Assert.Equal("rc_param_error", Refusal(() => Call("map/stagestart", 100101, "9999999")));
+			state.Player["userdata"]["ap"]["current"] = 4;
+			Assert.Equal("rc_ap_shortage", Refusal(() => Call("map/stagestart", 100101, "1000002")));
+		}
+
+		[Fact]
+		public void StageStartOpensABattleToResumeUntilItIsRetired()
+		{
+			var reply = Call("map/stagestart", 100101, "1000002");
+			Assert.Equal(3, (int)reply["userdata"]["ap"]["current"]);
+			Assert.Equal(1, (int)Call("session/login")["battle_resume"]["state"]);
+			Call("map/stageretire");
+			Assert.Equal(0, (int)Call("session/login")["battle_resume"]["state"]);
+		}
+
+		int[][] WinStageOne()
+		{
+			DATAPOOL.ROOT.safeupdateDP(Call("staticdata/enumerate").ToObject<DATAPOOL>());
+			var init = Call("map/stagestart", 100101, "1000002")["battleinit"].ToObject<battlesysteminit_t>();
+			return BattleJobTests.Win(init, "1000001").rewardgetcode;
+		}
+
+		[Fact]
+		public void StageFinishPaysTheCoresWinAndOpensTheNextStage()
+		{
+			var code = WinStageOne();
+			var reply = Call("map/stagefinish", 100101, code);
+
+			var finish = reply["battlefinish"];
+			Assert.Equal(20, (int)finish["dropgold"]);                           // the Slime's coins
+			Assert.Equal(new[] { 2 }, finish["dropped"].Select(d => (int)d["item_id"]));  // a Growth Stone
+			Assert.Equal(10 + 10 + 20, (int)finish["guardian_get_exp"][0]["getexp"]);
+			Assert.Equal(3, finish["guardian_get_exp"].Count());                  // not the helper
+			Assert.Equal(new[] { 1, 2 }, finish["reward"].Concat(finish["first_reward"]).Select(r => (int)r["item_t"]).OrderBy(t => t));
+			Assert.Equal(110, (int)reply["userdata"]["coin_free"]);                // the first clear's 10 coins
+			var area = reply["map_change"][0]["area"][0];
+			Assert.Contains(100102, area["stage"].Select(s => (int)s["id"]));
+			Assert.Equal(new[] { 9, 15 }, area["tid_new"].Select(t => (int)t));
+			Assert.Equal(0, (int)Call("session/login")["battle_resume"]["state"]);
+
+			Assert.Equal("rc_battle_not_open", Refusal(() => Call("map/stagefinish", 100101, code)));
+		}
+
+		[Fact]
+		public void StageFinishRefusesACodeThatIsNotTheBattles()
+		{
+			var code = WinStageOne();
+			code[0][4] ^= 1;
+			Assert.Equal("rc_param_error", Refusal(() => Call("map/stagefinish", 100101, code)));
+			code[0][4] ^= 1;
+			code[0][0] = 1000;
+			Assert.Equal("rc_param_error", Refusal(() => Call("map/stagefinish", 100101, code)));
+		}
+
+		[Fact]
+		public void ContinueCostsAHundredCoinsAndNeedsThem()
+		{
+			Call("map/stagestart", 100101, "1000002");
+			Assert.Equal(0, (int)Call("map/singlecontinue")["userdata"]["coin_free"]);
+			Assert.Equal("rc_coin_shortage", Refusal(() => Call("map/singlecontinue")));
+			Call("map/stageretire");
+			Assert.Equal("rc_battle_not_open", Refusal(() => Call("map/singleresume")));
+		}
+	}
+}
