@@ -45,10 +45,12 @@ namespace GameServer
             var stage = state.Row("Stagelist", stageId);
             var waves = state.Row("Areawave", stageId);
             if (stage == null || waves == null) throw RpcError.BadParams();
-            var record = StageRecord(stage, false);
+            // The tutorial's battle (TutorialController) names no helper but "*TUTORIAL"; its stage is open to it.
+            bool tutorial = helperUid == "*TUTORIAL";
+            var record = StageRecord(stage, tutorial);
             if (record == null) throw RpcError.Game("rc_stage_closed");
             var helper = state.List("friend").FirstOrDefault(f => (string)f["friend_uid"] == helperUid);
-            if (helperUid != null && helper == null) throw RpcError.BadParams();
+            if (helperUid != null && helper == null && !tutorial) throw RpcError.BadParams();
 
             var ud = (JObject)state.Player["userdata"];
             var ap = (JObject)state.Userdata()["ap"];

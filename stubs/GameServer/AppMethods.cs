@@ -104,12 +104,13 @@ namespace GameServer
             return new JObject { ["uid"] = state.Uid, ["sid"] = state.Sid };
         }
 
-        /// <summary>params: [sid]. A new account: its first name comes with no wait, and it starts the tutorial.</summary>
+        /// <summary>params: [sid]. A new account: its first name comes with no wait, and it starts the tutorial, whose battle is a single one.</summary>
         private JObject CreateUserData(RpcParams p)
         {
             CheckSession(p.Str(0));
             state.Player["unnamed"] = true;
             state.Player["userdata"]["tutorial_step"] = FirstTutorialStep;
+            state.Player["matchSetting"]["playStyle"] = SinglePlay;
             return new JObject { ["uid"] = state.Uid };
         }
 

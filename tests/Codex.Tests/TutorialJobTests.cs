@@ -17,12 +17,13 @@ namespace Codex.Tests
 		int ServerStep => (int)Server.Player["userdata"]["tutorial_step"];
 
 		[Fact]
-		public void NewDeviceMakesAnAccountAtTheTutorialsFirstStep()
+		public void NewDeviceMakesAnAccountThatStartsTheTutorialsBattle()
 		{
-			var screens = Play("wait 2", "tap startButton", "tap buttonAccept", "wait 5", "screen");
+			var screens = Play("wait 2", "tap startButton", "tap buttonAccept", "wait 10", "screen");
 
 			Assert.Equal(1, ServerStep);
-			Assert.DoesNotContain("HomeScreen", screens[0]);
+			Assert.StartsWith("Battle2DController", screens[0]);
+			Assert.Equal(9999, (int)Server.Player["battle"]["stage_id"]);
 		}
 
 		[Fact]
