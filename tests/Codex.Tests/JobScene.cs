@@ -54,9 +54,8 @@ namespace Codex.Tests
 
 		/// <summary>
 		/// Builds the first scene on a device that holds the seeded account (named Alice) and has seen the
-		/// menus' tutorials, brings it home
-		/// and types the commands, one a line; returns what each `screen` printed, in order, each
-		/// starting with the current screen's class.
+		/// menus' tutorials, brings it home and types the commands, one a line; returns what each
+		/// `screen` printed, in order, each starting with the current screen's class.
 		/// </summary>
 		protected static string[] PlayFromHome(params string[] commands)
 		{
