@@ -77,7 +77,7 @@ namespace GameServer
             {
                 if (name == null) throw RpcError.BadParams();
                 if (state.TableNames.Contains(name))
-                    result[GameState.ReplyMember(name)] = state.TableReply(name);
+                    result[GameState.ReplyMember(name)] = name == "Timemanagement" ? TimemanagementTable() : state.TableReply(name);
             }
             return result;
         }
@@ -218,7 +218,7 @@ namespace GameServer
         private bool TimeActive(int tmId, long now)
         {
             if (tmId == 0) return true;
-            var tm = state.Row("Timemanagement", tmId);
+            var tm = TimemanagementNow(state.Row("Timemanagement", tmId));
             if (tm == null) return false;
             var begins = tm["tm_begin"].Select(t => (long)t).ToList();
             var ends = tm["tm_end"].Select(t => (long)t).ToList();
