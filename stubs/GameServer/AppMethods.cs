@@ -57,6 +57,7 @@ namespace GameServer
             AddGachaMethods();
             AddBattleMethods();
             AddStoryMethods();
+            AddTutorialMethods();
             GuardianMethods.Register(state, table);
         }
 
@@ -104,10 +105,13 @@ namespace GameServer
             return new JObject { ["uid"] = state.Uid, ["sid"] = state.Sid };
         }
 
+        /// <summary>params: [sid]. A new account: its first name comes with no wait, and it starts the tutorial, whose battle is a single one.</summary>
         private JObject CreateUserData(RpcParams p)
         {
             CheckSession(p.Str(0));
             state.Player["unnamed"] = true;
+            state.Player["userdata"]["tutorial_step"] = FirstTutorialStep;
+            state.Player["matchSetting"]["playStyle"] = SinglePlay;
             return new JObject { ["uid"] = state.Uid };
         }
 
