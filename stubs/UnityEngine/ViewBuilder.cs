@@ -10,7 +10,7 @@
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
 //                         "values": { "field": "x" },                       // plain serialized values of a view's components
 //                         "children": { "name": { ... } },            // the view's own children found by name
-//                         "clips": [ ... ],                            // the view's Animator clips (ApplyClips)
+//                         "clips": { ... },                            // the view's Animator clips, as a field's below
 //                         "fields": { "fieldName": null,                      // leave the field empty
 //                                     "other": { "components": ["T", ...],    // what the child carries
 //                                                "length": 3,                 // array/list length (default 1)
@@ -25,8 +25,6 @@
 //                                                                             // children found by name, not through a field
 //                                                "values": { "field": 1 },    // plain serialized values of the child's components
 //                                                "items": [ { "values": {...} }, ... ], // per array element, over the rest
-//                                                "animation": { "clip": "c", "length": 1.5, "events": { "Fn": 1.5 } },
-//                                                                             // the clip the child's Animator plays
 //                                                "calls": { "onValueChanged": "OnSelect" },   // the child's event calls
 //                                                                             // that method of the field's owner
 //                                                "fields": { ... } } } } }    // overrides one level down, for each
@@ -73,24 +71,8 @@ namespace UnityEngine
             AddComponents(root, entry?["components"], null, path, 0);
             ApplyValues(root, entry?["values"] as JObject);
             AddNamedChildren(root, entry?["children"] as JObject, path, 0);
-            ApplyClips(root, entry?["clips"]);
             SetClips(root, entry?["clips"] as JObject);
             return root;
-        }
-
-        // The clips of the object's animator controller, as the prefab's controller holds them:
-        // [{ "name": "play", "length": 1.5, "events": { "FunctionName": timeInSeconds } }].
-        static void ApplyClips(GameObject go, JToken clips)
-        {
-            var animator = go.GetComponent<Animator>();
-            if (!(clips is JArray list) || animator == null) return;
-            animator.runtimeAnimatorController = new RuntimeAnimatorController(go.name, list.Select(c =>
-            {
-                var clip = new AnimationClip { name = (string)c["name"], length = (float)c["length"] };
-                foreach (var e in (c["events"] as JObject) ?? new JObject())
-                    clip.AddEvent(new AnimationEvent { functionName = e.Key, time = (float)e.Value });
-                return clip;
-            }).ToArray());
         }
 
         // Fills the serialized engine-object fields of an existing component by the same rule.
@@ -242,18 +224,6 @@ namespace UnityEngine
             return list;
         }
 
-        // The clip the object's Animator plays (its controller's one state): its length and the
-        // functions its events call at their times.
-        static void ApplyAnimation(GameObject go, JObject animation)
-        {
-            var animator = go.GetComponent<Animator>();
-            if (animation == null || animator == null) return;
-            var clip = new AnimationClip { name = (string)animation["clip"] ?? go.name, length = (float?)animation["length"] ?? 0f };
-            foreach (var e in (animation["events"] as JObject ?? new JObject()).Properties())
-                clip.AddEvent(new AnimationEvent { functionName = e.Name, time = (float)e.Value });
-            animator.runtimeAnimatorController = new RuntimeAnimatorController(clip.name, clip);
-        }
-
         // One element's spec: the list's, with that element's own entry of "items" (e.g. its values) over it.
         static JObject ItemSpec(JObject spec, int i)
         {
@@ -355,7 +325,6 @@ namespace UnityEngine
             // The child's listed fields are set on whichever of its components holds them.
             AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
             ApplyValues(child, spec?["values"] as JObject);
-            ApplyAnimation(child, spec?["animation"] as JObject);
             if ((bool?)spec?["enabled"] == false && main is Behaviour behaviour) behaviour.enabled = false;
             AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             if ((bool?)spec?["enabled"] == false) foreach (var b in child.GetComponents<Behaviour>()) b.enabled = false;
