@@ -48,6 +48,17 @@ public static class PhotonNetwork
 
     public static bool isMasterClient => offline || room != null && room.MasterClient == player;
 
+    // A new run (EngineLoop.Reset): no rooms, no pending answers, the client not connected.
+    internal static void Reset()
+    {
+        rooms.Clear();
+        answers.Clear();
+        state = ClientState.PeerCreated;
+        offline = false;
+        room = null;
+        player.ID = -1;
+    }
+
     // Offline mode "connects" at once (OnConnectedToMaster follows); leaving it drops the room.
     public static bool offlineMode
     {
