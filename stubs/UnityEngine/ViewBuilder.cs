@@ -325,7 +325,6 @@ namespace UnityEngine
             // The child's listed fields are set on whichever of its components holds them.
             AddComponents(child, extra, main?.GetType(), path, depth + 1, spec?["fields"] != null ? spec : null);
             ApplyValues(child, spec?["values"] as JObject);
-            if ((bool?)spec?["enabled"] == false && main is Behaviour behaviour) behaviour.enabled = false;
             AddNamedChildren(child, spec?["children"] as JObject, path, depth + 1);
             if ((bool?)spec?["enabled"] == false) foreach (var b in child.GetComponents<Behaviour>()) b.enabled = false;
             SetClips(child, spec?["clips"] as JObject);
