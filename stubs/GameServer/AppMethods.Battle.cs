@@ -49,7 +49,8 @@ namespace GameServer
             bool tutorial = helperUid == "*TUTORIAL";
             var record = StageRecord(stage, tutorial);
             if (record == null) throw RpcError.Game("rc_stage_closed");
-            var helper = state.List("friend").FirstOrDefault(f => (string)f["friend_uid"] == helperUid);
+            var helper = state.List("friend").Concat(state.List("others").Select(o => new JObject { ["friend_uid"] = o["uid"], ["cache_userdata"] = o["cache_userdata"] }))
+                .FirstOrDefault(f => (string)f["friend_uid"] == helperUid);
             if (helperUid != null && helper == null && !tutorial) throw RpcError.BadParams();
 
             var ud = (JObject)state.Player["userdata"];

@@ -134,6 +134,7 @@ namespace UnityEngine
             while (_posted.TryDequeue(out _)) { }
             Time.Reset();
             Input.Reset();
+            PhotonNetwork.Reset();
             QuitRequested = false;
             _quitSent = false;
         }

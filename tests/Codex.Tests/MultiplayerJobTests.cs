@@ -1,0 +1,195 @@
+using System;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UniRx;
+using Xunit;
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// The multiplayer job: the home's multiplayer entry (40) takes new room conditions from its
+	/// dialog (Roomrule); from the story map the room list (111) finds the seeded open room of
+	/// another player, a tap joins it as a member (44, RoomJoin, the Photon room of the other
+	/// device), a chat line is sent over the Photon RPC and shown over the player's own cell, and the
+	/// cancel button leaves the room (RoomLeave) back to the list.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class MultiplayerJobTests : JobScene
+	{
+		[Fact]
+		public void PlayerFindsJoinsChatsInAndLeavesARoom()
+		{
+			var screens = PlayFromHome("tap closeButton", "tap MultiButton", "wait 2", "tap conditionChangeButton", "wait 1",
+				"tap 4", "tap 8", "tap okButton", "screen", "back", "wait 2", "tap StoryButton", "wait 4", "tap JoinMultiButton", "wait 4", "screen",
+				"tap cellBase(Clone)/selfButton", "wait 4", "screen", "tap chatButton", "tap chatButtonRes(Clone)#1", "screen",
+				"tap cancelButton", "wait 2", "screen");
+			string entry = screens[0], list = screens[1], room = screens[2], chat = screens[3], left = screens[4];
+			Assert.StartsWith("MatchingSearchSettingSccreen", entry);
+			Assert.Contains("conditionText2: Beginners", entry);
+			Assert.Contains("conditionText3: Clear it", entry);
+
+			Assert.StartsWith("MatchingRoomListScreen", list);
+			Assert.Contains("cellBase(Clone)/playerNameText: Rival", list);
+			Assert.Contains("cellBase(Clone)/stageNameText: Plains 2", list);
+			Assert.DoesNotContain("Doran", list);
+
+			Assert.StartsWith("MatchingReceptionScreen", room);
+			Assert.Contains("Cell1/partyInfomations/playerNameText: Rival", room);
+			Assert.Contains("Cell2/partyInfomations/guardianStatus/guardianNameText: Flamewing", room);
+			Assert.Contains("Cell3/partyInfomations/guardianStatus/guardianNameText: Aquafin", room);
+			Assert.Contains("Cell2/chatMessagePosition/chatWindowRes(Clone)/chatText: Hello!", chat);
+
+			Assert.StartsWith("MatchingRoomListScreen", left);
+			Assert.Contains("memberNowText: 1", left);
+		}
+
+		/// <summary>
+		/// A password join (40 → 24 → 72 → 43): a password no room has is refused with the server's
+		/// message and the player is sent back to the password screen as having left; the right one
+		/// joins the keyed room, its key shown.
+		/// </summary>
+		[Fact]
+		public void AWrongPasswordIsRefusedAndTheRightOneJoins()
+		{
+			string[] Digits(string d) => d.Select(c => "tap button" + c).ToArray();
+			var screens = PlayFromHome(new[] { "tap closeButton", "tap MultiButton", "wait 2", "tap passowrdButton", "wait 4", "tap sortieButton", "wait 2" }
+				.Concat(Digits("11111")).Concat(new[] { "tap okButton", "wait 4", "screen", "tap buttonCenter", "wait 3", "screen", "tap buttonCenter", "tap clearButton" })
+				.Concat(Digits("24680")).Concat(new[] { "tap okButton", "wait 4", "screen" }).ToArray());
+			string refused = screens[0], back = screens[1], joined = screens[2];
+
+			Assert.Contains("CommonDialog(Clone)/messageText: No room has that password.", refused);
+			Assert.StartsWith("MatchingPasswordScreen", back);
+			Assert.Contains("messageText: You have left the room.", back);
+			Assert.StartsWith("MatchingReceptionScreen", joined);
+			Assert.Contains("passwordText: 24680", joined);
+			Assert.Contains("Cell1/partyInfomations/playerNameText: Sage", joined);
+			Assert.Contains("Cell2/partyInfomations/playerNameText: Alice", joined);
+		}
+
+		/// <summary>
+		/// Hosting from a stage of a multiplayer area (Twin Ruins: StageSelectScreen.OpenStage opens
+		/// the recruit dialog, 109): new conditions, no password, the party (24, MatchingDeckScreen),
+		/// the room (44) made on Photon and the server (RoomCreate, RoomSetStyle) in the chosen style,
+		/// the host's chat line; alone for 20 seconds, the room takes in three helpers
+		/// (helper/enumerate), and the start saves the party (guardian/setformation4) and opens the
+		/// battle (fakeroom/quickstart, screen 10).
+		/// </summary>
+		[Fact]
+		public void AHostOpensARoomInTheChosenStyle()
+		{
+			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
+				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "screen",
+				"tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
+				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen");
+			Assert.Contains("MatchingRecruitSelectDialog", screens[0]);
+			Assert.StartsWith("MatchingReceptionScreen", screens[1]);
+			Assert.Contains("roomTargetText: Veterans", screens[1]);
+			Assert.Contains("roomPurposeText: Hunt items", screens[1]);
+			Assert.Contains("Cell1/partyInfomations/playerNameText: Alice", screens[1]);
+			Assert.Contains("Cell1/chatMessagePosition/chatWindowRes(Clone)/chatText: Let's go!", screens[2]);
+			Assert.Contains("Cell2/partyInfomations/playerNameText: Nova", screens[3]);
+			Assert.Contains("Cell4/partyInfomations/playerNameText: Wren", screens[3]);
+			Assert.StartsWith("Battle2DController", screens[4]);
+			Assert.Equal(100301, DATAPOOL.ROOT.battleinit.stage_id);
+			Assert.Equal(4, DATAPOOL.ROOT.battleinit.guardian.Length);
+			Assert.Equal((int)new GameState(ServerData()).Userdata()["ap"]["current"] - 6 / 2, (int)Server.Userdata()["ap"]["current"]);
+		}
+
+		/// <summary>A host's room with a password shows its key; the release button opens it to all (RoomUnlock).</summary>
+		[Fact]
+		public void AHostReleasesTheRoomsPassword()
+		{
+			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
+				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "tap passowrdButton", "wait 4", "tap sortieButton", "wait 5", "screen",
+				"tap releaseButton", "wait 3", "screen");
+			Assert.Matches("passwordText: [0-9]{5}", screens[0]);
+			Assert.Contains("releaseButton", screens[0]);
+			Assert.DoesNotContain("passwordText", screens[1]);
+			Assert.DoesNotContain("releaseButton", screens[1]);
+		}
+	}
+
+	/// <summary>
+	/// What RoomJoin refuses (an error message, the player stays out): a wrong password for a
+	/// room, a password no room has; the right password joins (leaving the room the player was in),
+	/// RoomSearch lists only other players' rooms of the asked style without a key;
+	/// only the host unlocks or restyles a room, and the host's leaving closes it; the helpers a host's
+	/// room takes in (is_friend 0) are offered, and fakeroom/quickstart starts the host's battle with up
+	/// to three of them at half the stamina.
+	/// </summary>
+	public class MultiplayerServerRulesTests
+	{
+		readonly GameState state = new GameState(JobScene.ServerData());
+		readonly BattleMethods battle;
+
+		public MultiplayerServerRulesTests()
+		{
+			battle = new BattleMethods(state);
+		}
+
+		JObject Call(string method, params object[] args) => battle.Table[method](new RpcParams(JArray.FromObject(args)));
+
+		static string Refusal(JObject reply) => (string)reply["error"]?["message"];
+
+		[Fact]
+		public void JoinNeedsTheRoomsPasswordAndAFreePlace()
+		{
+			Assert.Equal("The password is wrong.", Refusal(Call("RoomJoin", "room-1000003", 0, "11111")));
+			Assert.Equal("No room has that password.", Refusal(Call("RoomJoin", "0", 0, "11111")));
+			Call("RoomJoin", "room-1000004", 0, "");
+			Assert.Equal(3, Call("RoomInfo", "room-1000004")["my_roominfo"]["guardians"].Select(g => (string)g["owner"]).Distinct().Count());
+
+			var joined = Call("RoomJoin", "0", 0, "24680")["my_roominfo"];
+			Assert.Equal("room-1000003", (string)joined["room_id"]);
+			Assert.Equal(new[] { "1000003", "1000001", "1000001" }, joined["guardians"].Select(g => (string)g["owner"]));
+			Assert.Equal(2, Call("RoomInfo", "room-1000004")["my_roominfo"]["guardians"].Select(g => (string)g["owner"]).Distinct().Count());
+		}
+
+		[Fact]
+		public void OnlyTheHostChangesItsRoomAndItsLeavingClosesIt()
+		{
+			var created = Call("RoomCreate", "mine", 100101, 0, 1, 1)["my_roominfo"];
+			Assert.Matches("^[0-9]{5}$", (string)created["roomkey"]);
+			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn" }, created["guardians"].Select(g => (string)g["name"]));
+			Assert.Equal(0, (int)Call("RoomUnlock", "mine")["my_roominfo"]["use_key"]);
+			Assert.Throws<RpcError>(() => Call("RoomUnlock", "room-1000002"));
+			Assert.Throws<RpcError>(() => Call("RoomSetStyle", "room-1000002", 4, 8));
+
+			Call("RoomLeave", "mine");
+			Assert.Throws<RpcError>(() => Call("RoomInfo", "mine"));
+			Assert.Empty(Call("RoomLeave", "mine"));
+		}
+
+		[Fact]
+		public void HelpersForARoomIncludeOtherPlayersThanFriends()
+		{
+			var helpers = new AppMethods(state).Table["helper/enumerate"](new RpcParams(new JArray(1)))["helper"]["helper_list"];
+			var friends = state.Player["friend"].Select(f => (string)f["friend_uid"]).ToList();
+			Assert.All(helpers, h => Assert.Equal(friends.Contains((string)h["uid"]) ? 1 : 0, (int)h["is_friend"]));
+			Assert.Contains(helpers, h => (int)h["is_friend"] == 0 && h["counter"]["trp"] != null);
+		}
+
+		[Fact]
+		public void HelpersStartTheHostsBattleAtHalfTheStamina()
+		{
+			var app = new AppMethods(state);
+			int before = (int)state.Userdata()["ap"]["current"];
+			var init = app.Table["fakeroom/quickstart"](new RpcParams(new JArray(100101, "1000004", "1000005", "1000006")))["battleinit"];
+			Assert.Equal(new[] { "Flamewing", "Stonehorn", "Flamewing", "Galeclaw" },
+				init["guardian"].Select(g => (string)g["_params"]["name"]));
+			Assert.Equal(before - 5 / 2, (int)state.Userdata()["ap"]["current"]);
+			Assert.Throws<RpcError>(() => app.Table["fakeroom/quickstart"](new RpcParams(new JArray(100101, "1000004", "1000005", "1000006", "1000002"))));
+		}
+
+		[Fact]
+		public void SearchListsOpenRoomsOfTheStyleWithoutAKey()
+		{
+			Assert.Equal(new[] { "room-1000002" }, Call("RoomSearch", 1, 3, 7)["roomsearch_result"].Select(r => (string)r["photon_room_id"]));
+			Assert.Equal(new[] { "room-1000004" }, Call("RoomSearch", 1, 4, 8)["roomsearch_result"].Select(r => (string)r["photon_room_id"]));
+			Call("RoomCreate", "mine", 100101, 0, 0, 1);
+			Call("RoomSetStyle", "mine", 3, 7);
+			Assert.Single(Call("RoomSearch", 1, 3, 7)["roomsearch_result"]);
+		}
+	}
+}
