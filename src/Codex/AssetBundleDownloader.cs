@@ -755,7 +755,9 @@ namespace Codex
 		/// <param name="bundleName">アセットバンドル名</param>
 		public static string GetAssetBundleUrl(string bundleName)
 		{
-			return string.Empty;
+			Uri server;
+			if (!Uri.TryCreate(DatapoolApi.GAME_SERVER_URL, UriKind.Absolute, out server)) return string.Empty;
+			return server.GetLeftPart(UriPartial.Authority) + "/" + AssetBundlePATH + "/" + bundleName;
 		}
 
 		/// <summary>

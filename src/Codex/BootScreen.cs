@@ -153,6 +153,12 @@ namespace Codex
             AssetBundleDownloader.PARALLEL_DOWNLOAD_NUM      = GetParallelDLNum(serverparams);
             
             BootSequenceLog("BootSequence[30]");
+            yield return StartCoroutine(AssetBundleDownloader.GetDownLoader().LoadAllAssetBundleInfo());
+            if (!AssetBundleDownloader.GetDownLoader().FinishLoadAllAssetBundleInfo)
+            {
+                SetErrorGetAssetBundleManifest();
+                yield break;
+            }
 
             // SmartBeat制御
             var sbstatus = true;

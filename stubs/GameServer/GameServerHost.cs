@@ -18,6 +18,9 @@ namespace GameServer
     {
         public const string AppPath = "/app";
         public const string BattlePath = "/battle";
+        /// <summary>The asset-bundle folder: the client asks its bundles under the game server's host
+        /// (AssetBundleDownloader.GetAssetBundleUrl), the manifest bundle named after the folder.</summary>
+        public const string BundlePath = "/android/";
 
         private readonly WebApplication app;
 
@@ -38,19 +41,20 @@ namespace GameServer
             var state = new GameState(dataDir);
             var appRpc = new JsonRpcEndpoint("app", new AppMethods(state).Table, state);
             var battleRpc = new JsonRpcEndpoint("battle", new BattleMethods().Table, state);
+            var bundles = new AssetBundles(Path.Combine(dataDir, "assetbundles.json"));
 
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
             builder.Services.AddSingleton<IHostLifetime>(new QuietLifetime());
             builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
             var web = builder.Build();
-            web.Run(ctx => Route(ctx, appRpc, battleRpc));
+            web.Run(ctx => Route(ctx, appRpc, battleRpc, bundles));
             web.StartAsync().GetAwaiter().GetResult();
 
             return new GameServerHost(web, state, new Uri(web.Urls.First()).Port);
         }
 
-        private static async Task Route(HttpContext ctx, JsonRpcEndpoint appRpc, JsonRpcEndpoint battleRpc)
+        private static async Task Route(HttpContext ctx, JsonRpcEndpoint appRpc, JsonRpcEndpoint battleRpc, AssetBundles bundles)
         {
             string path = ctx.Request.Path.Value ?? "/";
             int localPort = ctx.Connection.LocalPort;
@@ -67,6 +71,13 @@ namespace GameServer
                 Console.WriteLine("GET " + path + " -> blank image");
                 ctx.Response.ContentType = "image/png";
                 await ctx.Response.Body.WriteAsync(BlankPng);
+                return;
+            }
+            if (HttpMethods.IsGet(ctx.Request.Method) && path.StartsWith(BundlePath, StringComparison.Ordinal))
+            {
+                string bundle = bundles.Answer(path.Substring(BundlePath.Length));
+                Console.WriteLine("GET " + path + (bundle == null ? " -> 404" : " -> bundle"));
+                await Write(ctx, bundle == null ? 404 : 200, bundle ?? "{\"error\":\"not found\"}");
                 return;
             }
             if (HttpMethods.IsPost(ctx.Request.Method) && (path == AppPath || path == AppPath + "/"))

@@ -1,7 +1,8 @@
 // Stand-in for the engine's UnityEngine.WWW: a GET (or a POST when there is a body) sent over
 // HttpClient (see HttpTransfer.cs). A coroutine yields on it until it is done; its fields are
 // read from the loop thread. LoadFromCacheOrDownload answers from Caching when the bundle's
-// version is cached there and stores it after a successful download.
+// version is cached there (from the next frame on, as the engine's loads are never done at once)
+// and stores it after a successful download.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -13,6 +14,7 @@ namespace UnityEngine
         private readonly HttpTransfer transfer;
         private readonly byte[] cachedBytes;
         private readonly Hash128? cacheVersion;
+        private readonly int startFrame;
         private bool cacheStored;
         private AssetBundle bundle;
         private bool bundleMade;
@@ -37,6 +39,7 @@ namespace UnityEngine
             this.url = url;
             cacheVersion = version;
             cachedBytes = Caching.Find(url, version);
+            startFrame = Time.frameCount;
             if (cachedBytes == null) transfer = new HttpTransfer("GET", url, null, null, null, 0);
         }
 
@@ -61,7 +64,7 @@ namespace UnityEngine
         {
             get
             {
-                if (transfer != null && !transfer.IsDone) return false;
+                if (transfer != null ? !transfer.IsDone : Time.frameCount == startFrame) return false;
                 if (cacheVersion.HasValue && !cacheStored && transfer != null && transfer.Error == null)
                 {
                     cacheStored = true;

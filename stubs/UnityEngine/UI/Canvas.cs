@@ -7,7 +7,8 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
+        [SerializeField] private Camera m_Camera;
+        public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
         public float planeDistance { get; set; } = 100f;
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }

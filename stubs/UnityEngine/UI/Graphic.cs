@@ -8,6 +8,7 @@ namespace UnityEngine.UI
     {
         private Color graphicColor = Color.white;
         private Material graphicMaterial;
+        private static Material defaultGraphicMaterial;
 
         public virtual Color color
         {
@@ -17,7 +18,8 @@ namespace UnityEngine.UI
 
         public virtual Material material
         {
-            get { return graphicMaterial; }
+            // Unset, the engine answers its default UI material.
+            get { return graphicMaterial ?? (defaultGraphicMaterial ?? (defaultGraphicMaterial = new Material((Shader)null) { name = "Default UI Material" })); }
             set { graphicMaterial = value; }
         }
 
