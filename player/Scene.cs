@@ -108,7 +108,19 @@ namespace Player
             if (MissingScripts.Count > 0)
                 Debug.LogWarning("first scene: scripts missing from the build: " + string.Join(", ", MissingScripts));
             SetSceneReferences(objects.Find(g => g.name == "ScreenManager"), objects.Find(g => g.name == "DefaultCamera"));
-            foreach (var go in objects) go.SetActive(true);
+            // The battle's resource cache preloads bundles in its Start: it wakes once the boot has
+            // read the bundle manifest (in the game it belongs to the battle, long after the boot).
+            var cache = objects.Find(g => g.name == "BattleResourceCache");
+            foreach (var go in objects) if (go != cache) go.SetActive(true);
+            Action wake = null;
+            wake = () =>
+            {
+                var downloader = Codex.AssetBundleDownloader.GetDownLoader();
+                if (downloader == null || !downloader.FinishLoadAllAssetBundleInfo) return;
+                EngineLoop.FrameStarted -= wake;
+                cache.SetActive(true);
+            };
+            EngineLoop.FrameStarted += wake;
         }
 
         static void AddChild(Transform parent, string path, Type component)

@@ -115,7 +115,7 @@ namespace Codex.Tests
 		public void PlayerStartsStageOneAndRetiresFromTheBattle()
 		{
 			var screens = PlayFromHome(ToBattle.Concat(new[] {
-				"screen",
+				"wait 20", "screen",
 				"tap parentTreasureBoxes", "wait 1", "screen", "tap _Close", "wait 1",
 				"tap Option", "wait 1",
 				"tap retireButton", "wait 1",
@@ -126,6 +126,9 @@ namespace Codex.Tests
 			string battle = screens[0], treasure = screens[1], map = screens[2];
 			Assert.StartsWith("Battle2DController", battle);
 			Assert.Contains("areaLayer/maxWaveText: 2", battle);
+			// The first wave is in and the first guardian's commands are up (its bundles loaded).
+			Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", battle);
+			Assert.Contains("SkillButton0", battle);
 			var init = DATAPOOL.ROOT.battleinit;
 			Assert.Equal(100101, init.stage_id);
 			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn", "Aquafin" }, init.guardian.Select(g => g._params.name));
