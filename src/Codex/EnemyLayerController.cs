@@ -298,6 +298,11 @@ public class EnemyLayerController : MonoBehaviour {
         foreach (var ui in EnemyUIs.Select(t => t.Value).Where(t => !t.IsDeadView)) {
             ui.HideEnemyName();
         }
+        foreach (EnemyGuardian_Net guardian in data.EnemyGuardians) {
+            var ui = this.gameObject.Add(guardian.boss ? enemyBossUIRes : enemyUIRes).GetComponent<EnemyBaseUIController>();
+            ui.GuardianInfo = guardian;
+            EnemyUIs[guardian.index] = ui;
+        }
         // ToList takes a snapshot before the yields, so the guardian list is not walked lazily
         // across frames.
         foreach (EnemyGuardian_Net guardian in data.EnemyGuardians.Where(e => e.boss).ToList()) {
