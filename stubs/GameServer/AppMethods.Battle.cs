@@ -35,8 +35,7 @@ namespace GameServer
         /// <summary>
         /// params: [stage_id, helper uid]. Spends the stage's stamina, counts a try, keeps the match
         /// setting as a single battle of the stage (login hands it back for a resume), and builds the
-        /// battle: the current deck's guardians and the helper's guardian, and one wave per
-        /// Areawave entry, its enemy group drawn from the entry's Enemypattern by per.
+        /// battle of the current deck's guardians and the helper's guardian (BattleInit).
         /// </summary>
         private JObject StageStart(RpcParams p)
         {
@@ -73,6 +72,20 @@ namespace GameServer
             if (helper != null)
                 guardians.Add(BattleGuardian(uid, (string)helper["cache_userdata"]["name"], (JObject)helper["cache_userdata"]["gd"]));
 
+            var battleinit = BattleInit(stageId, waves, guardians, new JObject { [uid] = ClearRewards(stageId, record) });
+            state.Player["battle"] = new JObject { ["stage_id"] = stageId, ["battleinit"] = battleinit.DeepClone() };
+            state.Player["battle_resume"] = new JObject { ["state"] = SingleResume };
+            state.Player["matchSetting"]["playStyle"] = SinglePlay;
+            state.Player["matchSetting"]["stageId"] = stageId;
+            return new JObject { ["battleinit"] = battleinit, ["userdata"] = state.Userdata() };
+        }
+
+        /// <summary>
+        /// The battle of a stage for the guardians given: one wave per Areawave entry, its enemy
+        /// group drawn from the entry's Enemypattern by per.
+        /// </summary>
+        private JObject BattleInit(int stageId, JObject waves, JArray guardians, JObject clearRewards)
+        {
             var meta = new JArray();
             var bossHps = new JArray();
             int number = 0;
@@ -106,22 +119,17 @@ namespace GameServer
                 });
             }
 
-            var battleinit = new JObject
+            return new JObject
             {
                 ["stage_id"] = stageId,
                 ["mmode"] = 0,
                 ["cc"] = 0,
                 ["guardian"] = guardians,
-                ["guardian_order"] = new JArray { new JArray(uid) },
+                ["guardian_order"] = new JArray { new JArray(state.Uid) },
                 ["waves_meta"] = meta,
                 ["boss_hps"] = bossHps,
-                ["clear_rewards"] = new JObject { [uid] = ClearRewards(stageId, record) },
+                ["clear_rewards"] = clearRewards,
             };
-            state.Player["battle"] = new JObject { ["stage_id"] = stageId, ["battleinit"] = battleinit.DeepClone() };
-            state.Player["battle_resume"] = new JObject { ["state"] = SingleResume };
-            state.Player["matchSetting"]["playStyle"] = SinglePlay;
-            state.Player["matchSetting"]["stageId"] = stageId;
-            return new JObject { ["battleinit"] = battleinit, ["userdata"] = state.Userdata() };
         }
 
         /// <summary>

@@ -37,52 +37,32 @@ namespace GameServer
         }
 
         /// <summary>
-        /// params: [stage_id, helper guardian_id, helper level]. A battle of the stage without
-        /// stamina: the current deck's guardians and a helper made from its Player_guardian row at
-        /// that level (1 to its levelcap). It is kept as the player's open battle.
+        /// params: [stage_id, helper guardian_id, helper level]. A battle of the stage (BattleInit)
+        /// without stamina or clear rewards: the current deck's guardians and a helper made from its
+        /// Player_guardian row at that level (1 to its levelcap). It is kept as the player's open battle.
         /// </summary>
         private JObject TestBattleStart(RpcParams p)
         {
             int stageId = p.Int(0), helperId = p.Int(1), level = p.Int(2);
             var helper = state.Row("Player_guardian", helperId);
-            if (state.Row("Stagelist", stageId) == null || helper == null || level < 1 || level > (int)helper["levelcap"])
+            var waves = state.Row("Areawave", stageId);
+            if (state.Row("Stagelist", stageId) == null || waves == null || helper == null || level < 1 || level > (int)helper["levelcap"])
                 throw RpcError.BadParams();
             var ud = (JObject)state.Player["userdata"];
-            string uid = state.Uid;
-            var formation = ud["formation"].Select(f => (string)f).ToArray();
-            int deck = int.Parse(formation[0]);
-            var guardians = new JArray(formation.Skip(1 + 3 * deck).Take(3)
+            var guardians = new JArray(DeckGuardians(ud)
                 .Select(u => state.List("guardian").FirstOrDefault(g => (string)g["unique_id"] == u))
                 .Where(g => g != null)
-                .Select(g => TestBattleGuardian(uid, (string)ud["name"], (JObject)g)));
+                .Select(g => BattleGuardian(state.Uid, (string)ud["name"], (JObject)g)));
             var gd = new JObject
             {
                 ["unique_id"] = "test_helper", ["guardian_id"] = helperId, ["name"] = helper["name"], ["level"] = level,
                 ["reincarnation"] = 0, ["luck"] = helper["minluck"] ?? 0, ["boost_hp"] = 0, ["boost_atk"] = 0, ["boost_def"] = 0,
                 ["boost_int"] = 0, ["boost_mgr"] = 0, ["boost_luck"] = 0, ["personal_id"] = 1, ["gears"] = new JArray(),
             };
-            guardians.Add(TestBattleGuardian("0", "", gd));
-            var battleinit = new JObject
-            {
-                ["stage_id"] = stageId,
-                ["mmode"] = 0,
-                ["cc"] = 0,
-                ["guardian"] = guardians,
-                ["guardian_order"] = new JArray { new JArray(uid) },
-                ["waves_meta"] = new JArray(),
-                ["boss_hps"] = new JArray(),
-                ["clear_rewards"] = new JObject(),
-            };
+            guardians.Add(BattleGuardian("0", "", gd));
+            var battleinit = BattleInit(stageId, waves, guardians, new JObject());
             state.Player["battle"] = new JObject { ["stage_id"] = stageId, ["battleinit"] = battleinit.DeepClone() };
             return new JObject { ["battleinit"] = battleinit, ["userdata"] = state.Userdata() };
-        }
-
-        private static JObject TestBattleGuardian(string uid, string ownerName, JObject gd)
-        {
-            var param = (JObject)gd.DeepClone();
-            param["uid"] = uid;
-            param["exp"] = param["exp"] ?? 0;
-            return new JObject { ["uid"] = uid, ["oname"] = ownerName, ["_params"] = param, ["g_ability"] = null };
         }
     }
 }
