@@ -1598,6 +1598,8 @@ namespace Codex
 
             //関連Prefabの読み出し
             yield return StartCoroutine(SetPlayerGuardians(battleData.PlayerGuardians));
+            players = CreateGuardianGameObjectArray(playersCollection);
+            targets[0] = players;
 
             // Setup ends only once the effect generator created in Start exists, because every
             // scene below calls into it.

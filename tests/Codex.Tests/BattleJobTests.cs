@@ -115,7 +115,7 @@ namespace Codex.Tests
 		public void PlayerStartsStageOneAndRetiresFromTheBattle()
 		{
 			var screens = PlayFromHome(ToBattle.Concat(new[] {
-				"wait 20", "screen",
+				"wait 20", "screen", "tap SkillButton0", "wait 15", "screen",
 				"tap parentTreasureBoxes", "wait 1", "screen", "tap _Close", "wait 1",
 				"tap Option", "wait 1",
 				"tap retireButton", "wait 1",
@@ -123,12 +123,14 @@ namespace Codex.Tests
 				"screen",
 			}).ToArray());
 
-			string battle = screens[0], treasure = screens[1], map = screens[2];
+			string battle = screens[0], turn = screens[1], treasure = screens[2], map = screens[3];
 			Assert.StartsWith("Battle2DController", battle);
 			Assert.Contains("areaLayer/maxWaveText: 2", battle);
 			// The first wave is in and the first guardian's commands are up (its bundles loaded).
 			Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", battle);
 			Assert.Contains("SkillButton0", battle);
+			// The attack (on one enemy, no target tap needed) plays its turn: the next guardian's commands.
+			Assert.Contains("buttonLayer/turnPlayerNameText: Aquafin", turn);
 			var init = DATAPOOL.ROOT.battleinit;
 			Assert.Equal(100101, init.stage_id);
 			Assert.Equal(new[] { "Flamewing", "Aquafin", "Stonehorn", "Aquafin" }, init.guardian.Select(g => g._params.name));
