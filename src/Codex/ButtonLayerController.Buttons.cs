@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using Datapool.Staticdata;
 using jalraren.battle.v20150427;
 using Unity.Linq;
@@ -13,10 +14,11 @@ namespace Codex
         /// One button per ability, top to bottom in the order given: a sealed ability gets the
         /// disabled button (with its seal mark), the special the special button, an awakened
         /// ability the awakened button, any other the normal one. The buttons are direct children
-        /// of the layer, numbered by position; one is built per frame.
+        /// of the layer, numbered by position; one is built per frame. The last turn's buttons go first.
         /// </summary>
         IEnumerator MakeActionButtons(abilityAwake[] abilityAwake)
         {
+            skillButtons.Select(s => s.gameObject).Destroy();
             skillButtons.Clear();
             if (abilityAwake == null || guardian == null)
                 yield break;
