@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -195,14 +194,9 @@ namespace Codex.Tests
 
 		public StageServerTests()
 		{
-			state = new GameState(DataDir());
+			state = new GameState(JobScene.ServerData());
 			methods = new AppMethods(state);
 			state.Sid = "sid";
-		}
-
-		static string DataDir([CallerFilePath] string self = "")
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 		}
 
 		public void Dispose() => savedPool.Restore();

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -83,7 +82,7 @@ namespace Codex.Tests
 	/// <summary>The server's event windows: a week-cycled window is handed out as this week's.</summary>
 	public class EventsServerTests
 	{
-		readonly GameState state = new GameState(ServerData());
+		readonly GameState state = new GameState(JobScene.ServerData());
 		readonly AppMethods app;
 
 		public EventsServerTests()
@@ -110,8 +109,5 @@ namespace Codex.Tests
 			}
 			Assert.Equal(seed["2"].ToString(), tm["2"].ToString());
 		}
-
-		static string ServerData([CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 	}
 }

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -14,7 +12,7 @@ namespace Codex.Tests
 	/// </summary>
 	public class GachaRulesTests
 	{
-		readonly GameState state = new GameState(DataDir());
+		readonly GameState state = new GameState(JobScene.ServerData());
 		readonly AppMethods app;
 
 		public GachaRulesTests()
@@ -74,11 +72,6 @@ namespace Codex.Tests
 			state.Player["userdata"]["ext_guardian"] = -47;
 			Assert.Equal("rc_guardian_box_full", Refusal("gacha/lottery", 1));
 			Assert.Equal(100, Coins);
-		}
-
-		static string DataDir([CallerFilePath] string self = "")
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 		}
 	}
 }

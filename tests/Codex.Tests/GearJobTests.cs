@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -122,7 +120,7 @@ namespace Codex.Tests
 	/// </summary>
 	public class GearServerRulesTests
 	{
-		readonly GameState state = new GameState(DataDir());
+		readonly GameState state = new GameState(JobScene.ServerData());
 		readonly AppMethods app;
 
 		public GearServerRulesTests()
@@ -181,8 +179,5 @@ namespace Codex.Tests
 			Assert.Equal(JTokenType.Null, slots[0].Type);
 			Assert.Equal(102, (int)slots[1]["P"]);
 		}
-
-		static string DataDir([CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -13,7 +11,7 @@ namespace Codex.Tests
 	/// </summary>
 	public class GuardianServerRulesTests
 	{
-		readonly GameState state = new GameState(DataDir());
+		readonly GameState state = new GameState(JobScene.ServerData());
 		readonly AppMethods app;
 
 		public GuardianServerRulesTests()
@@ -91,8 +89,5 @@ namespace Codex.Tests
 			Assert.Equal(0, (int)made["item_guardian_change"][0]["num"]);
 			Refused("guardian/realization", 1);
 		}
-
-		static string DataDir([CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 	}
 }

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -130,7 +128,7 @@ namespace Codex.Tests
 	/// <summary>The server's shop rules: coins paid for a function item, the monthly cap by age, the buy limit, the commit.</summary>
 	public class ShopServerTests
 	{
-		readonly GameState state = new GameState(ServerData());
+		readonly GameState state = new GameState(JobScene.ServerData());
 		readonly AppMethods app;
 
 		public ShopServerTests()
@@ -190,8 +188,5 @@ namespace Codex.Tests
 			Assert.Equal("rc_purchase_already_committed", Refused("shop/purchase_commit", trans, null, null, Receipt("pack_starter"), "sig"));
 			Assert.Equal("rc_buylimit", Refused("shop/purchase_start", 480, 0, "", "pack_starter", ""));
 		}
-
-		static string ServerData([CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", "stubs", "GameServer", "data"));
 	}
 }

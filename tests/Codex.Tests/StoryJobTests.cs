@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -65,7 +63,7 @@ namespace Codex.Tests
 	/// <summary>The server's story rules: quest progress by scenes, map opening, treasures and give-up.</summary>
 	public class StoryRulesTests
 	{
-		readonly GameState state = new GameState(Path.Combine(RepoRoot(), "stubs", "GameServer", "data"));
+		readonly GameState state = new GameState(JobScene.ServerData());
 		AppMethods App => new AppMethods(state);
 
 		JObject Call(string method, params object[] args) => App.Table[method](new RpcParams(new JArray(args)));
@@ -116,8 +114,5 @@ namespace Codex.Tests
 			Assert.Equal(30, (int)Call("map/stageroutetreasure", 1)["reward"][0]["num"]);
 			Assert.Equal("rc_param_error", Refusal("map/stageroutetreasure", 1));
 		}
-
-		static string RepoRoot([CallerFilePath] string self = "") =>
-			Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", ".."));
 	}
 }
