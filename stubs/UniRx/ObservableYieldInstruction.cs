@@ -55,7 +55,7 @@ namespace UniRx
             if (!moveNextDone)
             {
                 moveNextDone = true;
-                if (HasError && reThrowOnError) throw Error;
+                if (HasError && reThrowOnError) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(Error).Throw();
             }
             return false;
         }

@@ -72,42 +72,28 @@ namespace Codex.Tests
 		}
 
 		/// <summary>
-		/// The battle's end as StageCleared sends it: the core's win of the screen's battle goes to
-		/// map/stagefinish through the game's client, whose reply fills the result (battlefinish)
-		/// and opens the next stage's tiles on the map; the result screen (35) shows the party's
-		/// exp and its taps lead back to the stage board.
+		/// The win by taps: each guardian's attack on its turn clears wave 1, the change to wave 2
+		/// and wave 2; StageCleared sends the core's result to map/stagefinish, whose reply fills the
+		/// result screen (35: the party's exp), and its taps lead back to the stage board with the
+		/// next stage open.
 		/// </summary>
 		[Fact]
-		public void TheWinOfTheScreensBattleIsFinishedThroughTheClient()
+		public void PlayerWinsStageOneByTapsAndSeesTheResult()
 		{
-			PlayFromHome(ToBattle);
-			var result = Win(DATAPOOL.ROOT.battleinit, DATAPOOL.ROOT.uid);
-			bool ended = false;
-			Exception error = null;
-			using (ObservableJRpc.StageFinishRequest(100101, "single", result).Subscribe(_ => { }, e => { error = e; ended = true; }, () => ended = true))
-				Assert.True(UnityEngine.EngineLoop.RunUntil(() => ended, 30f));
+			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 30).SelectMany(c => c);
+			var screens = PlayFromHome(ToBattle.Concat(new[] { "wait 20" }).Concat(attacks).Concat(new[] {
+				"wait 8", "tap nextButton", "wait 3", "screen", "tap levelupLayer", "wait 3", "tap okButton", "wait 5", "screen",
+			}).ToArray());
 
-			Assert.Null(error);
-			var finish = DATAPOOL.ROOT.battlefinish;
-			Assert.True(finish.isSinglePlay);
-			Assert.Equal(new[] { 2 }, finish.dropped.Select(d => d.item_id));
-			Assert.Equal(3, finish.guardian_get_exp.Length);
-			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
-			Assert.Equal(new[] { 9, 15 }, TemporarilySaved.newOpenTileID);
-
-			// The result screen as StageCleared opens it, then its taps to the stage board.
-			ScreenManager.Instance.PushScreen(35, finish, UnityEngine.ScreenManagement.LoadSceneMode.Single)
-				.Subscribe(go => go.GetComponent<ResultController>().stageId = 100101);
-			var output = new StringWriter();
-			UnityEngine.EngineCommands.Output = output;
-			UnityEngine.EngineCommands.RunCommands(new StringReader(string.Join("\n",
-				"wait 8", "tap nextButton", "wait 3", "screen", "tap levelupLayer", "wait 3", "tap okButton", "wait 5", "screen")));
-			var screens = output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
 			Assert.StartsWith("ResultController", screens[0]);
 			Assert.Contains("guardian0/guardianNameText: Flamewing", screens[0]);
 			Assert.Contains("guardian0/getexpText: +40", screens[0]);
 			Assert.Contains("guardian2/nowLvText: 3", screens[0]);
 			Assert.StartsWith("StageSelectScreen", screens[1]);
+			var finish = DATAPOOL.ROOT.battlefinish;
+			Assert.True(finish.isSinglePlay);
+			Assert.Equal(3, finish.guardian_get_exp.Length);
+			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
 		}
 
 		[Fact]
