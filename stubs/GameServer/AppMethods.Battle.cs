@@ -44,12 +44,13 @@ namespace GameServer
             var stage = state.Row("Stagelist", stageId);
             var waves = state.Row("Areawave", stageId);
             if (stage == null || waves == null) throw RpcError.BadParams();
-            // The tutorial's battle (TutorialController) names no helper but "*TUTORIAL"; its stage is open to it.
+            // The tutorial's battle (TutorialController) names no helper but "*TUTORIAL": its stage is open to it, and
+            // the server lends the first of the other players as its helper (the battle screen seats four guardians).
             bool tutorial = helperUid == "*TUTORIAL";
             var record = StageRecord(stage, tutorial);
             if (record == null) throw RpcError.Game("rc_stage_closed");
             var helper = state.List("friend").Concat(state.List("others").Select(o => new JObject { ["friend_uid"] = o["uid"], ["cache_userdata"] = o["cache_userdata"] }))
-                .FirstOrDefault(f => (string)f["friend_uid"] == helperUid);
+                .FirstOrDefault(f => (string)f["friend_uid"] == (tutorial ? (string)state.List("others").First()["uid"] : helperUid));
             if (helperUid != null && helper == null && !tutorial) throw RpcError.BadParams();
 
             var ud = (JObject)state.Player["userdata"];

@@ -7,7 +7,7 @@ using Xunit;
 namespace Codex.Tests
 {
 	/// <summary>
-	/// The tutorial: a new account starts at its first step; a tutorial left after its battle resumes
+	/// The tutorial: a new account plays it from its battle to home; a tutorial left after its battle resumes
 	/// there at the next start and goes on through the walkthrough, the name and the story scenes,
 	/// each step kept by the server; a menu's tutorial shows on its first visit only.
 	/// </summary>
@@ -16,14 +16,34 @@ namespace Codex.Tests
 	{
 		int ServerStep => (int)Server.Player["userdata"]["tutorial_step"];
 
+		/// <summary>
+		/// A new device: the account starts at step 1, the tutorial's battle (stage 9999, the helper
+		/// the server lends) is won by taps and goes straight to the map, then the walkthroughs, the
+		/// name, the story scenes, the tutorial gacha and the map's walkthroughs lead home at step 100.
+		/// </summary>
 		[Fact]
-		public void NewDeviceMakesAnAccountThatStartsTheTutorialsBattle()
+		public void NewDevicePlaysTheTutorialFromItsBattleToHome()
 		{
-			var screens = Play("wait 2", "tap startButton", "tap buttonAccept", "wait 10", "screen");
+			int guardians = Server.Player["guardian"].Count();
+			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 10).SelectMany(c => c);
+			var screens = Play(new[] { "wait 2", "tap startButton", "tap buttonAccept", "wait 30", "screen" }.Concat(attacks).Concat(new[] {
+				"wait 8", "screen", "tap tapEvent", "tap tapEvent", "wait 2", "type inputField Robin", "tap decideButton", "wait 5",
+				"tap TapEvent", "wait 5", "tap TapEvent", "wait 5", "tap TapEvent", "wait 10", "screen",
+				"tap menuButton", "wait 2", "tap gachaButton", "wait 4", "tap GachaButtons[0]/SelfButton", "wait 3", "tap OkButton", "wait 12",
+				"tap tapEvent", "wait 5", "tap TapEvent", "wait 5", "tap TapEvent", "wait 5", "tap tapEvent", "wait 3", "tap center", "wait 5", "screen",
+			}).ToArray());
 
-			Assert.Equal(1, ServerStep);
 			Assert.StartsWith("Battle2DController", screens[0]);
-			Assert.Equal(9999, (int)Server.Player["battle"]["stage_id"]);
+			Assert.Contains("playerLayer/PlayerController3/Name: Galeclaw", screens[0]);
+			Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", screens[0]);
+			Assert.StartsWith("MapScreen", screens[1]);
+			Assert.Contains("_guideWindow/message: You won your first battle!", screens[1]);
+			Assert.Equal(9999, DATAPOOL.ROOT.battleinit.stage_id);
+			Assert.Contains("message: Open the menu.", screens[2]);
+			Assert.StartsWith("HomeScreen", screens[3]);
+			Assert.Contains("PlayerName: Robin", screens[3]);
+			Assert.Equal(guardians + 1, Server.Player["guardian"].Count());
+			Assert.Equal(100, ServerStep);
 		}
 
 		[Fact]
@@ -60,13 +80,13 @@ namespace Codex.Tests
 			PlayerPrefsData.CreatedUID = true;
 			var screens = Play(
 				"wait 2", "tap startButton", "wait 10", "screen", "tap menuButton", "wait 2", "tap gachaButton", "wait 4",
-				"tap GachaButtons[0]/SelfButton", "wait 3", "screen", "tap OkButton", "wait 12", "screen",
+				"tap GachaButtons[0]/SelfButton", "wait 3", "screen", "tap OkButton", "wait 12", "tap tapEvent", "wait 5", "screen",
 				"tap TapEvent", "wait 5", "tap TapEvent", "wait 5", "screen", "tap tapEvent", "wait 3", "screen",
 				"tap center", "wait 5", "screen");
 
 			Assert.StartsWith("MapScreen", screens[0]);
 			Assert.Contains("message: Open the menu.", screens[0]);
-			Assert.Contains("message: Tap OK.", screens[1]);
+			Assert.Contains("dialogs: GachaComfirmDialog", screens[1]);
 			Assert.Contains("MessageText: A new guardian answered your call.", screens[2]);
 			Assert.Equal(guardians + 1, Server.Player["guardian"].Count());
 			Assert.Contains("message: This is the map.", screens[3]);
