@@ -2,7 +2,8 @@
 # The start command: builds once, starts the game-server stand-in on a loopback port (a free one, or
 # CODEX_SERVER_PORT), points the game's networking at it through the standard http_proxy setting (the
 # server routes by path, so the game's own host names stay as written), runs the player with this
-# script's standard input and arguments, and stops the server when the player ends.
+# script's standard input and arguments, and stops the server when the player ends. CODEX_SERVER_STATE=FILE
+# keeps the server's player in FILE across runs (a battle or tutorial left halfway resumes at the next run).
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -11,7 +12,7 @@ for project in player/Player.csproj stubs/GameServer/GameServer.csproj; do
     if ! dotnet build "$project" -nologo -v quiet >"$log" 2>&1; then cat "$log" >&2; rm -f "$log"; exit 1; fi
 done
 
-dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll --port "${CODEX_SERVER_PORT:-0}" >"$log" 2>&1 &
+dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll --port "${CODEX_SERVER_PORT:-0}" ${CODEX_SERVER_STATE:+--keep "$CODEX_SERVER_STATE"} >"$log" 2>&1 &
 server=$!
 trap 'kill "$server" 2>/dev/null || true; wait "$server" 2>/dev/null || true; rm -f "$log"' EXIT
 

@@ -35,10 +35,11 @@ namespace GameServer
             Port = port;
         }
 
-        /// <summary>Starts listening on 127.0.0.1:port (0 picks a free port, see Port).</summary>
-        public static GameServerHost Start(int port, string dataDir)
+        /// <summary>Starts listening on 127.0.0.1:port (0 picks a free port, see Port); the player is
+        /// kept in keepFile across runs when one is given.</summary>
+        public static GameServerHost Start(int port, string dataDir, string keepFile = null)
         {
-            var state = new GameState(dataDir);
+            var state = new GameState(dataDir, keepFile);
             var appRpc = new JsonRpcEndpoint("app", new AppMethods(state).Table, state);
             var battleRpc = new JsonRpcEndpoint("battle", new BattleMethods(state).Table, state);
             var bundles = new AssetBundles(Path.Combine(dataDir, "assetbundles.json"));

@@ -1,6 +1,7 @@
 // Stand-in for the game server: everything it knows. The static tables (data/static/<Table>.json,
 // each a dictionary keyed by the row ID as text), the server settings (data/server.json) and one
-// player's state (data/player.json), kept in memory and changed only by the calls.
+// player's state (data/player.json, or the keep file of an earlier run), kept in memory and changed
+// only by the calls; with a keep file, written there after each call.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,12 +36,22 @@ namespace GameServer
         public string Sid { get; set; }
         public string NativeToken { get; set; }
 
-        public GameState(string dataDir)
+        /// <summary>Where the player is kept across runs (null: the seed each run).</summary>
+        public string KeepFile { get; }
+
+        public GameState(string dataDir, string keepFile = null)
         {
+            KeepFile = keepFile;
             foreach (string file in Directory.GetFiles(Path.Combine(dataDir, "static"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
                 tables[Path.GetFileNameWithoutExtension(file)] = JObject.Parse(File.ReadAllText(file));
             Server = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "server.json")));
-            Player = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "player.json")));
+            Player = JObject.Parse(File.ReadAllText(File.Exists(keepFile) ? keepFile : Path.Combine(dataDir, "player.json")));
+        }
+
+        /// <summary>Writes the player to the keep file, if there is one.</summary>
+        public void Keep()
+        {
+            if (KeepFile != null) File.WriteAllText(KeepFile, Player.ToString());
         }
 
         public long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();

@@ -100,6 +100,7 @@ namespace GameServer
                 lock (State)
                 {
                     result = handler(new RpcParams(rawParams as JArray));
+                    State.Keep();
                 }
                 reply = new JObject { ["jsonrpc"] = "2.0", ["result"] = result, ["id"] = id };
                 Console.WriteLine("[" + name + "] " + method + " -> result {" + string.Join(", ", result.Properties().Select(p => p.Name)) + "}");
