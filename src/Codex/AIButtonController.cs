@@ -26,9 +26,8 @@ namespace Codex{
             base.StartCoroutine(base.Start());
             aiButton = gameObject.GetComponent<Button>();
             aiWindow = gameObject.AddAfterSelf(aiWindowRes).GetComponent<AIWindowController>();
-            // Skip(1) leaves out the first guardian, so these names fill the four AI slots in
-            // order.
-            var names = BattlePlayer.Instance.battleData.PlayerGuardians.Skip(1).Select( player => player.name).ToArray();
+            // Each AI slot is named after the guardian of its index.
+            var names = BattlePlayer.Instance.battleData.PlayerGuardians.Select( player => player.name).ToArray();
 
             aiWindow.Create(names);
 
