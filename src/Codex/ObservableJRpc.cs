@@ -897,7 +897,7 @@ namespace Codex
 
     public static IObservable<Unit> StageContinue()
     {
-      return Observable.AsUnitObservable<DATAPOOL>(ObservableJsonrpcClient.RequestApp("map/singlecontinue", (object[]) null, (System.Action) null, (System.Action) null, true));
+      return Observable.ForEachAsync<DATAPOOL>(ObservableJsonrpcClient.RequestApp("map/singlecontinue", (object[]) null, (System.Action) null, (System.Action) null, true), (Action<DATAPOOL>) (dp => DATAPOOL.ROOT.userdata = dp.userdata));
     }
 
     public static IObservable<Unit> StageRetire(int stageId = 0, string roomId = null)

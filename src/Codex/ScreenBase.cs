@@ -135,8 +135,8 @@ namespace Codex
 			}
 			else
 			{
-				canvasGroup.alpha = 1f;
-				anim = Observable.ReturnUnit();
+				// A fade shows the screen at once: its own show step (a board builds its map there) takes no time.
+				anim = SlideShowAnimationAsync(0f, canvasGroup);
 			}
 			return anim.DefaultIfEmpty(Unit.Default).Last().Do(_ => ScreenAnimated());
 		}

@@ -44,9 +44,10 @@ namespace GameServer
             var stage = state.Row("Stagelist", stageId);
             var waves = state.Row("Areawave", stageId);
             if (stage == null || waves == null) throw RpcError.BadParams();
-            // The tutorial's battle (TutorialController) names no helper but "*TUTORIAL"; its stage is open to it.
+            // The tutorial's battle (TutorialController) names no helper but "*TUTORIAL"; its stage is open to it,
+            // as is a stage that no clear opens (open_type empty, as the event boards' first stages).
             bool tutorial = helperUid == "*TUTORIAL";
-            var record = StageRecord(stage, tutorial);
+            var record = StageRecord(stage, tutorial || !stage["open_type"].Any());
             if (record == null) throw RpcError.Game("rc_stage_closed");
             var helper = state.List("friend").Concat(state.List("others").Select(o => new JObject { ["friend_uid"] = o["uid"], ["cache_userdata"] = o["cache_userdata"] }))
                 .FirstOrDefault(f => (string)f["friend_uid"] == helperUid);

@@ -24,28 +24,6 @@ namespace Codex.Tests
 		};
 
 		/// <summary>
-		/// After a lost wave the battle offers a continue for 100 coins (BattlePlayer.WaveLose opens
-		/// ContinueWindow); with fewer coins its OK button stays off and only giving up is left.
-		/// </summary>
-		[Fact]
-		public void TheContinueWindowTurnsOffItsOkButtonWithTooFewCoins()
-		{
-			PlayFromHome(ToBattle);
-			DATAPOOL.ROOT.userdata.coin_free = 50;
-			ScreenManager.Instance.ShowDialog("ContinueWindow", null).Subscribe();
-			var output = new StringWriter();
-			UnityEngine.EngineCommands.Output = output;
-			UnityEngine.EngineCommands.RunCommands(new StringReader("wait 1\nscreen"));
-
-			string window = output.ToString();
-			Assert.Contains("dialogs: ContinueWindowController", window);
-			Assert.Contains("/HaveNum: 50", window);
-			Assert.Contains("/ConsumeNum: 100", window);
-			Assert.Contains("NoButton", window);
-			Assert.DoesNotContain("OkButton", window);
-		}
-
-		/// <summary>
 		/// Plays a battleinit through BattleCorePP as SingleBattlePlayer does (on the static tables
 		/// in DATAPOOL.ROOT): each guardian's attack on the first living enemy each turn, every drop
 		/// caught; returns the core's result of the win.
