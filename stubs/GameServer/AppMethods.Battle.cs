@@ -46,8 +46,9 @@ namespace GameServer
             if (stage == null || waves == null) throw RpcError.BadParams();
             // The tutorial's battle (TutorialController) names no helper but "*TUTORIAL": its stage is open to it, and
             // the server lends the first of the other players as its helper (the battle screen seats four guardians).
+            // A stage that no clear opens (open_type empty, as the event boards' first stages) is open too.
             bool tutorial = helperUid == "*TUTORIAL";
-            var record = StageRecord(stage, tutorial);
+            var record = StageRecord(stage, tutorial || !stage["open_type"].Any());
             if (record == null) throw RpcError.Game("rc_stage_closed");
             var helper = state.List("friend").Concat(state.List("others").Select(o => new JObject { ["friend_uid"] = o["uid"], ["cache_userdata"] = o["cache_userdata"] }))
                 .FirstOrDefault(f => (string)f["friend_uid"] == (tutorial ? (string)state.List("others").First()["uid"] : helperUid));
