@@ -17,7 +17,7 @@ namespace GameServer
         /// params: [stage_id, helper uid, ...] (up to three). The battle of map/stagestart with the first
         /// helper, each further helper's guardian after it; the four places are shared as a room's
         /// (RoomInfo): the host keeps two of its deck with one or two helpers, one with three. The
-        /// stamina spent is half the stage's.
+        /// stamina spent is half the stage's. Each helper's guardian carries its owner's uid.
         /// </summary>
         private JObject FakeroomQuickstart(RpcParams p)
         {
@@ -39,6 +39,9 @@ namespace GameServer
             for (int i = own - 1; i >= keep; i--) party.RemoveAt(i);
             foreach (var o in extra)
                 ((JArray)battleinit["guardian"]).Add(BattleGuardian(state.Uid, (string)o["cache_userdata"]["name"], (JObject)o["cache_userdata"]["gd"]));
+            // A helper's guardian is its owner's, so the battle's AI plays it (SingleBattlePlayer: every other uid).
+            for (int i = 0; i < helpers.Count; i++)
+                party[party.Count - helpers.Count + i]["uid"] = party[party.Count - helpers.Count + i]["_params"]["uid"] = helpers[i];
             state.Player["battle"]["battleinit"] = battleinit.DeepClone();
             reply["userdata"] = state.Userdata();
             return reply;

@@ -73,15 +73,20 @@ namespace Codex.Tests
 		/// the room (44) made on Photon and the server (RoomCreate, RoomSetStyle) in the chosen style,
 		/// the host's chat line; alone for 20 seconds, the room takes in three helpers
 		/// (helper/enumerate), and the start saves the party (guardian/setformation4) and opens the
-		/// battle (fakeroom/quickstart, screen 10).
+		/// battle (fakeroom/quickstart, screen 10). The battle is played with the helpers as
+		/// SingleBattlePlayer plays a room of helpers: the host's attacks by taps, each helper's turn
+		/// by the battle's AI (its guardian its owner's); the win goes to map/stagefinish, the result
+		/// (35) and back to the stage board, where the review promotion follows a multiplayer result.
 		/// </summary>
 		[Fact]
-		public void AHostOpensARoomInTheChosenStyle()
+		public void AHostOpensARoomInTheChosenStyleAndWinsItsBattleWithHelpers()
 		{
-			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
+			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 8).SelectMany(c => c);
+			var screens = PlayFromHome(new[] { "tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
 				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "screen",
 				"tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
-				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen");
+				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen", "wait 20" }
+				.Concat(attacks).Concat(new[] { "wait 8", "tap nextButton", "wait 3", "screen", "tap levelupLayer", "wait 3", "tap okButton", "wait 5", "screen" }).ToArray());
 			Assert.Contains("MatchingRecruitSelectDialog", screens[0]);
 			Assert.StartsWith("MatchingReceptionScreen", screens[1]);
 			Assert.Contains("roomTargetText: Veterans", screens[1]);
@@ -94,6 +99,13 @@ namespace Codex.Tests
 			Assert.Equal(100301, DATAPOOL.ROOT.battleinit.stage_id);
 			Assert.Equal(4, DATAPOOL.ROOT.battleinit.guardian.Length);
 			Assert.Equal((int)new GameState(ServerData()).Userdata()["ap"]["current"] - 6 / 2, (int)Server.Userdata()["ap"]["current"]);
+			Assert.Equal(new[] { "1000001", "1000004", "1000005", "1000006" }, DATAPOOL.ROOT.battleinit.guardian.Select(g => g.uid));
+
+			Assert.StartsWith("ResultController", screens[5]);
+			Assert.Contains("guardian0/guardianNameText: Flamewing", screens[5]);
+			Assert.StartsWith("StageSelectScreen", screens[6]);
+			Assert.Contains("dialogs: ReviewPromoDialog", screens[6]);
+			Assert.False(DATAPOOL.ROOT.battlefinish.isSinglePlay);
 		}
 
 		/// <summary>A host's room with a password shows its key; the release button opens it to all (RoomUnlock).</summary>
