@@ -46,5 +46,19 @@ namespace GameServer
             reply["userdata"] = state.Userdata();
             return reply;
         }
+
+        /// <summary>
+        /// The battle of a room the host starts (the battle server's RoomStart): map/stagestart's battle
+        /// at half the stamina, as above, for the room's guardians (my_roominfo's, each its owner's),
+        /// the host first in the order; kept as the player's open battle. Returns the battleinit.
+        /// </summary>
+        internal JObject RoomBattleStart(int stageId, JArray roomGuardians)
+        {
+            var battleinit = (JObject)FakeroomQuickstart(new RpcParams(new JArray(stageId)))["battleinit"];
+            battleinit["guardian"] = new JArray(roomGuardians.Select(g => BattleGuardian((string)g["owner"], (string)g["member_name"], (JObject)g["rawdata"])));
+            battleinit["guardian_order"] = new JArray { new JArray(new[] { state.Uid }.Concat(roomGuardians.Select(g => (string)g["owner"])).Distinct()) };
+            state.Player["battle"]["battleinit"] = battleinit.DeepClone();
+            return battleinit;
+        }
     }
 }

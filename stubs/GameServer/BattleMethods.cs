@@ -1,5 +1,6 @@
 // Stand-in for the game server: the battle server's JSON-RPC methods (RequestBattle). The table is
-// filled by the partial files beside this one (rooms: BattleMethods.Rooms.cs).
+// filled by the partial files beside this one (rooms: BattleMethods.Rooms.cs; the multi
+// battle: BattleMethods.Battle.cs).
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -17,6 +18,7 @@ namespace GameServer
         {
             this.state = state;
             AddRoomMethods();
+            AddBattleMethods();
         }
     }
 }

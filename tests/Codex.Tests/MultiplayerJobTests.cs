@@ -204,4 +204,73 @@ namespace Codex.Tests
 			Assert.Single(Call("RoomSearch", 1, 3, 7)["roomsearch_result"]);
 		}
 	}
+
+	/// <summary>
+	/// The battle server's multi battle: only the host starts its room's battle, once; the steps are
+	/// refused out of turn or phase and outside the room (the client retires on any error); the battle
+	/// runs on the game's battle core to the win, whose result the members read; a member takes the
+	/// room over only for itself; getReplay hands the others the last step of a kind.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class MultiBattleServerRulesTests : IDisposable
+	{
+		readonly GameState state = new GameState(JobScene.ServerData());
+		readonly BattleMethods battle;
+		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
+
+		public MultiBattleServerRulesTests()
+		{
+			battle = new BattleMethods(state);
+			DATAPOOL.ROOT.safeupdateDP(new AppMethods(state).Table["staticdata/enumerate"](new RpcParams(new JArray())).ToObject<DATAPOOL>());
+		}
+
+		public void Dispose() => savedPool.Restore();
+
+		JObject Call(string method, params object[] args) => battle.Table[method](new RpcParams(JArray.FromObject(args)));
+
+		JObject TryCall(string method, params object[] args)
+		{
+			try { return Call(method, args); } catch (RpcError) { return null; }
+		}
+
+		[Fact]
+		public void OnlyTheHostStartsAndEachStepWaitsForItsTurn()
+		{
+			Call("RoomCreate", "mine", 100301, 0, 0, 1003);
+			Assert.Throws<RpcError>(() => Call("RoomStart", "room-1000002"));
+			Assert.Throws<RpcError>(() => Call("actionPlayerHalf", "mine", 1, 0, 0));
+			var start = Call("RoomStart", "mine")["battlelog"];
+			Assert.Equal("mine", (string)start["room_id"]);
+			Assert.Throws<RpcError>(() => Call("RoomStart", "mine"));
+			Assert.Equal("The room could not be found.", (string)Call("RoomJoin", "mine", 0, "")["error"]?["message"]);
+			Assert.Equal(start["timeline"].Count(), Call("getReplay", "mine", 0, "r").ToObject<DATAPOOL>().battlelog.timeline.Length);
+			Assert.Throws<RpcError>(() => Call("getReplay", "mine", 0, "p"));
+			Assert.Throws<RpcError>(() => Call("actionEnemyHalf", "mine"));
+			Assert.Throws<RpcError>(() => Call("NextWave", "mine", 0));
+			Assert.Throws<RpcError>(() => Call("Continue", "mine"));
+			Assert.Throws<RpcError>(() => Call("getResultInfo", "mine"));
+			Assert.Throws<RpcError>(() => Call("changeOwnerMe", "mine", "1000002"));
+			Assert.Throws<RpcError>(() => Call("getCurrentState", "room-1000002"));
+		}
+
+		[Fact]
+		public void TheRoomsBattleIsPlayedOnTheCoreToTheWin()
+		{
+			Call("RoomCreate", "mine", 100301, 0, 0, 1003);
+			var log = Call("RoomStart", "mine")["battlelog"];
+			JObject result = null;
+			for (int step = 0; step < 200 && (result = TryCall("getResultInfo", "mine")) == null; step++)
+			{
+				var ai = Call("getCurrentState", "mine")["getAfter"]["nextguardian_ai"];
+				var reply = (ai.Type == JTokenType.Null ? null : TryCall("actionPlayerHalf", "mine", (int)ai["ability_id"], (int)ai["enemy_index"], (int)ai["friend_index"])) ?? TryCall("actionEnemyHalf", "mine")
+					?? TryCall("NextWave", "mine", (int)log["wavenum_internal"]) ?? Call("Continue", "mine");
+				log = reply["battlelog"];
+			}
+			Assert.NotNull(result);
+			Assert.True((int)result["battleresult"]["rewardgetcode"][0][0] > 0);
+			Assert.Equal(2, (int)log["maxwave"]);
+			Assert.Empty(Call("changeOwnerMe", "mine", "1000001"));
+			Assert.All(Call("MemberDisconnect", "mine", new[] { "1000001" })["player_after"], g => Assert.Equal(0, (int)g["hp"]));
+		}
+	}
 }
