@@ -73,15 +73,20 @@ namespace Codex.Tests
 		/// the room (44) made on Photon and the server (RoomCreate, RoomSetStyle) in the chosen style,
 		/// the host's chat line; alone for 20 seconds, the room takes in three helpers
 		/// (helper/enumerate), and the start saves the party (guardian/setformation4) and opens the
-		/// battle (fakeroom/quickstart, screen 10).
+		/// battle (fakeroom/quickstart, screen 10). The battle is played with the helpers as
+		/// SingleBattlePlayer plays a room of helpers: the host's attacks by taps, each helper's turn
+		/// by the battle's AI (its guardian its owner's); the win goes to map/stagefinish, the result
+		/// (35) and back to the stage board, where the review promotion follows a multiplayer result.
 		/// </summary>
 		[Fact]
-		public void AHostOpensARoomInTheChosenStyle()
+		public void AHostOpensARoomInTheChosenStyleAndWinsItsBattleWithHelpers()
 		{
-			var screens = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
+			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 8).SelectMany(c => c);
+			var screens = PlayFromHome(new[] { "tap closeButton", "tap StoryButton", "wait 5", "tap 1003Twin Ruins/button", "wait 5",
 				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 3", "screen",
 				"tap conditionChangeButton", "wait 1", "tap 5", "tap 9", "tap okButton", "tap randomButton", "wait 4", "tap sortieButton", "wait 5", "screen",
-				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen");
+				"tap chatButton", "tap chatButtonRes(Clone)#2", "screen", "wait 20", "screen", "tap startButton", "wait 8", "screen", "wait 20" }
+				.Concat(attacks).Concat(new[] { "wait 8", "tap nextButton", "wait 3", "screen", "tap levelupLayer", "wait 3", "tap okButton", "wait 5", "screen" }).ToArray());
 			Assert.Contains("MatchingRecruitSelectDialog", screens[0]);
 			Assert.StartsWith("MatchingReceptionScreen", screens[1]);
 			Assert.Contains("roomTargetText: Veterans", screens[1]);
@@ -94,6 +99,13 @@ namespace Codex.Tests
 			Assert.Equal(100301, DATAPOOL.ROOT.battleinit.stage_id);
 			Assert.Equal(4, DATAPOOL.ROOT.battleinit.guardian.Length);
 			Assert.Equal((int)new GameState(ServerData()).Userdata()["ap"]["current"] - 6 / 2, (int)Server.Userdata()["ap"]["current"]);
+			Assert.Equal(new[] { "1000001", "1000004", "1000005", "1000006" }, DATAPOOL.ROOT.battleinit.guardian.Select(g => g.uid));
+
+			Assert.StartsWith("ResultController", screens[5]);
+			Assert.Contains("guardian0/guardianNameText: Flamewing", screens[5]);
+			Assert.StartsWith("StageSelectScreen", screens[6]);
+			Assert.Contains("dialogs: ReviewPromoDialog", screens[6]);
+			Assert.False(DATAPOOL.ROOT.battlefinish.isSinglePlay);
 		}
 
 		/// <summary>A host's room with a password shows its key; the release button opens it to all (RoomUnlock).</summary>
@@ -190,6 +202,75 @@ namespace Codex.Tests
 			Call("RoomCreate", "mine", 100101, 0, 0, 1);
 			Call("RoomSetStyle", "mine", 3, 7);
 			Assert.Single(Call("RoomSearch", 1, 3, 7)["roomsearch_result"]);
+		}
+	}
+
+	/// <summary>
+	/// The battle server's multi battle: only the host starts its room's battle, once; the steps are
+	/// refused out of turn or phase and outside the room (the client retires on any error); the battle
+	/// runs on the game's battle core to the win, whose result the members read; a member takes the
+	/// room over only for itself; getReplay hands the others the last step of a kind.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class MultiBattleServerRulesTests : IDisposable
+	{
+		readonly GameState state = new GameState(JobScene.ServerData());
+		readonly BattleMethods battle;
+		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
+
+		public MultiBattleServerRulesTests()
+		{
+			battle = new BattleMethods(state);
+			DATAPOOL.ROOT.safeupdateDP(new AppMethods(state).Table["staticdata/enumerate"](new RpcParams(new JArray())).ToObject<DATAPOOL>());
+		}
+
+		public void Dispose() => savedPool.Restore();
+
+		JObject Call(string method, params object[] args) => battle.Table[method](new RpcParams(JArray.FromObject(args)));
+
+		JObject TryCall(string method, params object[] args)
+		{
+			try { return Call(method, args); } catch (RpcError) { return null; }
+		}
+
+		[Fact]
+		public void OnlyTheHostStartsAndEachStepWaitsForItsTurn()
+		{
+			Call("RoomCreate", "mine", 100301, 0, 0, 1003);
+			Assert.Throws<RpcError>(() => Call("RoomStart", "room-1000002"));
+			Assert.Throws<RpcError>(() => Call("actionPlayerHalf", "mine", 1, 0, 0));
+			var start = Call("RoomStart", "mine")["battlelog"];
+			Assert.Equal("mine", (string)start["room_id"]);
+			Assert.Throws<RpcError>(() => Call("RoomStart", "mine"));
+			Assert.Equal("The room could not be found.", (string)Call("RoomJoin", "mine", 0, "")["error"]?["message"]);
+			Assert.Equal(start["timeline"].Count(), Call("getReplay", "mine", 0, "r").ToObject<DATAPOOL>().battlelog.timeline.Length);
+			Assert.Throws<RpcError>(() => Call("getReplay", "mine", 0, "p"));
+			Assert.Throws<RpcError>(() => Call("actionEnemyHalf", "mine"));
+			Assert.Throws<RpcError>(() => Call("NextWave", "mine", 0));
+			Assert.Throws<RpcError>(() => Call("Continue", "mine"));
+			Assert.Throws<RpcError>(() => Call("getResultInfo", "mine"));
+			Assert.Throws<RpcError>(() => Call("changeOwnerMe", "mine", "1000002"));
+			Assert.Throws<RpcError>(() => Call("getCurrentState", "room-1000002"));
+		}
+
+		[Fact]
+		public void TheRoomsBattleIsPlayedOnTheCoreToTheWin()
+		{
+			Call("RoomCreate", "mine", 100301, 0, 0, 1003);
+			var log = Call("RoomStart", "mine")["battlelog"];
+			JObject result = null;
+			for (int step = 0; step < 200 && (result = TryCall("getResultInfo", "mine")) == null; step++)
+			{
+				var ai = Call("getCurrentState", "mine")["getAfter"]["nextguardian_ai"];
+				var reply = (ai.Type == JTokenType.Null ? null : TryCall("actionPlayerHalf", "mine", (int)ai["ability_id"], (int)ai["enemy_index"], (int)ai["friend_index"])) ?? TryCall("actionEnemyHalf", "mine")
+					?? TryCall("NextWave", "mine", (int)log["wavenum_internal"]) ?? Call("Continue", "mine");
+				log = reply["battlelog"];
+			}
+			Assert.NotNull(result);
+			Assert.True((int)result["battleresult"]["rewardgetcode"][0][0] > 0);
+			Assert.Equal(2, (int)log["maxwave"]);
+			Assert.Empty(Call("changeOwnerMe", "mine", "1000001"));
+			Assert.All(Call("MemberDisconnect", "mine", new[] { "1000001" })["player_after"], g => Assert.Equal(0, (int)g["hp"]));
 		}
 	}
 }
