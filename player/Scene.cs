@@ -41,6 +41,7 @@ namespace Player
             ("FoxSDKManager", new[] { "FoxSDKManager" }),
             ("FoxAnalyticsSession", new[] { "FoxAnalyticsSession" }),
             ("ConnectionStateChecker", new[] { "ConnectionStateChecker", "Text" }),
+            ("Canvas", new[] { "Canvas" }),
             ("ApplicationManager", new[] { "ApplicationManager" }),
         };
 
@@ -50,6 +51,8 @@ namespace Player
             ("DebugInfo", "Vertical/ScreenTransitionTimeLog", "Text"),
             ("DebugInfo", "Vertical/MemoryUsage", "Text"),
             ("DebugInfo", "DependedABLoadTimeLog", "Text"),
+            // The battle's turn prompt ends by calling the ability checker (BattlePlayer.Prompt).
+            ("Canvas", "AbilityChecker", "AbilityChecker"),
         };
 
         // A debug client's scene adds the debug tools, last: the aging test the debug menu switches,
