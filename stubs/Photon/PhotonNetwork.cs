@@ -128,9 +128,10 @@ public static class PhotonNetwork
         }
         if (state == ClientState.PeerCreated || state == ClientState.Disconnected) return;
         state = ClientState.Disconnecting;
+        var left = room;
         Later(() =>
         {
-            bool wasInRoom = Leave();
+            bool wasInRoom = Leave(left);
             state = ClientState.Disconnected;
             if (wasInRoom) Send("OnLeftRoom");
             Send("OnDisconnectedFromPhoton");
@@ -262,25 +263,28 @@ public static class PhotonNetwork
             return true;
         }
         state = ClientState.Leaving;
+        var left = room;
         Later(() =>
         {
-            Leave();
+            Leave(left);
             Send("OnLeftRoom");
             ToMaster();
         });
         return true;
     }
 
-    // Takes the local player out of its room (an empty room closes); answers whether it was in one.
-    static bool Leave()
+    // Takes the local player out of the room it was in when it asked to leave (an empty room
+    // closes); answers whether it was in one. A room entered since (offline mode's) stays.
+    static bool Leave(Room left)
     {
-        if (room == null) return false;
-        room.players.Remove(player);
-        if (room.players.Count == 0 && rooms.TryGetValue(room.name, out var r) && r == room)
+        if (left == null) return false;
+        left.players.Remove(player);
+        if (left.players.Count == 0 && rooms.TryGetValue(left.name, out var r) && r == left)
         {
-            rooms.Remove(room.name);
-            room.removedFromList = true;
+            rooms.Remove(left.name);
+            left.removedFromList = true;
         }
+        if (room != left) return true;
         room = null;
         player.ID = -1;
         return true;

@@ -492,9 +492,9 @@ namespace Codex.Matching
                 var offset = 0;
                 foreach (var model in models)
                 {
-                    // Slots that failed to load are skipped without using a position, so the
-                    // remaining models stay packed.
-                    if (model.Item1 == null || model.Item2 == null || model.Item3 == null)
+                    // Empty slots (no value, so WhenAll gives null) and slots that failed to load
+                    // are skipped without using a position, so the remaining models stay packed.
+                    if (model == null || model.Item1 == null || model.Item2 == null || model.Item3 == null)
                         continue;
 
                     var guardian3d = Add3DObject(model.Item1);
