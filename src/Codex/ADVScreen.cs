@@ -101,7 +101,9 @@ namespace Codex
 
         ADVChara[] Charas;
 
-        IEnumerator Start()
+        // The slots are set in Awake: ADVController plays the first page in the frame that shows
+        // this screen, before Start runs.
+        void Awake()
         {
             // Index order must match ADVData.chara_id, lighting and chara_faceid: 0 is left, 1 is
             // centre, 2 is right.
@@ -109,7 +111,10 @@ namespace Codex
             // Sibling index of the right slot is the base for reordering. Lit characters go to
             // base + 2 and the framed one goes to base.
             backCharaIndex = _Rchara.transform.GetSiblingIndex();
+        }
 
+        IEnumerator Start()
+        {
             // Publish().RefCount() shares one value watcher between the two subscriptions below,
             // so both react to the same change.
             IObservable<bool> IconPlay = isPlayEnd.ObserveEveryValueChanged(x => x.Value).Publish().RefCount();

@@ -4,7 +4,7 @@
 // (GameObject, Transform, a component type, arrays and lists of them) is filled with a child object
 // named after the field carrying that component, recursively (at most MaxDepth levels and MaxObjects
 // objects a view). Art fields (Sprite, Texture, Material, AudioClip, Font) get blank placeholders named
-// after the field. A GameObject field whose name ends in "Prefab" gets a separate asset object (like a
+// after the field, and a renderer a blank material, as a prefab's renderer holds its own. A GameObject field whose name ends in "Prefab" gets a separate asset object (like a
 // prefab reference) instead of a child. views.json in the Resources folder
 // overrides the rule per view or component type name:
 //   { "ViewOrTypeName": { "components": ["ExtraType", ...],
@@ -120,6 +120,7 @@ namespace UnityEngine
         {
             var c = go.GetComponent(type) ?? go.AddComponent(type);
             if (c != null) FillFields(c, entry ?? Entry(type.Name), path, depth);
+            if (c is Renderer r && r.sharedMaterials.Length == 0) r.sharedMaterial = (Material)Resources.Placeholder(typeof(Material), go.name);
             return c;
         }
 
