@@ -97,11 +97,12 @@ namespace GameServer
             };
         }
 
-        /// <summary>params: [nativeSessionId, hikitugistatus]. Opens a new session for the one player.</summary>
+        /// <summary>params: [nativeSessionId, hikitugistatus]. Opens a new session for the calling device's player.</summary>
         private JObject BridgeLogin(RpcParams p)
         {
             if (p.Count < 2) throw RpcError.BadParams();
             p.Int(1);
+            state.SignIn();
             state.Sid = state.NewId("sid");
             return new JObject { ["uid"] = state.Uid, ["sid"] = state.Sid };
         }

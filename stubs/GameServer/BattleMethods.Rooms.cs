@@ -161,17 +161,21 @@ namespace GameServer
         private JObject Other(string uid) =>
             ((JArray)state.Player["others"]).Cast<JObject>().First(o => (string)o["uid"] == uid)["cache_userdata"] as JObject;
 
-        private string Name(string uid) => uid == state.Uid ? (string)state.Player["userdata"]["name"] : (string)Other(uid)["name"];
+        /// <summary>A member's userdata: a player's who logged in from a device, else the seeded player's cache.</summary>
+        private JToken Userdata(string uid) => state.PlayerOf(uid)?["userdata"] ?? Other(uid);
 
-        private int Crowns(string uid) => (int)(uid == state.Uid ? state.Player["userdata"] : Other(uid))["counter"]["trp"]["stg"];
+        private string Name(string uid) => (string)Userdata(uid)["name"];
 
-        /// <summary>The member's deck: the player's from formation (three a deck after the first entry) and formation_4; another player's helper guardian.</summary>
+        private int Crowns(string uid) => (int)Userdata(uid)["counter"]["trp"]["stg"];
+
+        /// <summary>The member's deck: a device's player's from formation (three a deck after the first entry) and formation_4; another player's helper guardian.</summary>
         private IEnumerable<JObject> Guardians(string uid, int deck)
         {
-            if (uid != state.Uid) return new[] { (JObject)Other(uid)["gd"] };
-            var ud = state.Player["userdata"];
+            var player = state.PlayerOf(uid);
+            if (player == null) return new[] { (JObject)Other(uid)["gd"] };
+            var ud = player["userdata"];
             var ids = ud["formation"].Skip(1 + deck * 3).Take(3).Append(ud["formation_4"].ElementAtOrDefault(deck)).Select(t => (string)t);
-            var owned = state.Player["guardian"].Cast<JObject>().ToList();
+            var owned = player["guardian"].Cast<JObject>().ToList();
             return ids.Select(id => owned.FirstOrDefault(g => (string)g["unique_id"] == id)).Where(g => g != null);
         }
     }

@@ -83,16 +83,34 @@ namespace GameServer
             }
             if (HttpMethods.IsPost(ctx.Request.Method) && (path == AppPath || path == AppPath + "/"))
             {
-                await Write(ctx, 200, appRpc.Handle(await ReadBody(ctx)));
+                await Write(ctx, 200, Call(ctx, appRpc, await ReadBody(ctx)));
                 return;
             }
             if (HttpMethods.IsPost(ctx.Request.Method) && (path == BattlePath || path == BattlePath + "/"))
             {
-                await Write(ctx, 200, battleRpc.Handle(await ReadBody(ctx)));
+                await Write(ctx, 200, Call(ctx, battleRpc, await ReadBody(ctx)));
                 return;
             }
             Console.WriteLine(ctx.Request.Method + " " + path + " -> 404");
             await Write(ctx, 404, "{\"error\":\"not found\"}");
+        }
+
+        /// <summary>
+        /// A call answered for its caller: the device's cookie (given at its first call) and its session's
+        /// (given when a login opens one) come with each call, as a phone keeps them.
+        /// </summary>
+        private static string Call(HttpContext ctx, JsonRpcEndpoint rpc, string body)
+        {
+            string device = ctx.Request.Cookies["device"];
+            if (device == null)
+            {
+                device = Guid.NewGuid().ToString("N");
+                ctx.Response.Cookies.Append("device", device, new CookieOptions { MaxAge = TimeSpan.FromDays(3650) });
+            }
+            string sid = ctx.Request.Cookies["sid"];
+            string reply = rpc.Handle(body, device, sid, out string callerSid);
+            if (callerSid != null && callerSid != sid) ctx.Response.Cookies.Append("sid", callerSid);
+            return reply;
         }
 
         // A 1x1 transparent PNG.

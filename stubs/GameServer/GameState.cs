@@ -1,7 +1,9 @@
 // Stand-in for the game server: everything it knows. The static tables (data/static/<Table>.json,
-// each a dictionary keyed by the row ID as text), the server settings (data/server.json) and one
-// player's state (data/player.json, or the keep file of an earlier run), kept in memory and changed
-// only by the calls; with a keep file, written there after each call.
+// each a dictionary keyed by the row ID as text), the server settings (data/server.json) and the
+// players' states, kept in memory and changed only by the calls. The first device to log in plays
+// the seeded player (data/player.json, or the keep file of an earlier run; with a keep file, written
+// there after each call); each other device gets its own copy of the seed under a uid of its own.
+// A call is answered for the player whose session it carries (Caller).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,9 +33,27 @@ namespace GameServer
         private readonly Dictionary<string, JObject> tables = new Dictionary<string, JObject>();
         private int serial;
 
+        private readonly string seed;
+        private readonly JObject first;
+        private readonly Dictionary<string, JObject> devices = new Dictionary<string, JObject>();
+        private readonly Dictionary<string, JObject> sessions = new Dictionary<string, JObject>();
+        private JObject caller;
+
         public JObject Server { get; }
-        public JObject Player { get; }
-        public string Sid { get; set; }
+
+        /// <summary>The calling device's player; outside a call with a session, the seeded one.</summary>
+        public JObject Player => caller ?? first;
+
+        /// <summary>The player's session: setting it opens a new one and closes the last.</summary>
+        public string Sid
+        {
+            get => sessions.FirstOrDefault(s => s.Value == Player).Key;
+            set
+            {
+                foreach (string old in sessions.Where(s => s.Value == Player).Select(s => s.Key).ToList()) sessions.Remove(old);
+                sessions[value] = Player;
+            }
+        }
         public string NativeToken { get; set; }
 
         /// <summary>Where the player is kept across runs (null: the seed each run).</summary>
@@ -45,13 +65,49 @@ namespace GameServer
             foreach (string file in Directory.GetFiles(Path.Combine(dataDir, "static"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
                 tables[Path.GetFileNameWithoutExtension(file)] = JObject.Parse(File.ReadAllText(file));
             Server = JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "server.json")));
-            Player = JObject.Parse(File.ReadAllText(File.Exists(keepFile) ? keepFile : Path.Combine(dataDir, "player.json")));
+            seed = File.ReadAllText(Path.Combine(dataDir, "player.json"));
+            first = JObject.Parse(File.Exists(keepFile) ? File.ReadAllText(keepFile) : seed);
         }
 
-        /// <summary>Writes the player to the keep file, if there is one.</summary>
+        /// <summary>The calling device (its cookie), null outside a call.</summary>
+        public string Device { get; private set; }
+
+        /// <summary>The caller's session, null when the call carries none of a known player.</summary>
+        public string CallerSid => caller == null ? null : Sid;
+
+        /// <summary>A call from a device (its cookie) in a session (its cookie, null before the login).</summary>
+        public void Enter(string device, string sid)
+        {
+            Device = device;
+            if (sid == null || !sessions.TryGetValue(sid, out caller)) devices.TryGetValue(device ?? "", out caller);
+        }
+
+        /// <summary>
+        /// The device's player at its login: the seeded one for the first device, else a copy of the
+        /// seed whose own uid stands where the seed's does.
+        /// </summary>
+        public void SignIn()
+        {
+            string device = Device;
+            if (device == null || devices.TryGetValue(device, out caller)) return;
+            if (!devices.ContainsValue(first)) caller = first;
+            else
+            {
+                string seedUid = (string)first["userdata"]["uid"];
+                string uid = (long.Parse(seedUid) + 1000000 + devices.Count).ToString();
+                caller = JObject.Parse(seed.Replace("\"" + seedUid + "\"", "\"" + uid + "\""));
+            }
+            devices[device] = caller;
+        }
+
+        /// <summary>The player of a uid who has logged in from a device (or the seeded one), else null.</summary>
+        public JObject PlayerOf(string uid) =>
+            devices.Values.Append(first).FirstOrDefault(p => (string)p["userdata"]["uid"] == uid);
+
+        /// <summary>Writes the seeded player to the keep file, if there is one.</summary>
         public void Keep()
         {
-            if (KeepFile != null) File.WriteAllText(KeepFile, Player.ToString());
+            if (KeepFile != null) File.WriteAllText(KeepFile, first.ToString());
         }
 
         public long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();

@@ -78,8 +78,13 @@ namespace GameServer
             State = state;
         }
 
-        public string Handle(string body)
+        /// <summary>
+        /// A call's reply; device and sid are the caller's cookies (null when it has none), callerSid the
+        /// session the caller holds after the call (null when none).
+        /// </summary>
+        public string Handle(string body, string device, string sid, out string callerSid)
         {
+            callerSid = null;
             JToken id = JValue.CreateNull();
             string method = null;
             JObject reply;
@@ -99,7 +104,9 @@ namespace GameServer
                 JObject result;
                 lock (State)
                 {
+                    State.Enter(device, sid);
                     result = handler(new RpcParams(rawParams as JArray));
+                    callerSid = State.CallerSid;
                     State.Keep();
                 }
                 reply = new JObject { ["jsonrpc"] = "2.0", ["result"] = result, ["id"] = id };

@@ -4,11 +4,13 @@
 // the Completed callbacks of finished transfers; no engine object is touched off the loop thread.
 // The shared client keeps the platform's default proxy (the standard http_proxy / https_proxy /
 // no_proxy variables) unless the host sets HostProxy.Url, so a server stand-in on this machine can
-// answer for the hosts the game names. file:// URLs are read from disk.
+// answer for the hosts the game names. file:// URLs are read from disk. Cookies are kept per host in
+// the device's data folder (cookies.json), as a phone keeps them across runs of the app.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -18,7 +20,7 @@ namespace UnityEngine
 {
     internal sealed class HttpTransfer : IDisposable
     {
-        private static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = true, Proxy = new HostProxy() })
+        private static readonly HttpClient Client = new HttpClient(new SocketsHttpHandler { UseProxy = true, Proxy = new HostProxy(), UseCookies = false })
         {
             Timeout = System.Threading.Timeout.InfiniteTimeSpan,
         };
@@ -138,8 +140,11 @@ namespace UnityEngine
                             request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
                         }
                     }
+                    string cookies = CookieJar.Header(uri.Host);
+                    if (cookies != null) request.Headers.TryAddWithoutValidation("Cookie", cookies);
                     using (var response = await Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                     {
+                        if (response.Headers.TryGetValues("Set-Cookie", out var setCookies)) CookieJar.Keep(uri.Host, setCookies);
                         StatusCode = (long)response.StatusCode;
                         foreach (var header in response.Headers) ResponseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
                         foreach (var header in response.Content.Headers) ResponseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
@@ -172,6 +177,44 @@ namespace UnityEngine
                     Interlocked.Add(ref received, read);
                 }
                 return memory.ToArray();
+            }
+        }
+    }
+
+    /// <summary>The device's cookies, name and value per host, in its data folder.</summary>
+    internal static class CookieJar
+    {
+        private static readonly object Gate = new object();
+
+        private static string FilePath => Path.Combine(Application.persistentDataPath, "cookies.json");
+
+        private static Dictionary<string, Dictionary<string, string>> Load() => File.Exists(FilePath)
+            ? Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(FilePath))
+            : new Dictionary<string, Dictionary<string, string>>();
+
+        public static string Header(string host)
+        {
+            lock (Gate)
+            {
+                return Load().TryGetValue(host, out var jar) && jar.Count > 0
+                    ? string.Join("; ", jar.Select(c => c.Key + "=" + c.Value)) : null;
+            }
+        }
+
+        // Each Set-Cookie's first part, name=value (its attributes are not kept).
+        public static void Keep(string host, IEnumerable<string> setCookies)
+        {
+            lock (Gate)
+            {
+                var all = Load();
+                if (!all.TryGetValue(host, out var jar)) all[host] = jar = new Dictionary<string, string>();
+                foreach (string cookie in setCookies)
+                {
+                    string pair = cookie.Split(';')[0];
+                    int eq = pair.IndexOf('=');
+                    if (eq > 0) jar[pair.Substring(0, eq).Trim()] = pair.Substring(eq + 1).Trim();
+                }
+                File.WriteAllText(FilePath, Newtonsoft.Json.JsonConvert.SerializeObject(all));
             }
         }
     }
