@@ -12,12 +12,12 @@ namespace Codex
 	/// The game's JSON-RPC client. Each call POSTs {"jsonrpc":"2.0","method","params","id"} to the
 	/// app server (RequestApp) or the battle server (RequestBattle) through the engine's web request,
 	/// on the engine loop, when the returned stream is subscribed (once per subscription).
-	/// The reply's result members are DATAPOOL member names; they come back in a fresh DATAPOOL and
-	/// the caller copies what it needs into DATAPOOL.ROOT. A refused call ends the stream with an
-	/// exception whose Message is the reply's Result_code key, and a call that gets no usable reply
-	/// ends it with rc_connection_error. When asked to, the error is first shown in the error
-	/// dialog (see ObservableJsonrpcClient.Screens.cs): retry sends the call again, cancel lets the
-	/// error through.
+	/// The reply's result members are DATAPOOL member names; they come back in a fresh DATAPOOL,
+	/// folded into DATAPOOL.ROOT first (Fold), and the caller takes what it needs. A refused call
+	/// ends the stream with an exception whose Message is the reply's Result_code key, and a call
+	/// that gets no usable reply ends it with rc_connection_error. When asked to, the error is first
+	/// shown in the error dialog (see ObservableJsonrpcClient.Screens.cs): retry sends the call
+	/// again, cancel lets the error through.
 	/// </summary>
 	public static partial class ObservableJsonrpcClient
 	{
@@ -124,7 +124,23 @@ namespace Codex
 
 		private static DATAPOOL ToDatapool(JObject result)
 		{
-			return result.ToObject<DATAPOOL>();
+			var dp = result.ToObject<DATAPOOL>();
+			Fold(dp, result);
+			return dp;
+		}
+
+		/// <summary>
+		/// Folds a reply into the pool with DATAPOOL.safeupdateDP, as the pool's readers expect (a
+		/// treasure's coins read from the pool's userdata). The counters safeupdateDP always copies
+		/// keep the pool's value when the reply does not carry them.
+		/// </summary>
+		internal static void Fold(DATAPOOL dp, JObject result)
+		{
+			var root = DATAPOOL.ROOT;
+			if (result["allow_today_gacha"] == null) dp.allow_today_gacha = root.allow_today_gacha;
+			if (result["notice_friend_request"] == null) dp.notice_friend_request = root.notice_friend_request;
+			if (result["bridgeTransId"] == null) dp.bridgeTransId = root.bridgeTransId;
+			root.safeupdateDP(dp);
 		}
 
 		/// <summary>

@@ -91,8 +91,8 @@ namespace Codex
 		}
 
 		/// <summary>
-		/// Reads the reply into a fresh DATAPOOL a few members per frame, then merges it into ROOT.
-		/// The counters safeupdateDP always copies are not part of this reply, so they are kept.
+		/// Reads the reply into a fresh DATAPOOL a few members per frame, then folds it into ROOT
+		/// (the counters it does not carry are kept).
 		/// </summary>
 		private IEnumerator Merge(JObject result, bool report)
 		{
@@ -111,11 +111,7 @@ namespace Codex
 					yield return null;
 				}
 			}
-			var root = DATAPOOL.ROOT;
-			loaded.allow_today_gacha = root.allow_today_gacha;
-			loaded.notice_friend_request = root.notice_friend_request;
-			loaded.bridgeTransId = root.bridgeTransId;
-			root.safeupdateDP(loaded);
+			ObservableJsonrpcClient.Fold(loaded, result);
 		}
 
 		private static string CachePath()

@@ -108,6 +108,12 @@ namespace Codex
 			tweenTargets.Clear();
 		}
 
+		/// <summary>Destroys the effect's object (a view's finish button calls it, as Complete's does).</summary>
+		public void Destroy()
+		{
+			UnityEngine.Object.Destroy(gameObject);
+		}
+
 		/// <summary>Emits on each tap or click.</summary>
 		protected IObservable<Unit> OnTapAsObservable()
 		{

@@ -94,19 +94,17 @@ namespace Codex
 			playing = true;
 		}
 
-		/// <summary>Plays the current state again from its start.</summary>
+		/// <summary>Plays on from where Pose stopped the animation (DiveEffect pauses at its swap).</summary>
 		public void ReStart()
 		{
 			if (animator != null)
 			{
 				animator.enabled = true;
-				var state = animator.GetCurrentAnimatorStateInfo(0);
-				animator.Play(state.shortNameHash, 0, 0f);
 			}
 			playing = true;
 		}
 
-		/// <summary>Stops the animation where it is.</summary>
+		/// <summary>Stops the animation where it is, until ReStart.</summary>
 		public void Pose()
 		{
 			playing = false;

@@ -326,16 +326,21 @@ namespace GameServer
             }
         }
 
-        /// <summary>The player's exp (the stage's stamina); the rank rises while Playerrank's next total_exp is reached. Returns [before, after].</summary>
+        /// <summary>
+        /// The player's exp; the rank rises while Playerrank's next total_exp is reached and a row
+        /// above the next one is there (the header reads the rank after the player's). Each new rank
+        /// gives its ps_point and refills stamina to its stamina_max. Returns [before, after].
+        /// </summary>
         private JArray PlayerExp(int gain)
         {
             var ud = (JObject)state.Player["userdata"];
             var before = new JObject { ["rank"] = ud["rank"], ["exp"] = ud["exp"] };
             int exp = (int)ud["exp"] + gain, rank = (int)ud["rank"];
-            while (state.Row("Playerrank", rank + 1) is JObject next && (int)next["total_exp"] <= exp)
+            while (state.Row("Playerrank", rank + 2) != null && state.Row("Playerrank", rank + 1) is JObject next && (int)next["total_exp"] <= exp)
             {
                 rank++;
                 ud["skill_point"] = (int)ud["skill_point"] + (int)next["ps_point"];
+                ud["ap"]["current"] = Math.Max((int)ud["ap"]["current"], (int)next["stamina_max"]);
             }
             ud["exp"] = exp;
             ud["rank"] = rank;

@@ -62,8 +62,8 @@ namespace GameServer
 
         /// <summary>
         /// A quest's first clear gives first_reward and first_player_exp, a later one second_reward
-        /// and second_player_exp; the rank follows Playerrank.total_exp, and userdata_changes holds the
-        /// rank and exp before and after.
+        /// and second_player_exp; the rank rises as a battle's exp raises it (PlayerExp), and
+        /// userdata_changes holds the rank and exp before and after.
         /// </summary>
         private void CompleteQuest(int questId, List<JObject> errands, JObject result)
         {
@@ -76,7 +76,6 @@ namespace GameServer
             foreach (var e in errands.Where(e => !otukai.Any(o => (int)o == (int)e["id"]))) otukai.Add(e["id"]);
             clear["current_id"] = questId;
             var ud = (JObject)state.Player["userdata"];
-            var before = new JObject { ["rank"] = ud["rank"], ["exp"] = ud["exp"] };
             var rewards = new JArray();
             long now = state.Now;
             foreach (var r in (JArray)quest[first ? "first_reward" : "second_reward"])
@@ -84,13 +83,10 @@ namespace GameServer
                 GiveReward((int)r["type"], (int)r["id"], (int)r["value"], now);
                 rewards.Add(new JObject { ["big"] = 0, ["type"] = r["type"], ["id"] = r["id"], ["num"] = r["value"] });
             }
-            ud["exp"] = (int)ud["exp"] + (int)quest[first ? "first_player_exp" : "second_player_exp"];
-            ud["rank"] = state.Table("Playerrank").Properties().Select(r => r.Value)
-                .Where(r => (int)r["total_exp"] <= (int)ud["exp"]).Max(r => (int)r["ID"]);
+            result["userdata_changes"] = PlayerExp((int)quest[first ? "first_player_exp" : "second_player_exp"]);
             ud["counter"]["map"]["qc"] = (int)ud["counter"]["map"]["qc"] + 1;
             result["quest_clear"] = clear.DeepClone();
             result["reward"] = rewards;
-            result["userdata_changes"] = new JArray(before, new JObject { ["rank"] = ud["rank"], ["exp"] = ud["exp"] });
         }
 
         /// <summary>

@@ -97,10 +97,11 @@ namespace Codex.Tests
 		}
 
 		[Fact]
-		public void ReplyComesBackAsAFreshDatapoolWithoutTouchingRoot()
+		public void ReplyComesBackAsAFreshDatapoolFoldedIntoRoot()
 		{
 			DATAPOOL.ROOT.uid = null;
 			DATAPOOL.ROOT.sid = null;
+			DATAPOOL.ROOT.notice_friend_request = 3;
 
 			var login = Run(ObservableJsonrpcClient.RequestApp("session/bridge/bridgelogin", new object[] { "native-session", 0 }, null, null, true));
 
@@ -108,7 +109,9 @@ namespace Codex.Tests
 			Assert.NotSame(DATAPOOL.ROOT, login.Value);
 			Assert.False(string.IsNullOrEmpty(login.Value.sid));
 			Assert.Equal((string)ServerPlayer()["userdata"]["uid"], login.Value.uid);
-			Assert.Null(DATAPOOL.ROOT.sid);
+			Assert.Equal(login.Value.sid, DATAPOOL.ROOT.sid);
+			// A counter the reply does not carry keeps the pool's value.
+			Assert.Equal(3, DATAPOOL.ROOT.notice_friend_request);
 
 			var session = Run(ObservableJsonrpcClient.RequestApp("session/login", new object[] { login.Value.sid }, null, null, true));
 

@@ -9,7 +9,8 @@ namespace Codex.Tests
 	/// The story job: on the first map the player opens the map's treasure and the stage route's
 	/// treasure, gives up a side quest, plays the wanderer's scene and picks a choice (the quest is
 	/// accepted and its first errand cleared, which opens the second map), goes there from the world
-	/// map, where the quest's last scene completes it with its rewards and a rank-up, which a tap closes.
+	/// map, where the quest's last scene completes it with its rewards and a rank-up, which a tap closes;
+	/// the clear opens Sky Town (map 120), which the world map reaches through the dive effect.
 	/// </summary>
 	[Collection("DATAPOOL")]
 	public class StoryJobTests : JobScene
@@ -31,11 +32,14 @@ namespace Codex.Tests
 				"tap _select1", "wait 2", "tap TapEvent", "wait 10", "screen",
 				"tap _selfButton", "wait 8", "screen",
 				"tap TapEvent", "wait 8", "screen",
-				"tap RankUpEffect(Clone)", "wait 3", "screen");
+				"tap RankUpEffect(Clone)", "wait 6", "tap FinishButton", "wait 2", "screen",
+				"tap _selfButton#3", "wait 4", "screen");
 
 			string chest = screens[0], destroy = screens[1], givenUp = screens[2], choice = screens[3],
-				world = screens[4], coast = screens[5], complete = screens[6], after = screens[7];
+				world = screens[4], coast = screens[5], complete = screens[6], after = screens[7], town = screens[8];
 			Assert.Contains("header/status/CurrentStamina: 6", chest);
+			Assert.Contains("header/status/HaveCoinNum: 120", chest);
+			Assert.Equal("宝箱が復活しました。", ApplicationManager.treasureNotificationList.Single(n => n.key == 1).message);
 			var map = DATAPOOL.ROOT.map.Single(m => m.map_id == 101);
 			Assert.Equal(1, map.treasure.Single(t => t.id == 1).try_num);
 			Assert.Contains(10, map.area.Single(a => a.id == 1001).tid_clear);
@@ -53,10 +57,29 @@ namespace Codex.Tests
 			Assert.Contains("Complete(Clone)/questNamed: The Crossroads", complete);
 			Assert.Contains("RankUpEffect(Clone)/currRankText", complete);
 			Assert.Contains("rankUpParamRes(Clone)/firstText: スキルポイント +1", complete);
+			Assert.Contains("header/status/CurrentStamina: 24", complete);
+			Assert.Contains("header/status/MaxStamina: /24", complete);
+			Assert.Contains("header/status/HaveCoinNum: 200", complete);
+			Assert.Contains("header/status/skillPointText: 2", complete);
+			Assert.StartsWith("WorldMapView", after);
 			Assert.DoesNotContain("RankUpEffect(Clone)", after);
-			Assert.Equal("101,102", DATAPOOL.ROOT.userdata.view_map);
+			Assert.DoesNotContain("Complete(Clone)", after);
+			Assert.Contains("header/status/CurrentRank: 3", after);
+			Assert.Contains("MapNameText: Sky Town", town);
+			Assert.Equal("101,102,120", DATAPOOL.ROOT.userdata.view_map);
 			Assert.Empty(DATAPOOL.ROOT.questReceives.quests);
 			Assert.Contains(DATAPOOL.ROOT.questClearInfo.ClearQuestList(), q => q.ID == 2);
+		}
+
+		/// <summary>A player at the top rank starts with the header's gauge to the rank after it.</summary>
+		[Fact]
+		public void APlayerAtTheTopRankStartsWithTheNextRanksGauge()
+		{
+			Server.Player["userdata"]["rank"] = 3;
+			Server.Player["userdata"]["exp"] = 300;
+			var home = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "screen")[0];
+			Assert.Contains("header/status/CurrentRank: 3", home);
+			Assert.Contains("header/status/RemainingExp: 100", home);
 		}
 	}
 
@@ -81,14 +104,20 @@ namespace Codex.Tests
 
 			var first = Call("quest/advfinish", 2, 2);
 			Assert.Equal(new[] { 1, 1 }, first["quest_receive_change"][0]["otukai"].Select(o => (int)o["is_open"]));
-			int exp = (int)state.Player["userdata"]["exp"], coin = (int)state.Player["userdata"]["coin_free"];
+			int coin = (int)state.Player["userdata"]["coin_free"], points = (int)state.Player["userdata"]["skill_point"];
+			// Exp past rank 4's total: the rank stops at 3, the top, whose next row the header reads.
+			state.Player["userdata"]["exp"] = 1000;
 
 			var last = Call("quest/advfinish", 3, 2);
 			Assert.Equal(new[] { 2 }, last["quest_receive_delete"].Select(q => (int)q));
 			Assert.Contains(2, last["quest_clear"]["clear"].Select(q => (int)q));
 			Assert.Equal(coin + 50, (int)last["userdata"]["coin_free"]);
-			Assert.Equal(exp + 150, (int)last["userdata_changes"][1]["exp"]);
-			Assert.True((int)last["userdata_changes"][1]["rank"] > (int)last["userdata_changes"][0]["rank"]);
+			Assert.Equal("[{\"rank\":2,\"exp\":1000},{\"rank\":3,\"exp\":1150}]", last["userdata_changes"].ToString(Newtonsoft.Json.Formatting.None));
+			// The new rank's row: stamina refilled to its maximum, its skill point.
+			Assert.Equal(24, (int)last["userdata"]["ap"]["current"]);
+			Assert.Equal(24, (int)last["userdata"]["ap"]["maximum"]);
+			Assert.Equal(points + 1, (int)last["userdata"]["skill_point"]);
+			Assert.NotNull(state.Row("Playerrank", 4));
 		}
 
 		[Fact]

@@ -27,8 +27,8 @@ namespace Codex.Tests
 			int guardians = Server.Player["guardian"].Count();
 			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 10).SelectMany(c => c);
 			var screens = Play(new[] { "wait 2", "tap startButton", "tap buttonAccept", "wait 30", "screen" }.Concat(attacks).Concat(new[] {
-				"wait 8", "screen", "tap tapEvent", "tap tapEvent", "wait 2", "type inputField Robin", "tap decideButton", "wait 5",
-				"tap TapEvent", "wait 5", "tap TapEvent", "wait 5", "tap TapEvent", "wait 10", "screen",
+				"wait 8", "screen", "tap tapEvent", "tap tapEvent", "wait 2", "type inputField Robin", "tap decideButton", "wait 8",
+				"tap TapEvent", "wait 5", "tap TapEvent", "wait 8", "tap TapEvent", "wait 10", "screen",
 				"tap menuButton", "wait 2", "tap gachaButton", "wait 4", "tap GachaButtons[0]/SelfButton", "wait 3", "tap OkButton", "wait 12",
 				"tap tapEvent", "wait 5", "tap TapEvent", "wait 5", "tap TapEvent", "wait 5", "tap tapEvent", "wait 3", "tap center", "wait 5", "screen",
 			}).ToArray());

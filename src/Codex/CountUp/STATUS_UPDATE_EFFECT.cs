@@ -6,7 +6,9 @@ namespace Codex.CountUp
 		NONE,
 		COIN,
 		EXP,
-		RANK,
+		// The rank gauge's count-up: its callers set EXP (exp from/to, rank before/after), the
+		// header's effect reads RANK.
+		RANK = EXP,
 		STAMINA,
 	}
 }
