@@ -21,6 +21,8 @@ namespace GameServer
         /// <summary>The asset-bundle folder: the client asks its bundles under the game server's host
         /// (AssetBundleDownloader.GetAssetBundleUrl), the manifest bundle named after the folder.</summary>
         public const string BundlePath = "/android/";
+        /// <summary>The Photon relay (PhotonRelay.cs), which the PUN stand-in reaches at its proxy's address.</summary>
+        public const string PhotonPath = "/photon";
 
         private readonly WebApplication app;
 
@@ -49,13 +51,14 @@ namespace GameServer
             builder.Services.AddSingleton<IHostLifetime>(new QuietLifetime());
             builder.WebHost.UseKestrel(o => o.Listen(IPAddress.Loopback, port));
             var web = builder.Build();
-            web.Run(ctx => Route(ctx, appRpc, battleRpc, bundles));
+            var relay = new PhotonRelay();
+            web.Run(ctx => Route(ctx, appRpc, battleRpc, bundles, relay));
             web.StartAsync().GetAwaiter().GetResult();
 
             return new GameServerHost(web, state, new Uri(web.Urls.First()).Port);
         }
 
-        private static async Task Route(HttpContext ctx, JsonRpcEndpoint appRpc, JsonRpcEndpoint battleRpc, AssetBundles bundles)
+        private static async Task Route(HttpContext ctx, JsonRpcEndpoint appRpc, JsonRpcEndpoint battleRpc, AssetBundles bundles, PhotonRelay relay)
         {
             string path = ctx.Request.Path.Value ?? "/";
             int localPort = ctx.Connection.LocalPort;
@@ -89,6 +92,11 @@ namespace GameServer
             if (HttpMethods.IsPost(ctx.Request.Method) && (path == BattlePath || path == BattlePath + "/"))
             {
                 await Write(ctx, 200, battleRpc.Handle(await ReadBody(ctx)));
+                return;
+            }
+            if (HttpMethods.IsPost(ctx.Request.Method) && path == PhotonPath)
+            {
+                await Write(ctx, 200, relay.Handle(await ReadBody(ctx)));
                 return;
             }
             Console.WriteLine(ctx.Request.Method + " " + path + " -> 404");

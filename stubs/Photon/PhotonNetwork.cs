@@ -1,14 +1,18 @@
-// Stand-in for PUN classic's PhotonNetwork (global namespace). Nothing outside is contacted: the
-// "server" is this process. Connecting always succeeds; rooms live in a table of this process
-// (offline mode keeps its one room apart); the answers to each request — state changes and the
-// callbacks PUN sends by name to every active script (OnJoinedLobby, OnJoinedRoom,
-// OnPhotonJoinRoomFailed...) — come on the next frame of the engine loop, as a server's answer
-// would. Only this process's player is a client, so an RPC reaches the local view and no other; a
-// joined room that this process did not make is another device's, whose player is its master.
+// Stand-in for PUN classic's PhotonNetwork (global namespace). Nothing outside this machine is
+// contacted. Connecting always succeeds. Online, rooms live on the relay that the game-server
+// stand-in hosts (RelayLink: reached at the engine's proxy address), which numbers the actors, keeps
+// the master client and the properties, and passes RPCs and joins and leaves between the devices; a
+// room the relay does not hold, when joined, is taken as another device's whose player is its master
+// (the game server's rooms of other players), and RPCs in it reach only the local view. With no proxy
+// set there is no relay and rooms live in a table of this process; offline mode keeps its one room
+// apart. The answers to each request — state changes and the callbacks PUN sends by name to every
+// active script (OnJoinedLobby, OnJoinedRoom, OnPhotonJoinRoomFailed...) — and the relay's events
+// come on a later frame of the engine loop, as a server's answer would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 public static class PhotonNetwork
@@ -21,6 +25,7 @@ public static class PhotonNetwork
     static readonly Queue<Action> answers = new Queue<Action>();
     static ClientState state = ClientState.PeerCreated;
     static bool offline, hooked;
+    static string relay;
 
     public static AuthenticationValues AuthValues { get; set; }
     public static PhotonPlayer player { get; } = new PhotonPlayer(true, -1, string.Empty);
@@ -51,6 +56,10 @@ public static class PhotonNetwork
     // A new run (EngineLoop.Reset): no rooms, no pending answers, the client not connected.
     internal static void Reset()
     {
+        room?.relay?.Close();
+        RelayLink.Reset();
+        PhotonView.Reset();
+        relay = null;
         rooms.Clear();
         answers.Clear();
         state = ClientState.PeerCreated;
@@ -87,6 +96,7 @@ public static class PhotonNetwork
             return false;
         }
         PhotonNetwork.gameVersion = gameVersion;
+        relay = RelayLink.Address(PhotonServerSettings.ServerAddress);
         state = ClientState.ConnectingToMasterserver;
         Later(() =>
         {
@@ -184,25 +194,70 @@ public static class PhotonNetwork
         if (!ReadyForRoom(operation)) return false;
         if (offline) return EnterOffline(roomName, options);
         state = ClientState.Joining;
-        Later(() =>
-        {
-            if (state != ClientState.Joining) return;
-            rooms.TryGetValue(roomName ?? string.Empty, out var existing);
-            if (existing == null && canJoin && !canCreate && !string.IsNullOrEmpty(roomName))
-                existing = rooms[roomName] = RemoteRoom(roomName);
-            if (existing == null && canCreate)
-            {
-                var created = new Room(roomName ?? Guid.NewGuid().ToString(), options);
-                rooms[created.name] = created;
-                Enter(created, created: true);
-            }
-            else if (existing != null && canJoin && existing.open && !existing.IsFull) Enter(existing, created: false);
-            else if (existing != null && !canJoin) Fail("OnPhotonCreateRoomFailed", 32766, "A game with the specified id already exist.");
-            else if (existing == null) Fail("OnPhotonJoinRoomFailed", 32758, "Game does not exist");
-            else if (!existing.open) Fail("OnPhotonJoinRoomFailed", 32764, "Game closed");
-            else Fail("OnPhotonJoinRoomFailed", 32765, "Game full");
-        });
+        if (relay != null) RelayJoin(roomName ?? Guid.NewGuid().ToString(), options ?? new RoomOptions(), canJoin, canCreate);
+        else Later(() => { if (state == ClientState.Joining) JoinHere(roomName, options, canJoin, canCreate); });
         return true;
+    }
+
+    // The relay's room of that name (created when asked and missing); a room it does not hold, joined,
+    // is looked up in this process (JoinHere). An answer that finds the client gone from the server
+    // leaves the room again.
+    static void RelayJoin(string roomName, RoomOptions options, bool canJoin, bool canCreate)
+    {
+        var request = new JObject
+        {
+            ["op"] = "join", ["room"] = roomName, ["join"] = canJoin, ["create"] = canCreate, ["max"] = options.maxPlayers,
+            ["open"] = options.isOpen, ["visible"] = options.isVisible, ["props"] = RelayLink.Encode(options.customRoomProperties ?? new Hashtable()),
+            ["name"] = player.name, ["player"] = RelayLink.Encode(player.customProperties),
+        };
+        string url = relay;
+        RelayLink.Send(url, request, reply =>
+        {
+            int actor = (int?)reply?["actor"] ?? 0;
+            if (state != ClientState.Joining)
+            {
+                if (actor > 0) RelayLink.Send(url, new JObject { ["op"] = "leave", ["room"] = roomName, ["actor"] = actor }, null);
+                return;
+            }
+            if (actor > 0) Enter(RelayRoom(url, roomName, actor, reply), created: (bool)reply["created"]);
+            else if ((int?)reply?["error"] == 32758 && !canCreate) JoinHere(roomName, options, canJoin, canCreate);
+            else Fail(canJoin ? "OnPhotonJoinRoomFailed" : "OnPhotonCreateRoomFailed", (short)((int?)reply?["error"] ?? -1),
+                (string)reply?["message"] ?? "The relay was not reached.");
+        });
+    }
+
+    // The joined relay room as the relay answered it: its actors in join order, the local player last.
+    static Room RelayRoom(string url, string roomName, int actor, JObject reply)
+    {
+        var joined = new Room(roomName, new RoomOptions
+        {
+            maxPlayers = (byte)(int)reply["max"], isOpen = (bool)reply["open"], isVisible = (bool)reply["visible"],
+            customRoomProperties = (Hashtable)RelayLink.Decode(reply["props"]),
+        });
+        foreach (var p in reply["players"].Where(p => (int)p["actor"] != actor))
+            joined.players.Add(new PhotonPlayer(false, (int)p["actor"], (string)p["name"]) { customProperties = (Hashtable)RelayLink.Decode(p["props"]) });
+        joined.nextActorId = actor;
+        joined.relay = new RelayLink(url, roomName, actor, ev => Arrived(joined, ev));
+        return joined;
+    }
+
+    // The room of that name in this process, as PhotonNetwork answered before the relay.
+    static void JoinHere(string roomName, RoomOptions options, bool canJoin, bool canCreate)
+    {
+        rooms.TryGetValue(roomName ?? string.Empty, out var existing);
+        if (existing == null && canJoin && !canCreate && !string.IsNullOrEmpty(roomName))
+            existing = rooms[roomName] = RemoteRoom(roomName);
+        if (existing == null && canCreate)
+        {
+            var created = new Room(roomName ?? Guid.NewGuid().ToString(), options);
+            rooms[created.name] = created;
+            Enter(created, created: true);
+        }
+        else if (existing != null && canJoin && existing.open && !existing.IsFull) Enter(existing, created: false);
+        else if (existing != null && !canJoin) Fail("OnPhotonCreateRoomFailed", 32766, "A game with the specified id already exist.");
+        else if (existing == null) Fail("OnPhotonJoinRoomFailed", 32758, "Game does not exist");
+        else if (!existing.open) Fail("OnPhotonJoinRoomFailed", 32764, "Game closed");
+        else Fail("OnPhotonJoinRoomFailed", 32765, "Game full");
     }
 
     // A room named by the game server but not made in this process is one that a player outside this
@@ -279,6 +334,7 @@ public static class PhotonNetwork
     {
         if (left == null) return false;
         left.players.Remove(player);
+        left.relay?.Close();
         if (left.players.Count == 0 && rooms.TryGetValue(left.name, out var r) && r == left)
         {
             rooms.Remove(left.name);
@@ -305,11 +361,13 @@ public static class PhotonNetwork
             return false;
         }
         if (kickPlayer.isLocal) Disconnect();
+        else if (room.relay != null) room.relay.Request("kick", new JObject { ["target"] = kickPlayer.ID });
         else if (room.players.Remove(kickPlayer)) SendLater("OnPhotonPlayerDisconnected", kickPlayer);
         return true;
     }
 
-    // An RPC to everyone runs on the local view at once; one via the server runs on the next frame;
+    // An RPC to everyone runs on the local view at once; one via the server runs on the next frame. In
+    // a relay room the others get it through the relay (buffered ones also the later joiners); else
     // one to others reaches no one, as no other client shares this process.
     internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters)
     {
@@ -321,6 +379,20 @@ public static class PhotonNetwork
         if (room == null)
         {
             Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
+            return;
+        }
+        if (room.relay != null)
+        {
+            bool here = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || target == PhotonTargets.MasterClient && isMasterClient;
+            if (here) view.Execute(methodName, parameters, player);
+            string to = target == PhotonTargets.MasterClient ? "master"
+                : target == PhotonTargets.AllViaServer || target == PhotonTargets.AllBufferedViaServer ? "all" : "others";
+            if (!(here && to == "master"))
+                room.relay.Request("rpc", new JObject
+                {
+                    ["view"] = view.viewID, ["method"] = methodName, ["to"] = to, ["args"] = RelayLink.Encode(parameters),
+                    ["buffered"] = target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered || target == PhotonTargets.AllBufferedViaServer,
+                });
             return;
         }
         switch (target)
@@ -335,6 +407,55 @@ public static class PhotonNetwork
             case PhotonTargets.AllViaServer:
             case PhotonTargets.AllBufferedViaServer:
                 Later(() => { if (view != null) view.Execute(methodName, parameters, player); });
+                break;
+        }
+    }
+
+    // A relay event of the room the client is in (RelayLink): a player joined or left (the master
+    // switch first, as PUN sends it), properties changed, an RPC came, or the relay no longer holds
+    // this client (kicked or timed out), which then leaves as on a disconnect.
+    static void Arrived(Room target, JObject ev)
+    {
+        if (room != target) return;
+        int actor = (int?)ev["actor"] ?? 0;
+        var sender = target.players.FirstOrDefault(p => p.ID == actor);
+        switch ((string)ev["ev"])
+        {
+            case "join":
+                var joined = new PhotonPlayer(false, actor, (string)ev["name"]) { customProperties = (Hashtable)RelayLink.Decode(ev["props"]) };
+                target.players.Add(joined);
+                Send("OnPhotonPlayerConnected", joined);
+                break;
+            case "leave":
+                if (sender == null) break;
+                var master = target.MasterClient;
+                target.players.Remove(sender);
+                if (target.MasterClient != master) Send("OnMasterClientSwitched", target.MasterClient);
+                Send("OnPhotonPlayerDisconnected", sender);
+                break;
+            case "props":
+                var changes = (Hashtable)RelayLink.Decode(ev["props"]);
+                int of = (int)ev["target"];
+                var owner = target.players.FirstOrDefault(p => p.ID == of);
+                if (of == 0)
+                {
+                    target.Apply(changes, (int?)ev["max"], (bool?)ev["open"], (bool?)ev["visible"]);
+                    Send("OnPhotonCustomRoomPropertiesChanged", changes);
+                }
+                else if (owner != null)
+                {
+                    owner.name = (string)ev["name"];
+                    Merge(owner.customProperties, changes);
+                    Send("OnPhotonPlayerPropertiesChanged", new object[] { owner, changes });
+                }
+                break;
+            case "rpc":
+                var view = PhotonView.Find((int)ev["view"]);
+                if (view == null) Debug.LogWarning("Received RPC \"" + ev["method"] + "\" for viewID " + ev["view"] + " but this PhotonView does not exist!");
+                else view.Execute((string)ev["method"], (object[])RelayLink.Decode(ev["args"]), sender ?? new PhotonPlayer(false, actor, string.Empty));
+                break;
+            case "gone":
+                Disconnect();
                 break;
         }
     }

@@ -2,6 +2,7 @@
 // its actor number (ID), with a name and custom properties; two players are equal when their IDs
 // are.
 using ExitGames.Client.Photon;
+using Newtonsoft.Json.Linq;
 
 public class PhotonPlayer
 {
@@ -33,13 +34,15 @@ public class PhotonPlayer
 
     public bool isMasterClient => PhotonNetwork.masterClient == this;
 
-    // Merges the properties (a null value removes the key); the room hears of it on the loop.
+    // Merges the properties (a null value removes the key); the room hears of it on the loop (a relay
+    // room's other clients through the relay, with the player's name).
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
         if (propertiesToSet == null) return;
         PhotonNetwork.Merge(customProperties, propertiesToSet);
         if (PhotonNetwork.room != null)
             PhotonNetwork.SendLater("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
+        PhotonNetwork.room?.relay?.Request("props", new JObject { ["target"] = ID, ["props"] = RelayLink.Encode(propertiesToSet), ["name"] = name });
     }
 
     public override bool Equals(object obj) => obj is PhotonPlayer other && other.ID == ID;

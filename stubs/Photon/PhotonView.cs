@@ -1,6 +1,8 @@
 // Stand-in for PUN classic's PhotonView (global namespace): the network identity of a GameObject.
-// Views get an ID when they wake; an RPC reaches the [PunRPC] methods of the view's scripts that
-// take the sent arguments (plus a trailing PhotonMessageInfo when they ask for it).
+// Views get an ID when they wake, numbered from 1 in each run (the scene's views wake in the same
+// order on every device, so their IDs agree between devices, as a scene's fixed view IDs do); an
+// RPC reaches the [PunRPC] methods of the view's scripts that take the sent arguments (plus a
+// trailing PhotonMessageInfo when they ask for it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,6 +48,13 @@ public class PhotonView : Photon.MonoBehaviour
     void OnDestroy()
     {
         if (views.TryGetValue(id, out var v) && v == this) views.Remove(id);
+    }
+
+    // A new run (PhotonNetwork.Reset): the numbering starts again.
+    internal static void Reset()
+    {
+        views.Clear();
+        lastViewId = 0;
     }
 
     public static PhotonView Get(Component component) => component.GetComponent<PhotonView>();

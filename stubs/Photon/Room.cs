@@ -1,7 +1,9 @@
 // Stand-in for PUN classic's RoomInfo and Room (global namespace): a room of the stand-in's own
-// process, with its players (the first to join is master client), limits and custom properties.
+// process or the client's copy of a relay room, with its players (the first to join is master
+// client), limits and custom properties; in a relay room changes go to the relay too.
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
+using Newtonsoft.Json.Linq;
 
 public class RoomInfo
 {
@@ -23,6 +25,7 @@ public class Room : RoomInfo
 {
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal int nextActorId = 1;
+    internal RelayLink relay;
 
     internal Room(string name, RoomOptions options)
     {
@@ -34,9 +37,9 @@ public class Room : RoomInfo
         if (options.customRoomProperties != null) PhotonNetwork.Merge(customProperties, options.customRoomProperties);
     }
 
-    public new int maxPlayers { get => base.maxPlayers; set => base.maxPlayers = value; }
-    public new bool open { get => base.open; set => base.open = value; }
-    public new bool visible { get => base.visible; set => base.visible = value; }
+    public new int maxPlayers { get => base.maxPlayers; set { base.maxPlayers = value; Tell(null, "max", value); } }
+    public new bool open { get => base.open; set { base.open = value; Tell(null, "open", value); } }
+    public new bool visible { get => base.visible; set { base.visible = value; Tell(null, "visible", value); } }
     public override int playerCount => players.Count;
 
     internal PhotonPlayer MasterClient => players.Count == 0 ? null : players[0];
@@ -49,5 +52,23 @@ public class Room : RoomInfo
         if (propertiesToSet == null) return;
         PhotonNetwork.Merge(customProperties, propertiesToSet);
         if (PhotonNetwork.room == this) PhotonNetwork.SendLater("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
+        Tell(propertiesToSet, null, null);
+    }
+
+    // Sends a change of the room's properties or of one limit to the relay (a relay room only).
+    void Tell(Hashtable properties, string limit, JToken value)
+    {
+        var change = new JObject { ["target"] = 0, ["props"] = RelayLink.Encode(properties ?? new Hashtable()) };
+        if (limit != null) change[limit] = value;
+        relay?.Request("props", change);
+    }
+
+    // A change another client made, as the relay passed it on.
+    internal void Apply(Hashtable properties, int? max, bool? isOpen, bool? isVisible)
+    {
+        PhotonNetwork.Merge(customProperties, properties);
+        base.maxPlayers = max ?? base.maxPlayers;
+        base.open = isOpen ?? base.open;
+        base.visible = isVisible ?? base.visible;
     }
 }
