@@ -440,7 +440,7 @@ public static class PhotonNetwork
                 if (of == 0)
                 {
                     target.Apply(changes, (int?)ev["max"], (bool?)ev["open"], (bool?)ev["visible"]);
-                    Send("OnPhotonCustomRoomPropertiesChanged", changes);
+                    if (changes.Count > 0) Send("OnPhotonCustomRoomPropertiesChanged", changes);
                 }
                 else if (owner != null)
                 {
