@@ -25,7 +25,7 @@ namespace Codex.Tests
 					"options run PlayScenario", "wait 3", "screen", "tap TapEvent", "wait 3",
 					"tap mkDummyButton", "wait 2",
 					"inspect TestBattleStartProtocol stageId 100101", "inspect TestBattleStartProtocol helperGuardianId 1",
-					"inspect TestBattleStartProtocol doBattle", "wait 3", "screen");
+					"inspect TestBattleStartProtocol doBattle", "wait 20", "screen", "tap SkillButton0", "wait 15", "screen");
 
 				Assert.StartsWith("HomeScreen", screens[0]);
 				Assert.Contains("mkDummyButton", screens[0]);
@@ -35,6 +35,11 @@ namespace Codex.Tests
 				Assert.Contains("AdventureScreen(Clone)/MessageText: A scene for the debug menu.", screens[1]);
 				Assert.Equal(5 + Server.Table("Player_guardian").Count, Server.List("guardian").Count);
 				Assert.StartsWith("Battle2DController", screens[2]);
+				// The seeded player's last play is a single one: the battle runs with its party and commands.
+				Assert.Contains("playerLayer/PlayerController3/Name: Flamewing", screens[2]);
+				Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", screens[2]);
+				Assert.Contains("SkillButton0", screens[2]);
+				Assert.Contains("buttonLayer/turnPlayerNameText: Aquafin", screens[3]);
 				Assert.Equal(100101, DATAPOOL.ROOT.battleinit.stage_id);
 				Assert.Equal(100101, (int)Server.Player["battle"]["stage_id"]);
 			}
