@@ -32,6 +32,8 @@ namespace Codex.Tests
 			Assert.StartsWith("GuardianDetailScreen", detail);
 			Assert.Contains("GuardianDetailScreen(Clone)/name: Flamewing", detail);
 			Assert.Contains("resStatusView(Clone)/levelText: 5/30", detail);
+			// Its camera stands at the distance of the guardian's Prefab_series row (cam_d in hundredths).
+			Assert.Equal((int)Server.Table("Prefab_series")[""]["cam_d"] / 100f, UnityEngine.Object.FindObjectOfType<ScreenGuardianCamera>().transform.position.z);
 			Assert.Equal(1, DATAPOOL.ROOT.guardian.Single(g => g.unique_id == "gd0001").lock_flg);
 		}
 
