@@ -63,6 +63,7 @@ namespace GameServer
             ud["last_stage_id"] = stageId;
             record["try_num"] = (int)record["try_num"] + 1;
             record["try_tm"] = state.Now;
+            CountBattle(stage, "bt", "eb");
 
             string uid = state.Uid;
             var guardians = new JArray();
@@ -200,6 +201,7 @@ namespace GameServer
             long now = state.Now;
             record["clr_num"] = (int)record["clr_num"] + 1;
             record["clr_tm"] = now;
+            CountBattle(stage, "ct", "ec", noContinue ? "nc" : null);
             if (speed) record["speed_num"] = (int)record["speed_num"] + 1;
             var changedMaps = new List<JObject> { MapOf(stage) };
             foreach (var opened in OpenedBy(stage))

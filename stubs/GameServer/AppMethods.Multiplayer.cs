@@ -32,6 +32,7 @@ namespace GameServer
             JObject reply;
             try { reply = StageStart(new RpcParams(new JArray(p.Int(0), helpers.FirstOrDefault()))); }
             catch (RpcError) { ap["current"] = (int)ap["current"] - refund; throw; }
+            state.Count("mlt.h");
 
             var battleinit = (JObject)reply["battleinit"];
             var party = (JArray)battleinit["guardian"];

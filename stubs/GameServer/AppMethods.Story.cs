@@ -138,6 +138,7 @@ namespace GameServer
                     });
             }
             state.Player["userdata"]["view_map"] = ids;
+            state.Player["userdata"]["counter"]["map"]["ls"] = int.Parse(ids.Split(',').Last());
             return new JObject { ["userdata"] = state.Userdata(), ["map"] = state.List("map") };
         }
 

@@ -165,6 +165,7 @@ namespace GameServer
             int point = friends * HelperPoint(1) + others * HelperPoint(2);
             var ud = (JObject)state.Player["userdata"];
             ud["friend_point"] = (int)ud["friend_point"] + point;
+            state.Count("tot.fp", point);
             state.Player["helper_friendpoint_stamp"] = now;
             return new JObject { ["friend_num"] = friends, ["other_num"] = others, ["point"] = point, ["stamp"] = now };
         }

@@ -80,7 +80,8 @@ namespace GameServer
 
         /// <summary>
         /// The player's userdata as of now: stamina recovers one point per interval up to the rank's
-        /// maximum (Playerrank.stamina_max), and ap.nowtime carries the server time.
+        /// maximum (Playerrank.stamina_max), ap.nowtime carries the server time, and the trophies
+        /// whose goals the counters reached are earned.
         /// </summary>
         public JObject Userdata()
         {
@@ -107,7 +108,46 @@ namespace GameServer
             ap["nowtime"] = now;
             ap["timeleft"] = current >= max ? interval : (int)(interval - (now - stamp));
             Player["ap_stamp"] = stamp;
+            EarnTrophies(ud);
             return (JObject)ud.DeepClone();
+        }
+
+        /// <summary>
+        /// Earns, now and once, each trophy of the Trophy table whose goal (prog_goal) the player's
+        /// counter its prog_id names has reached; counter.trp.stg counts the trophies earned.
+        /// </summary>
+        private void EarnTrophies(JObject ud)
+        {
+            var earned = (JArray)(Player["trophy"] ??= new JArray());
+            foreach (var row in Table("Trophy").Properties().Select(r => (JObject)r.Value))
+                if (!earned.Any(t => (int)t["trophy_id"] == (int)row["ID"]) && Progress(ud, (int)row["prog_id"]) >= (int)row["prog_goal"])
+                    earned.Add(new JObject { ["trophy_id"] = row["ID"], ["complete"] = Now });
+            ud["counter"]["trp"]["stg"] = earned.Count;
+        }
+
+        /// <summary>
+        /// The player's progress counter a Trophy.prog_id names, numbered as Achievement.category_id
+        /// (AchievementCategoryId): 1 rank, 2 serial and 3 total login days, 4 friend points, 5-9
+        /// battles, 10-12 multiplay, 13-15 map, 16-21 guardian counters.
+        /// </summary>
+        private static int Progress(JObject ud, int progId)
+        {
+            var c = ud["counter"];
+            switch (progId)
+            {
+                case 1: return (int)ud["rank"];
+                case 10: return (int)c["mlt"]["g"] + (int)c["mlt"]["h"];
+            }
+            string[] names = { "", "", "tot.lc", "tot.lt", "tot.fp", "btl.bt", "btl.ct", "btl.nc", "btl.eb", "btl.ec", "", "mlt.h", "mlt.g",
+                "map.ls", "map.qc", "map.tr", "gd.ug", "gd.rn", "gd.rz", "gd.lm", "gd.dt", "gd.d1" };
+            return progId > 1 && progId < names.Length ? (int?)c.SelectToken(names[progId]) ?? 0 : 0;
+        }
+
+        /// <summary>Raises the player's counter at the path under userdata.counter ("btl.bt", "gd.rz"…) by the amount.</summary>
+        public void Count(string path, int by = 1)
+        {
+            var counter = (JValue)Player["userdata"]["counter"].SelectToken(path);
+            counter.Value = (int)counter + by;
         }
 
         /// <summary>A copy of a player list (guardian, gear, item_stone…), empty when absent.</summary>

@@ -174,6 +174,8 @@ namespace GameServer
             var orbChange = new JArray(materials.Select(m => AddCount(state, "item_guardian", m.id, -m.num)));
             if ((string)guardian["name"] == (string)species["name"]) guardian["name"] = evolved["name"];
             guardian["guardian_id"] = evoId;
+            state.Count("gd.ug");
+            Book(state, evolved);
             return new JObject { ["guardian_change"] = new JArray(guardian.DeepClone()), ["item_guardian_change"] = orbChange };
         }
 
@@ -195,6 +197,7 @@ namespace GameServer
             baseGd["reincarnation"] = Math.Min(MaxReincarnation, (int)baseGd["reincarnation"] + (int)material["reincarnation"] + 1);
             baseGd["personal_id"] = personalId;
             baseGd["reborn_stamp"] = state.Now;
+            state.Count("gd.rn");
             ((JArray)state.Player["guardian"]).Remove(material);
             return new JObject
             {
@@ -236,13 +239,15 @@ namespace GameServer
             var orbChange = AddCount(state, "item_guardian", orbId, -OrbsPerGuardian);
             var guardian = NewGuardian(state, guardianId, state.Now);
             ((JArray)state.Player["guardian"]).Add(guardian);
+            state.Count("gd.rz");
             return new JObject { ["guardian_change"] = new JArray(guardian.DeepClone()), ["item_guardian_change"] = new JArray(orbChange) };
         }
 
-        /// <summary>A new level-1 guardian of the Player_guardian row, owned by the player.</summary>
+        /// <summary>A new level-1 guardian of the Player_guardian row, owned by the player; its species enters the picture book.</summary>
         public static JObject NewGuardian(GameState state, int guardianId, long now)
         {
             var row = state.Row("Player_guardian", guardianId) ?? throw RpcError.Game("rc_param_error");
+            Book(state, row);
             return new JObject
             {
                 ["uid"] = state.Uid, ["unique_id"] = state.NewId("gd"), ["guardian_id"] = guardianId,
@@ -252,6 +257,18 @@ namespace GameServer
                 ["selection_flg"] = 0, ["lock_flg"] = 0, ["personal_id"] = 1, ["personal_cnt"] = 0,
                 ["gears"] = new JArray(), ["born_stamp"] = now, ["reborn_stamp"] = 0,
             };
+        }
+
+        /// <summary>
+        /// The species (by its dictionary_id) is met and had in the player's picture book; the book
+        /// count (counter gd.dt) is the entries the book holds.
+        /// </summary>
+        static void Book(GameState state, JObject species)
+        {
+            var book = state.Player["dictionary"];
+            foreach (var list in new[] { (JArray)book["encount"], (JArray)book["have"] })
+                if (!list.Any(b => (int)b == (int)species["dictionary_id"])) list.Add(species["dictionary_id"]);
+            state.Player["userdata"]["counter"]["gd"]["dt"] = book["encount"].Concat(book["have"]).Select(b => (int)b).Distinct().Count();
         }
 
         /// <summary>One of the player's own guardians; any other id is a bad call.</summary>

@@ -26,12 +26,12 @@ namespace Codex.Tests
 					"tap Wren/cancel", "wait 1", "tap buttonRight", "wait 2", "screen",
 					"tap receiveListButton", "wait 1", "tap Nova/detail", "wait 1", "tap OkButton", "wait 2",
 					"tap Pike/detail", "wait 1", "tap FriendApprovalDialog(Clone)/closeButton", "wait 2",
-					"tap friendListButton", "wait 1", "tap Rival/detail", "wait 1", "tap OKINIIRIButton", "wait 2",
+					"tap friendListButton", "wait 1", "tap Rival/detail", "wait 1", "screen", "tap OKINIIRIButton", "wait 2",
 					"tap Rival/detail", "wait 1", "hold GuardianCell/longDown 1", "wait 2", "screen", "back", "wait 2",
 					"tap Sage/detail", "wait 1", "tap cancelButton", "wait 1", "tap buttonRight", "wait 2", "screen",
 					"tap helperHistoryButton", "wait 3", "screen" }).ToArray());
 
-			string friends = screens[0], ownId = screens[1], sent = screens[2], cancelled = screens[3], guardian = screens[4], after = screens[5], history = screens[6];
+			string friends = screens[0], ownId = screens[1], sent = screens[2], cancelled = screens[3], detail = screens[4], guardian = screens[5], after = screens[6], history = screens[7];
 			Assert.StartsWith("FriendScreen", friends);
 			Assert.Contains("scrollContainer/Rival/FriendName: Rival", friends);
 			Assert.Contains("friendNumText: 2/20", friends);
@@ -40,6 +40,13 @@ namespace Codex.Tests
 			Assert.Contains("messageText: No player has this ID.", ownId);
 			Assert.Contains("scrollContainer/Wren/FriendName: Wren", sent);
 			Assert.DoesNotContain("Wren", cancelled);
+
+			// Rival's own counters and map: 12 friends, 48 battles, 6 + 9 multiplayer, Misty Coast, 2 trophies.
+			Assert.Contains("FriendNum: 12人", detail);
+			Assert.Contains("FriendBattleNum: 48回", detail);
+			Assert.Contains("FriendMultiBattleNum: 15回", detail);
+			Assert.Contains("FriendAreaPoint: Misty Coast", detail);
+			Assert.Contains("crownNumText: 2", detail);
 
 			Assert.StartsWith("GuardianDetailScreen", guardian);
 			Assert.Contains("GuardianDetailScreen(Clone)/name: Galeclaw", guardian);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -38,6 +39,11 @@ namespace Codex.Tests
 			Assert.StartsWith("OtherResultsScreen\ndialogs: OtherPlayerRenameCompleteDialog", screens[0]);
 			Assert.Contains("renameCompleteRes(Clone)/nameText: Bob", screens[0]);
 			Assert.Contains("OtherResultsScreen(Clone)/battleCount: 0回", screens[0]);
+			// The login's friend points, its trophy (First Login), the map reached and the seeded book.
+			Assert.Contains("OtherResultsScreen(Clone)/friendPoint: 15フレンドポイント", screens[0]);
+			Assert.Contains("OtherResultsScreen(Clone)/saikyouStage: ステージ1", screens[0]);
+			Assert.Contains("OtherResultsScreen(Clone)/destination: Verdant Land", screens[0]);
+			Assert.Contains("OtherResultsScreen(Clone)/registBook: 4体", screens[0]);
 			Assert.Contains("HomeScreen(Clone)/PlayerName: Bob", screens[1]);
 			Assert.StartsWith("OtherHelpDetailScreen", screens[2]);
 			Assert.Contains("OtherHelpDetailScreen(Clone)/helpTitle: Options", screens[2]);
@@ -105,6 +111,81 @@ namespace Codex.Tests
 			var goodbye = methods["session/bridge/goodbye"](new RpcParams(new JArray(token, 0)))["goodbye"];
 			Assert.Equal("STANDIN01", (string)goodbye["nativeTagName"]);
 			Assert.False(string.IsNullOrEmpty((string)goodbye["keyTagName"]));
+		}
+	}
+
+	/// <summary>
+	/// The counters the records screen, the trophies and the rankings read, each raised by the call
+	/// whose action it counts, from the state that call changes.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class RecordCounterRulesTests : IDisposable
+	{
+		readonly DatapoolSnapshot savedPool = new DatapoolSnapshot();
+		readonly GameState state = new GameState(JobScene.ServerData());
+		readonly AppMethods app;
+
+		public RecordCounterRulesTests()
+		{
+			app = new AppMethods(state);
+			state.Sid = "sid";
+		}
+
+		public void Dispose() => savedPool.Restore();
+
+		JObject Call(string method, params object[] args) => app.Table[method](new RpcParams(JArray.FromObject(args)));
+
+		int Counter(JObject reply, string path) => (int)reply["userdata"]["counter"].SelectToken(path);
+
+		[Fact]
+		public void BattlesCountAtTheStartClearsAtTheWinAndEventAndHostedOnesApart()
+		{
+			DATAPOOL.ROOT.safeupdateDP(Call("staticdata/enumerate").ToObject<DATAPOOL>());
+			state.Player["userdata"]["ap"]["current"] = 20;
+			var start = Call("map/stagestart", 100101, "1000002");
+			Assert.Equal((1, 0), (Counter(start, "btl.bt"), Counter(start, "btl.ct")));
+			var won = Call("map/stagefinish", 100101, BattleJobTests.Win(start["battleinit"].ToObject<battlesysteminit_t>(), "1000001").rewardgetcode);
+			Assert.Equal((1, 1, 0), (Counter(won, "btl.ct"), Counter(won, "btl.nc"), Counter(won, "btl.ec")));
+
+			var festival = Call("map/stagestart", 200101, "1000002");
+			Assert.Equal((2, 1), (Counter(festival, "btl.bt"), Counter(festival, "btl.eb")));
+			var hosted = Call("fakeroom/quickstart", 100101, "1000004");
+			Assert.Equal((3, 1), (Counter(hosted, "btl.bt"), Counter(hosted, "mlt.h")));
+		}
+
+		[Fact]
+		public void LoginFriendPointsGuardiansGotAndTheBookCount()
+		{
+			Assert.Equal(4, (int)state.Player["userdata"]["counter"]["gd"]["dt"]);
+			var login = Call("session/login", "sid");
+			Assert.Equal(15, (int)login["helper_friendpoint_get"]["point"]);
+			Assert.Equal((15, 15), (Counter(login, "tot.fp"), (int)login["userdata"]["friend_point"]));
+
+			Call("guardian/realization", 1);
+			Call("gacha/lottery", 2);
+			var book = Call("guardian/upgrade", "gd0004");
+			var ud = Call("guardian/enumerate");
+			// Galeclaw II is new to the book; the materialized and drawn guardians' species were in it.
+			Assert.Equal((1, 1, 5), (Counter(ud, "gd.rz"), Counter(ud, "gd.ug"), Counter(ud, "gd.dt")));
+			Assert.Contains(5, state.Player["dictionary"]["have"].Select(b => (int)b));
+		}
+
+		[Fact]
+		public void TheNewestMapEarnsItsTrophyCountedAlikeInBothRankings()
+		{
+			state.Player["quest_clear"]["otukai"] = new JArray(2);
+			Assert.Equal(101, Counter(Call("guardian/enumerate"), "map.ls"));
+			var seen = Call("map/setviewmap", "101,102");
+			Assert.Equal((102, 1), (Counter(seen, "map.ls"), Counter(seen, "trp.stg")));
+
+			var trophy = Call("ranking/trophy", 1, 0, 5, 5)["ranking_trophy"]["current"];
+			var evt = Call("ranking/event", 1, 0, 5, 5)["ranking_event"]["current"];
+			Assert.Equal(1, (int)trophy["self"][0]["point"]);
+			Assert.Equal(1, (int)evt["self"][0]["mighty"]);
+			// A seeded ranker is the other player of that uid: Sage, rank 5, Aquafin, 5 trophies.
+			var sage = (JObject)evt["top"].Single(r => (string)r["uid"] == "1000003");
+			Assert.Equal(("Sage", 5, 2, 5), ((string)sage["name"], (int)sage["p_rank"], (int)sage["gid"], (int)sage["mighty"]));
+			Assert.Equal(5, (int)trophy["top"].Single(r => (string)r["uid"] == "1000003")["point"]);
 		}
 	}
 }

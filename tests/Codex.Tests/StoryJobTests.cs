@@ -55,6 +55,8 @@ namespace Codex.Tests
 			Assert.Contains("rankUpParamRes(Clone)/firstText: スキルポイント +1", complete);
 			Assert.DoesNotContain("RankUpEffect(Clone)", after);
 			Assert.Equal("101,102", DATAPOOL.ROOT.userdata.view_map);
+			// Misty Coast is the newest map: Plains Walker (map.ls 102) joins First Login.
+			Assert.Equal((102, 2), (DATAPOOL.ROOT.userdata.counter.map.ls, DATAPOOL.ROOT.userdata.counter.trp.stg));
 			Assert.Empty(DATAPOOL.ROOT.questReceives.quests);
 			Assert.Contains(DATAPOOL.ROOT.questClearInfo.ClearQuestList(), q => q.ID == 2);
 		}

@@ -51,10 +51,13 @@ namespace Codex.Tests
 			string trophy = screens[0], evt = screens[1];
 			Assert.StartsWith("RankingScreen", trophy);
 			Assert.Contains("RankingScreen(Clone)/titleText: Trophy Ranking", trophy);
+			Assert.True(trophy.IndexOf("UserNameText: Sage") < trophy.IndexOf("UserNameText: Rival"));
 			Assert.True(trophy.IndexOf("UserNameText: Rival") < trophy.IndexOf("UserNameText: Alice"));
-			Assert.True(trophy.IndexOf("UserNameText: Alice") < trophy.IndexOf("UserNameText: Doran"));
+			Assert.True(trophy.IndexOf("UserNameText: Alice") < trophy.IndexOf("UserNameText: Nova"));
 			Assert.Contains("RankingScreen(Clone)/titleText: Plains Festival", evt);
 			Assert.Contains("EventPointText: 1,200<size=24>pt</size>", evt);
+			// The event ranking's trophy column is the player's trophy count, as the trophy ranking's points.
+			Assert.Matches(@"UserNameText: Alice\n.*UserRankText: 2\n.*EventPointText: 0<size=24>pt</size>\n.*TrophyNumText: 1\n", evt);
 			var me = DATAPOOL.ROOT.cacheTrophyRanking.current.self.Single();
 			Assert.Equal(3, me.rank);
 			Assert.Equal(1, me.point);
@@ -94,9 +97,9 @@ namespace Codex.Tests
 		public void ATrophyIsEarnedWhenItsCounterReachesTheGoalAndStaysEarned()
 		{
 			var counter = state.Player["userdata"]["counter"]["map"];
-			counter["ls"] = 1;
+			counter["ls"] = 101;
 			Assert.Equal(0, (long)Call("trophy/enumerate")["trophy"].Single(t => (int)t["trophy_id"] == 2)["complete"]);
-			counter["ls"] = 2;
+			counter["ls"] = 102;
 			long earned = (long)Call("trophy/enumerate")["trophy"].Single(t => (int)t["trophy_id"] == 2)["complete"];
 			counter["ls"] = 0;
 
@@ -107,15 +110,15 @@ namespace Codex.Tests
 		[Fact]
 		public void RankingOrdersByPointsTiesShareARankAndSlicesFollowTheCounts()
 		{
-			// The player's 0 event points tie with Doran's: both third, after Mira (1200) and Rival (300).
+			// The player's 0 event points tie with Nova's: both third, after Sage (1200) and Rival (300).
 			var near = (JObject)Call("ranking/event", 1, 2, 1, 0)["ranking_event"]["current"];
 			var top = (JObject)Call("ranking/event", 1, 1, 2, 0)["ranking_event"]["current"];
 			var info = (JObject)Call("ranking/event", 0, 0, 0, 0)["ranking_event"];
 
-			Assert.Equal(new[] { "Doran", "Player" }, near["near"].Select(r => (string)r["name"]));
+			Assert.Equal(new[] { "Nova", "Player" }, near["near"].Select(r => (string)r["name"]));
 			Assert.Equal(new[] { 3, 3 }, near["near"].Select(r => (int)r["rank"]));
 			Assert.Empty(near["top"]);
-			Assert.Equal(new[] { "Mira", "Rival" }, top["top"].Select(r => (string)r["name"]));
+			Assert.Equal(new[] { "Sage", "Rival" }, top["top"].Select(r => (string)r["name"]));
 			Assert.Equal("Player", (string)top["self"][0]["name"]);
 			Assert.Equal(1, (int)info["info"]["current_rid"]);
 			Assert.Empty(info["current"]["self"]);
