@@ -32,7 +32,7 @@ namespace Codex.Tests
 			Assert.StartsWith("MatchingRoomListScreen", list);
 			Assert.Contains("cellBase(Clone)/playerNameText: Rival", list);
 			Assert.Contains("cellBase(Clone)/stageNameText: Plains 2", list);
-			Assert.DoesNotContain("Doran", list);
+			Assert.DoesNotContain("Nova", list);
 
 			Assert.StartsWith("MatchingReceptionScreen", room);
 			Assert.Contains("Cell1/partyInfomations/playerNameText: Rival", room);
