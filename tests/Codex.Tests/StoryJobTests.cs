@@ -67,6 +67,8 @@ namespace Codex.Tests
 			Assert.Contains("header/status/CurrentRank: 3", after);
 			Assert.Contains("MapNameText: Sky Town", town);
 			Assert.Equal("101,102,120", DATAPOOL.ROOT.userdata.view_map);
+			// Sky Town is the newest map seen: Plains Walker (map.ls from 102) joins First Login.
+			Assert.Equal((120, 2), (DATAPOOL.ROOT.userdata.counter.map.ls, DATAPOOL.ROOT.userdata.counter.trp.stg));
 			Assert.Empty(DATAPOOL.ROOT.questReceives.quests);
 			Assert.Contains(DATAPOOL.ROOT.questClearInfo.ClearQuestList(), q => q.ID == 2);
 		}
