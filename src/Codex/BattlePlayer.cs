@@ -227,6 +227,7 @@ namespace Codex
 				{ CDXstorytype.RUN_AWAY, ObservableRunAway },
 				{ CDXstorytype.AB_LAST_STAND, ObservableAbLastStand },
 				{ CDXstorytype.HALF_RESUME, ObservableHalfResume },
+				{ CDXstorytype.SCREEN_RESUME, _ => ObservableScreenResume() },
 				{ CDXstorytype.MP_DAMAGE, ObservableMpDamage },
 				{ CDXstorytype.WAVE_HEAL, ObservableWaveHeal },
 				{ CDXstorytype.RESISTED, ObservableAbilityResistedEffect },

@@ -986,7 +986,7 @@ namespace Codex
         ObservableJRpc.item_guardian_change(dp.item_guardian_change);
         ObservableJRpc.map_change(dp.map_change);
         DATAPOOL.ROOT.reward = dp.reward;
-        // Only ap is copied from userdata; every other cached userdata field is kept.
+        // Only ap is copied here; the JSON-RPC client has already kept the reply's whole userdata.
         DATAPOOL.ROOT.userdata.ap = dp.userdata.ap;
       }));
     }

@@ -13,7 +13,9 @@ namespace Codex
 	/// app server (RequestApp) or the battle server (RequestBattle) through the engine's web request,
 	/// on the engine loop, when the returned stream is subscribed (once per subscription).
 	/// The reply's result members are DATAPOOL member names; they come back in a fresh DATAPOOL and
-	/// the caller copies what it needs into DATAPOOL.ROOT. A refused call ends the stream with an
+	/// the caller copies what it needs into DATAPOOL.ROOT, but an app reply's player data (userdata,
+	/// the server's current one) is kept in DATAPOOL.ROOT.userdata first, as the callers that copy
+	/// nothing (map/stagefinish, …) rely on. A refused call ends the stream with an
 	/// exception whose Message is the reply's Result_code key, and a call that gets no usable reply
 	/// ends it with rc_connection_error. When asked to, the error is first shown in the error
 	/// dialog (see ObservableJsonrpcClient.Screens.cs): retry sends the call again, cancel lets the
@@ -33,7 +35,12 @@ namespace Codex
 		/// </summary>
 		public static IObservable<DATAPOOL> RequestApp(string method, object[] @params, Action onCancel, Action onRetry, bool showErrorDialog)
 		{
-			return Observable.Select(AppResult(method, @params, onCancel, onRetry, showErrorDialog), ToDatapool);
+			return Observable.Select(AppResult(method, @params, onCancel, onRetry, showErrorDialog), result =>
+			{
+				var dp = ToDatapool(result);
+				if (dp.userdata != null) DATAPOOL.ROOT.userdata = dp.userdata;
+				return dp;
+			});
 		}
 
 		/// <summary>

@@ -171,7 +171,7 @@ namespace GameServer
         /// continue, speed clear, level checksum ^ stage id], code[1] the caught drops, code[2] the
         /// defeated enemies. Checks the code against the battle the server built, then pays: exp to
         /// the party's guardians and the player, the clear rewards the battle drew, the caught
-        /// drops (the defeated enemies' drop rows in order, gold apart), and counts the clear on
+        /// drops (the defeated enemies' drop rows in order; the caught gold to the free coins), and counts the clear on
         /// the map (opening the stages it opens) and in the received quests.
         /// </summary>
         private JObject StageFinish(RpcParams p)
@@ -213,6 +213,7 @@ namespace GameServer
 
             var rewards = (JObject)init["clear_rewards"][state.Uid];
             var result = new JObject { ["getgold"] = (int?)state.Row("Areainfo", stageId)?["gold"] ?? 0, ["dropgold"] = gold };
+            state.Player["userdata"]["coin_free"] = (int)state.Player["userdata"]["coin_free"] + gold;
             var stones = new JArray();
             foreach (var (list, pays) in new[] { ("reward", true), ("first_reward", first), ("nc_reward", noContinue), ("sp_reward", speed), ("first_sp_reward", speed && first) })
             {

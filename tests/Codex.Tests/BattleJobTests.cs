@@ -68,8 +68,12 @@ namespace Codex.Tests
 			Assert.Contains("guardian0/getexpText: +40", screens[0]);
 			Assert.Contains("guardian2/nowLvText: 3", screens[0]);
 			Assert.StartsWith("StageSelectScreen", screens[1]);
+			// The header shows the finish's coins: the first clear's 10 and the Slime's caught 20.
+			Assert.Contains("header/status/HaveCoinNum: 130", screens[1]);
 			var finish = DATAPOOL.ROOT.battlefinish;
 			Assert.True(finish.isSinglePlay);
+			Assert.Equal(20, finish.dropgold);
+			Assert.Equal(new[] { 2 }, finish.dropped.Select(d => d.item_id));   // wave 2's Growth Stone, caught
 			Assert.Equal(3, finish.guardian_get_exp.Length);
 			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
 		}
@@ -128,11 +132,15 @@ namespace Codex.Tests
 		public void AnOpenBattleIsOfferedAtTheNextStartAndResumed()
 		{
 			PlayFromHome(BattleJobTests.ToBattle);
-			var screens = StartAgain("screen", "tap buttonRight", "wait 8", "screen");
+			var screens = StartAgain("screen", "tap buttonRight", "wait 8", "screen", "tap SkillButton0", "wait 15", "screen");
 			Assert.StartsWith("TipsDownloadScreen", screens[0]);
 			Assert.Contains("messageText: A battle was interrupted. Resume it?", screens[0]);
 			Assert.StartsWith("Battle2DController", screens[1]);
 			Assert.Contains("areaLayer/maxWaveText: 2", screens[1]);
+			// The saved battle's panels and the first guardian's commands are back, and its turn plays on.
+			Assert.Contains("playerLayer/PlayerController3/Name: Aquafin", screens[1]);
+			Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", screens[1]);
+			Assert.Contains("buttonLayer/turnPlayerNameText: Aquafin", screens[2]);
 		}
 
 		[Fact]
@@ -207,7 +215,7 @@ namespace Codex.Tests
 			Assert.Equal(10 + 10 + 20, (int)finish["guardian_get_exp"][0]["getexp"]);
 			Assert.Equal(3, finish["guardian_get_exp"].Count());                  // not the helper
 			Assert.Equal(new[] { 1, 2 }, finish["reward"].Concat(finish["first_reward"]).Select(r => (int)r["item_t"]).OrderBy(t => t));
-			Assert.Equal(110, (int)reply["userdata"]["coin_free"]);                // the first clear's 10 coins
+			Assert.Equal(130, (int)reply["userdata"]["coin_free"]);                // the first clear's 10 coins and the caught 20
 			var area = reply["map_change"][0]["area"][0];
 			Assert.Contains(100102, area["stage"].Select(s => (int)s["id"]));
 			Assert.Equal(new[] { 9, 15 }, area["tid_new"].Select(t => (int)t));

@@ -146,6 +146,8 @@ namespace jalraren.battle.v20150427 {
 		takeitems { get { return __takeitems; } }
 
 		public long		enemygroup_id {get;set;}
+		/// <summary>The last drop id handed out (impl_alpha1); kept with the battle's state for a resume.</summary>
+		public int		last_drop_id {get;set;}
 		internal int	continue_count {
 			get{return __preset.cc;}
 			set{__preset.cc=value;} }

@@ -72,14 +72,12 @@ namespace jalraren.battle.v20150427
 		}
 
 		/// <summary>
-		/// One more than any drop id handed out so far that a member still holds or has caught.
+		/// A drop id not handed out before in this battle (the 3D drops are kept by id, and the
+		/// uncaught and the caught gold are not held after their half).
 		/// </summary>
 		static int next_drop_id(BattleCorePP self)
 		{
-			var used = self.gamedata.takeitems.Values
-				.SelectMany(o => o.dropping_items.Concat(o.pickup_items))
-				.Select(o => o.drop_id);
-			return used.DefaultIfEmpty(0).Max() + 1;
+			return ++self.gamedata.last_drop_id;
 		}
 
 		static void hand_out(BattleCorePP self, CDXdropitem drop)
