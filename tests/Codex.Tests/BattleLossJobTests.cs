@@ -16,7 +16,7 @@ namespace Codex.Tests
 	{
 		static readonly string[] ToFestivalBattle =
 		{
-			"tap closeButton", "tap EventButton", "wait 3", "tap SelfButton", "wait 3",
+			"tap closeButton", "tap EventButton", "wait 3", "tap SelfButton#1", "wait 3",
 			"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton#1", "wait 3", "tap singleButton", "wait 3",
 			"tap helperSelectItem(Clone)#2", "wait 3", "tap startButton", "wait 8", "wait 20",
 		};

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -57,24 +58,39 @@ namespace Codex.Tests
 		/// menus' tutorials, brings it home and types the commands, one a line; returns what each
 		/// `screen` printed, in order, each starting with the current screen's class.
 		/// </summary>
-		protected static string[] PlayFromHome(params string[] commands)
+		protected static string[] PlayFromHome(params string[] commands) => PlayFromHome((IEnumerable<string>)commands);
+
+		/// <summary>As above, each command taken as the game reads it (a script may wait on another device between them).</summary>
+		protected static string[] PlayFromHome(IEnumerable<string> commands)
 		{
 			PlayerPrefsData.CreateUUID();
 			PlayerPrefsData.CreatedUID = true;
 			// The device has seen every menu's tutorial unless the test set otherwise.
 			if (!PlayerPrefs.HasKey("tutorial_menu")) PlayerPrefsData.TutorialMenu = -1;
-			return Play(AccountToHome.Concat(commands).ToArray());
+			return Play(AccountToHome.Concat(commands));
 		}
 
 		/// <summary>Builds the first scene on this test's device and types the commands, one a line; returns what each `screen` printed.</summary>
-		protected static string[] Play(params string[] commands)
+		protected static string[] Play(params string[] commands) => Play((IEnumerable<string>)commands);
+
+		static string[] Play(IEnumerable<string> commands)
 		{
 			Player.FirstScene.Build();
 			Player.FirstScene.AddScreenLine();
 			var output = new StringWriter();
 			EngineCommands.Output = output;
-			EngineCommands.RunCommands(new StringReader(string.Join("\n", commands)));
+			EngineCommands.RunCommands(new LineReader(commands.GetEnumerator()));
 			return output.ToString().Replace("\r", "").Split("screen: ").Skip(1).ToArray();
+		}
+
+		/// <summary>Hands the commands out one a line, as the game's command reader asks for them.</summary>
+		sealed class LineReader : TextReader
+		{
+			readonly IEnumerator<string> lines;
+
+			public LineReader(IEnumerator<string> lines) => this.lines = lines;
+
+			public override string ReadLine() => lines.MoveNext() ? lines.Current : null;
 		}
 
 		/// <summary>The server stand-in's data folder (its tables and the seeded player).</summary>

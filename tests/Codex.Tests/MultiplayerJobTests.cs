@@ -1,5 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using UniRx;
@@ -271,6 +277,134 @@ namespace Codex.Tests
 			Assert.Equal(2, (int)log["maxwave"]);
 			Assert.Empty(Call("changeOwnerMe", "mine", "1000001"));
 			Assert.All(Call("MemberDisconnect", "mine", new[] { "1000001" })["player_after"], g => Assert.Equal(0, (int)g["hp"]));
+		}
+	}
+}
+
+namespace Codex.Tests
+{
+	/// <summary>
+	/// Two devices against one server stand-in: this process hosts a keyed room, a second game
+	/// process (its own device) joins it by the key, each device's chat line shows on the other, and
+	/// the host's kick sends the member out of the room.
+	/// </summary>
+	[Collection("DATAPOOL")]
+	public class TwoDeviceMultiplayerJobTests : JobScene
+	{
+		[Fact]
+		public void ASecondDeviceJoinsByTheKeyChatsAndIsKicked()
+		{
+			using var member = new OtherDevice(UnityEngine.HostProxy.Url);
+			member.Type("wait 2", "tap startButton", "wait 8", "tap nextButton", "wait 2", "tap buttonCenter", "tap buttonCenter", "wait 1", "tap closeButton");
+			var memberChat = new string[1];
+			var screens = PlayFromHome(Host(member, memberChat));
+			Assert.Null(stalled);
+			string room = screens[1], chat = screens[2], kicked = screens[3];
+
+			Assert.Contains("Cell1/partyInfomations/playerNameText: Alice", room);
+			Assert.Contains("Cell3/partyInfomations/playerNameText: Player", room);
+			Assert.Contains("Cell3/chatMessagePosition/chatWindowRes(Clone)/chatText: Hello!", chat);
+			Assert.Contains("Cell1/chatMessagePosition/chatWindowRes(Clone)/chatText: Let's go!", memberChat[0]);
+			Assert.DoesNotContain("Cell3/partyInfomations/playerNameText", kicked);
+			member.Type("wait 3", "screen");
+			Assert.Contains("messageText: You have left the room.", member.WaitFor("You have left the room."));
+		}
+
+		/// <summary>What a wait of the script gave up on (the game's command reader ends the script quietly).</summary>
+		static string stalled;
+
+		/// <summary>The host's commands, the member's given between them as the host's screen asks.</summary>
+		static IEnumerable<string> Host(OtherDevice member, string[] memberChat)
+		{
+			foreach (string line in new[] { "tap closeButton", "tap StoryButton", "wait 3", "tap 1003Twin Ruins/button", "wait 3",
+				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 2", "tap passowrdButton", "wait 2", "tap sortieButton", "wait 3", "screen" })
+				yield return line;
+			string key = OwnOutput("passwordText: ([0-9]{5})");
+			member.Type("tap MultiButton", "wait 3", "tap passowrdButton", "wait 2", "tap sortieButton", "wait 3");
+			member.Type(key.Select(digit => "tap button" + digit).Append("tap okButton").Append("wait 5").Append("screen").ToArray());
+			member.WaitFor("screen: MatchingReceptionScreen");
+			yield return "wait 3";
+			yield return "screen";
+			member.Type("tap chatButton", "tap chatButtonRes(Clone)#1", "# chatted");
+			member.WaitFor("> # chatted");
+			yield return "wait 1";
+			yield return "screen";
+			yield return "tap chatButton";
+			yield return "tap chatButtonRes(Clone)#2";
+			member.WaitFor("acceptRPCmessage = 2");
+			member.Type("screen");
+			memberChat[0] = member.WaitFor("Cell1/chatMessagePosition");
+			foreach (string line in new[] { "hold Cell3 1", "wait 2", "tap kickButton", "wait 3", "screen" }) yield return line;
+		}
+
+		/// <summary>Waits until this device's output so far holds the pattern; answers its first group.</summary>
+		static string OwnOutput(string pattern)
+		{
+			for (int i = 0; i < 600; i++)
+			{
+				string text;
+				try { text = UnityEngine.EngineCommands.Output.ToString(); } catch (InvalidOperationException) { text = ""; }
+				var match = Regex.Match(text, pattern);
+				if (match.Success) return match.Groups[1].Value;
+				Thread.Sleep(100);
+			}
+			throw new TimeoutException(stalled = pattern);
+		}
+
+		/// <summary>A second device: the game in its own process with its own data folder, holding an account.</summary>
+		sealed class OtherDevice : IDisposable
+		{
+			readonly Process process;
+			readonly StringBuilder output = new StringBuilder();
+			readonly string data = Path.Combine(Path.GetTempPath(), "codex-device-" + Guid.NewGuid().ToString("N"));
+
+			public OtherDevice(string server)
+			{
+				Directory.CreateDirectory(Path.Combine(data, "persistent"));
+				File.WriteAllText(Path.Combine(data, "persistent", "PlayerPrefs.json"),
+					"{\"Ints\":{\"CREATE_UID\":1,\"tutorial_menu\":-1},\"Floats\":{},\"Strings\":{\"UUID\":\"second-device\"}}");
+				var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+				foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "--data", data }) start.ArgumentList.Add(arg);
+				start.Environment["http_proxy"] = start.Environment["HTTP_PROXY"] = server;
+				start.Environment["no_proxy"] = start.Environment["NO_PROXY"] = "";
+				process = Process.Start(start);
+				process.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+				process.ErrorDataReceived += (_, e) => { };
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
+			}
+
+			string All { get { lock (output) return output.ToString(); } }
+
+			/// <summary>What the last `screen` printed.</summary>
+			public string Screen
+			{
+				get { lock (output) { string all = output.ToString(); return all.Substring(Math.Max(0, all.LastIndexOf("screen: ", StringComparison.Ordinal))); } }
+			}
+
+			public void Type(params string[] lines)
+			{
+				foreach (string line in lines) process.StandardInput.WriteLine(line);
+				process.StandardInput.Flush();
+			}
+
+			/// <summary>Waits until the device has printed the text; answers its last screen.</summary>
+			public string WaitFor(string text)
+			{
+				for (int i = 0; i < 900; i++)
+				{
+					lock (output) if (output.ToString().Contains(text)) return Screen;
+					Thread.Sleep(100);
+				}
+				throw new TimeoutException(stalled = text + "\n" + All);
+			}
+
+			public void Dispose()
+			{
+				if (!process.HasExited) process.Kill(true);
+				process.WaitForExit();
+				Directory.Delete(data, true);
+			}
 		}
 	}
 }
