@@ -18,6 +18,9 @@ namespace Codex.Tests
 		[Fact]
 		public void PlayerOpensTreasuresGivesUpAQuestAndFollowsAStoryToTheSecondMap()
 		{
+			// Just below rank 4's total: the quest's exp raises the rank past 3.
+			Server.Player["userdata"]["rank"] = 3;
+			Server.Player["userdata"]["exp"] = 390;
 			var screens = PlayFromHome(
 				"tap closeButton", "tap StoryButton", "wait 5",
 				"tap Old Chest", "wait 8", "screen",
@@ -39,9 +42,11 @@ namespace Codex.Tests
 				world = screens[4], coast = screens[5], complete = screens[6], after = screens[7], town = screens[8];
 			Assert.Contains("header/status/CurrentStamina: 6", chest);
 			Assert.Contains("header/status/HaveCoinNum: 120", chest);
-			Assert.Equal("宝箱が復活しました。", ApplicationManager.treasureNotificationList.Single(n => n.key == 1).message);
+			// The opening has ended: the chest counts down to its respawn.
+			Assert.Matches(@"Old Chest/RemainingTimeText: \d\d:\d\d\n", chest);
+			Assert.Equal("宝箱が復活しました。", ApplicationManager.treasureNotificationList.Single(n => n.key == 10101).message);
 			var map = DATAPOOL.ROOT.map.Single(m => m.map_id == 101);
-			Assert.Equal(1, map.treasure.Single(t => t.id == 1).try_num);
+			Assert.Equal(1, map.treasure.Single(t => t.id == 10101).try_num);
 			Assert.Contains(10, map.area.Single(a => a.id == 1001).tid_clear);
 
 			Assert.Contains("QuestDestroyDialog(Clone)/questTitle: Lost Satchel", destroy);
@@ -57,14 +62,16 @@ namespace Codex.Tests
 			Assert.Contains("Complete(Clone)/questNamed: The Crossroads", complete);
 			Assert.Contains("RankUpEffect(Clone)/currRankText", complete);
 			Assert.Contains("rankUpParamRes(Clone)/firstText: スキルポイント +1", complete);
-			Assert.Contains("header/status/CurrentStamina: 24", complete);
-			Assert.Contains("header/status/MaxStamina: /24", complete);
+			Assert.Contains("header/status/CurrentStamina: 26", complete);
+			Assert.Contains("header/status/MaxStamina: /26", complete);
 			Assert.Contains("header/status/HaveCoinNum: 200", complete);
 			Assert.Contains("header/status/skillPointText: 2", complete);
 			Assert.StartsWith("WorldMapView", after);
 			Assert.DoesNotContain("RankUpEffect(Clone)", after);
 			Assert.DoesNotContain("Complete(Clone)", after);
-			Assert.Contains("header/status/CurrentRank: 3", after);
+			Assert.Contains("header/status/CurrentRank: 4", after);
+			Assert.Contains("header/status/RemainingExp: 10", after);
+			Assert.Equal((4, 540), ((int)Server.Player["userdata"]["rank"], (int)Server.Player["userdata"]["exp"]));
 			Assert.Contains("MapNameText: Sky Town", town);
 			Assert.Equal("101,102,120", DATAPOOL.ROOT.userdata.view_map);
 			// Sky Town is the newest map seen: Plains Walker (map.ls from 102) joins First Login.
@@ -73,15 +80,15 @@ namespace Codex.Tests
 			Assert.Contains(DATAPOOL.ROOT.questClearInfo.ClearQuestList(), q => q.ID == 2);
 		}
 
-		/// <summary>A player at the top rank starts with the header's gauge to the rank after it.</summary>
+		/// <summary>A player kept at rank 4 (after the story's rank-up) starts with the header's gauge to rank 5's total.</summary>
 		[Fact]
-		public void APlayerAtTheTopRankStartsWithTheNextRanksGauge()
+		public void APlayerPastRankThreeStartsWithTheNextRanksGauge()
 		{
-			Server.Player["userdata"]["rank"] = 3;
-			Server.Player["userdata"]["exp"] = 300;
+			Server.Player["userdata"]["rank"] = 4;
+			Server.Player["userdata"]["exp"] = 540;
 			var home = PlayFromHome("tap closeButton", "tap StoryButton", "wait 5", "screen")[0];
-			Assert.Contains("header/status/CurrentRank: 3", home);
-			Assert.Contains("header/status/RemainingExp: 100", home);
+			Assert.Contains("header/status/CurrentRank: 4", home);
+			Assert.Contains("header/status/RemainingExp: 10", home);
 		}
 	}
 
@@ -107,19 +114,20 @@ namespace Codex.Tests
 			var first = Call("quest/advfinish", 2, 2);
 			Assert.Equal(new[] { 1, 1 }, first["quest_receive_change"][0]["otukai"].Select(o => (int)o["is_open"]));
 			int coin = (int)state.Player["userdata"]["coin_free"], points = (int)state.Player["userdata"]["skill_point"];
-			// Exp past rank 4's total: the rank stops at 3, the top, whose next row the header reads.
-			state.Player["userdata"]["exp"] = 1000;
+			// At rank 4's total still rank 3 (as a table that ended at rank 4 left a player): the quest's 150
+			// reaches rank 5's total too, and each row reached counts.
+			state.Player["userdata"]["rank"] = 3;
+			state.Player["userdata"]["exp"] = 400;
 
 			var last = Call("quest/advfinish", 3, 2);
 			Assert.Equal(new[] { 2 }, last["quest_receive_delete"].Select(q => (int)q));
 			Assert.Contains(2, last["quest_clear"]["clear"].Select(q => (int)q));
 			Assert.Equal(coin + 50, (int)last["userdata"]["coin_free"]);
-			Assert.Equal("[{\"rank\":2,\"exp\":1000},{\"rank\":3,\"exp\":1150}]", last["userdata_changes"].ToString(Newtonsoft.Json.Formatting.None));
-			// The new rank's row: stamina refilled to its maximum, its skill point.
-			Assert.Equal(24, (int)last["userdata"]["ap"]["current"]);
-			Assert.Equal(24, (int)last["userdata"]["ap"]["maximum"]);
-			Assert.Equal(points + 1, (int)last["userdata"]["skill_point"]);
-			Assert.NotNull(state.Row("Playerrank", 4));
+			Assert.Equal("[{\"rank\":3,\"exp\":400},{\"rank\":5,\"exp\":550}]", last["userdata_changes"].ToString(Newtonsoft.Json.Formatting.None));
+			// Each new rank's row: stamina refilled to its maximum, its skill point.
+			Assert.Equal(28, (int)last["userdata"]["ap"]["current"]);
+			Assert.Equal(28, (int)last["userdata"]["ap"]["maximum"]);
+			Assert.Equal(points + 2, (int)last["userdata"]["skill_point"]);
 		}
 
 		[Fact]
@@ -134,13 +142,13 @@ namespace Codex.Tests
 		[Fact]
 		public void TreasuresOpenOnceUntilTheyRespawnAndCostStamina()
 		{
-			var opened = Call("map/treasurestart", 1);
+			var opened = Call("map/treasurestart", 10101);
 			Assert.Equal(6, (int)opened["userdata"]["ap"]["current"]);
-			Assert.Equal("rc_param_error", Refusal("map/treasurestart", 1));
+			Assert.Equal("rc_param_error", Refusal("map/treasurestart", 10101));
 
 			state.Player["userdata"]["ap"]["current"] = 1;
 			((JArray)state.Player["map"][0]["treasure"]).Clear();
-			Assert.Equal("rc_param_error", Refusal("map/treasurestart", 1));
+			Assert.Equal("rc_param_error", Refusal("map/treasurestart", 10101));
 
 			Assert.Equal(30, (int)Call("map/stageroutetreasure", 1)["reward"][0]["num"]);
 			Assert.Equal("rc_param_error", Refusal("map/stageroutetreasure", 1));
