@@ -23,7 +23,7 @@ namespace Codex.Tests
 			Server.Player["userdata"]["exp"] = 390;
 			var screens = PlayFromHome(
 				"tap closeButton", "tap StoryButton", "wait 5",
-				"tap Old Chest", "wait 8", "screen",
+				"tap Old Chest", "wait 12", "screen",
 				"tap 1001Green Plains/button", "wait 5",
 				"tap ButtonContainer/resTileLine2(Clone)/Tiles[3]/SelfEventButton", "wait 6", "back", "wait 5",
 				"tap QuestListButton", "wait 4",
