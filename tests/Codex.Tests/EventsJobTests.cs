@@ -50,6 +50,7 @@ namespace Codex.Tests
 			Assert.Contains("MapName: Festival Grounds", board);
 			Assert.Contains("/Number: 1-2", board);
 			Assert.Contains("/Stamina: 8", board);
+			Assert.Matches(@"/TimeLeft: 残り\d+日\n", board);
 
 			// EVENT_DETAIL_URL is never set, so the page named by ev_html cannot be fetched.
 			Assert.Contains("dialogs: EventDetailWebviewDialog, ConnectionErrorDialog", detail);

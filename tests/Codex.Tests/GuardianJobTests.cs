@@ -86,7 +86,10 @@ namespace Codex.Tests
 				"wait 2",
 				"tap Galeclaw/selfButton",
 				"wait 3",
+				"tap orb1/selfButton",
+				"wait 2",
 				"screen",
+				"tap buttonCenter",
 				"tap EvolveButton",
 				"wait 6",
 				"screen",
@@ -98,6 +101,8 @@ namespace Codex.Tests
 				"screen");
 
 			Assert.Contains("Cells/orb1/NeedNum: 2/", screens[0]);
+			// A tap on the orb opens the orbs' info.
+			Assert.Contains("CommonDialog(Clone)/messageText: A guardian's orbs are the materials for its evolution.", screens[0]);
 			// The two Galeclaw orbs are used up; the detail that follows shows the evolved form.
 			Assert.StartsWith("GuardianDetailScreen", screens[1]);
 			Assert.Contains("GuardianDetailScreen(Clone)/name: Galeclaw II", screens[1]);

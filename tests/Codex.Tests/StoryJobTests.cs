@@ -45,6 +45,7 @@ namespace Codex.Tests
 			Assert.Contains(10, map.area.Single(a => a.id == 1001).tid_clear);
 
 			Assert.Contains("QuestDestroyDialog(Clone)/questTitle: Lost Satchel", destroy);
+			Assert.Contains("QuestListScreen(Clone)/EmptyText: 受注中のクエストはありません", destroy);
 			Assert.Contains("CommonDialog(Clone)/messageText: You gave up the quest.", givenUp);
 
 			Assert.Contains("_select1/JalrarenText: Walk along", choice);
@@ -55,6 +56,7 @@ namespace Codex.Tests
 			Assert.Contains("MessageText: You came back. The fog is lifting.", coast);
 
 			Assert.Contains("Complete(Clone)/questNamed: The Crossroads", complete);
+			Assert.Contains("Complete(Clone)/expPointText: ランク経験値 +150", complete);
 			Assert.Contains("RankUpEffect(Clone)/currRankText", complete);
 			Assert.Contains("rankUpParamRes(Clone)/firstText: スキルポイント +1", complete);
 			Assert.Contains("header/status/CurrentStamina: 24", complete);

@@ -87,6 +87,7 @@ namespace Codex.Tests
 			Assert.StartsWith("MapScreen", screens[0]);
 			Assert.Contains("message: Open the menu.", screens[0]);
 			Assert.Contains("dialogs: GachaComfirmDialog", screens[1]);
+			Assert.Contains("gachaComfirmDialog(Clone)/commentText: チケットでガーディアンを召喚しよう！", screens[1]);
 			Assert.Contains("MessageText: A new guardian answered your call.", screens[2]);
 			Assert.Equal(guardians + 1, Server.Player["guardian"].Count());
 			Assert.Contains("message: This is the map.", screens[3]);
