@@ -108,6 +108,20 @@ namespace Codex.Tests
 			Assert.StartsWith("MapScreen", map);
 			Assert.Contains("CurrentStamina: 3", map);
 		}
+
+		/// <summary>
+		/// Wave 2's chest (the Growth Stone) is caught: the battle screen's treasure icon counts it and
+		/// the treasure dialog lists it.
+		/// </summary>
+		[Fact]
+		public void ACaughtChestShowsOnTheTreasureIconAndInTheTreasureDialog()
+		{
+			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 20).SelectMany(c => c);
+			PlayFromHome(ToBattle.Concat(new[] { "wait 20" }).Concat(attacks).Concat(new[] { "tap parentTreasureBoxes", "wait 1" }).ToArray());
+
+			Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TreasureBoxIcon>().getNum);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<TreasureBoxItem>());
+		}
 	}
 
 	/// <summary>
