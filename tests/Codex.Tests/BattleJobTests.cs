@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameServer;
@@ -110,15 +111,20 @@ namespace Codex.Tests
 		}
 
 		/// <summary>
-		/// Wave 2's chest (the Growth Stone) is caught: the battle screen's treasure icon counts it and
-		/// the treasure dialog lists it.
+		/// Wave 2's chest (the Growth Stone) is caught with no exception logged: the battle screen's
+		/// treasure icon counts it and the treasure dialog lists it.
 		/// </summary>
 		[Fact]
 		public void ACaughtChestShowsOnTheTreasureIconAndInTheTreasureDialog()
 		{
+			var exceptions = new List<string>();
+			UnityEngine.Application.LogCallback onLog = (condition, stack, type) => { if (condition.Contains("Exception")) exceptions.Add(condition); };
+			UnityEngine.Application.logMessageReceived += onLog;
 			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 20).SelectMany(c => c);
 			PlayFromHome(ToBattle.Concat(new[] { "wait 20" }).Concat(attacks).Concat(new[] { "tap parentTreasureBoxes", "wait 1" }).ToArray());
+			UnityEngine.Application.logMessageReceived -= onLog;
 
+			Assert.Empty(exceptions);
 			Assert.Equal(1, UnityEngine.Object.FindObjectOfType<TreasureBoxIcon>().getNum);
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<TreasureBoxItem>());
 		}
