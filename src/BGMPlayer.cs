@@ -89,8 +89,9 @@ public class BGMPlayer : SingletonBase<BGMPlayer> {
 		
 	public IEnumerator LoadIntro(string assetName , bool isResource = false)
 	{
-		// Waits frame by frame until the previous intro clip has been cleared by a fade-out.
-		while (introAudioSource.clip != null) {
+		// Waits frame by frame while a different intro clip is still playing, until a fade-out
+		// clears it or it stops.
+		while (introAudioSource.clip != null && assetName != introAudioSource.clip.name && introAudioSource.isPlaying) {
 			yield return null;
 		}
 
@@ -173,7 +174,17 @@ public class BGMPlayer : SingletonBase<BGMPlayer> {
 	/// </summary>
 	public void PlayABLoop()
 	{
-		StartCoroutine (StopAll ());
+		StartCoroutine (PlayABLoopAfterStop ());
+	}
+
+	IEnumerator PlayABLoopAfterStop()
+	{
+		var introClip = introAudioSource.clip;
+		var loopClip = loopAudioSource.clip;
+		yield return StartCoroutine (StopAll ());
+		introAudioSource.clip = introClip;
+		loopAudioSource.clip = loopClip;
+		loopAudioSource.volume = GetBgmVolume ();
 		IntroPlay ();
 		// The loop is scheduled to start when the intro clip's length has elapsed.
 		PlayDelayed (introAudioSource.clip.length);
@@ -356,6 +367,6 @@ public class BGMPlayer : SingletonBase<BGMPlayer> {
 
 		});
 
-		return string.Format("[playBgmName]:{0},[IsPlaying]{1}",loopAudioSource.clip.name,loopAudioSource.isPlaying);
+		return string.Format("[playBgmName]:{0},[IsPlaying]{1}",loopAudioSource.clip != null ? loopAudioSource.clip.name : null,loopAudioSource.isPlaying);
 	}
 }
