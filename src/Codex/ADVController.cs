@@ -214,6 +214,7 @@ namespace Codex
 
                 if (charaId == 0) continue;
                 Adv_chara cData = DATAPOOL.ROOT.Adv_chara.findById(charaId);
+                if (cData == null) yield break;
 
                 int characterModeID = 0;
                 // A character whose expression changes anywhere in the scene is loaded in its
@@ -232,8 +233,7 @@ namespace Codex
                 if (cData == null || !cData.mode.ContainsKey(characterModeID))
                 {
                     // An unknown character or mode ends preloading for this whole page, not only
-                    // this slot. A null cData would throw on mode_default above before this check
-                    // runs.
+                    // this slot. A null cData ends it before mode_default is read above.
                     yield break;
                 }
 
