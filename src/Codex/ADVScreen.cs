@@ -121,7 +121,7 @@ namespace Codex
 
             IconPlay.Where(x => x).Subscribe(_ => {
                 NextIcon.gameObject.SetActive(true);
-                SkipButtonActivate(true);
+                SkipButtonActivate(!isNoSkip);
             }).AddTo(this.gameObject);
 
             IconPlay.Where(x => !x).Subscribe(_ => {
@@ -290,8 +290,7 @@ namespace Codex
             NameBar.SetActive(true);
             MessageText.text = string.Empty;
 
-            // The select panel switches skip back on through the isPlayEnd watcher. This turns it
-            // off again when no-skip mode is on.
+            // Skip stays off after the select panel when no-skip mode is on.
             if (isNoSkip)
             {
                 SkipButtonActivate(false);
