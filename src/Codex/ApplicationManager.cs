@@ -103,7 +103,8 @@ namespace Codex
             }
 
             // Runs on both pause and resume; a true value drives the subscription set up in Start.
-            IsLoginSessionOut.Value = SessionOutCheck();
+            bool sessionOut = SessionOutCheck();
+            IsLoginSessionOut.Value = sessionOut;
 
             if(pauseStatus)
             {
@@ -111,7 +112,7 @@ namespace Codex
                 // resume.
                 pauseDate = TimeUtils.GetLocalDate();
             }
-            else if(LoginBonusCheck())
+            else if(!sessionOut && LoginBonusCheck())
             {
                 StartCoroutine(ToHomeScreen());
             }
