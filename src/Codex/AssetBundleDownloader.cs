@@ -580,6 +580,7 @@ namespace Codex
 						// Loading starts on a single slot, index 0, before the manifest is
 						// fetched. Dependency lookups made before the manifest arrives return
 						// nothing.
+						loadingAssetName = new string[AssetBundleDownloader.PARALLEL_DOWNLOAD_NUM];
 						LoadNextAssetBundle (abVerList);
 					}
 				}
@@ -824,9 +825,9 @@ namespace Codex
 				}
 
 				if (!string.IsNullOrEmpty(www.error)) {
-					www.Dispose ();
-
 					CodexUtil.ELog(www.error + " " + bundleName);
+
+					www.Dispose ();
 
 					if (OnDownloadErrorAssetBundle != null) {
 						OnDownloadErrorAssetBundle.OnNext(Unit.Default);
@@ -879,6 +880,16 @@ namespace Codex
 			}
 			else {
 				CodexUtil.ELog("www.assetbundle isNull " + bundleName);
+
+				if (onLoadAssetBundle != null) {
+					onLoadAssetBundle(null);
+				}
+
+				var requestList = loadAssetRequestDir.GetValue(bundleName);
+				if(!requestList.NullOrEmpty()) {
+					requestList.ForEach(req => req.Request(null)) ;
+				}
+				loadAssetRequestDir.Remove(bundleName);
 			}
 
 			www.Dispose ();
@@ -1184,9 +1195,16 @@ namespace Codex
 							onLoad(null);
 						}
 
-						// Only the first caller's onLoad receives null on failure. Callers queued
-						// in loadAssetArrayRequestDir are not answered, and their entry is not
+						// The first caller's onLoad receives null on failure. Callers queued
+						// in loadAssetArrayRequestDir also receive null, and their entry is
 						// removed.
+						List<LoadAssetArrayRequest> arrayRequestList;
+						if (loadAssetArrayRequestDir.TryGetValue(bundleName, out arrayRequestList)) {
+							foreach (var arrayRequest in arrayRequestList.Skip(1)) {
+								arrayRequest.Request(null);
+							}
+							loadAssetArrayRequestDir.Remove(bundleName);
+						}
 						var requestList = loadAssetRequestDir.GetValue(bundleName);
 						if(!requestList.NullOrEmpty()) {
 							requestList.ForEach(req => req.Request(null)) ;
@@ -1222,6 +1240,10 @@ namespace Codex
 				}
 				else {
 					CodexUtil.ELog("www.assetbundle isNull " + bundleName);
+
+					foreach (var request in loadAssetArrayRequestDir[bundleName]) {
+						request.Request(null);
+					}
 				}
 
 				loadAssetArrayRequestDir.Remove(bundleName);
