@@ -280,6 +280,7 @@ namespace Codex
                 .Where(b => BattlePlayer.Instance.IsPrompt)
                 .Subscribe(flag =>
                 {
+                    if (!BattlePlayer.Instance.battleData.ActiveAI()) return;
                     buttonLayer.SendAIAttack(BattlePlayer.Instance.battleData.NextGuardianAI);
                 })
                 .AddTo(this);
@@ -1261,8 +1262,7 @@ namespace Codex
                 // A guardian whose turn comes up with 0 hp still gets a turn view. The observer
                 // completes at once, and TurnView is kept so HideTurnView can remove it later.
                 // turnAnim and turnAnimMulti stay null on this path, so the yield below must not
-                // be reached with them. A single-play turn at 0 hp would dereference a null
-                // turnAnim.
+                // be reached with them, and this path ends before it.
                 if (battleData.NextGuardian.after.hp == 0)
                 {
                     MainText.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.BATTLE_D_02);
@@ -1270,6 +1270,7 @@ namespace Codex
                     observer.OnCompleted();
                     TurnView.AddComponent<TurnViewAnimation>();
                     //同期を取るためにNULLになるまでは入れっぱなし
+                    yield break;
                 }
                 else if (battleData.IsSingle)
                 {
