@@ -33,6 +33,10 @@ namespace Codex{
             {
                 foreach (var ai in aiCharaList)
                 {
+                    if (ai.index < 0 || ai.index >= BattlePlayer.Instance.battleData.PlayerGuardians.Length)
+                    {
+                        continue;
+                    }
                     // ai.index is used directly as the guardian index.
                     BattlePlayer.Instance.battleData.PlayerGuardians[ai.index].aiReactiveP.Value = ai.ai;
                     BattlePlayer.Instance.SendAIModeUpdate(ai.index,ai.ai);            
