@@ -828,6 +828,7 @@ namespace Codex
 		public void GenerateAttackEffectGameObject(GameObject attackerObject, InvokeEffect invokeFx, int invokeNum, ref int invokedFxNum, bool isOnPlayerGuardianLayerFx, Action<List<BattleEffect>> onGeneratedBattleEffect = null)
 		{
 			List<BattleEffect> battleEfectList = new List<BattleEffect>();
+			int requestedNum = 0;
 
 			if (invokeFx == null)
 			{
@@ -870,7 +871,7 @@ namespace Codex
 					{
 						onGeneratedBattleEffect(null);
 					}
-					break;
+					return;
 				}
 				// The sound effect plays even when the prefab is missing and the dummy effect is
 				// used instead.
@@ -896,6 +897,7 @@ namespace Codex
 				}
 				else
 				{
+					requestedNum = requestedNum + 1;
 					BattleResourceCache.Instance().GetCachedPrefabObjectInstance(bundleName, delegate (GameObject go)
 					{
 						gameObject = go;
@@ -926,6 +928,14 @@ namespace Codex
 
 						SetEffectViewSetting(gameObject, attackerObject, invokeEffect.effect_graphic, invokeEffect.effect_null, 0f, isOnPlayerGuardianLayerFx);
 					});
+				}
+			}
+			if (requestedNum < invokeNum)
+			{
+				invokeNum = requestedNum;
+				if (onGeneratedBattleEffect != null && battleEfectList.Count >= invokeNum)
+				{
+					onGeneratedBattleEffect(battleEfectList);
 				}
 			}
 		}
@@ -1043,6 +1053,10 @@ namespace Codex
 			{
 				yield break;
 			}
+			if (topLevelParent != null)
+			{
+				topLevelParent.parent = null;
+			}
 			Transform t = cam.transform;
 			Transform camWorkParentTrans = cameraWorkParent.transform;
 			while (true)
@@ -1124,6 +1138,10 @@ namespace Codex
 			if (cameraWorkObject == null)
 			{
 				yield break;
+			}
+			if (topLevelParent != null)
+			{
+				topLevelParent.parent = null;
 			}
 			Transform t = cam.transform;
 			Transform camWorkParentTrans = cameraWorkObject.transform;
