@@ -186,7 +186,11 @@ namespace Codex
         public void CreateEnemySideEffectCamera()
         {
             // Calling this again replaces any earlier copy, so at most one exists per camera.
-            if (enemySideEffectUiLayerCameraGameObject != null) GameObject.Destroy(enemySideEffectUiLayerCameraGameObject);
+            if (enemySideEffectUiLayerCameraGameObject != null)
+            {
+                enemySideEffectUiLayerCameraGameObject.transform.parent = null;
+                GameObject.Destroy(enemySideEffectUiLayerCameraGameObject);
+            }
 
             // Instantiate copies this whole object, including this BattleMainCamera and every
             // image effect on it, so the copy starts with the same effect settings and runs its
