@@ -757,12 +757,11 @@ namespace Codex
 		private IObservable<Unit> ObservableAbilityDifferd(JALRARENTimeLine[] timeline) {
 			var differ = Observable.FromCoroutine<JALRARENTimeLine[]> (
 				observer => Controller3D.AbilityDiffered (observer, timeline));
-			// Subscribes once here to dispatch the differed rows by the first row's type, and the
-			// caller subscribes again to the returned stream. A missing key in lamdaMap throws.
-			differ.Subscribe (timelinelog => {
+			// Dispatches the differed rows by the first row's type within the caller's single
+			// subscription to the returned stream. A missing key in lamdaMap throws.
+			return differ.Do (timelinelog => {
 				lamdaMap[timelinelog.First().does].Invoke(timelinelog).Subscribe().AddTo(this);
-			}).AddTo (this);
-			return differ.AsUnitObservable ();
+			}).AsUnitObservable ();
 
 		}
 
