@@ -65,7 +65,8 @@ namespace Codex
 
             if (isBossStride)
             {
-                ArrangeEnemyBossStrideMode(validEnemys, bossIndex);
+                int validBossIndex = (bossIndex >= 0 && bossIndex < enemyObjects.Length) ? validEnemys.IndexOf(enemyObjects[bossIndex]) : -1;
+                ArrangeEnemyBossStrideMode(validEnemys, validBossIndex);
             }
             else
             {
@@ -243,7 +244,7 @@ namespace Codex
             // ボス戦ではカメラの角度に合わせて検証を行う
             if (isBossStride)
             {
-                var bossObj = eList[bossIndex] as GameObject;
+                var bossObj = newEnemys[bossIndex];
                 // 仰角設定                
                 bool reflectedBossCameraY = false;
                 float lookAngle = 0f;
