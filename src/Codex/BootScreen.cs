@@ -352,8 +352,15 @@ namespace Codex
             ObservableWWW.GetWWW(jsonUrl).Timeout(System.TimeSpan.FromSeconds(30.0)).Subscribe(
                 (www) =>
                 {
-                    // A body that fails to parse throws here and never signals the wait subject.
-                    serverparams = JsonConvert.DeserializeObject<ServerParams>(www.text);
+                    // A body that fails to parse leaves serverparams null and still signals the wait subject.
+                    try
+                    {
+                        serverparams = JsonConvert.DeserializeObject<ServerParams>(www.text);
+                    }
+                    catch (Exception)
+                    {
+                        serverparams = null;
+                    }
                     verJsonWait.OnNext(Unit.Default);
                     verJsonWait.OnCompleted();
                 },
