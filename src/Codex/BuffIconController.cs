@@ -123,9 +123,8 @@ namespace Codex
         /// <param name="obj"></param>
         private void DisplayChange(GameObject obj)
         {
-            // Counts every child, including hidden icons and the one just added, so only the first
-            // five added are shown.
-            if (gameObject.Children().Count() >= DISPLAY_ICON_NUM)
+            // Counts the shown icons plus the one being placed, so at most five are shown.
+            if (buffIcons.Select(x => x.Value).Count(x => x == obj || x.activeSelf) >= DISPLAY_ICON_NUM)
             {
                 obj.SetActive(false);
             }
