@@ -409,6 +409,7 @@ namespace Codex
 				// Set right away instead of inside the timer, so a second tap or the auto collect
 				// in Update cannot start the same item twice.
 				dropItemComponentCollect.IsClicked = true;
+				dropItemObjList.Remove(dropObj);
 				Observable.Timer(System.TimeSpan.FromSeconds(time))
 					.Subscribe(_ =>
 					{
