@@ -186,6 +186,8 @@ namespace Codex
 
                 data.Select((r, i) => new { Element = r, Index = i })
                     .ToList().ForEach(r => SetItemPosition(r.Index, reward.Length, r.Element));
+
+                StartCoroutine(ItemAction());
             }
 
             // Removes the dim over 0.3s.
