@@ -89,9 +89,10 @@ namespace Codex
             = LoginBonus
              .Where(x => x.Value.days > loginCatalog.days)
              .Select(x => x.Value)
-             .FirstOrDefault();
-            // With no later entry, nextLoginBounas is null and this throws; the last catalog entry
-            // needs a following one.
+             .FirstOrDefault() ?? loginCatalog;
+            // With no later entry there is no next reward: the current entry stands in for the
+            // data and the next panel is hidden.
+            NextGetItem.gameObject.SetActive(nextLoginBounas != loginCatalog);
             var nextDay = nextLoginBounas.days;
 
             var nextItem = nextLoginBounas.loginItemArray();
