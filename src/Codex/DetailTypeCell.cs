@@ -29,6 +29,13 @@ namespace Codex
         }
         private PlayerGuardianInfo gInfo = null;
         private bool buttonEnable = true;
+        private bool defaultsSaved = false;
+        private Sprite defaultSprite;
+        private Color defaultButtonColor;
+        private Material defaultNameMat;
+        private Color defaultNameColor;
+        private Color defaultDetailColor;
+        private Color defaultOutlineColor;
 
         private readonly float ENG_TEXT_TRANSLATE = 75f;
 
@@ -47,6 +54,17 @@ namespace Codex
             TypeName.text = pBonus.name;
             Shadow.text = pBonus.name;
             TypeDetail.text = pBonus.explain;
+
+            if (!defaultsSaved)
+            {
+                defaultSprite = image.sprite;
+                defaultButtonColor = SelectButton.image.color;
+                defaultNameMat = TypeName.fontSharedMaterial;
+                defaultNameColor = TypeName.color;
+                defaultDetailColor = TypeDetail.color;
+                defaultOutlineColor = DetailOutline.effectColor;
+                defaultsSaved = true;
+            }
 
             // Locked until the guardian's reborn count reaches the bonus's reincarnation value;
             // locking disables clicks and greys the cell.
@@ -69,6 +87,16 @@ namespace Codex
                 TypeDetail.color = new Color32(122, 122, 122, 255);
 
                 DetailOutline.effectColor = Color.black;
+            }
+            else
+            {
+                image.sprite = defaultSprite;
+                SelectButton.interactable = buttonEnable = true;
+                SelectButton.image.color = defaultButtonColor;
+                TypeName.fontSharedMaterial = defaultNameMat;
+                TypeName.color = defaultNameColor;
+                TypeDetail.color = defaultDetailColor;
+                DetailOutline.effectColor = defaultOutlineColor;
             }
 
             SelectButton.gameObject.SetActive(true);
