@@ -83,15 +83,12 @@ namespace Codex
             Shadow.text = personalInfo.name;
             DetailText.text = personalInfo.explain;
 
-            // Only the first ReincarnationCount cells are refilled, in the same excluding order,
-            // so cells past that count keep their old data. A count larger than types.Count would
-            // index past the end.
-            int reincarnationCount = DATAPOOL.ROOT.playerskill.ReincarnationCount();
+            // Every cell is refilled, in the same excluding order, up to types.Count.
             var personalityBonuc = DATAPOOL.ROOT.Personalitybonus.Values
                 .Where(x => !(x.ID == pInfo.PersonalId))
                 .ToArray()
                 .Indexed()
-                .Where(t => t.Index < reincarnationCount);
+                .Where(t => t.Index < types.Count);
             foreach (var item in personalityBonuc)
             {
                 // Because the current id changed, the same index can now hold a different
