@@ -28,7 +28,7 @@ namespace Codex
 		public static readonly float TreasureMoveTime = 1.0f;        // ドロップアイテムの滞空時間（宝箱へ回収時）
 		public static readonly float MoveTime = 1.5f; // ドロップアイテムの滞空時間（回収BOXへ回収時）
 		private Vector3 _moveDir;               // ドロップアイテムの射出方向を保存する
-		private readonly float moveDistance;    // ドロップアイテムの移動距離
+		private float moveDistance;    // ドロップアイテムの移動距離
 		private float elapsedTime;              // ドロップアイテムが画面内で展開している経過時間
 		private bool isClicked;                 // 獲得判定が確定しているかのフラグ
 		private float alphaColor = 1.0f;        // ドロップアイテムが消える際に徐々に薄くする表現色
@@ -46,10 +46,10 @@ namespace Codex
 
 		/// <summary>
 		/// Unity creates this object itself. Two out of five roll for 1 to 3 units of flight
-		/// distance and the rest roll for 2 to 3. moveDistance is readonly, so it is fixed at
-		/// construction.
+		/// distance and the rest roll for 2 to 3. moveDistance is fixed once, when the component
+		/// wakes.
 		/// </summary>
-		private DropItem()
+		private void Awake()
 		{
 			if (Random.Range(0,5) <= 1)
 			{
