@@ -61,8 +61,8 @@ namespace Codex
 				return;
 			}
 
-            // The count drops 30 units per real second.
-            nextTimer -= Time.deltaTime * 30f;
+            // The count drops 1 unit per real second.
+            nextTimer -= Time.deltaTime;
 
             // Splits the count as minutes and seconds: 125.4 casts to 125, giving "02:05".
             tenTime = (int)nextTimer / 60;
