@@ -81,6 +81,10 @@ namespace Codex
 
             // エリアごとのステージリストを作る
             divideEventList = areaData.Select((value, index) => new { value, page = index / MAX_STAGE_NUM }).GroupBy(data => data.page).ToDictionary(t => t.Key, t => t.Select(v => v.value).ToArray());
+            if (!divideEventList.ContainsKey(0))
+            {
+                divideEventList[0] = new Datapool.Staticdata.Arealist[0];
+            }
 
             // ボスだけを楽園に入れる処理
             List<int> questBossIdList = new List<int>();
