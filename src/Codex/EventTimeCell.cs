@@ -249,10 +249,10 @@ namespace Codex
             bool startEvent = false;
             float startEventTime = 0f;
             
-            // The event counts as already started when begin's day number is below today's. When
+            // The event counts as already started when begin's date is before today's. When
             // the day numbers are equal it also counts if the months differ, since the date then
             // lies in another month.
-            if(nowLocalDay.Day > begin.Day)
+            if(nowLocalDay.Date > begin.Date)
             {
                 startEvent = true;
             }
@@ -550,6 +550,7 @@ namespace Codex
                         temp.key = data.ID * 100+backNumber ;
                         temp.unixtime = begin;
                         temp.message = data.name+"Start!!";
+                        ApplicationManager.localNotificationList = new System.Collections.Generic.List<ApplicationManager.NotificationData>();
                         ApplicationManager.localNotificationList.Add(temp);
                         checkImage.gameObject.SetActive(false);
                         onCheckImage.gameObject.SetActive(true);
