@@ -318,8 +318,8 @@ namespace Codex
                 return;
             }
 
-            // Windows starting more than 48 hours from now fall beyond the three tabs.
-            if (nowDay.AddDays(2) < unixDateTime)
+            // Windows starting after the end of the day after tomorrow fall beyond the three tabs.
+            if (nowDay.Date.AddDays(3) <= unixDateTime)
             {
                 return;
             }
