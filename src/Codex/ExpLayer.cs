@@ -69,9 +69,8 @@ namespace Codex
 
             guardians = guardianData.guardians;
 
-            // This local hides the serialized field, so the loaded ExtraItem prefab never reaches
-            // AnimationCore, which passes the field instead.
-            GameObject extraItemRes = null;
+            // The loaded ExtraItem prefab is kept in the field, which AnimationCore passes on.
+            extraItemRes = null;
             if (guardianData.IsExtraBonusGuardian())
             {
                 yield return AssetLoader.loadPrefab("ExtraItem").StartAsCoroutine(result =>
