@@ -180,6 +180,11 @@ namespace Codex
 					);
 					return Observable.Return(false);
 				}
+				if(isTicket)
+				{
+					ScreenManager.Instance.CloseDialog();
+					return Observable.Return(false);
+				}
 			}
 			
 			return Observable.Return( true )
