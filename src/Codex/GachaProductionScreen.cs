@@ -249,6 +249,7 @@ namespace Codex{
             MaxRarity = 0;
             rarityData.Clear();
             movePosition.Clear();
+            orbList.ForEach(x => { if(x != null) Destroy(x); });
             orbList.Clear();
             GachaResultData.Clear();
         }
