@@ -319,26 +319,29 @@ namespace Codex {
                     .Select(x => x.gacha_group_id);
 
                 // The trial group is the first type-5 title that uses the tutorial ticket and
-                // whose period is open. If there is none, tutorialGacha is null and reading
-                // tutorialGacha.ID below throws.
+                // whose period is open. If there is none, tutorialGacha is null and only the
+                // other draws are listed.
                 var tutorialGacha = ticketGachaIds
                     .Select(id => DATAPOOL.ROOT.Gacha_group.findById(id))
                     .Where(ggroup => GachaDrawChack(ggroup.tm_id))
                     .FirstOrDefault();
 
-                CodexUtil.DLog(string.Format("[ticketGachaIds] {0}, [tutorialGacha] {1}", ticketGachaIds.ToResult(), tutorialGacha.ID).Color(Color.blue));
+                CodexUtil.DLog(string.Format("[ticketGachaIds] {0}, [tutorialGacha] {1}", ticketGachaIds.ToResult(), tutorialGacha != null ? tutorialGacha.ID.ToString() : "none").Color(Color.blue));
 
                 // お試しガチャ以外を優先順位順に残りの枠数だけ取得する
                 var list = DATAPOOL.ROOT.Gacha_group
                     .Select(x => x.Value)
                     .Where(group => GachaDrawChack(group.tm_id))
-                    .Where(x => x.ID != tutorialGacha.ID)
+                    .Where(x => tutorialGacha == null || x.ID != tutorialGacha.ID)
                     .OrderByDescending(x => x.priority)
                     .ThenBy(x => x.ID)
                     .Take(GACHA_LIMIT_NUM - 1)
                     .ToList();
 
-                gachaList.Add(tutorialGacha);
+                if (tutorialGacha != null)
+                {
+                    gachaList.Add(tutorialGacha);
+                }
                 gachaList.AddRange(list);
             }
             else
