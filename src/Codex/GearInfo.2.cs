@@ -244,13 +244,13 @@ namespace Codex
 			var evarr = ((ENUM_gear_rank_point[])System.Enum.GetValues (typeof(ENUM_gear_rank_point))).Cast<ENUM_gear_rank_point> ().OrderBy (x => (int)x).ToArray ();
 			var rankarr = ((ENUM_gear_rank[])System.Enum.GetValues (typeof(ENUM_gear_rank))).Cast<ENUM_gear_rank> ().OrderBy (x => (int)x).ToArray ();
 
-			// A total in [evarr[i], evarr[i+1]) picks rankarr[i+1], and reaching the last band
-			// falls back to rankarr[1].
+			// A total in [evarr[i], evarr[i+1]) picks rankarr[i+1], reaching the last band picks
+			// its rank, and a total below every band falls back to rankarr[1].
 			for (int i = 0; i < evarr.Length; i++)
 			{
 				if (i == evarr.Length - 1)
 				{
-					rank = rankarr.ElementAt (1);
+					rank = (int)evarr[i] <= totalpoint ? rankarr.ElementAt (i + 1) : rankarr.ElementAt (1);
 					break;
 				}
 
