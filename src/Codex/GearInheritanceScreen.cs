@@ -101,9 +101,10 @@ namespace Codex
 		/// </summary>
 		protected override void InitializeScreen ()
 		{
-			// Every tap starts a new sequence, and nothing here blocks a second tap while one is
-			// still running.
+			// Every tap starts a new sequence; the button stays disabled while one is still running.
 			DecideButton.OnClickAsObservable ()
+				.Where (_ => DecideButton.interactable)
+				.Do (_ => DecideButton.interactable = false)
 				.SelectMany (_ => InheritanceSeqence())
 				.Subscribe ()
 				.AddTo (this);
@@ -153,6 +154,7 @@ namespace Codex
 			// Only reached when the sequence finishes; an error in the request leaves the back key
 			// disabled.
 			base.setting.is_back_key = 1;
+			DecideButton.interactable = true;
 		}
 
 
