@@ -80,6 +80,9 @@ namespace Codex
 
 		public int cellIndex;
 
+		/// <summary> ロックマーク購読 </summary>
+		private System.IDisposable lockSubscription;
+
 		public PlayerGuardianInfo GuardianInfo {
 			get { return this.guardianInfo;}
 		}
@@ -122,9 +125,12 @@ namespace Codex
 			Lock.sprite = SpriteLoader.loadSprite ("g_thumbnail_favoriteicon");
 			this.name = guardianInfo.Name;
 
-			// The lock icon follows IsSelectionRP. The subscription is tied to this object, so
-			// every call adds one more subscription until the cell is destroyed.
-			guardianInfo.IsSelectionRP.SubscribeWithState (Lock, (flag, img) => img.enabled = flag)
+			// The lock icon follows IsSelectionRP. The subscription is tied to this object, and
+			// the previous guardian's subscription is disposed before a new one is made.
+			if (lockSubscription != null) {
+				lockSubscription.Dispose ();
+			}
+			lockSubscription = guardianInfo.IsSelectionRP.SubscribeWithState (Lock, (flag, img) => img.enabled = flag)
 				.AddTo (this);
 
 			/* レア度　*/
