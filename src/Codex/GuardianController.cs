@@ -74,18 +74,17 @@ namespace Codex
 		private float defaultAnimatorSpeed;
 
 		/// <summary>
-		/// Bounds and the shared motion table are set up here in the constructor, before Awake
-		/// runs.
+		/// Bounds and the shared motion table are set up at the start of Awake.
 		/// </summary>
 		public GuardianController()
 		{
 			index = -1;
-			SetMyBounds();
-			SetMotionDictionary();
 		}
 
 		void Awake()
 		{
+			SetMyBounds();
+			SetMotionDictionary();
 			this.animator = this.gameObject.GetComponent<Animator>();
 
 			if (animator != null && animator.runtimeAnimatorController != null)
@@ -107,8 +106,8 @@ namespace Codex
 					{
 						animationClipName = animationClipName.Remove(0, lastUnderbarIndex + 1);
 					}
-					// Hashtable.Add throws if two clips share the same suffix.
-					animationClipNameDir.Add(animationClipName, animationClipName);
+					// Clips sharing the same suffix map to a single entry.
+					animationClipNameDir[animationClipName] = animationClipName;
 				}
 			}
 			if (animator != null)
