@@ -59,6 +59,8 @@ namespace Codex
         PlayerGuardianInfo[] deckSet;
 
         ReactiveDictionary<string, GameObject> prefabCache = new ReactiveDictionary<string, GameObject>();
+        CompositeDisposable pageWatchers = new CompositeDisposable();
+        HashSet<string> loadingPrefabs = new HashSet<string>();
 
         [SerializeField]ToggleGroup guardianToggleGroup;
         [SerializeField]Toggle[] selectGuardianToggles;
@@ -243,6 +245,7 @@ namespace Codex
             // Clears the models from the previous page but keeps the 2D lighting objects, whose
             // names begin with GuardianTo2DLight.
             Children3dObject().Where(g => !g.name.StartsWith("GuardianTo2DLight")).Destroy();
+            pageWatchers.Clear();
             if (decks == null)
                 decks = new RenderTexture[] { gTexture1, gTexture2, gTexture3, gTexture4 };
 
@@ -285,7 +288,7 @@ namespace Codex
 
         /// <summary>
         /// Waits for the first cache addition whose key matches this guardian's prefab. If the key
-        /// never arrives, the subscription lives until the screen is destroyed.
+        /// never arrives, the subscription lives until the page is reset or the screen is destroyed.
         /// </summary>
         void PrefabCacheObserveAdd(PlayerGuardianInfo g, int index)
         {
@@ -293,7 +296,7 @@ namespace Codex
                         .FirstOrDefault(kvp => kvp.Key == g.prefab3d)
                         .SelectMany(kvp => Create3dGuardian(g, kvp.Value, index))
                         .Subscribe()
-                        .AddTo(this);
+                        .AddTo(pageWatchers);
         }
 
 
@@ -340,10 +343,11 @@ namespace Codex
             // Loads only prefabs used by some formation and not yet cached. Each finished load is
             // added to the cache, and that addition triggers any pending PrefabCacheObserveAdd
             // watchers.
-            formation.Where(p => !prefabCache.ContainsKey(p))
+            formation.Where(p => !prefabCache.ContainsKey(p) && !loadingPrefabs.Contains(p))
                      .ToObservable()
+                     .Do(p => loadingPrefabs.Add(p))
                      .SelectMany(p => AssetLoader.fromAB<GameObject>(p), (p, g) => new { p = p, g = g })
-                     .Subscribe(d => prefabCache.Add(d.p, d.g))
+                     .Subscribe(d => { loadingPrefabs.Remove(d.p); prefabCache.Add(d.p, d.g); })
                      .AddTo(this);
 
         }
@@ -386,6 +390,7 @@ namespace Codex
         {
             // The cache is disposed and cleared, and the matching flag is reset, so the next
             // screen does not open in matchmaking mode.
+            pageWatchers.Dispose();
             prefabCache.Dispose();
             prefabCache.Clear();
             DATAPOOL.ROOT.matchSetting.matchingDeck = false;
