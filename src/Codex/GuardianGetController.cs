@@ -44,12 +44,11 @@ namespace Codex
                     obj => { OnLoadGuardianPrefab(Instantiate(obj), enemyGuardian); }, true);
 
             EffectEndAsObservable()
+                .SelectMany(_ => Observable.EveryUpdate().Where(__ => Input.GetMouseButtonDown(0)).First())
                 .Subscribe(_ =>
                 {
-                    // This fires only if the mouse button is down in the same frame the effect
-                    // ends; otherwise the screen stays open.
-                    if (Input.GetMouseButtonDown(0))
-                        SingletonBase<ScreenManager>.Instance.OnBackPressed();
+                    // After the effect ends, the screen closes on the next mouse press.
+                    SingletonBase<ScreenManager>.Instance.OnBackPressed();
                 })
                 .AddTo(gameObject);
         }
