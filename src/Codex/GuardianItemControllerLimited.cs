@@ -71,8 +71,8 @@ namespace Codex
 		}
 
 		/// <summary>
-		/// Each call adds another listener and adds rows to the list again, so repeated calls
-		/// repeat OnUpdateItem and the per-row updates.
+		/// Each call adds rows to the list again, so repeated calls
+		/// repeat the per-row updates.
 		/// </summary>
 		public void OnPostSetupItems()
 		{
@@ -80,6 +80,7 @@ namespace Codex
 			guardianHorizontalListCount = Mathf.CeilToInt( ( float )guardianList.SortedVisibleGuardianCellInfoList.Count / ( float )HorizontalGuardianListCellNum );
 
 			var infiniteScroll = GetComponent<InfiniteScroll>();
+			infiniteScroll.onUpdateItem.RemoveListener( OnUpdateItem );
 			infiniteScroll.onUpdateItem.AddListener( OnUpdateItem );
 
 			var scroll = GetComponentInParent<ScrollRect>();
