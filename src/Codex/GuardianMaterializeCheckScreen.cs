@@ -68,6 +68,7 @@ namespace Codex
                     _ => DatapoolExt.GetMaxGuardianNum(DATAPOOL.ROOT.userdata)
                         > DatapoolExtensionForPlayerGuardian.HaveGuardians(DATAPOOL.ROOT).Count()
                     )
+                .First()
                 .SelectMany(_ =>
                      ObservableJRpc.GuardianRealization(orbInfo.sd_guardian.ID))
                 .SelectMany(changeValue => SingletonBase<ScreenManager>.Instance.SetNextScreen(CONSTPARAM.SCREEN.GUARD_MATERIALIZE_SCUSSES, changeValue))
