@@ -57,6 +57,7 @@ namespace Codex
 
 		int afterExp;
 		int beforeExp;
+		private bool skipRequested;
 
 		[SerializeField] private bool effectTime = false;
 
@@ -330,10 +331,13 @@ namespace Codex
 
 			// A tap during the animation jumps to the final state and completes the observer at
 			// once.
+			skipRequested = false;
 			var skip = this.UpdateAsObservable()
 				.Where(_ => Input.GetMouseButtonDown(0))
+				.Take(1)
 				.Subscribe(_ =>
 				{
+					skipRequested = true;
 					SkipProduction();
 					observer.OnNext(Unit.Default);
 					observer.OnCompleted();
@@ -347,6 +351,10 @@ namespace Codex
 
 			// Observer completion runs here as well, when the animation ends without a tap.
 			skip.Dispose();
+			if (skipRequested)
+			{
+				yield break;
+			}
 			observer.OnNext(Unit.Default);
 			observer.OnCompleted();
 		}
@@ -395,7 +403,7 @@ namespace Codex
 		{
 			// The cancel token is checked after every wait, so a cancelled run stops before
 			// touching the UI again.
-			if (cancelToken.IsCancellationRequested)
+			if (cancelToken.IsCancellationRequested || skipRequested)
 			{
 				yield break;
 			}
@@ -416,7 +424,7 @@ namespace Codex
 
 			yield return expUp.WaitForCompletion();
 
-			if (cancelToken.IsCancellationRequested)
+			if (cancelToken.IsCancellationRequested || skipRequested)
 			{
 				yield break;
 			}
@@ -437,7 +445,7 @@ namespace Codex
 				// starts.
 				yield return new WaitForSeconds(0.8f);
 
-				if (cancelToken.IsCancellationRequested)
+				if (cancelToken.IsCancellationRequested || skipRequested)
 				{
 					yield break;
 				}
@@ -447,7 +455,7 @@ namespace Codex
 				if (nextexp > 0)                                 //次のレベルもレベルあげ処理
 				{
 					yield return Observable.FromCoroutine(() => LevelUpEffect(gInfo.ExpTable()[levelset[0]],cancelToken)).StartAsCoroutine();
-					if (cancelToken.IsCancellationRequested)
+					if (cancelToken.IsCancellationRequested || skipRequested)
 					{
 						yield break;
 					}
