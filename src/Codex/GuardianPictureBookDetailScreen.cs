@@ -438,7 +438,8 @@ namespace Codex {
             // Picks from [min, max-2] and shifts values at or above last up by one, so the result
             // is in [min, max-1] and never equals last. With max 4 and last 1, Range(0,3) gives
             // 0..2 and the result is 0, 2 or 3. When the list holds only the hit motion (max 1),
-            // Range(0,0) returns 0 and the result is 0 or 1, and 1 is past the end of actionList.
+            // min is returned, as it is the only choice.
+            if (max - min <= 1) return min;
             int rand = UnityEngine.Random.Range(min, max-1);
             return (last > rand ? rand : rand + 1);
             
