@@ -69,6 +69,10 @@ namespace Codex
 		{
 			// The automatic action always takes the first cell in creation order.
 			var helper = guardianCells.FirstOrDefault ();
+			if (helper == null) {
+				base.AisingAction ();
+				return;
+			}
 			CodexUtil.DLog (string.Format ("Aising Friend [{0}]",helper.helperUser.name));
 			ScreenManager.Instance.PushScreen (SCREENID.SinglePlayDeckSelect)
 				.ForEachAsync (go => {
@@ -148,12 +152,13 @@ namespace Codex
 			var cells = guardianCells.Indexed ();
 			var tasks = new List<IObservable<Unit>> ();
 
+			var unusedHelpers = DATAPOOL.ROOT.helper.helper_list.Where (x => x.is_used != 1).ToList ();
 			foreach(var cell in cells){
-				// Existing cells are reused by position in the fresh list; a cell past the end of
+				// Existing cells are reused by position in the fresh list of unused helpers; a cell past the end of
 				// the list gets null and is hidden. No cells are added here, so entries beyond the
 				// current cell count are not shown.
-				var helper = DATAPOOL.ROOT.helper.helper_list.ElementAtOrDefault (cell.Index);
-				var enable = helper != null && helper.is_used != 1;
+				var helper = unusedHelpers.ElementAtOrDefault (cell.Index);
+				var enable = helper != null;
 				cell.Element.gameObject.SetActive (enable);
 				tasks.Add (cell.Element.CreateGuardianAsObservable (helper, cell.Index,true));
 			}
