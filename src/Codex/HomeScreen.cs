@@ -427,6 +427,7 @@ namespace Codex
             {
                 // インスタンス化してシーンに登録
                 GameObject temp = SingletonBase<ScreenManager>.Instance.gameObject.Add(loginprefab);
+                loginprefab = null;
                 temp.GetComponent<LoginManager>().Initialize(null);
 
                 // The bonus backdrop fades to half-transparent black over 0.5 s. The wait below
