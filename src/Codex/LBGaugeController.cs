@@ -127,7 +127,7 @@ namespace Codex
             if (isCritical)
             {
                 // The max bar is shown for critical updates so it fills along with the main bar.
-                // On completion it is hidden again, even if the blink animation is running.
+                // On completion it is hidden again unless the gauge is at its maximum.
                 maxLbImage.gameObject.SetActive(true);
             }
 
@@ -139,7 +139,10 @@ namespace Codex
                 })
                 .setOnComplete(() =>
                 {
-                    maxLbImage.gameObject.SetActive(false);
+                    if (currentSp.Value != MaxSp)
+                    {
+                        maxLbImage.gameObject.SetActive(false);
+                    }
                 });
         }
 
