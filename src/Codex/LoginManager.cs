@@ -144,6 +144,10 @@ namespace Codex
             // priorities are near the int limits.
             sort.Sort((a, b)=>
             {
+                if (a.l_group == null || b.l_group == null)
+                {
+                    return (a.l_group == null ? 1 : 0) - (b.l_group == null ? 1 : 0);
+                }
                 return a.l_group.priority - b.l_group.priority;
             });
 
