@@ -659,12 +659,18 @@ namespace Codex
             {
                 CodexUtil.ELog(string.Format("canvasGroup is Null,{0},{1},{2}",this.canvasGroopUis == null, this.imgResourceLoader.IconBaseCanvas == null, this.imgResourceLoader.TrackingGroup == null));
 
-                canvasGroopUis.alpha = toalpha;
-                if (!this.isDiscovery)
+                if (this.canvasGroopUis != null)
+                {
+                    canvasGroopUis.alpha = toalpha;
+                }
+                if (!this.isDiscovery && imgResourceLoader.IconBaseCanvas != null)
                 {
                     imgResourceLoader.IconBaseCanvas.alpha = toalpha;
                 }
-                imgResourceLoader.TrackingGroup.alpha = toalpha;
+                if (imgResourceLoader.TrackingGroup != null)
+                {
+                    imgResourceLoader.TrackingGroup.alpha = toalpha;
+                }
                 WorldMapButton.enabled = isAppear;
                 EventButton.enabled = isAppear;
                 JoinMultiButton.enabled = isAppear;
@@ -1060,6 +1066,7 @@ namespace Codex
 
                     //変化したと思われる数値を算出
                     changeMapScale = nowMapScale + ((afterDist - backDist) / 10000.0f);
+                    backDist = afterDist;
 
                     //リミットで処理
                     if (1.0f < changeMapScale)
