@@ -32,7 +32,7 @@ namespace Codex.Matching
             guardians = new List<MatchingRoomInfoGuardian>();
             // Counts distinct owners, not guardians, so one player bringing several guardians
             // still counts as one member.
-            _memberNum = my_roominfo.guardians.Select(g => g.owner).Distinct().Count();
+            _memberNum = my_roominfo.guardians.Where(g => g != null).Select(g => g.owner).Distinct().Count();
             // With a single member only that member's first non-null guardian is kept, followed by
             // three null slots, giving four entries in total; consumers must handle null slots.
             if (memberNum == 1)
