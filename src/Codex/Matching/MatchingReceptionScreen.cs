@@ -960,7 +960,7 @@ namespace Codex.Matching
             if(helperList.Count != joinNum) {
                 helperList.Clear();
                 helperList = DATAPOOL.ROOT.helper.helper_list
-                            .Where(x => x.is_friend == 0).Take(joinNum).ToList();
+                            .Where(x => x.is_friend == 0 && x.counter.trp != null).Take(joinNum).ToList();
             }
 
             foreach (var helper in helperList)
@@ -1009,11 +1009,13 @@ namespace Codex.Matching
 
             roominfo_response_guardian_t joinGuardian = null;
 
-            // With one helper left, the new slot is a fresh helper guardian under that helper's
+            // With one helper left, the new slot is a fresh helper guardian, when one is available, under that helper's
             // owner. With two left, it is the host's second deck guardian. Other counts add a
             // guardian built from null.
             switch (numNpc) {
             case 1:
+                if (helper == null)
+                    break;
                 guardian_t dummyGuardian = MakeGuardianIntoHelperGuardian(helper.gd);
                 MatchingRoomInfoGuardian guest1 = myRoomInfo.guardians[1];
                 joinGuardian = MakeRoomInfoGuardian(dummyGuardian, guest1.Owner, guest1.PlayerName, guest1.Ucrown, false, false);
