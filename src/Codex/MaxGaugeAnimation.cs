@@ -11,8 +11,9 @@ namespace Codex
 
         public void StartAnimation()
         {
-            // Each call replaces the field without disposing the old one, so repeated starts leave
-            // earlier blinks running until the GameObject is destroyed.
+            // Each call disposes the previous subscriptions before replacing the field, so repeated
+            // starts leave only the latest blink running.
+            disposable.Dispose();
             disposable = new CompositeDisposable();
 
             // This emits immediately and then every 0.2 seconds. Each tick adds 1 to the running
