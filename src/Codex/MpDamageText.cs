@@ -10,9 +10,11 @@ namespace Codex
     public class MpDamageText : Object2D
     {
         [SerializeField] private TextMeshProUGUI damageText;
+        private bool damageSet;
 
         public void SetMpDamage(int damage)
         {
+            damageSet = true;
             damageText.text = $"-{damage}";
             // After 0.5 s the text rises to y = 100 over 1 s, accelerating, and the object is
             // destroyed when it gets there.
@@ -26,8 +28,9 @@ namespace Codex
 
         protected override IEnumerator Start()
         {
-            // Shows a fixed value of 5 when the object starts.
-            SetMpDamage(5);
+            // Shows a fixed value of 5 when the object starts, unless a damage value was already set.
+            if (!damageSet)
+                SetMpDamage(5);
             yield break;
         }
     }
