@@ -151,7 +151,7 @@ namespace Codex
 			}
 			// The final state is redrawn after the 0.5-second fade. It is read when the delay
 			// ends, so a change made in between shifts the result.
-			LeanTween.delayedCall(0.5f, ()=>{SetCurrentMp(currentMp- useMp);});
+			LeanTween.delayedCall(0.5f, ()=>{SetCurrentMp(currentMp- useMp, isSeal);});
 		}
 
 
@@ -190,6 +190,7 @@ namespace Codex
 			foreach (var man in lackMans) {
 				man.image.sprite = mpSprites [MP_LACK];
 				man.image.enabled = true;
+				man.image.SetAlpha (1f);
 			}
 
 			// While sealed, every pip that was not assigned a state above shows as sealed.
