@@ -83,6 +83,9 @@ namespace Codex {
     // プレイヤー情報送信受信通知
     Subject<PlayerInfoRPC> rpcWait;
 
+    // 受信通知の準備前に届いたプレイヤー情報
+    List<PlayerInfoRPC> pendingRpcInfos = new List<PlayerInfoRPC>();
+
     // 前半リプレイ受信通知
     Subject<Unit> enemyHalfReplayWait = new Subject<Unit>();
 
@@ -617,9 +620,11 @@ namespace Codex {
     /// <param name="rpcInfo">Rpc info.</param>
     protected override IObservable<PlayerInfoRPC> PlayerStatusSyncAsObservable(PlayerInfoRPC rpcInfo) {
       rpcWait = new Subject<PlayerInfoRPC>();
+      PlayerInfoRPC[] earlyInfos = pendingRpcInfos.ToArray();
+      pendingRpcInfos.Clear();
       String json =  CodexUtil.ConvertJson(rpcInfo);
       RPC("PlayerStatusSyncRPC", PhotonTargets.All, json, DATAPOOL.ROOT.uid);
-      return rpcWait.AsObservable();
+      return rpcWait.AsObservable().StartWith(earlyInfos);
     }
 
     [PunRPC]
@@ -632,6 +637,10 @@ namespace Codex {
                      rpcInfo.info.Select(x => x.sp).ToArray().ToStrings().Join(", "));
 
       ownerReactiveCollection.Add(owner);
+      if (rpcWait == null) {
+        pendingRpcInfos.Add(rpcInfo);
+        return;
+      }
       rpcWait.OnNext(rpcInfo);
     }
 
