@@ -124,7 +124,8 @@ namespace Codex
 		private IEnumerator StartWebViewForAndroid()
 		{
 			CodexUtil.WLog("StartWebViewForAndroid()");
-
+			if (DATAPOOL.ROOT == null || DATAPOOL.ROOT.goodbye == null)
+				yield break;
 			var tagname = DATAPOOL.ROOT.goodbye.nativeTagName;
 			var kData = DATAPOOL.ROOT.goodbye.keyTagName;
 
