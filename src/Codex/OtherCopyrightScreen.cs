@@ -138,9 +138,7 @@ namespace Codex
 				}
 
             	if( areaRect.anchoredPosition.y <= cellHeight &&
-            		areaRect.anchoredPosition.y >= cellHeight - myRect ||
-            		areaRect.anchoredPosition.y + maskRect.rect.height <= cellHeight &&
-            		areaRect.anchoredPosition.y + myRect >= cellHeight - myRect ){
+            		areaRect.anchoredPosition.y + maskRect.rect.height >= cellHeight - myRect ){
 
             		item.Element.enabled = true;
 				}else{
