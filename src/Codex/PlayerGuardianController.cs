@@ -88,6 +88,12 @@ namespace Codex
 		/// </summary>
 		void OnDestroy()
 		{
+			if (dyingFxLoop != null)
+			{
+				dyingFxLoop.Kill(false);
+				dyingFxLoop = null;
+			}
+
 			if (this.MyCamera != null)
 			{
 				this.MyCamera.targetTexture = null;
