@@ -25,6 +25,10 @@ namespace Codex
 		
 		public void SetMp(int mp)
 		{	
+			// The value is stored at once so that calls made during a running tween build on it.
+			var previousMp = currentMp;
+			currentMp = mp;
+			
 			// A new animation object is added as a child on every call and removes itself when its
 			// tween completes.
 			var addMp = gameObject.Add (addtiveMpRes).GetComponent<PlayerMpAnimation> ();
@@ -32,9 +36,8 @@ namespace Codex
 			addMp.StartAnimationAsync ()
 				.Subscribe (x => {
 				
-					// currentMp changes only after the tween completes, so the check below still
-					// compares against the old value.
-					currentMp = mp;
+					// The sprite changes only after the tween completes; the check below compares
+					// against the value held before this call.
 					image.sprite = loadMpSprite (mp);
 
 				})
@@ -43,7 +46,7 @@ namespace Codex
 			
 			// When the value does not rise, the pop is cancelled at once; passing true still fires
 			// completion, so the sprite updates without the enlarge effect.
-			if (currentMp >= mp) {
+			if (previousMp >= mp) {
 				LeanTween.cancel (addMp.gameObject, true);
 			}
 		}
