@@ -109,7 +109,8 @@ namespace Codex
                                     // as an int. Convert throws on text that is not a number, and
                                     // msg is null when no day matches.
                                     msg = temp.Where(x => x.Value.days == Convert.ToInt32(presentcause.opt)).Select(x => x.Value).FirstOrDefault();
-                                    category = msg.message;
+                                    if (msg != null)
+                                        category = msg.message;
                                 }
                                 break;
                             case 2:
