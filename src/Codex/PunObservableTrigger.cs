@@ -373,8 +373,9 @@ namespace Codex
         public override void OnPhotonRandomJoinFailed(object[] codeAndMsg)
         {
             base.OnPhotonRandomJoinFailed(codeAndMsg);
-            // A random-join failure is only logged. A caller waiting on JoinRoomAsObservable is
-            // not notified.
+            // A random-join failure ends the current join stream with RoomJoinException, like a
+            // normal join failure.
+            if (joinRoom != null) joinRoom.OnError(new RoomJoinException(codeAndMsg));
             CodexUtil.DLogOnDebugClient("OnPhotonRandomJoinFailed: " + codeAndMsg.ToStrings().Join(", "));
         }
     }
