@@ -49,6 +49,14 @@ namespace Codex.Quest
 
         private void CreateOtukaiViews()
         {
+            foreach (Transform child in this.transform)
+            {
+                if (child.GetComponent<QuestListOtukaiView>() != null)
+                {
+                    Destroy(child.gameObject);
+                }
+            }
+
             var otukaiList = sdQuest.OtukaiList();
 
             // Null lookups and clear type 6 are left out. The list is reversed, so the last otukai
