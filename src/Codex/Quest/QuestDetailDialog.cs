@@ -139,7 +139,8 @@ namespace Codex.Quest
 					isDestroy.OnCompleted();
 				} ).AddTo( gameObject );
 
-			backButton.OnClickAsObservable().Subscribe( _ => SingletonBase<ScreenManager>.Instance.CloseDialog() ).AddTo( gameObject );
+			if ( quest != null )
+				backButton.OnClickAsObservable().Subscribe( _ => SingletonBase<ScreenManager>.Instance.CloseDialog() ).AddTo( gameObject );
 		}
 
         //==========================================================
@@ -150,8 +151,8 @@ namespace Codex.Quest
 
         /// <summary>
         /// Static-quest layout: it shows first-clear rewards, has no destroy button, and attaches
-        /// its own back handler. InitializeScreen also attaches one, so a static back tap may run
-        /// CloseDialog twice.
+        /// its own back handler. InitializeScreen attaches its back handler only for received
+        /// quests.
         /// </summary>
         IEnumerator CreateSDScreen()
         {
@@ -194,7 +195,7 @@ namespace Codex.Quest
 
 			var otukaiCellList = new List<IObservable<Unit>>();
 			var otukaiList = sdQuest.OtukaiList()
-														.Where( x => x.clear_type != (int)QuestExtensions.CLEAR_TYPE.QUEST )
+														.Where( x => x != null && x.clear_type != (int)QuestExtensions.CLEAR_TYPE.QUEST )
 														.ToArray();
 			foreach ( var otukai in otukaiList )
 			{
