@@ -30,7 +30,7 @@ namespace Codex {
                 // reaches the caller of LoadAsync.
                 throw new UnityException(pathError);
             }
-            ResourceRequest request = Resources.LoadAsync(path);
+            ResourceRequest request = Resources.LoadAsync<T>(path);
             while (!request.isDone)
             {
                 if (onUpdateProgress != null)
@@ -47,8 +47,8 @@ namespace Codex {
             }
             if (request.asset == null) {
                 CodexUtil.ELog("request.asset Null "+path);
-                // When no asset exists at the path, onLoad is never called, so a caller waiting on
-                // it waits forever.
+                // When no asset of type T exists at the path, onLoad is never called, so a caller
+                // waiting on it waits forever.
                 yield break;
             }
 
@@ -57,7 +57,7 @@ namespace Codex {
             {
                 CodexUtil.ELog("LoadAsyncCoroutine Error " + path+ "AssetName " +request.asset.ToString());
             }
-            // A wrong-type asset is logged and onLoad gets null; only a matching asset is cloned.
+            // An asset that is not a T is logged and onLoad gets null; only a matching asset is cloned.
             if (result != null && instantiate)
             {
                 result = MonoBehaviour.Instantiate(result) as T;
@@ -105,14 +105,17 @@ namespace Codex {
                 observer.OnError(new UnityException(pathError));
                 yield break;
             }
-            // The load runs in a separate coroutine, so this one ends right away and
-            // OnNext/OnCompleted come later; a missing asset sends nothing, and a wrong type sends
-            // null.
-            StartCoroutine(LoadAsyncCoroutine<T>(path, false, (result) => {
+            // The load runs in a separate coroutine, which this one waits for; a missing asset
+            // sends OnError.
+            bool loaded = false;
+            yield return StartCoroutine(LoadAsyncCoroutine<T>(path, false, (result) => {
+                loaded = true;
                 observer.OnNext(result);
                 observer.OnCompleted();
             },null));
-            yield break;
+            if (!loaded) {
+                observer.OnError(new UnityException("request.asset Null " + path));
+            }
         }
         
     }
