@@ -44,14 +44,14 @@ namespace Codex
 		public void SetGuardian(ResultFriendData friendData)
 		{
 			this.fdata = friendData;
-			this.guardianThumbnail.sprite = friendData.sdata.thumbnail();
-			this.guardianThumbnail.material = friendData.sdata.Material();
+			this.guardianThumbnail.sprite = (friendData.sdata != null) ? friendData.sdata.thumbnail() : null;
+			this.guardianThumbnail.material = (friendData.sdata != null) ? friendData.sdata.Material() : null;
 			this.firstMark.enabled = (friendData.firstUser > 0);
-			this.maxLevelText.text = "/" + friendData.sdata.levelcap.ToString();
+			this.maxLevelText.text = (friendData.sdata != null) ? "/" + friendData.sdata.levelcap.ToString() : string.Empty;
 			this.playerNameText.text = friendData.name;
 			this.nowLevelText.supportRichText = true;
 			// A guardian at its level cap shows its level in green.
-			if (friendData.level == friendData.sdata.levelcap)
+			if (friendData.sdata != null && friendData.level == friendData.sdata.levelcap)
 			{
 				this.nowLevelText.text = string.Format("<color=#6DEF82FF>{0}</color>", friendData.level);
 			}
