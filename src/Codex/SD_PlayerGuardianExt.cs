@@ -88,7 +88,8 @@ namespace Codex
         //レベルアップ時のExpバーのパーセンテージを取得する
         public static float[] levelupPercent(this Player_guardian self, float currentExp, float addExp)
         {
-            int currentLv = self.ToLevel((int)currentExp);
+            int currentLv = Math.Min(self.ToLevel((int)currentExp), self.levelcap);
+            if (currentLv >= self.levelcap) { return new float[] { 1 }; }
             float current = currentExp - self.ToExp(currentLv);
             // Span of the current level, e.g. 1000 to 1500 gives 500; zero here divides by zero.
             float next = self.ToExp(currentLv + 1) - self.ToExp(currentLv);
@@ -107,6 +108,7 @@ namespace Codex
                 {
                     currentLv++;
                     ret.Add(1);
+                    if (currentLv >= self.levelcap) { break; }
                     ret.Add(0);
                 }
                 else
