@@ -214,7 +214,10 @@ namespace Codex
 		public void ResetCameraDistanceHeight()
 		{
 			camDistanceOffsetEachGuardian = camHeightOffsetEachGuardian = camHorizontalOffsetEachGuardian = 0;
-			useSeriesInfoCameraHeight = useSeriesInfoCameraDistance = useSeriesInfoCameraHorizontal = true;
+			var prefabSeries = sd != null ? DatapoolFinderEx.findById<Prefab_series, string>(DATAPOOL.ROOT.Prefab_series, sd.prefab_series_name) : null;
+			useSeriesInfoCameraDistance = prefabSeries != null && Mathf.Abs(prefabSeries.cam_d) > 0;
+			useSeriesInfoCameraHeight = prefabSeries != null && Mathf.Abs(prefabSeries.cam_h) > 0;
+			useSeriesInfoCameraHorizontal = prefabSeries != null && Mathf.Abs(prefabSeries.cam_horizontal) > 0;
 			this.UpdateCamera();
 		}
 
@@ -297,10 +300,10 @@ namespace Codex
 		#region Private Funcs
 		private void UpdateCamera()
 		{
-			this.UpdateCameraLookAtObject();
-
 			if (camObject != null && camLookAtObject != null)
 			{
+				this.UpdateCameraLookAtObject();
+
 				float totalCamDistance = GetTotalCameraDistance();
 
 				// The camera is offset along world +Z from the look-at point. Its rotation is not
