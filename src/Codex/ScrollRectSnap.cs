@@ -156,7 +156,7 @@ namespace Codex
             verticalPages = vPages;
 
             hPerPage = 1f / (horizontalPages - 1);
-            vPerPage = 1f / (verticalPages - 1);
+            vPerPage = verticalPages > 1 ? 1f / (verticalPages - 1) : 0f;
             targetPosition = GetSnapPosition();
         }
 
