@@ -96,6 +96,7 @@ namespace Codex
             // the same id.
             if (seData != null || seId == 0)
             {
+                observer.OnCompleted();
                 yield break;
             }
 
