@@ -49,11 +49,11 @@ namespace Codex
 				// in-memory resume data below takes precedence over the file.
 				var resumestatic = CodexUtil.ToObject<ResumedataStatic>(battlesave[0]);
 				var resumemodifydata = CodexUtil.ToObject<ResumedataTransition>(battlesave[1]);
-				if (DATAPOOL.ROOT.battle_resume.staticdata != null)
+				if (DATAPOOL.ROOT.battle_resume != null && DATAPOOL.ROOT.battle_resume.staticdata != null)
 				{
 					resumestatic = DATAPOOL.ROOT.battle_resume.staticdata;
 				}
-				if (DATAPOOL.ROOT.battle_resume.modifydata != null)
+				if (DATAPOOL.ROOT.battle_resume != null && DATAPOOL.ROOT.battle_resume.modifydata != null)
 				{
 					resumemodifydata = DATAPOOL.ROOT.battle_resume.modifydata;
 				}
@@ -98,12 +98,14 @@ namespace Codex
 				syvaza.SingleBattleInit (battleinit.stage_id, battleinit, null, "single", false);
 
 				var aisetting = PlayerPrefsData.AISetting;
-				// The stored AI setting is used only when longer than one character, and entries 0
-				// and 1 must both be present.
+				// The stored AI setting is used only when longer than one character, and every
+				// entry is applied.
 				if (1 < aisetting.Length) {
 					CodexUtil.DLog ("aisetting = " + aisetting);
 					var AiCharaList = CodexUtil.ToObject<AICharaInfo[]> (aisetting);
-					syvaza.update_ai_mode (AiCharaList [0].index, AiCharaList [1].ai);
+					foreach (var aiChara in AiCharaList) {
+						syvaza.update_ai_mode (aiChara.index, aiChara.ai);
+					}
 				}
 
 				getSingle = syvaza.loadNextWave (false, "0");
