@@ -494,7 +494,7 @@ namespace Codex
                 : false;
 
             // クリア判定がすでにいる場合はリターン
-            if (isClear){ yield break;}
+            if (isClear){ base.setting.is_back_key = 1; yield break;}
 
             //クエスト受注状況判定
             bool isRecieved = qInfo != null;
@@ -615,6 +615,8 @@ namespace Codex
             if (data == null)
             {
                 CodexUtil.ELog(string.Format("TreasureData is Null [ID] {0}", info.TreasureData.ID));
+                if (effectObj != null) effectObj.Destroy();
+                TouchEventKill(false);
                 yield break;
             }
 
