@@ -40,6 +40,8 @@ namespace Codex
         /// <value>トロフィーの結果</value>
         trophy_t tropyData;
 
+        System.IDisposable clickSubscription;
+
         public IObservable<Unit> CreateTrophyAsObservable(
             Datapool.Staticdata.Trophy data, trophy_t trophy, bool light = false)
         {
@@ -55,6 +57,11 @@ namespace Codex
             // trophy.
             this.Light.SetActive(false);
             this.Number.text = string.Empty;
+            if (this.clickSubscription != null)
+            {
+                this.clickSubscription.Dispose();
+                this.clickSubscription = null;
+            }
             this.Thumbnail.enabled = false;
 
             // A missing or invisible trophy (visible 0) leaves the cell blank, without even a
@@ -92,7 +99,7 @@ namespace Codex
             }
 
             //セル全体がボタン
-            this.selfButton.OnClickAsObservable()
+            this.clickSubscription = this.selfButton.OnClickAsObservable()
                 .SelectMany(_ =>
             {
                 return SingletonBase<ScreenManager>.Instance.ShowDialog("TrophyDetailDialog", this.sdTrophyData);
