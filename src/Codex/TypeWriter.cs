@@ -98,7 +98,7 @@ namespace Codex{
 				string tag = tmp.Remove(0,tagTop);
 				tag = tag.Remove(tagEnd-tagTop+1);
 				string tagStop = tmp.Remove(0,tagTop2);
-				if( ! tagStop.EndsWith(">") )
+				if( tagStop.Length > TagNum2 )
 				{
 					tagStop = tagStop.Remove(tagEnd2-tagTop2+1);
 				}
