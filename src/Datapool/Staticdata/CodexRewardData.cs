@@ -58,7 +58,7 @@ namespace Datapool.Staticdata
 	      			break;
 	      		case CONSTPARAM.ENUM_reward_type.REWARD_GEAR:
 	      			rewardData = DatapoolFinderEx.findById<Datapool.Staticdata.Gear_main, int>(DATAPOOL.ROOT.Gear_main, id);
-	      			((Datapool.Staticdata.Gear_main)rewardData).rarity = rarity;
+	      			if(rewardData != null) ((Datapool.Staticdata.Gear_main)rewardData).rarity = rarity;
 	      			break;
     
 	            default:
