@@ -45,6 +45,7 @@ public class PrefabGenerator : MonoBehaviour
         // keeps the divisor non-zero.
         generateInterval = 
             GenerateSpan / System.Math.Max (1, GenerateNum);
+        generateCount = 0;
         // Stops after GenerateNum spawns.
         while (generateCount++ < GenerateNum) 
         {
