@@ -111,6 +111,7 @@ static int TimerMaxValue = 20;
 				timerRatio.Value = ratio;
 			},
 				() => { // 完了したら
+					timerDispose = null;
 					if (timerReactiveProperty.Value <= 0) {
 						timerEnd.Value = true;
 					}
