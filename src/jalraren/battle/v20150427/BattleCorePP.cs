@@ -344,7 +344,7 @@ namespace jalraren.battle.v20150427
 				player_after = states,
 				maybe_bonus = gamedata.maybe_bonus,
 				timeline = __timeline.getFinalData (),
-				guardian_t_cache = gamedata.preset.guardian.Select (o => o._params).ToArray (),
+				guardian_t_cache = gamedata.preset.guardian.Select (o => o == null ? null : o._params).ToArray (),
 				stage_id = stage_id,
 				room_id = room_id,
 			};
