@@ -427,9 +427,10 @@ namespace jalraren.battle.v20150427
 				if (this.old_disable != null) {
 					this.parent.temporary_disable = this.old_disable.Value;
 				}
-				// Runs for Disabling sessions too; old_ability is then null, so the default
-				// ability is also cleared.
-				this.parent.default_ability_id = this.old_ability;
+				// Only sessions that overrode the ability put the previous default ability back.
+				if (this.old_disable == null) {
+					this.parent.default_ability_id = this.old_ability;
+				}
 			}
 			public session Disabling(bool newer){
 				old_disable = this.parent.temporary_disable;
@@ -474,9 +475,9 @@ namespace jalraren.battle.v20150427
 					}
 				}
 			}
-			// Serial is renumbered to the pool position, overriding the counter value set by the
-			// builder.
-			datum.serial = pool.Count + 1;
+			// Serial is renumbered to follow the last stored entry, overriding the counter value
+			// set by the builder.
+			datum.serial = pool.Count > 0 ? pool[pool.Count - 1].serial + 1 : 1;
 			last_action_id = datum.action_id;
 			// Running away removes the pending ability hit and use entries, so an escaped action
 			// leaves no half-finished ability in the log.
