@@ -148,7 +148,7 @@ namespace jalraren.battle.v20150427 {
 			// The percent is recorded before base damagetaking runs, so it reflects the requested
 			// damage, not whatever the base applies.
 			_hp_percenthistory.Insert(0, percent);
-			base.damagetaking(ref value);
+			base.damagetaking(ref value, graceful);
 			// On death, a TRANQUILIZE entry is emitted only if the enemy was enraged. Rage and
 			// routine are then cleared either way.
 			if (_hp <= 0)
