@@ -265,9 +265,8 @@ namespace jalraren.battle.v20150427
 			for (var i = 0; i < proc.enemy_rndm; i++)
 			{
 				var randpos = team.getRandomSelectLiveGuardian();
-				// Unlike friendIter, randpos is used as an index with no check for a negative
-				// value.
-				if (((IAnyGuardian)team[randpos]).is_live() || dd)
+				// A negative randpos means no living enemy was found and is never added.
+				if (randpos >= 0 && (((IAnyGuardian)team[randpos]).is_live() || dd))
 				{
 					rt.Add(randpos, spotted || (randpos == maintarget));
 				}
