@@ -101,9 +101,9 @@ namespace jalraren.battle.v20150427
                     value = hp - 1;
                 }
             }
-            // The adjusted value is passed without the graceful flag, so any nonlethal hit wakes a
+            // The adjusted value is passed with the graceful flag, so only a non-graceful hit wakes a
             // sleeping player.
-            base.damagetaking(ref value);
+            base.damagetaking(ref value, graceful);
 
             if (is_live() && value > 0)
                 angry_sp_up(value);
