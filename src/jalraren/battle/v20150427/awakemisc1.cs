@@ -35,7 +35,7 @@ namespace jalraren.battle.v20150427
 			// overwritten.
 			var disturbMDE = Disturbimpl.is_disturb_magical (pg, ref phyDisturb);
 
-			foreach (var ab in pg.ability_has) {
+			foreach (var ab in pg.ability_has.Where (o => o != 0)) {
 				// First throws if an owned id has no level entry whose current id matches it.
 				var awake = (from o in pg.ability_levels where o.series [0] == ab select o).First ();
 
