@@ -844,7 +844,7 @@ namespace jalraren.battle.v20150427
             if (self.is_waveclear() && battlesysteminit_waves_meta_t_misc.is_bosswave(self.gamedata.current_wave_meta()))
             {
                 // ウェーブ用の敵情報に切り忘れるかも知れない
-                var swapeddead = self.gamedata.enemy.g.Where(o => o.is_boss > 0).FirstOrDefault();
+                var swapeddead = self.gamedata.enemy.g.Where(o => o != null && o.is_boss > 0).FirstOrDefault();
                 // Only the last boss death of this turn matters. Without one, the turn counter is
                 // not advanced either.
                 var woc = self.__timeline.peekData().Where(ox => ox.does == CDXstorytype.DEATH_BOSS).LastOrDefault();
