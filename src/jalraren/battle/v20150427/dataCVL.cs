@@ -192,7 +192,10 @@ namespace jalraren.battle.v20150427 {
 		}
 
 		public dataCVL clone() {
-			return (base.MemberwiseClone() as dataCVL);
+			dataCVL ret=(base.MemberwiseClone() as dataCVL);
+			ret.st_b0	=(byte[])st_b0.Clone();
+			ret.st_s0	=(ushort[])st_s0.Clone();
+			return ret;
 		}
 		
 		/// <summary>
