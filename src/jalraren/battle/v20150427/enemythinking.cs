@@ -254,9 +254,9 @@ namespace jalraren.battle.v20150427
                         }
                         //全体攻撃は先頭がとれるのでテストしなくていい
                         if(hitme!=null){
-                            // Throws InvalidOperationException if the damage entry carries no
-                            // critical flag.
-                            if(hitme.opt.is_critical.Value ){
+                            // A damage entry with no options or no critical flag does not
+                            // count as critical.
+                            if(hitme.opt != null && hitme.opt.is_critical == true ){
                                 throw new __raiseAngry(start_attack, hitme, self);
                             }
                         }
