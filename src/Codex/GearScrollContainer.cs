@@ -43,8 +43,7 @@ namespace Codex
 
 		/// <summary>
 		/// Refreshes every line already collected from the scroll view, then runs the post-setup
-		/// pass again, which also adds another OnUpdateItem listener and appends the same lines to
-		/// itemLines again.
+		/// pass again, which also appends the same lines to itemLines again.
 		/// </summary>
 		public void CreateCells()
 		{
@@ -61,6 +60,7 @@ namespace Codex
 			// Recomputed here because the gear list may have changed since Screen was assigned.
 			HorizontalListCount = Mathf.CeilToInt((float)screen.GearList.Count / (float)HorizontalCellNum); // スクロールオブジェクト生成完了時にアイテム数を最新化
 			InfiniteScroll scrollView = GetComponent<InfiniteScroll>();
+			scrollView.onUpdateItem.RemoveListener(OnUpdateItem);
 			scrollView.onUpdateItem.AddListener(OnUpdateItem);
 
 			ScrollRect scroll = GetComponentInParent<ScrollRect> ();
