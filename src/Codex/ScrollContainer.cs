@@ -61,8 +61,8 @@ namespace Codex
 		{
             HorizontalListCount = Mathf.CeilToInt((float)screen.ItemGuardians.Count / (float)HorizontalCellNum);
             InfiniteScroll scroll = base.GetComponent<InfiniteScroll>();
-            // Calling this again adds another listener, so OnUpdateItem would run more than once
-            // per row.
+            // The listener is removed first, so calling this again leaves a single one.
+            scroll.onUpdateItem.RemoveListener(new UnityEngine.Events.UnityAction<int, UnityEngine.GameObject>(OnUpdateItem));
             scroll.onUpdateItem.AddListener(new UnityEngine.Events.UnityAction<int, UnityEngine.GameObject>(OnUpdateItem));
             var scrollRect = GetComponentInParent<UnityEngine.UI.ScrollRect>();
             if (scrollRect != null)
