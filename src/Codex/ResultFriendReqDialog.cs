@@ -43,12 +43,12 @@ namespace Codex
         	// next line throws.
         	friendData = this.Argument as ResultFriendData;
         	nowLevelText.text = friendData.level.ToString();
-        	maxLevelText.text = "/" + friendData.sdata.levelcap;
+        	maxLevelText.text = (friendData.sdata != null) ? "/" + friendData.sdata.levelcap : string.Empty;
         	nameText.text = friendData.name;
         	friendIDText.text = "ID:" + friendData.friendId;
 
-			thumbnail.sprite = friendData.sdata.thumbnail();
-			thumbnail.material = friendData.sdata.IconMaterial();
+			thumbnail.sprite = (friendData.sdata != null) ? friendData.sdata.thumbnail() : null;
+			thumbnail.material = (friendData.sdata != null) ? friendData.sdata.IconMaterial() : null;
 			
 			
 	        // The crown badge starts hidden and is shown only for a positive count, so zero or
