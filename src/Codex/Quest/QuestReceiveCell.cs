@@ -84,6 +84,14 @@ namespace Codex.Quest
 
         private void CreateOtukaiViews()
         {
+            foreach (Transform child in this.transform)
+            {
+                if (child.GetComponent<QuestListOtukaiView>() != null)
+                {
+                    Destroy(child.gameObject);
+                }
+            }
+
             //続くやつは省いているから,反対にして上下どちらがという文字列を一緒にさせる
 
             var array = info.OpenOtukaiList().Where(x => x.sdata.clear_type != (int)OtukaiClearConditionType.QUEST_CLEAR).Reverse().ToArray();
