@@ -47,6 +47,7 @@ namespace Codex
 					loginbonus_get_t bonusparam = loginbonusparam [i];
 					int days = loginbonusparam[i].days;
 					Loginbonus_group daity= DatapoolFinderEx.findById<Loginbonus_group, int>(DATAPOOL.ROOT.Loginbonus_group,loginbonusparam[i].bonus_id);
+					if (daity == null) continue;
 					// Type 1 is daily, 2 comeback, 3 cumulative; other types get no button.
 					int type = daity.type;
 					string tabID = daity.catalog_tab;
