@@ -32,5 +32,22 @@ namespace Codex.Tests
 			Assert.True(DATAPOOL.ROOT.battlefinish.isSinglePlay);
 			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
 		}
+
+		/// <summary>
+		/// With the first member on manual and auto on, its commands wait for a tap; switching auto
+		/// off there sends no AI attack: the same member's commands stay up.
+		/// </summary>
+		[Fact]
+		public void SwitchingAutoOffWhileAManualMemberWaitsSendsNoAttack()
+		{
+			var screens = PlayFromHome(BattleJobTests.ToBattle.Concat(new[] {
+				"tap VerticalLayout/member0", "tap AIOffButton", "tap autoButton", "wait 20", "screen",
+				"tap autoButton", "wait 15", "screen",
+			}).ToArray());
+
+			Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", screens[0]);
+			Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", screens[1]);
+			Assert.False(PlayerPrefsData.AutoSetting);
+		}
 	}
 }

@@ -79,6 +79,19 @@ namespace Codex.Tests
 			Assert.Contains(DATAPOOL.ROOT.map.Single(m => m.map_id == 101).area[0].stage, s => s.id == 100102);
 		}
 
+		/// <summary>A guardian already at its level cap (30) wins too: the result screen still opens.</summary>
+		[Fact]
+		public void AGuardianAtItsLevelCapWinsAndTheResultShows()
+		{
+			Server.Player["guardian"][0]["level"] = 30;
+			Server.Player["guardian"][0]["exp"] = 8700;
+			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 30).SelectMany(c => c);
+			var screens = PlayFromHome(ToBattle.Concat(new[] { "wait 20" }).Concat(attacks).Concat(new[] { "wait 8", "tap nextButton", "wait 3", "screen" }).ToArray());
+
+			Assert.StartsWith("ResultController", screens[0]);
+			Assert.Contains("guardian0/nowLvText: 30", screens[0]);
+		}
+
 		[Fact]
 		public void PlayerStartsStageOneAndRetiresFromTheBattle()
 		{
