@@ -24,7 +24,7 @@ namespace Codex
 	/// </summary>
 	public class SingleBattlePlayer : BattlePlayer
 	{
-		jalraren.battle.v20150427.BattleCorePP syvaza;
+		jalraren.battle.v20150427.BattleCorePP battleCore;
 		
 		/// <summary>
 		/// A null initData means resume: the saved static and transition data are used if both
@@ -35,7 +35,7 @@ namespace Codex
 
 			PhotonManager.offlineMode();
 
-			syvaza = new jalraren.battle.v20150427.BattleCorePP();
+			battleCore = new jalraren.battle.v20150427.BattleCorePP();
 
 			battlesysteminit_t battleinit = DATAPOOL.ROOT.battleinit;
 
@@ -75,11 +75,11 @@ namespace Codex
 				if (initData == null)
 				{
 					//セーブデータがあるのでシングルセーブから始める。
-					syvaza.import_data(resumestatic, resumemodifydata);
+					battleCore.import_data(resumestatic, resumemodifydata);
 					// Cleared after import so a later entry does not resume the same in-memory
 					// data again.
 					DATAPOOL.ROOT.battle_resume = null;
-					getSingle = syvaza.getResumeData();
+					getSingle = battleCore.getResumeData();
 
 					foreach (var p in getSingle.player_after)
 					{
@@ -95,7 +95,7 @@ namespace Codex
 			}
 
 			if (initData != null) {
-				syvaza.SingleBattleInit (battleinit.stage_id, battleinit, null, "single", false);
+				battleCore.SingleBattleInit (battleinit.stage_id, battleinit, null, "single", false);
 
 				var aisetting = PlayerPrefsData.AISetting;
 				// The stored AI setting is used only when longer than one character, and every
@@ -104,11 +104,11 @@ namespace Codex
 					CodexUtil.DLog ("aisetting = " + aisetting);
 					var AiCharaList = CodexUtil.ToObject<AICharaInfo[]> (aisetting);
 					foreach (var aiChara in AiCharaList) {
-						syvaza.update_ai_mode (aiChara.index, aiChara.ai);
+						battleCore.update_ai_mode (aiChara.index, aiChara.ai);
 					}
 				}
 
-				getSingle = syvaza.loadNextWave (false, "0");
+				getSingle = battleCore.loadNextWave (false, "0");
 
 			}
 				
@@ -122,7 +122,7 @@ namespace Codex
 			// resumed.
 			SaveBattleData();
 
-			battleData.wavedata = syvaza.buildWaveNumberList ();
+			battleData.wavedata = battleCore.buildWaveNumberList ();
 
 			// In NPC multi every party member whose uid differs from the local user gets a random
 			// AI mode, excluding manual and MP saving.
@@ -159,8 +159,8 @@ namespace Codex
 
 			// Both exports run off the main thread; file writes and the resume save happen only
 			// after both finish, back on the main thread.
-			var staticJsonString = Observable.Start (() => CodexUtil.ConvertJson (syvaza.export_static ()));
-			var modifyJsonString = Observable.Start (() => CodexUtil.ConvertJson (syvaza.export_modified ()));
+			var staticJsonString = Observable.Start (() => CodexUtil.ConvertJson (battleCore.export_static ()));
+			var modifyJsonString = Observable.Start (() => CodexUtil.ConvertJson (battleCore.export_modified ()));
 			Observable.WhenAll (staticJsonString, modifyJsonString).ObserveOnMainThread ().Subscribe (json => {
 				CodexUtil.WriteToFile (string.Format ("syvaza_stageid_{0}_{1}_savestatic.json", battleData.StageId, System.DateTime.Now.ToString ("HH_mm_ss")), json [0]);
 				CodexUtil.WriteToFile (string.Format ("syvaza_stageid_{0}_{1}_savemodified.json", battleData.StageId, System.DateTime.Now.ToString ("HH_mm_ss")), json [1]);
@@ -176,13 +176,13 @@ namespace Codex
 			}
 			// The player half is resolved and saved before the base call so that the log it plays
 			// is already current.
-			battlesequenceimpl.actionPlayerHalf(syvaza, ability, this.curEnemyTarget, this.curPlayerTarget);
+			battlesequenceimpl.actionPlayerHalf(battleCore, ability, this.curEnemyTarget, this.curPlayerTarget);
 			SaveBattleData();
-			var nextLog = syvaza.currentTurnResult;
+			var nextLog = battleCore.currentTurnResult;
 
 			BattleLog = nextLog;
 
-			var timeline = syvaza.getTimeLineData ();
+			var timeline = battleCore.getTimeLineData ();
 			DumpTimeline ("playerActionTimeline", timeline);
 			base.SendAction(ability,owner);
 		}
@@ -195,7 +195,7 @@ namespace Codex
 		{
 			//依存先PlayerがJRPCが処理できないのでオーバーライドしてしまう。
 			ObservableJRpc.StageContinue().Subscribe(_=> {
-				var nextLog = syvaza.Continuing();
+				var nextLog = battleCore.Continuing();
 				BattleLog = nextLog;
 				DumpTimeline("continue", nextLog.timeline);
 				base.SendContinue();
@@ -204,7 +204,7 @@ namespace Codex
 
 		public override void SendRequestNextWave()
 		{
-			var singlelog = syvaza.loadNextWave (false, "0");
+			var singlelog = battleCore.loadNextWave (false, "0");
 			BattleLog = singlelog;
 
 			DumpTimeline("nextwave timeline", singlelog.timeline);
@@ -216,7 +216,7 @@ namespace Codex
 		{
 			// Every collected drop id is sent in one call and the result is passed on
 			// synchronously.
-			var res = syvaza.catchDroppedItems (this.collectItemIds.Select (x => (object)x.Value.dropId).ToArray(), DATAPOOL.ROOT.uid);
+			var res = battleCore.catchDroppedItems (this.collectItemIds.Select (x => (object)x.Value.dropId).ToArray(), DATAPOOL.ROOT.uid);
 			CodexUtil.DLog ("request Item Catch " + collectItemIds.toString<KeyValuePair<int, DropItemId>> ());
 			CodexUtil.DLog ("request Item Catch Response = " + CodexUtil.DebugToJson (res));
 			observer.OnNext (res);
@@ -235,7 +235,7 @@ namespace Codex
 		/// </summary>
 		public override IEnumerator RequestResultInfo(IObserver<BattleData> observer)
 		{
-			battleData.resultInfo = syvaza.getResult(DATAPOOL.ROOT.uid);
+			battleData.resultInfo = battleCore.getResult(DATAPOOL.ROOT.uid);
 			
 			observer.OnNext(battleData);
 			observer.OnCompleted();
@@ -245,13 +245,13 @@ namespace Codex
 		public override void SendRewardRequest()
 		{
 			//報酬はもらえます。
-			var result = syvaza.getResult (DATAPOOL.ROOT.uid);
+			var result = battleCore.getResult (DATAPOOL.ROOT.uid);
 			base.ReceiveReward (result);
 		}
 
 		public override void SendAIModeUpdate(int playerIndex, int aimode)
 		{
-			syvaza.update_ai_mode (playerIndex, aimode);
+			battleCore.update_ai_mode (playerIndex, aimode);
 		}
 
 		/// <summary>
@@ -259,18 +259,18 @@ namespace Codex
 		/// </summary>
 		protected override IObservable<Unit> RequestSecondHalfLog()
 		{
-			battlesequenceimpl.actionEnemyHalf (syvaza);
-			var nextLog = syvaza.currentTurnResult;
+			battlesequenceimpl.actionEnemyHalf (battleCore);
+			var nextLog = battleCore.currentTurnResult;
 			BattleLog = nextLog;
 
-			var timeline = syvaza.getTimeLineData ();
+			var timeline = battleCore.getTimeLineData ();
 			DumpTimeline ("enemyActionTimeline", timeline);
 			return Observable.Empty<Unit>();
 		}
 
 		public override IEnumerator RequestGetAfter(IObserver<getAfterResponse> observer)
 		{
-			var res = syvaza.getCurrentState();
+			var res = battleCore.getCurrentState();
 			CodexUtil.DLog("getCurrentState = \n" + CodexUtil.DebugToJson(res));
 			observer.OnNext(res);
 			observer.OnCompleted();
@@ -282,7 +282,7 @@ namespace Codex
 		override protected void RequestResumeDataRPC(PhotonMessageInfo info)
 		{
 			CodexUtil.DLog("info = " + info.sender.ToStringFull());
-			var res = syvaza.getResumeData();
+			var res = battleCore.getResumeData();
 
 			// Positions in the resume data index the guardian arrays directly.
 			foreach(var g in res.player_after )
