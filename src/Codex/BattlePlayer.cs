@@ -855,9 +855,9 @@ namespace Codex
 		}
 
 		protected virtual IEnumerator WaveLose() {
-			// When continuing is allowed by ContinueEnable, this retires. Otherwise it opens the
+			// When the stage allows no continue (NotContinue), this retires. Otherwise it opens the
 			// continue dialog without awaiting it.
-			if ( StageUtil.ContinueEnable (battleData.stagelist) ) {
+			if ( StageUtil.NotContinue (battleData.stagelist) ) {
 				Retire ();
 			}
 			else{

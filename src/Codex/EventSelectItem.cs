@@ -120,7 +120,7 @@ namespace Codex
         public void SetData(Arealist areaInfo)
         {
             sdArea = areaInfo;
-            notContinue.enabled = StageUtil.ContinueEnable(sdArea);
+            notContinue.enabled = StageUtil.NotContinue(sdArea);
             EventName.text = sdArea.name;
             string text;
             try

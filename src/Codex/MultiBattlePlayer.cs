@@ -368,7 +368,7 @@ namespace Codex {
     }
 
     protected override IEnumerator WaveLose() {
-      if (StageUtil.ContinueEnable(battleData.stagelist)) {
+      if (StageUtil.NotContinue(battleData.stagelist)) {
         BattlePlayer.Retire();
       }
       else if (battleData.isRoomCreater) {

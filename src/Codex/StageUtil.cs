@@ -25,15 +25,15 @@ namespace Codex
         /// retires the battle instead of offering a continue, and the stage shows the
         /// no-continue mark.
         /// </summary>
-        public static bool ContinueEnable(Stagelist stage)
+        public static bool NotContinue(Stagelist stage)
         {
             return stage != null && stage.not_continue == 1;
         }
 
         /// <summary>True when any stage of the area carries the no-continue rule.</summary>
-        public static bool ContinueEnable(Arealist area)
+        public static bool NotContinue(Arealist area)
         {
-            return GetStageSDList(area).Any(ContinueEnable);
+            return GetStageSDList(area).Any(NotContinue);
         }
 
         /// <summary>The area's stages in list order; empty slots (id 0) and unknown ids are skipped.</summary>
