@@ -88,8 +88,8 @@ namespace Codex
             int? iArg = Argument as int?;
             if (iArg != null)
             {
-                int toocn = iArg.Value;
-                SingletonBase<ScreenManager>.Instance.SetNextScreen(15, toocn).Do(_ =>
+                int mapId = iArg.Value;
+                SingletonBase<ScreenManager>.Instance.SetNextScreen(15, mapId).Do(_ =>
                 {
                     Anim.ReStart();
                 }).Subscribe().AddTo(gameObject);
