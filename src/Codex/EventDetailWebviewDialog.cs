@@ -45,7 +45,7 @@ namespace Codex
             htmlString = string.Empty;
             // On error or timeout the connection dialog is shown and htmlString stays empty, so an
             // empty page is loaded below.
-            yield return ObservableWWW.Get(url).Timeout(TimeSpan.FromSeconds(dpj)).CatchIgnore((Exception ex) =>
+            yield return ObservableWWW.Get(url).Timeout(TimeSpan.FromSeconds(requestTimeoutSeconds)).CatchIgnore((Exception ex) =>
             {
 
                 CodexUtil.ELog(string.Format("[www.error]:{0}", ex.Message));

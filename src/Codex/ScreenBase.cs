@@ -31,7 +31,7 @@ namespace Codex
 		public Subject<CONSTPARAM.Screensetting.ENUM_screen_key> OnClickMenuButton = new Subject<CONSTPARAM.Screensetting.ENUM_screen_key>();
 
 		/// <summary>Timeout in seconds for the web requests a screen makes on its own.</summary>
-		protected float dpj = 10f;
+		protected float requestTimeoutSeconds = 10f;
 
 		private RectTransform _rect;
 		public RectTransform rect
