@@ -2814,7 +2814,7 @@ namespace Codex
                     onCompleteEnemyAppear();
                 };
 
-                Action moveEnbugabeBack = () =>
+                Action afterZoomIn = () =>
                 {
                     if (OnBossAppearZoomInTiming != null)
                     {
@@ -2843,7 +2843,7 @@ namespace Codex
                 // completes only after the zoom out.
                 LeanTween.value(battleCamera.gameObject, defaultFieldOfView, zoomFieldOfView, startZoom)
                 .setOnUpdate(updateZoom)
-                .setOnComplete(moveEnbugabeBack)
+                .setOnComplete(afterZoomIn)
                 .setEase(LeanTweenType.easeInExpo);
 
                 LeanTween.value(battleCamera.gameObject, 0.1f, 1.5f, startZoom)
