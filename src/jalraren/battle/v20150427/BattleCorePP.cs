@@ -965,10 +965,10 @@ namespace jalraren.battle.v20150427
 			completionCurrentTurnLog ();
 
 			int ua, ut, uf;
-			var cstb = nextguardian_ai (out ua, out ut, out uf);
+			var next_ai = nextguardian_ai (out ua, out ut, out uf);
 
 			var result = currentTurnResult;
-			result.nextguardian_ai = cstb;
+			result.nextguardian_ai = next_ai;
 			return result;
 		}
 

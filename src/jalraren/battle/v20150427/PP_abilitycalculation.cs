@@ -480,11 +480,11 @@ namespace jalraren.battle.v20150427
 			else if (target.is_dead()) {return;}
 			#region 中和が入る場合は全部が中断
 			int neutralize_target_buff_id;
-			var car = neutralizeimpl.how_neutralize(target, d_type, out neutralize_target_buff_id);
+			var neutralize_type = neutralizeimpl.how_neutralize(target, d_type, out neutralize_target_buff_id);
 			// A shell already reflected cannot be neutralised again, which stops two reflectors
 			// bouncing a hit forever.
-			if (bullet.reflected) { car = neutralizeimpl.type.NONE;} // 既に反射済みなものは反射しない
-			switch(car)
+			if (bullet.reflected) { neutralize_type = neutralizeimpl.type.NONE;} // 既に反射済みなものは反射しない
+			switch(neutralize_type)
 			{
 				case neutralizeimpl.type.SPOILED:
 					getnotify().skip_cause_guarded = true;
@@ -669,7 +669,7 @@ namespace jalraren.battle.v20150427
 			// 耐えていれば
 			//　スキル心得「迎撃」の効果を発動する
 			// 連鎖反射による加算攻撃未定義となるため
-			switch(car)
+			switch(neutralize_type)
 			{
 				case neutralizeimpl.type.COUNTER: 
 					// Only a layer 0 hit that leaves the target alive triggers the counter, so

@@ -134,20 +134,20 @@ namespace jalraren.battle.v20150427
 
 			case 51:
 				KeyValuePair<int,liveEffects>? rm_1 = null;
-				foreach (var evex in self.infect) 
+				foreach (var infect_entry in self.infect) 
 				{
 					if (rm_1 == null)
 					{
-						rm_1 = evex;
+						rm_1 = infect_entry;
 						continue;
 					}
 					// Picks the infection with the largest live, keeping the first one on ties,
 					// and ends it through forget and EnchantExpire.
-					if(evex.Value.live<= rm_1.Value.Value.live)
+					if(infect_entry.Value.live<= rm_1.Value.Value.live)
 					{
 						continue;
 					}
-					rm_1 = evex;
+					rm_1 = infect_entry;
 				}
 				if (rm_1 != null) 
 				{

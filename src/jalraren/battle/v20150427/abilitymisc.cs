@@ -59,9 +59,9 @@ namespace jalraren.battle.v20150427
 			bool add_log = !guardians_passive_abilities.is_mustbe_invisible(ability_1);// CSVで明示で消す
 			var newer = ability_1.buff2data(centering, passive);
 			newer.visibility = add_log;
-			Func<liveEffects, bool> sui = ob => ob.abilityspec[0] == newer.abilityspec[0] && ob.is_icon_visible();
-			if(buff.Any(sui)) {
-				liveEffects r1 = buff.Where(sui).ToArray()[0];
+			Func<liveEffects, bool> is_same_spec = ob => ob.abilityspec[0] == newer.abilityspec[0] && ob.is_icon_visible();
+			if(buff.Any(is_same_spec)) {
+				liveEffects r1 = buff.Where(is_same_spec).ToArray()[0];
 				if(r1.ability == newer.ability) {
 					r1.live = newer.live;// 上書きして終了 
 					whom.__timeline.builder(whom, CDXstorytype.STATUS_ICON_LIVE, 0, ability_1.ID, new JALRARENTimeLine.detail { after = newer.live }).Append();

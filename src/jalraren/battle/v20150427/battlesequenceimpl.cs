@@ -847,8 +847,8 @@ namespace jalraren.battle.v20150427
                 var swapeddead = self.gamedata.enemy.g.Where(o => o != null && o.is_boss > 0).FirstOrDefault();
                 // Only the last boss death of this turn matters. Without one, the turn counter is
                 // not advanced either.
-                var woc = self.__timeline.peekData().Where(ox => ox.does == CDXstorytype.DEATH_BOSS).LastOrDefault();
-                if (woc == null) { return; }
+                var last_boss_death = self.__timeline.peekData().Where(ox => ox.does == CDXstorytype.DEATH_BOSS).LastOrDefault();
+                if (last_boss_death == null) { return; }
                 // 彼が生き返る要素は用意されていない
                 // ドロップアイテム取得などの判定に気を付けること
                 while (!self.is_current_in_lastwave()
@@ -890,7 +890,7 @@ namespace jalraren.battle.v20150427
                     // ターンを進める前に先読みしておく
                     // 最終ウェーブかどう読み取るまで、
                     // ターンを進めない
-                    woc.opt.next = self.is_current_in_lastwave() ? (int?)0 : 1;
+                    last_boss_death.opt.next = self.is_current_in_lastwave() ? (int?)0 : 1;
                     // ターンを進めれば無事にウェーブ進行になる筈
                 }
             }
