@@ -296,25 +296,24 @@ namespace Codex.Tests
 		{
 			using var member = new OtherDevice(UnityEngine.HostProxy.Url);
 			member.Type("wait 2", "tap startButton", "wait 8", "tap nextButton", "wait 2", "tap buttonCenter", "tap buttonCenter", "wait 1", "tap closeButton");
-			var memberChat = new string[1];
-			var screens = PlayFromHome(Host(member, memberChat));
+			var memberScreens = new string[2];
+			var screens = PlayFromHome(Host(member, memberScreens));
 			Assert.Null(stalled);
 			string room = screens[1], chat = screens[2], kicked = screens[3];
 
 			Assert.Contains("Cell1/partyInfomations/playerNameText: Alice", room);
 			Assert.Contains("Cell3/partyInfomations/playerNameText: Player", room);
 			Assert.Contains("Cell3/chatMessagePosition/chatWindowRes(Clone)/chatText: Hello!", chat);
-			Assert.Contains("Cell1/chatMessagePosition/chatWindowRes(Clone)/chatText: Let's go!", memberChat[0]);
+			Assert.Contains("Cell1/chatMessagePosition/chatWindowRes(Clone)/chatText: Let's go!", memberScreens[0]);
 			Assert.DoesNotContain("Cell3/partyInfomations/playerNameText", kicked);
-			member.Type("wait 3", "screen");
-			Assert.Contains("messageText: You have left the room.", member.WaitFor("You have left the room."));
+			Assert.Contains("messageText: You have left the room.", memberScreens[1]);
 		}
 
 		/// <summary>What a wait of the script gave up on (the game's command reader ends the script quietly).</summary>
 		static string stalled;
 
 		/// <summary>The host's commands, the member's given between them as the host's screen asks.</summary>
-		static IEnumerable<string> Host(OtherDevice member, string[] memberChat)
+		static IEnumerable<string> Host(OtherDevice member, string[] memberScreens)
 		{
 			foreach (string line in new[] { "tap closeButton", "tap StoryButton", "wait 3", "tap 1003Twin Ruins/button", "wait 3",
 				"tap ButtonContainer/resTileLine1(Clone)/Tiles[2]/SelfButton", "wait 2", "tap passowrdButton", "wait 2", "tap sortieButton", "wait 3", "screen" })
@@ -333,8 +332,14 @@ namespace Codex.Tests
 			yield return "tap chatButtonRes(Clone)#2";
 			member.WaitFor("acceptRPCmessage = 2");
 			member.Type("screen");
-			memberChat[0] = member.WaitFor("Cell1/chatMessagePosition");
-			foreach (string line in new[] { "hold Cell3 1", "wait 2", "tap kickButton", "wait 3", "screen" }) yield return line;
+			memberScreens[0] = member.WaitFor("Cell1/chatMessagePosition");
+			foreach (string line in new[] { "hold Cell3 1", "wait 2", "tap kickButton", "wait 1" }) yield return line;
+			// The host's last screen waits until the member has left and the host's relay poll has had time to bring that in.
+			member.Type("wait 3", "screen");
+			memberScreens[1] = member.WaitFor("You have left the room.");
+			Thread.Sleep(1000);
+			yield return "wait 3";
+			yield return "screen";
 		}
 
 		/// <summary>Waits until this device's output so far holds the pattern; answers its first group.</summary>
