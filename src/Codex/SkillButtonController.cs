@@ -212,9 +212,9 @@ namespace Codex
 		}
 		
 		/// <summary>
-		/// Fills the button from one awake entry. The button is disabled if energy is short, if it
-		/// is not this player's turn, if disable is set or if the skill is sealed; the last three
-		/// also make it description-only.
+		/// Fills the button from one awake entry. The button is disabled, and made description-only,
+		/// if energy is short, if it is not this player's turn, if disable is set or if the skill is
+		/// sealed.
 		/// </summary>
 		public virtual void SetParameter( abilityAwake awake , MpEnergyController mpCon , int haveMp, int index, bool myTurn, bool disable )
 		{
@@ -242,6 +242,7 @@ namespace Codex
 			if (haveMp < awake.need_mp)
 			{
 				DisableButton();
+				showDescriptionView = true;
 			}
 			elementIcon.sprite = currentAbility.ActionSprite();
 

@@ -77,6 +77,21 @@ namespace Codex.Tests
 			Assert.Equal(900, hero.maxhp);
 		}
 
+		/// <summary>
+		/// A debuff on a resistance slot (Expose: -150 in slot 18, the resistance to critical hits,
+		/// proc 1) lowers that resistance by its full strength, beyond what a signed byte holds.
+		/// </summary>
+		[Fact]
+		public void AResistanceDebuffLowersTheResistanceByItsFullStrength()
+		{
+			var hero = StartStage().gamedata.player.g[0];
+			int byBuff = -1;
+			var before = hero.get_current_resistance(1, ref byBuff);
+
+			hero.ability_effect_add(hero.debuff, DATAPOOL.ROOT.Ability["30004"], 0);
+			Assert.Equal(before - 150, hero.get_current_resistance(1, ref byBuff));
+		}
+
 		[Fact]
 		public void TwoWaveStageIsWonAndPaysItsDropsAndExp()
 		{

@@ -92,6 +92,24 @@ namespace Codex.Tests
 			Assert.Contains("guardian0/nowLvText: 30", screens[0]);
 		}
 
+		/// <summary>
+		/// Rival's Galeclaw (the first helper) has Gale Slash (10 MP) but 7 MP on its first turn: the
+		/// skill's button only shows its description, and the attack takes the turn on to Flamewing.
+		/// </summary>
+		[Fact]
+		public void AGuardianShortOfEnergyCannotChooseItsSkill()
+		{
+			var toBattle = ToBattle.Select(c => c == "tap helperSelectItem(Clone)#2" ? "tap helperSelectItem(Clone)#1" : c);
+			var attacks = Enumerable.Repeat(new[] { "tap SkillButton0", "wait 15" }, 3).SelectMany(c => c);
+			var screens = PlayFromHome(toBattle.Concat(new[] { "wait 20" }).Concat(attacks).Concat(new[] {
+				"screen", "tap SkillButton1", "wait 15", "tap SkillButton0", "wait 15", "screen",
+			}).ToArray());
+
+			Assert.Contains("buttonLayer/turnPlayerNameText: Galeclaw", screens[0]);
+			Assert.Contains("SkillButton1", screens[0]);
+			Assert.Contains("buttonLayer/turnPlayerNameText: Flamewing", screens[1]);
+		}
+
 		[Fact]
 		public void PlayerStartsStageOneAndRetiresFromTheBattle()
 		{

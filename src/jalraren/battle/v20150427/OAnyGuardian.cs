@@ -567,11 +567,10 @@ namespace jalraren.battle.v20150427
                     rv_[_.abilityspec[0]] += _.abilityspec[1];
             return rv_;
         }
-        protected SByte calc_debuff_params(int param_to)
+        protected int calc_debuff_params(int param_to)
         {
             if (param_to < 0) return 0;
-            // Throws OverflowException when the slot total falls outside -128 to 127.
-            return checked((SByte)calc_debuff_params()[param_to]);
+            return calc_debuff_params()[param_to];
         }
         public List<liveEffects> debuff { get { return _debuff; } set { _debuff = value; } }
         public Dictionary<int, liveEffects> infect { get { return _infect; } set { _infect = value; } }
